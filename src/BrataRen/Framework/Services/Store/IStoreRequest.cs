@@ -1,0 +1,23 @@
+using BrataRen.Framework.Core;
+using BrataRen.Framework.Http;
+using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.Store.Validation;
+using Newtonsoft.Json;
+using Stores;
+using UnityEngine;
+using UnityEngine.Purchasing;
+
+namespace BrataRen.Framework.Services.Store
+{
+    /// <summary>
+    /// A single store operation with an explicit lifecycle.
+    /// </summary>
+    public interface IStoreRequest
+    {
+        /// <summary>
+        /// Called to release the request once it is finished.
+        /// </summary>
+        void Destroy();
+        void Execute();
+    }
+}

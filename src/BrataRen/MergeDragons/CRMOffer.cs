@@ -1,0 +1,64 @@
+using BrataRen.Framework.Core;
+
+namespace BrataRen.MergeDragons
+{
+    /// <summary>
+    /// A plain property bag that the assignment success handler fills from one experiment variant.
+    /// </summary>
+    public class CRMOffer
+    {
+        public CRMOffer() { }
+
+        public string Id { get; set; }
+
+        public string OfferType { get; set; }
+
+        public string BundleId { get; set; }
+
+        public string TimerId { get; set; }
+
+        public string Name { get; set; }
+
+        public System.DateTime StartDate { get; set; }
+
+        public bool IsOneTime { get; set; }
+
+        public System.TimeSpan Duration { get; set; }
+
+        public double RemainingTime { get; set; }
+
+        public System.Collections.Generic.List<OfferItem> OfferedItems { get; set; }
+
+        public int Price { get; set; }
+
+        public string LocalizedPrice { get; set; }
+
+        public float Savings { get; set; }
+
+        public string Description { get; set; }
+
+        public string ImageLink { get; set; }
+
+        public string Currency { get; set; }
+
+        /// <summary>
+        /// Currency must be set before this or IsRealMoneyPurchase is read, because Equals is
+        /// called on it and throws on null. The match is exact and case-sensitive.
+        /// </summary>
+        public bool IsGemPurchase
+        {
+            get
+            {
+                return Currency.Equals("gem");
+            }
+        }
+
+        public bool IsRealMoneyPurchase
+        {
+            get
+            {
+                return Currency.Equals("dollar");
+            }
+        }
+    }
+}

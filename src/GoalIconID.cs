@@ -1,0 +1,5 @@
+public enum GoalIconID
+{
+	Star,
+	Dragon
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using BrataRen.MergeDragons.Core;
+
+public class ProgressionDupe : MonoBehaviour
+{
+    public SpriteRenderer glass;
+    public SpriteRenderer cracks;
+
+    public GameObject explosionParent;
+}
