@@ -38,7 +38,7 @@ namespace BrataRen.Framework.Http
             bool i_includeHTTPHeader = false,
             Dictionary<string, string> i_headers = null)
         {
-            _coroutineController.Start(request(i_url, i_payload, i_callback, i_includeHTTPHeader, false, i_headers));
+            _coroutineController.Start(request(i_url, i_payload, i_callback, false, i_includeHTTPHeader, i_headers));
         }
 
         /// <summary>

@@ -110,10 +110,7 @@ namespace BrataRen.Framework.Core.EventSystem {
                         obj.DispatchCallback(obj.EventType, i_eventPayload);
                         if (obj.DispatchOnce)
                         {
-                            // Removal is by delegate, not by reference. If the same callback is
-                            // registered more than once, this removes the first equal entry, which
-                            // may not be the one that just fired.
-                            RemoveEventListener(obj.EventType, obj.DispatchCallback);
+                            RemoveEventListener(obj.EventType, obj.ListenerRef);
                         }
                     }
 

@@ -1,6 +1,4 @@
-using Facebook.Unity;
 using BrataRen.Framework.Core;
-using BrataRen.Framework.EventDispatcher;
 using BrataRen.Framework.Services.Database;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using BrataRen.Framework.EventDispatcher;
 namespace BrataRen.Framework.Services.CRMService
 {
     public enum CRMOfferEvent

@@ -1,11 +1,8 @@
 using BrataRen.Framework.Core;
 using BrataRen.Framework.Http;
 using BrataRen.Framework.Services.Database;
-using BrataRen.Framework.Services.Store.Validation;
 using Newtonsoft.Json;
-using Stores;
 using UnityEngine;
-using UnityEngine.Purchasing;
 
 namespace BrataRen.Framework.Services.Store
 {

@@ -156,7 +156,7 @@ namespace BrataRen.Framework.Services.Velvinex
                 logWriter.Critical(e.Message);
                 // The original failure is logged and then rethrown as a framework error with code
                 // 80000, so callers get a single error type.
-                throw GGExceptionHelper.CreateException(VelvinexServiceConsts.Error.VELVINEX__REPORT_IS_NOT_SUBMITTED, typeof(VelvinexService), e.Message);
+                throw GGExceptionHelper.CreateException(VelvinexServiceConsts.Error.VELVINEX__REPORT_IS_NOT_SUBMITTED, typeof(VelvinexService), new[] { e.Message });
             }
         }
 

@@ -5,7 +5,7 @@ namespace BrataRen.Framework.Services.GameBackend.PlayerProfile
 	/// <summary>
 	/// Remote calls for the player profile. Results arrive only through the callbacks.
 	/// </summary>
-	public interface IPlayerProfileRemoteAdapter
+	public partial interface IPlayerProfileRemoteAdapter
 	{
 		/// <summary>
 		/// Sets the display name.

@@ -8,11 +8,7 @@ namespace BrataRen.Framework.Services.GameBackend.PlayerProfile
 	/// Results come only through the callbacks. Implementations report failures through onError and
 	/// do not throw.
 	/// </summary>
-	public interface IPlayerProfileRemoteAdapter
+	public partial interface IPlayerProfileRemoteAdapter
 	{
-		void SetDisplayName(string displayName, Action onSuccess, Action<GameBackendServiceException> onError);
-		void SetDisplayName(string displayName, bool shouldBeUnique, Action onSuccess, Action<GameBackendServiceException> onError);
-
-		void GetPlayerProfileData(Action<PlayerProfileData> onSuccess, Action<GameBackendServiceException> onError);
 	}
 }

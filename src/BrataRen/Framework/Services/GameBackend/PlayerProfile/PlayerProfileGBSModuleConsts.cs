@@ -2,10 +2,7 @@ using System;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.PlayerProfile;
-using BrataRen.Framework.Services.GameBackend.PlayerProfile.Adapter.GameSparks;
-using BrataRen.Framework.Services.GameBackend.PlayerProfile.Adapter.Mock;
 using BrataRen.Framework.Context;
-using BrataRen.Framework.Core.Events;
 
 namespace BrataRen.Framework.Services.GameBackend.PlayerProfile
 {

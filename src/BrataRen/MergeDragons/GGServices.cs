@@ -1,0 +1,28 @@
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.GameTimer;
+using BrataRen.Framework.Services.User;
+
+namespace BrataRen.MergeDragons
+{
+	/// <summary>
+	/// The game's services, as GameLoader registered them with the ServiceLocator.
+	/// </summary>
+	public static class GGServices
+	{
+		public static IPersistencyService GetDB()
+		{
+			return ServiceLocator.Instance.GetService<IPersistencyService>();
+		}
+
+		public static TimerServiceManager GetTimerService()
+		{
+			return ServiceLocator.Instance.GetService<TimerServiceManager>();
+		}
+
+		public static IUserService GetUserService()
+		{
+			return ServiceLocator.Instance.GetService<IUserService>();
+		}
+	}
+}

@@ -1,0 +1,92 @@
+using System;
+using BrataRen.Framework.Core.App;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Analytics;
+using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.GameTimer;
+using BrataRen.Framework.Services.User;
+using BrataRen.MergeDragons;
+using UnityEngine;
+
+/// <summary>
+/// The game's start: the first object in the scene. It creates the services, starts them, shows
+/// the start-up diagnostics and keeps the services ticking.
+/// </summary>
+public class GameLoader : MonoBehaviour
+{
+	public static GameLoader Instance { get; private set; }
+
+	public static bool UseAspect16x9 { get { return Math.Abs(aspect() - 16f / 9f) < 0.05f; } }
+	public static bool UseAspect4x3 { get { return Math.Abs(aspect() - 4f / 3f) < 0.05f; } }
+
+	public GGStartupLoggingUI GGStartupLoggingUI;
+
+	private IStartupLogging startupLogging;
+
+	private static float aspect()
+	{
+		return (float)Math.Max(Screen.width, Screen.height) / Math.Min(Screen.width, Screen.height);
+	}
+
+	void Awake()
+	{
+		Instance = this;
+		GGStartupLoggingUI = createStartupLoggingUI();
+
+		ServiceLocator locator = ServiceLocator.Instance;
+		locator.Register(new PersistencyService(), typeof(IPersistencyService));
+		locator.Register(new UserService(), typeof(IUserService));
+		locator.Register(new AnalyticsService(), typeof(IAnalyticsService));
+		locator.Register(new TimerServiceManager());
+		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
+		locator.StartServices();
+
+		string userId = GGServices.GetUserService().GetUserID();
+		startupLogging.DisplayUserId(userId);
+		startupLogging.DisplayAppVersion(GGApp.AppVersion);
+		Debug.Log("User id: " + userId);
+		Debug.Log("App version: " + GGApp.AppVersion);
+		log("Services started: persistency, user, analytics, timers, startup logging");
+	}
+
+	void Update()
+	{
+		GGServices.GetTimerService().Update();
+	}
+
+	void OnApplicationQuit()
+	{
+		ServiceLocator.Shutdown();
+		PlayerPrefs.Save();
+		Instance = null;
+	}
+
+	private void log(string i_message)
+	{
+		Debug.Log(i_message);
+		startupLogging.Log(i_message);
+	}
+
+	/// <summary>
+	/// The loader screen's three labels, set up before the screen wakes as the scene would.
+	/// </summary>
+	private GGStartupLoggingUI createStartupLoggingUI()
+	{
+		var screen = new GameObject("GGStartupLoggingUI");
+		screen.SetActive(false);
+		screen.transform.SetParent(transform);
+		var ui = screen.AddComponent<GGStartupLoggingUI>();
+		ui.UserIdLabel = createLabel(screen, "UserIdLabel");
+		ui.VersionLabel = createLabel(screen, "VersionLabel");
+		ui.LogLabel = createLabel(screen, "LogLabel");
+		screen.SetActive(true);
+		return ui;
+	}
+
+	private static UILabel createLabel(GameObject i_parent, string i_name)
+	{
+		var label = new GameObject(i_name);
+		label.transform.SetParent(i_parent.transform);
+		return label.AddComponent<UILabel>();
+	}
+}
