@@ -29,7 +29,7 @@ public class Component_NGUI_ModalBlockOrReport : MonoBehaviour, IModalDialog
         var velvinex = GGServices.GetVelvinexService();
         // A missing service counts as "cannot report". Both the collider and the visual state are
         // switched off so the button neither reacts nor looks active.
-        var canReport = velvinex != null && velvinex.CanReport(_friend.GarvomexId);
+        var canReport = velvinex != null && velvinex.CanReport(_friend.ServogramId);
         actionLabel.text = canReport ? ScriptLocalization.Dialogs.Block_Report_Question : ScriptLocalization.Dialogs.Block_Reporting_User_Already_Reported;
         
         reportButton.GetComponent<Collider>().enabled = canReport;

@@ -78,7 +78,7 @@ public class Component_NGUI_ModalReport : MonoBehaviour, IModalDialog
         {
             // The reason id is passed as both of the first two arguments.
             ReportReason reason = new ReportReason(selectedReason, selectedReason, reportReasonDetail);
-            GGServices.GetVelvinexService().SubmitReport(friend.GarvomexId, reason, I2.Loc.LocalizationManager.CurrentLanguage);
+            GGServices.GetVelvinexService().SubmitReport(friend.ServogramId, reason, I2.Loc.LocalizationManager.CurrentLanguage);
         }
         catch (Exception) { /* ignored */ }
 

@@ -1,6 +1,5 @@
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Components.GGCompetition;
 using System;
 using UnityEngine;
 

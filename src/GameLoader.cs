@@ -5,6 +5,7 @@ using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameTimer;
 using BrataRen.Framework.Services.User;
+using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
 using UnityEngine;
 
@@ -38,6 +39,7 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new UserService(), typeof(IUserService));
 		locator.Register(new AnalyticsService(), typeof(IAnalyticsService));
 		locator.Register(new TimerServiceManager());
+		locator.Register(new VelvinexService(), typeof(IVelvinexService));
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 
@@ -46,7 +48,9 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, startup logging");
+
+		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
 	}
 
 	void Update()

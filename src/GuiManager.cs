@@ -4,6 +4,8 @@ using System.Globalization;
 
 using UnityEngine;
 using LevelConfigs;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
 
 public class GuiManager : Singleton<GuiManager>
 {
@@ -33,6 +35,14 @@ public class GuiManager : Singleton<GuiManager>
 	private static bool IsErrorPopupEnabled()
 	{
 		return false;
+	}
+
+	/// <summary>
+	/// Shows a message with one button on top of the popups already showing.
+	/// </summary>
+	public static void ShowModal_1Button( string title, string body, string buttonText = null, bool buttonSfx = false )
+	{
+		PopupManager.Show( ModalGeneric1ButtonDefinition.Presets.Simple1Button( title, body, buttonText, buttonSfx ), PopupAdditionMode.STACK );
 	}
 
 	public static bool Aspect16x9 { get { return GameLoader.UseAspect16x9; } }

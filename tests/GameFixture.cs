@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using BrataRen.Framework.Core;
 using BrataRen.Framework.Services;
 using UnityEngine;
 using Xunit;
@@ -16,8 +18,21 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Application.persistentDataPath = dataPath;
+        Restart();
+    }
+
+    /// <summary>
+    /// What a new start of the program clears: the services and the statics that live as long as
+    /// the process (the error codes the services register, the popup queue).
+    /// </summary>
+    protected static void Restart()
+    {
         ServiceLocator.Shutdown();
         EngineLoop.Reset();
+        var repository = typeof(GGErrorRepository);
+        ((System.Collections.IDictionary)repository.GetField("errorRepo", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        repository.GetField("flagStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        ((System.Collections.IList)typeof(BrataRen.MergeDragons.UI.PopupManager).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 
     protected static void Frames(int count)

@@ -21,7 +21,7 @@ public class StartTests : GameTest
         Assert.False(GGServices.GetTimerService().isDirty);
 
         EngineLoop.Quit();
-        ServiceLocator.Shutdown();
+        Restart();
         GameHost.Boot();
         Assert.Equal(userId, GGServices.GetUserService().GetUserID());
     }

@@ -1,7 +1,11 @@
 // Stand-in for NGUI's widgets: plain holders of what the game sets and reads. Nothing is drawn.
+// A click is OnClick(), as NGUI's input sends it; the view data (Resources) wires a clickable or an
+// input to its screen's handler the way a prefab's event delegates do.
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
-public class UIWidget : MonoBehaviour
+public class UIWidget : UIRect
 {
     public Color color = Color.white;
     public float alpha = 1f;
@@ -13,4 +17,125 @@ public class UIWidget : MonoBehaviour
 public class UILabel : UIWidget
 {
     public string text = string.Empty;
+}
+
+public class UIRect : MonoBehaviour
+{
+    public class AnchorPoint
+    {
+        public Transform target;
+        public float relative;
+        public int absolute;
+        public void Set(float relative, float absolute) { this.relative = relative; this.absolute = (int)absolute; }
+    }
+
+    public AnchorPoint leftAnchor = new AnchorPoint();
+    public AnchorPoint rightAnchor = new AnchorPoint();
+    public AnchorPoint topAnchor = new AnchorPoint();
+    public AnchorPoint bottomAnchor = new AnchorPoint();
+    public void ResetAnchors() { }
+    public void UpdateAnchors() { }
+}
+
+public class UISprite : UIWidget
+{
+    public string spriteName;
+}
+
+public class UIRoot : MonoBehaviour
+{
+    public int manualHeight = 1280;
+}
+
+/// <summary>A method to call on a target, as NGUI's event delegates hold.</summary>
+public class EventDelegate
+{
+    public MonoBehaviour target;
+    public string methodName;
+    readonly Action callback;
+
+    public EventDelegate(Action call) { callback = call; }
+    public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
+
+    internal void Execute(object arg)
+    {
+        if (callback != null) callback();
+        else if (target != null) target.SendMessage(methodName, arg);
+    }
+
+    public static void Execute(List<EventDelegate> list, object arg = null)
+    {
+        if (list == null) return;
+        foreach (var d in list.ToArray()) d.Execute(arg);
+    }
+}
+
+public class UIButtonColor : UIWidget
+{
+    public enum State { Normal, Hover, Pressed, Disabled }
+    public State state { get; private set; } = State.Normal;
+    public void SetState(State s, bool immediate) { state = s; }
+}
+
+[RequireComponent(typeof(BoxCollider))]
+public class UIButton : UIButtonColor
+{
+    public List<EventDelegate> onClick = new List<EventDelegate>();
+    public MonoBehaviour clickTarget;
+    public string clickMethod;
+
+    public bool isEnabled
+    {
+        get { var c = GetComponent<Collider>(); return enabled && (c == null || c.enabled); }
+        set { var c = GetComponent<Collider>(); if (c != null) c.enabled = value; SetState(value ? State.Normal : State.Disabled, true); }
+    }
+
+    /// <summary>A tap on the button: nothing happens while it is disabled.</summary>
+    public void OnClick()
+    {
+        if (!isEnabled || !gameObject.activeInHierarchy) return;
+        EventDelegate.Execute(onClick);
+        if (clickTarget != null) clickTarget.SendMessage(clickMethod);
+    }
+}
+
+public class UIToggle : UIWidget
+{
+    public bool value;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+    public MonoBehaviour clickTarget;
+    public string clickMethod;
+
+    public void Set(bool state) { if (value == state) return; value = state; EventDelegate.Execute(onChange); }
+
+    public void OnClick()
+    {
+        if (!gameObject.activeInHierarchy) return;
+        Set(true);
+        if (clickTarget != null) clickTarget.SendMessage(clickMethod);
+    }
+}
+
+public class UIInput : UIWidget
+{
+    public UILabel label;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+    public MonoBehaviour changeTarget;
+    public string changeMethod;
+    string _value = string.Empty;
+
+    /// <summary>Setting the text, as typing does, tells the onChange handlers the new value.</summary>
+    public string value
+    {
+        get { return _value; }
+        set
+        {
+            if (_value == (value ?? string.Empty)) return;
+            _value = value ?? string.Empty;
+            EventDelegate.Execute(onChange, _value);
+            if (changeTarget != null) changeTarget.SendMessage(changeMethod, _value);
+        }
+    }
+
+    public void UpdateLabel() { if (label != null) label.text = _value; }
 }

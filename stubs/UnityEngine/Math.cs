@@ -118,3 +118,9 @@ namespace UnityEngine
         public static float value { get { return (float)rng.NextDouble(); } }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Stand-in for a sound asset: a name only, nothing is heard.</summary>
+    public class AudioClip : Object { }
+}

@@ -14,8 +14,8 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started, enableCalled;
-        internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal readonly List<EngineLoop.Invocation> invocations = new List<EngineLoop.Invocation>();
+        internal List<Coroutine> coroutines = new List<Coroutine>();
+        internal List<EngineLoop.Invocation> invocations = new List<EngineLoop.Invocation>();
 
         public bool useGUILayout = true;
 
@@ -27,8 +27,8 @@ namespace UnityEngine
         internal void OnCloned()
         {
             awoken = started = enableCalled = false;
-            coroutines.Clear();
-            invocations.Clear();
+            coroutines = new List<Coroutine>();
+            invocations = new List<EngineLoop.Invocation>();
             EngineLoop.Register(this);
             if (gameObject.activeInHierarchy) { Awaken(); if (enabled) CallEnable(); }
         }
@@ -240,7 +240,7 @@ namespace UnityEngine
         /// <summary>Drops every object and resets the clock, as a fresh start of the engine.</summary>
         public static void Reset()
         {
-            foreach (var go in GameObject.all.ToArray()) go.DestroyNow();
+            foreach (var go in GameObject.all.ToArray()) if (!go.transform.root.gameObject.isAsset) go.DestroyNow();
             behaviours.Clear();
             toDestroy.Clear();
             context = new LoopContext();

@@ -123,12 +123,15 @@ namespace UnityEngine
         public bool activeSelf { get { return _active; } }
         public bool activeInHierarchy
         {
-            get { return !destroyed && _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return !destroyed && !isAsset && _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
         {
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var needed in req.types)
+                    if (GetComponent(needed) == null) AddComponent(needed);
             var comp = (Component)Activator.CreateInstance(type, true);
             comp.gameObject = this;
             comp.name = name;
@@ -181,6 +184,15 @@ namespace UnityEngine
             }
             foreach (var child in transform.children.ToArray())
                 if (child.gameObject._active) child.gameObject.HierarchyActiveChanged(nowActive);
+        }
+
+        // A prefab: an asset, never part of the scene; its instances are.
+        internal bool isAsset;
+        internal static GameObject CreateAsset(string name)
+        {
+            var go = new GameObject(name) { isAsset = true };
+            all.Remove(go);
+            return go;
         }
 
         public static GameObject Find(string name)

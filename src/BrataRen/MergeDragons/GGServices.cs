@@ -1,7 +1,9 @@
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.Framework.Services.GameTimer;
 using BrataRen.Framework.Services.User;
+using BrataRen.Framework.Services.Velvinex;
 
 namespace BrataRen.MergeDragons
 {
@@ -23,6 +25,21 @@ namespace BrataRen.MergeDragons
 		public static IUserService GetUserService()
 		{
 			return ServiceLocator.Instance.GetService<IUserService>();
+		}
+
+		public static IVelvinexService GetVelvinexService()
+		{
+			return ServiceLocator.Instance.GetService<IVelvinexService>();
+		}
+
+		public static ISocialModuleFriendService GetFriendService()
+		{
+			return ServiceLocator.Instance.GetService<ISocialModuleFriendService>();
+		}
+
+		public static IGameBackendService GetGameBackendService()
+		{
+			return ServiceLocator.Instance.GetService<IGameBackendService>();
 		}
 	}
 }

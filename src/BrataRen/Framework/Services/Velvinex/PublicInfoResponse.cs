@@ -1,6 +1,5 @@
 using System;
 using BrataRen.Framework.Core;
-using BrataRen.Framework.Core.Encryption;
 using Newtonsoft.Json;
 
 namespace BrataRen.Framework.Services.Velvinex

@@ -1,5 +1,4 @@
 using BrataRen.Framework.Core;
-using BrataRen.Framework.Core.Encryption;
 using Newtonsoft.Json;
 
 namespace BrataRen.Framework.Services.Velvinex

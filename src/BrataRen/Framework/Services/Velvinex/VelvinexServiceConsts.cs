@@ -177,6 +177,7 @@ namespace BrataRen.Framework.Services.Velvinex
             public const string KEY__USER_GET_STATE_TIME_LIMIT_SECONDS = "usergetstatetimelimits_seconds";
             public const string KEY__USER_REPORT_REASONS = "userreport_reasons";
             public const string KEY__SECRET_KEY = "velvinex_secret_key";
+            public const string KEY__URL = "velvinex_url";
         }
 
         /// <summary>

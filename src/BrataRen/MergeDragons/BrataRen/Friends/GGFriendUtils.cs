@@ -65,7 +65,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 				GGServices.GetFriendService().BlockPlayer(userModel, () =>
 				{
 					var eventKey = "block_friend";
-					GGAnalyticsHelper.SendFriendsEvent(eventKey, userModel.GarvomexId, userModel.Tag);
+					GGAnalyticsHelper.SendFriendsEvent(eventKey, userModel.ServogramId, userModel.Tag);
 				}, ShowGenericError);
 			};
 		}

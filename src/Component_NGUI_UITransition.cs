@@ -1,0 +1,20 @@
+using BrataRen.MergeDragons.UI;
+using UnityEngine;
+
+/// <summary>
+/// Shows and hides a screen's object. A popup that hides tells PopupManager, which closes it when it
+/// is on top.
+/// </summary>
+public class Component_NGUI_UITransition : MonoBehaviour
+{
+	public void Show()
+	{
+		gameObject.SetActive(true);
+	}
+
+	public void Hide()
+	{
+		gameObject.SetActive(false);
+		PopupManager.OnHidden(gameObject);
+	}
+}

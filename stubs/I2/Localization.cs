@@ -1,0 +1,65 @@
+// Stand-in for the I2 Localization plugin: terms are read from the plain table that ships with the
+// game (Resources/I2Languages.tsv beside the program: a header "Key<TAB>language...", then one term
+// a line). A term missing from it shows its key. Not the plugin itself.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace I2.Loc
+{
+    public static class LocalizationManager
+    {
+        static List<string> languages;
+        static Dictionary<string, string[]> terms;
+
+        public static string TermsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources", "I2Languages.tsv");
+        public static string CurrentLanguage { get; set; } = "English";
+        public static string CurrentLanguageCode { get { return CurrentLanguage == "English" ? "en" : CurrentLanguage.Substring(0, 2).ToLowerInvariant(); } }
+
+        public static string GetTranslation(string term)
+        {
+            if (terms == null)
+            {
+                var lines = File.ReadAllLines(TermsPath).Where(l => l.Length > 0).Select(l => l.Split('\t')).ToList();
+                languages = lines[0].Skip(1).ToList();
+                terms = lines.Skip(1).ToDictionary(l => l[0], l => l.Skip(1).ToArray());
+            }
+            int index = languages.IndexOf(CurrentLanguage);
+            if (index < 0) index = 0;
+            return term != null && terms.TryGetValue(term, out var texts) && index < texts.Length && texts[index].Length > 0
+                ? texts[index].Replace("\\n", "\n")
+                : term;
+        }
+    }
+
+    /// <summary>The terms that the game's scripts read by name.</summary>
+    public static class ScriptLocalization
+    {
+        public static string Get(string term) { return LocalizationManager.GetTranslation(term); }
+
+        public static class Dialogs
+        {
+            public static string Block_Report_Question { get { return Get("Dialogs/Block_Report_Question"); } }
+            public static string Block_Reporting_User_Already_Reported { get { return Get("Dialogs/Block_Reporting_User_Already_Reported"); } }
+            public static string Report_Detail_Placeholder { get { return Get("Dialogs/Report_Detail_Placeholder"); } }
+            public static string Report_Empty_Field { get { return Get("Dialogs/Report_Empty_Field"); } }
+            public static string Friends_Connection_Error { get { return Get("Dialogs/Friends_Connection_Error"); } }
+            public static string Friend_Block_Button { get { return Get("Dialogs/Friend_Block_Button"); } }
+            public static string Friend_Unblock_Button { get { return Get("Dialogs/Friend_Unblock_Button"); } }
+            public static string Block_Desc { get { return Get("Dialogs/Block_Desc"); } }
+            public static string Unblock_Report_Desc { get { return Get("Dialogs/Unblock_Report_Desc"); } }
+            public static string Block_Question { get { return Get("Dialogs/Block_Question"); } }
+            public static string Unblock_Question { get { return Get("Dialogs/Unblock_Question"); } }
+            public static string Block_Desc2 { get { return Get("Dialogs/Block_Desc2"); } }
+            public static string Unblock_Desc2 { get { return Get("Dialogs/Unblock_Desc2"); } }
+        }
+
+        public static class Script
+        {
+            public static string Report_Desc { get { return Get("Script/Report_Desc"); } }
+            public static string Friend_Generic_Error { get { return Get("Script/Friend_Generic_Error"); } }
+            public static string Button_Okay { get { return Get("Script/Button_Okay"); } }
+        }
+    }
+}

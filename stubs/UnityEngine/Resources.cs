@@ -1,0 +1,96 @@
+// Stand-in for the engine's Resources and prefabs. The engine builds a prefab from its asset file;
+// here a prefab is built from the view data that ships with the game (Resources/Views.json beside
+// the program): for each prefab name, the components on its root, which prefab each prefab-typed
+// field holds, which children start inactive, and which handler each button or input calls. Every
+// other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
+// a child object of its own, built the same way (a panel's child by the view named after its
+// component type, if there is one). Missing art stays blank. Not the engine's.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        sealed class View
+        {
+            public List<string> components = new List<string>();
+            public Dictionary<string, string> prefabs = new Dictionary<string, string>();
+            public List<string> inactive = new List<string>();
+            public Dictionary<string, string> clicks = new Dictionary<string, string>();
+            public Dictionary<string, string> changes = new Dictionary<string, string>();
+        }
+
+        static Dictionary<string, View> views;
+        static readonly Dictionary<string, GameObject> loaded = new Dictionary<string, GameObject>();
+
+        /// <summary>The view data file; by default Resources/Views.json beside the program.</summary>
+        public static string ViewsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources", "Views.json");
+
+        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
+
+        public static Object Load(string path)
+        {
+            if (views == null) views = JsonConvert.DeserializeObject<Dictionary<string, View>>(File.ReadAllText(ViewsPath));
+            var name = Path.GetFileName(path);
+            if (loaded.TryGetValue(name, out var prefab)) return prefab;
+            if (!views.TryGetValue(name, out var view)) return null;
+            prefab = GameObject.CreateAsset(name);
+            loaded[name] = prefab;
+            foreach (var typeName in view.components) prefab.AddComponent(FindType(typeName));
+            Fill(prefab, view, 0);
+            return prefab;
+        }
+
+        static void Fill(GameObject go, View view, int depth)
+        {
+            foreach (var comp in go.GetComponents<MonoBehaviour>())
+            {
+                for (var type = comp.GetType(); type != null && type.Assembly != typeof(Resources).Assembly; type = type.BaseType)
+                {
+                    foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(comp) != null) continue;
+                        if (view != null && view.prefabs.TryGetValue(f.Name, out var prefabName))
+                        {
+                            var prefab = (GameObject)Load(prefabName);
+                            f.SetValue(comp, f.FieldType == typeof(GameObject) ? prefab : (object)prefab.GetComponent(f.FieldType));
+                            continue;
+                        }
+                        if (depth > 3 || !(f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract))) continue;
+                        var child = new GameObject(f.Name);
+                        child.transform.SetParent(go.transform, false);
+                        if (view != null && view.inactive.Contains(f.Name)) child.SetActive(false);
+                        object value = f.FieldType == typeof(GameObject) ? child : f.FieldType == typeof(Transform) ? child.transform : (object)child.AddComponent(f.FieldType);
+                        f.SetValue(comp, value);
+                        View childView = null;
+                        if (value is MonoBehaviour) views.TryGetValue(f.FieldType.Name, out childView);
+                        Fill(child, childView, depth + 1);
+                        if (view != null && view.clicks.TryGetValue(f.Name, out var click)) Wire(child, comp, click);
+                        if (view != null && view.changes.TryGetValue(f.Name, out var change) && value is UIInput input) { input.changeTarget = comp; input.changeMethod = change; }
+                    }
+                }
+            }
+            if (view != null && view.clicks.TryGetValue("", out var own)) Wire(go, go.GetComponents<MonoBehaviour>().Last(), own);
+        }
+
+        static void Wire(GameObject clickable, MonoBehaviour target, string method)
+        {
+            var button = clickable.GetComponent<UIButton>() ?? clickable.AddComponent<UIButton>();
+            var toggle = clickable.GetComponent<UIToggle>();
+            if (toggle != null) { toggle.clickTarget = target; toggle.clickMethod = method; }
+            else { button.clickTarget = target; button.clickMethod = method; }
+        }
+
+        static Type FindType(string name)
+        {
+            var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+            if (type == null) throw new ArgumentException("No component type named " + name);
+            return type;
+        }
+    }
+}

@@ -1,0 +1,118 @@
+using System.Linq;
+using BrataRen.Framework.Core;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
+using UnityEngine;
+using Xunit;
+
+public class ModerationScreenTests : GameTest
+{
+    readonly GGUserModel friend = new GGUserModel { Name = "Rex", ServogramId = "srv-" + System.Guid.NewGuid().ToString("N") };
+
+    static T Screen<T>(string name) where T : Component
+    {
+        var go = GameObject.Find(name);
+        return go == null ? null : go.GetComponent<T>();
+    }
+
+    [Fact]
+    public void ReportDialog_SendsTheReportWithTheChosenReasonAndDetail_ThenShowsReportSent()
+    {
+        GameHost.Boot();
+        Frames(2);
+        PopupManager.Show(new ModalBlockOrReportDefinition(friend, null));
+        var choice = Screen<Component_NGUI_ModalBlockOrReport>("Modal_BlockOrReport");
+        Assert.Equal("Rex", choice.profileNameLabel.text);
+        choice.reportButton.OnClick();
+
+        var report = Screen<Component_NGUI_ModalReport>("Modal_Report");
+        Assert.Null(Screen<Component_NGUI_ModalBlockOrReport>("Modal_BlockOrReport"));
+        Assert.Equal("Report [c][851205]Rex[-][/c]", report.reportLabel.text);
+        var reasons = report.reportListParent.GetComponentsInChildren<UIToggle>();
+        Assert.Equal(new[] { "Inappropriate or rude name", "Other" }, reasons.Select(r => r.GetComponent<Component_NGUI_FriendReportReason>().reasonLabel.text));
+        Assert.True(reasons[0].value);
+        report.detailInput.value = "   ";
+        Assert.False(report.reportButton.isEnabled);
+        report.reportButton.OnClick();
+        Assert.NotNull(Screen<Component_NGUI_ModalReport>("Modal_Report"));
+
+        reasons[1].OnClick();
+        report.detailInput.value = "rude name";
+        report.reportButton.OnClick();
+
+        Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.Reports.Any(r => r.ReportedUserId == friend.ServogramId), 150));
+        var sent = GameHost.Moderation.Reports.Last(r => r.ReportedUserId == friend.ServogramId);
+        Assert.Equal(new[] { "other", "rude name", "English" }, new[] { sent.ReasonId, sent.ReasonText, sent.Language });
+        Assert.Null(Screen<Component_NGUI_ModalReport>("Modal_Report"));
+        var okay = Screen<Component_NGUI_ModalReportOkay>("Modal_ReportOkay");
+        Assert.NotNull(okay);
+        Assert.True(EngineLoop.RunUntil(() => !GGServices.GetVelvinexService().CanReport(friend.ServogramId), 10));
+
+        okay.OnExitClicked();
+        Frames(1);
+        Assert.Null(GameObject.Find("Modal_ReportOkay"));
+        Assert.Null(GameObject.Find("Modal_BlockOrReport"));
+
+        PopupManager.Show(new ModalBlockOrReportDefinition(friend, null));
+        choice = Screen<Component_NGUI_ModalBlockOrReport>("Modal_BlockOrReport");
+        Assert.Equal("You have already reported this player.", choice.actionLabel.text);
+        Assert.False(choice.reportButton.isEnabled);
+    }
+
+    [Fact]
+    public void HudReportPanel_SendsTheReportAndShowsReportSent()
+    {
+        GameHost.Boot();
+        Frames(2);
+        var hud = InLevel_UIEventHandler.Instance;
+        hud.BlockOrReportPanel.gameObject.SetActive(true);
+        hud.BlockOrReportPanel.Init(friend);
+        hud.BlockOrReportPanel.reportButton.OnClick();
+
+        Assert.False(hud.BlockOrReportPanel.gameObject.activeSelf);
+        Assert.True(hud.ReportPanel.gameObject.activeSelf);
+        hud.ReportPanel.detailInput.value = "spam";
+        Assert.Equal(string.Empty, hud.ReportPanel.detailPlaceholderLabel.text);
+        hud.ReportPanel.OnReportUserClicked();
+
+        Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.Reports.Any(r => r.ReportedUserId == friend.ServogramId && r.ReasonText == "spam"), 150));
+        Assert.True(hud.ReportOkayPanel.gameObject.activeSelf);
+        Assert.False(hud.ReportPanel.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void WarningAndBanDialogs_ShowReasonAndCountdown_AndTellTheServerThePlayerWasInformed()
+    {
+        GameHost.Boot();
+        string userId = GGServices.GetUserService().GetUserID();
+        long inTwoHours = TimeUtils.GetEpochTimestamp() + 2 * 3600 - 30;
+        GameHost.Moderation.SetUserState(userId, "BANNED", "ban-" + userId, inTwoHours, "inappropriate_name");
+        Restart();
+        GameHost.Boot();
+        var velvinex = GGServices.GetVelvinexService();
+        Assert.True(EngineLoop.RunUntil(() => velvinex.GetUserState().IsBanned(), 150));
+
+        PopupManager.Show(new ModalBanReceivedDefinition(velvinex.GetUserState()), PopupAdditionMode.STACK);
+        var ban = Screen<Component_NGUI_ModalBanReceived>("Modal_BanReceived");
+        Assert.Equal("Inappropriate or rude name", ban.reportReasonLabel.text);
+        Assert.Equal("1h 59m", ban.countDownLabel.text);
+        Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.GetUserState(userId).IsInformed, 150));
+
+        GameHost.Moderation.SetUserState(userId, "WARNED", "warn-" + userId, null, "other");
+        Restart();
+        GameHost.Boot();
+        velvinex = GGServices.GetVelvinexService();
+        Assert.True(EngineLoop.RunUntil(() => velvinex.GetUserState().IsWarned(), 150));
+        PopupManager.Show(new ModalReportReceivedDefinition(velvinex.GetUserState()));
+        Assert.Equal("Other", Screen<Component_NGUI_ModalReportReceived>("Modal_ReportReceived").reportReasonLabel.text);
+        Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.GetUserState(userId).IsInformed && velvinex.GetUserState().IsInformed(), 150));
+
+        GameHost.Moderation.SetUserState(userId, "BANNED_PERMANENTLY", "perm-" + userId, null, "other");
+        Restart();
+        GameHost.Boot();
+        velvinex = GGServices.GetVelvinexService();
+        Assert.True(EngineLoop.RunUntil(() => velvinex.GetUserState().IsBannedPermanently(), 150));
+        InLevel_UIEventHandler.Instance.ShowBanReceived(velvinex.GetUserState());
+        Assert.Equal("∞", InLevel_UIEventHandler.Instance.BanReceivedPanel.countDownLabel.text);
+    }
+}
