@@ -45,6 +45,14 @@ public class GuiManager : Singleton<GuiManager>
 		PopupManager.Show( ModalGeneric1ButtonDefinition.Presets.Simple1Button( title, body, buttonText, buttonSfx ), PopupAdditionMode.STACK );
 	}
 
+	/// <summary>
+	/// Asks a question with a confirm and a cancel button, on top of the popups already showing.
+	/// </summary>
+	public static void ShowModal_2Button( string title, string body, string confirmText, string cancelText, Action onConfirm, Action onCancel = null, Action onClose = null, bool buttonSfx = false )
+	{
+		PopupManager.Show( ModalGeneric2ButtonDefinition.Presets.Simple2Button( title, body, confirmText, cancelText, onConfirm, onCancel, onClose, buttonSfx ), PopupAdditionMode.STACK );
+	}
+
 	public static bool Aspect16x9 { get { return GameLoader.UseAspect16x9; } }
 	public static bool Aspect4x3 { get { return GameLoader.UseAspect4x3; } }
 	public static float DPI { get { return Screen.dpi; } }

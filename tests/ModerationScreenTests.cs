@@ -96,7 +96,7 @@ public class ModerationScreenTests : GameTest
         var ban = Screen<Component_NGUI_ModalBanReceived>("Modal_BanReceived");
         Assert.Equal("Inappropriate or rude name", ban.reportReasonLabel.text);
         Assert.Equal("1h 59m", ban.countDownLabel.text);
-        Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.GetUserState(userId).IsInformed, 150));
+        Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.GetUserState(userId).IsInformed && velvinex.GetUserState().IsInformed(), 150));
 
         GameHost.Moderation.SetUserState(userId, "WARNED", "warn-" + userId, null, "other");
         Restart();

@@ -1,0 +1,36 @@
+using System;
+
+/// <summary>
+/// A question dialog with a confirm and a cancel button, and what runs for each and on close.
+/// </summary>
+public class ModalGeneric2ButtonDefinition : ModalDialogDefinition
+{
+	public string HeaderText;
+	public string BodyText;
+	public string ConfirmButtonLabel;
+	public string CancelButtonLabel;
+	public Action ConfirmCallback;
+	public Action CancelCallback;
+	public Action CloseCallback;
+
+	public ModalGeneric2ButtonDefinition() : base("Modal_Dialog2Button")
+	{
+	}
+
+	public static class Presets
+	{
+		public static ModalGeneric2ButtonDefinition Simple2Button(string header, string body, string confirmButton, string cancelButton, Action onConfirm, Action onCancel = null, Action onClose = null, bool buttonSfx = false)
+		{
+			return new ModalGeneric2ButtonDefinition
+			{
+				HeaderText = header,
+				BodyText = body,
+				ConfirmButtonLabel = confirmButton,
+				CancelButtonLabel = cancelButton,
+				ConfirmCallback = onConfirm,
+				CancelCallback = onCancel,
+				CloseCallback = onClose
+			};
+		}
+	}
+}
