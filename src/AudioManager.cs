@@ -9,6 +9,8 @@ public class AudioManager : Singleton<AudioManager>
 	public AudioClip SFX_DialogClosed;
 	public AudioClip SFX_Friend_ShowHideFriend;
 	public AudioClip SFX_Points_MeterTickUp_Bonus;
+	public AudioClip SFX_Celebrate_FirstDragon;
+	public AudioClip SFX_Celebrate_FirstDragon_NameComplete;
 
 	public static void PlayDialogClosedSound()
 	{

@@ -50,6 +50,10 @@ public class GameLoader : MonoBehaviour
 		Debug.Log("App version: " + GGApp.AppVersion);
 		log("Services started: persistency, user, analytics, timers, moderation, startup logging");
 
+		GameData.Load();
+		gameObject.AddComponent<Game>().LoadHomeCamp();
+		log("Home camp: " + DrawnObject.GuidMap.Count + " objects, dragon power " + DrawnObject.TotalDragonPower);
+
 		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
 	}
 

@@ -12,6 +12,8 @@ public class ModalGeneric2ButtonDefinition : ModalDialogDefinition
 	public Action ConfirmCallback;
 	public Action CancelCallback;
 	public Action CloseCallback;
+	public MatchObjectDefinition FocalObjectDefinition;
+	public bool ShowRaysForFocalObject;
 
 	public ModalGeneric2ButtonDefinition() : base("Modal_Dialog2Button")
 	{
@@ -19,7 +21,7 @@ public class ModalGeneric2ButtonDefinition : ModalDialogDefinition
 
 	public static class Presets
 	{
-		public static ModalGeneric2ButtonDefinition Simple2Button(string header, string body, string confirmButton, string cancelButton, Action onConfirm, Action onCancel = null, Action onClose = null, bool buttonSfx = false)
+		public static ModalGeneric2ButtonDefinition Simple2Button(string header, string body, string confirmButton, string cancelButton, Action onConfirm, Action onCancel = null, Action onClose = null, bool buttonSfx = false, bool showRays = false, MatchObjectDefinition focalObject = null)
 		{
 			return new ModalGeneric2ButtonDefinition
 			{
@@ -29,7 +31,9 @@ public class ModalGeneric2ButtonDefinition : ModalDialogDefinition
 				CancelButtonLabel = cancelButton,
 				ConfirmCallback = onConfirm,
 				CancelCallback = onCancel,
-				CloseCallback = onClose
+				CloseCallback = onClose,
+				FocalObjectDefinition = focalObject,
+				ShowRaysForFocalObject = showRays
 			};
 		}
 	}

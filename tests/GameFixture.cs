@@ -23,7 +23,7 @@ public abstract class GameTest : IDisposable
 
     /// <summary>
     /// What a new start of the program clears: the services and the statics that live as long as
-    /// the process (the error codes the services register, the popup queue).
+    /// the process (the error codes the services register, the popup queue, the camp's objects).
     /// </summary>
     protected static void Restart()
     {
@@ -33,6 +33,11 @@ public abstract class GameTest : IDisposable
         ((System.Collections.IDictionary)repository.GetField("errorRepo", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         repository.GetField("flagStarted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         ((System.Collections.IList)typeof(BrataRen.MergeDragons.UI.PopupManager).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        DrawnObject.GuidMap.Clear();
+        DrawnObject.DrawnObjectLists.Clear();
+        DrawnObject.CategoryObjects.Clear();
+        Monster.Monsters.Clear();
+        BrataRen.MergeDragons.Saving.DiscoveryChain.Discovered.Clear();
     }
 
     protected static void Frames(int count)

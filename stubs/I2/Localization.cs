@@ -45,6 +45,7 @@ namespace I2.Loc
             public static string Report_Detail_Placeholder { get { return Get("Dialogs/Report_Detail_Placeholder"); } }
             public static string Report_Empty_Field { get { return Get("Dialogs/Report_Empty_Field"); } }
             public static string Friends_Connection_Error { get { return Get("Dialogs/Friends_Connection_Error"); } }
+            public static string Modal_RenameDragon_Header { get { return Get("Dialogs/Modal_RenameDragon_Header"); } }
             public static string Friend_Block_Button { get { return Get("Dialogs/Friend_Block_Button"); } }
             public static string Friend_Unblock_Button { get { return Get("Dialogs/Friend_Unblock_Button"); } }
             public static string Block_Desc { get { return Get("Dialogs/Block_Desc"); } }
@@ -60,6 +61,17 @@ namespace I2.Loc
             public static string Report_Desc { get { return Get("Script/Report_Desc"); } }
             public static string Friend_Generic_Error { get { return Get("Script/Friend_Generic_Error"); } }
             public static string Button_Okay { get { return Get("Script/Button_Okay"); } }
+            public static string MergeN { get { return Get("Script/MergeN"); } }
+            public static string Dialog_ConfirmMerge_Body { get { return Get("Script/Dialog_ConfirmMerge_Body"); } }
+            public static string Button_Merge { get { return Get("Script/Button_Merge"); } }
+            public static string Button_Cancel { get { return Get("Script/Button_Cancel"); } }
+            public static string ObjectLevelLabel_WithNumber { get { return Get("Script/ObjectLevelLabel_WithNumber"); } }
+            public static string DragonPower { get { return Get("Script/DragonPower"); } }
+            public static string CampActionsLabel { get { return Get("Script/CampActionsLabel"); } }
+            public static string TotalDragonPower { get { return Get("Script/TotalDragonPower"); } }
+            public static string DragonBook_Discoveries { get { return Get("Script/DragonBook_Discoveries"); } }
+            public static string TapToSetName { get { return Get("Script/TapToSetName"); } }
+            public static string FirstDragon_Header { get { return Get("Script/FirstDragon_Header"); } }
         }
     }
 }

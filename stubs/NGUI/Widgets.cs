@@ -17,6 +17,7 @@ public class UIWidget : UIRect
 public class UILabel : UIWidget
 {
     public string text = string.Empty;
+    public void ResizeCollider() { }
 }
 
 public class UIRect : MonoBehaviour
@@ -124,7 +125,7 @@ public class UIInput : UIWidget
     public string changeMethod;
     string _value = string.Empty;
 
-    /// <summary>Setting the text, as typing does, tells the onChange handlers the new value.</summary>
+    /// <summary>Setting the text, as typing does, shows it in the input's label (its own, or the label under it) and tells the onChange handlers.</summary>
     public string value
     {
         get { return _value; }
@@ -132,10 +133,43 @@ public class UIInput : UIWidget
         {
             if (_value == (value ?? string.Empty)) return;
             _value = value ?? string.Empty;
+            if (label == null) label = GetComponentInChildren<UILabel>(true);
+            if (label != null) label.text = _value;
             EventDelegate.Execute(onChange, _value);
             if (changeTarget != null) changeTarget.SendMessage(changeMethod, _value);
         }
     }
 
+    public string defaultText = string.Empty;
+
     public void UpdateLabel() { if (label != null) label.text = _value; }
+}
+
+public class UIGrid : UIWidget
+{
+    public void Reposition() { }
+}
+
+public class UIScrollView : UIWidget
+{
+    public void SetDragAmount(float x, float y, bool updateScrollbars) { }
+}
+
+/// <summary>NGUI's input camera; its main camera is the scene's first camera, made on demand.</summary>
+public class UICamera : MonoBehaviour
+{
+    public static Camera mainCamera
+    {
+        get { return UnityEngine.Object.FindObjectOfType<Camera>() ?? new GameObject("UICamera").AddComponent<Camera>(); }
+    }
+}
+
+public static class NGUITools
+{
+    /// <summary>The screen's corners in world space, centred on the origin: bottom left, top left, top right, bottom right.</summary>
+    public static Vector3[] GetWorldCorners(this Camera cam)
+    {
+        float w = Screen.width / 2f, h = Screen.height / 2f;
+        return new[] { new Vector3(-w, -h, 0f), new Vector3(-w, h, 0f), new Vector3(w, h, 0f), new Vector3(w, -h, 0f) };
+    }
 }

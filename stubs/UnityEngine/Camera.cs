@@ -1,5 +1,5 @@
-// Stand-in for the engine's cameras and immediate-mode GUI. Nothing is rendered: a camera maps
-// points one to one, and the immediate-mode GUI draws nothing and reports no clicks.
+// Stand-in for the engine's cameras, immediate-mode GUI and input. Nothing is rendered: a camera maps
+// points one to one, the immediate-mode GUI draws nothing and reports no clicks, and no key is ever down.
 namespace UnityEngine
 {
     public class Camera : Behaviour
@@ -24,5 +24,18 @@ namespace UnityEngine
         public static void EndArea() { }
         public static bool Button(string text) { return false; }
         public static string TextArea(string text) { return text; }
+    }
+}
+
+namespace UnityEngine
+{
+    public enum KeyCode { None, Escape, Space, Return }
+
+    /// <summary>Stand-in for the engine's input: this host has no keyboard or touch, so nothing is ever down.</summary>
+    public static class Input
+    {
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetButtonDown(string buttonName) { return false; }
+        public static bool GetButton(string buttonName) { return false; }
     }
 }

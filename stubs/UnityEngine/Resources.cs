@@ -4,7 +4,9 @@
 // field holds, which children start inactive, and which handler each button or input calls. Every
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
 // a child object of its own, built the same way (a panel's child by the view named after its
-// component type, if there is one). Missing art stays blank. Not the engine's.
+// component type, if there is one), unless the root holds a component of that type, which the field
+// then points at; "parents" moves a field's child under another's. Missing art stays blank. Not the
+// engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +25,7 @@ namespace UnityEngine
             public List<string> inactive = new List<string>();
             public Dictionary<string, string> clicks = new Dictionary<string, string>();
             public Dictionary<string, string> changes = new Dictionary<string, string>();
+            public Dictionary<string, string> parents = new Dictionary<string, string>();
         }
 
         static Dictionary<string, View> views;
@@ -62,6 +65,11 @@ namespace UnityEngine
                             continue;
                         }
                         if (depth > 3 || !(f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract))) continue;
+                        if (f.FieldType != typeof(Transform) && typeof(Component).IsAssignableFrom(f.FieldType) && go.GetComponent(f.FieldType) != null)
+                        {
+                            f.SetValue(comp, go.GetComponent(f.FieldType));
+                            continue;
+                        }
                         var child = new GameObject(f.Name);
                         child.transform.SetParent(go.transform, false);
                         if (view != null && view.inactive.Contains(f.Name)) child.SetActive(false);
@@ -76,6 +84,8 @@ namespace UnityEngine
                 }
             }
             if (view != null && view.clicks.TryGetValue("", out var own)) Wire(go, go.GetComponents<MonoBehaviour>().Last(), own);
+            if (view != null)
+                foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);
         }
 
         static void Wire(GameObject clickable, MonoBehaviour target, string method)

@@ -19,6 +19,19 @@ namespace BrataRen.MergeDragons
 			send("friends", new Dictionary<string, string> { { "event", i_event }, { "servogram_id", i_servogramId }, { "tag", i_tag } });
 		}
 
+		/// <summary>
+		/// How many items of each level the player has, per breed.
+		/// </summary>
+		public static void SendDragonBookEvent(Dictionary<string, int[]> i_countsPerBreed)
+		{
+			var parameters = new Dictionary<string, string>();
+			foreach (KeyValuePair<string, int[]> breed in i_countsPerBreed)
+			{
+				parameters[breed.Key] = string.Join(",", breed.Value);
+			}
+			send("dragon_book", parameters);
+		}
+
 		private static void send(string i_eventName, Dictionary<string, string> i_parameters)
 		{
 			IAnalyticsService analytics = ServiceLocator.Instance.GetService<IAnalyticsService>();

@@ -13,6 +13,8 @@ namespace BrataRen.MergeDragons
 		public string ConfirmButtonLabel;
 		public Action ConfirmCallback;
 		public Action CloseCallback;
+		public MatchObjectDefinition FocalObjectDefinition;
+		public bool ShowRaysForFocalObject;
 
 		public ModalGeneric1ButtonDefinition() : base("Modal_Dialog1ButtonPlain")
 		{
@@ -20,13 +22,16 @@ namespace BrataRen.MergeDragons
 
 		public static class Presets
 		{
-			public static ModalGeneric1ButtonDefinition Simple1Button(string header, string body, string button = null, bool buttonSfx = false)
+			public static ModalGeneric1ButtonDefinition Simple1Button(string header, string body, string button = null, bool buttonSfx = false, MatchObjectDefinition focalObject = null, bool showRays = false, Action onConfirm = null)
 			{
 				return new ModalGeneric1ButtonDefinition
 				{
 					HeaderText = header,
 					BodyText = body,
-					ConfirmButtonLabel = button ?? I2.Loc.ScriptLocalization.Script.Button_Okay
+					ConfirmButtonLabel = button ?? I2.Loc.ScriptLocalization.Script.Button_Okay,
+					FocalObjectDefinition = focalObject,
+					ShowRaysForFocalObject = showRays,
+					ConfirmCallback = onConfirm
 				};
 			}
 		}

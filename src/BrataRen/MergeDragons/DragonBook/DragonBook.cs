@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.Config;
 using BrataRen.MergeDragons.Saving;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Core.Config;
-using BrataRen.MergeDragons.FTUE_Manager_Core.Data;
 using BrataRen.MergeDragons.Saving;
 
 namespace BrataRen.MergeDragons.DragonBook

@@ -4,7 +4,6 @@ using System.Linq;
 using BrataRen.MergeDragons.Saving;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
-using MergeEvents;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

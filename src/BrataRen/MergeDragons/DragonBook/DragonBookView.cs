@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using BrataRen.MergeDragons.Components;
 
 namespace BrataRen.MergeDragons.DragonBook

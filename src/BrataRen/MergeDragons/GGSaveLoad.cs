@@ -1,0 +1,50 @@
+using System.IO;
+using BrataRen.MergeDragons.Saving;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace BrataRen.MergeDragons
+{
+	/// <summary>
+	/// Writes and reads the player's saves as JSON files under the persistent data path.
+	/// </summary>
+	public static class GGSaveLoad
+	{
+		private const string PLAYER_DATA_FILE = "playerdata.json";
+		private const string DRAGON_BOOK_FILE = "dragonbook.json";
+
+		public static void SavePlayerData(SaveData_PlayerData data)
+		{
+			write(PLAYER_DATA_FILE, data);
+		}
+
+		/// <summary>
+		/// Null when nothing was saved yet.
+		/// </summary>
+		public static SaveData_PlayerData LoadPlayerData()
+		{
+			return read<SaveData_PlayerData>(PLAYER_DATA_FILE);
+		}
+
+		public static void SaveDragonBook(SaveData_DragonBook data)
+		{
+			write(DRAGON_BOOK_FILE, data);
+		}
+
+		public static SaveData_DragonBook LoadDragonBook()
+		{
+			return read<SaveData_DragonBook>(DRAGON_BOOK_FILE);
+		}
+
+		private static void write(string i_file, object i_data)
+		{
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, i_file), JsonConvert.SerializeObject(i_data, Formatting.Indented));
+		}
+
+		private static T read<T>(string i_file) where T : class
+		{
+			string path = Path.Combine(Application.persistentDataPath, i_file);
+			return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(path)) : null;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace BrataRen.MergeDragons
+{
+	public enum RarityID
+	{
+		Common,
+		Rare,
+		Epic,
+		Premium,
+		Event
+	}
+}

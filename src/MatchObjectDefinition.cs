@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.Linq;
+
+public enum CategoryID
+{
+	ANY,
+	Eggs,
+	Dragons
+}
+
+/// <summary>
+/// What merging enough objects of one definition gives: the next object of its chain.
+/// </summary>
+public class MatchRecipe
+{
+	public MatchObjectDefinition Result;
+}
+
+/// <summary>
+/// One kind of object in the camp, as the object sheet (_Data_Objects) lists it; the definitions
+/// are held by prefab name.
+/// </summary>
+public class MatchObjectDefinition
+{
+	public const string FILE_OBJECTS = "_Data_Objects";
+
+	public static Dictionary<string, MatchObjectDefinition> Definitions = new Dictionary<string, MatchObjectDefinition>();
+
+	public string PrefabName;
+	public string Name;
+	public string NamePlural;
+	public string ChainLocID;
+	public int ChainPosition;
+	public int ItemLevel;
+	public int DragonPower;
+	public string DescriptionShort_Base;
+	public List<CategoryID> Categories = new List<CategoryID>();
+	public MatchRecipe MatchRecipe;
+
+	public int VisibleLevel
+	{
+		get { return ItemLevel; }
+	}
+
+	/// <summary>
+	/// The chain's name in the current language.
+	/// </summary>
+	public string ChainName
+	{
+		get { return I2.Loc.ScriptLocalization.Get(ChainLocID); }
+	}
+
+	public bool IsAMonsterDef
+	{
+		get { return this is MonsterDefinition; }
+	}
+
+	public MonsterDefinition AsMonsterDef
+	{
+		get { return this as MonsterDefinition; }
+	}
+
+	public bool HasCategory(CategoryID category)
+	{
+		return category == CategoryID.ANY || Categories.Contains(category);
+	}
+
+	/// <summary>
+	/// Reads the object sheet; each row's "Merges Into" names the next object of its chain.
+	/// </summary>
+	public static void LoadDefinitions()
+	{
+		Definitions = new Dictionary<string, MatchObjectDefinition>();
+		var mergesInto = new Dictionary<MatchObjectDefinition, string>();
+		foreach (ExcelRow row in new ExcelTextDatabase(FILE_OBJECTS).Rows)
+		{
+			var category = (CategoryID)System.Enum.Parse(typeof(CategoryID), (string)row["Category"]);
+			MatchObjectDefinition def = category == CategoryID.Dragons ? new MonsterDefinition { WorkCapacity = (int)row["Work Capacity"] } : new MatchObjectDefinition();
+			def.PrefabName = (string)row["Prefab Name"];
+			def.Name = (string)row["Name"];
+			def.NamePlural = (string)row["Name Plural"];
+			def.ChainLocID = (string)row["Chain ID"];
+			def.ChainPosition = (int)row["Chain Position"];
+			def.ItemLevel = (int)row["Level"];
+			def.DragonPower = (int)row["Dragon Power"];
+			def.DescriptionShort_Base = (string)row["Description"];
+			def.Categories.Add(category);
+			AddDefinitionToDictionary(def);
+			if (row["Merges Into"].HasValue)
+			{
+				mergesInto[def] = (string)row["Merges Into"];
+			}
+		}
+		foreach (KeyValuePair<MatchObjectDefinition, string> pair in mergesInto)
+		{
+			pair.Key.MatchRecipe = new MatchRecipe { Result = Definitions[pair.Value] };
+		}
+		BrataRen.MergeDragons.Saving.DiscoveryChain.BuildChains(Definitions.Values);
+	}
+
+	public static void AddDefinitionToDictionary(MatchObjectDefinition def)
+	{
+		Definitions[def.PrefabName] = def;
+	}
+
+}
+
+/// <summary>
+/// A creature's definition: something that walks the camp rather than standing still.
+/// </summary>
+public class BeingDefinition : MatchObjectDefinition
+{
+}
+
+/// <summary>
+/// A dragon's definition: what it adds to the camp's work.
+/// </summary>
+public class MonsterDefinition : BeingDefinition
+{
+	public int WorkCapacity;
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Linq;
+using BrataRen.MergeDragons.Saving;
+
+/// <summary>
+/// One object of the camp save.
+/// </summary>
+public class SaveData_DrawnObject
+{
+	public ulong guid;
+	public string prefab;
+	public int x;
+	public int y;
+	public string firstName;
+}
+
+/// <summary>
+/// The player's save: the objects of the home camp and every object ever had.
+/// </summary>
+public class SaveData_PlayerData
+{
+	public List<SaveData_DrawnObject> campObjects = new List<SaveData_DrawnObject>();
+	public List<string> discovered = new List<string>();
+
+	/// <summary>
+	/// The player's data as it stands now.
+	/// </summary>
+	public static SaveData_PlayerData GetSaveDataObject()
+	{
+		return new SaveData_PlayerData
+		{
+			campObjects = DrawnObject.GuidMap.Values.Where(o => !o.Dead).OrderBy(o => o.GUID).Select(DrawnObject.Create_SaveData).ToList(),
+			discovered = DiscoveryChain.Discovered.ToList()
+		};
+	}
+}
