@@ -1,32 +1,23 @@
 using System.Threading.Tasks;
-using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.Analytics;
-using BrataRen.Framework.Services.Database;
-using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
+using BrataRen.MergeDragons;
 using Stubs.Servers;
 using UnityEngine;
 using Xunit;
-using Ctx = BrataRen.Framework.Context.Context;
 
 public class ModerationTests : GameTest
 {
-    readonly ModerationServer server = new ModerationServer();
+    readonly ModerationServer server = GameHost.Moderation;
     readonly string userId;
     int stateFailures, informFailures;
+    bool serverStopped;
 
     public ModerationTests()
     {
-        server.Start();
-        Ctx.GetInstance().CreateContext(VelvinexServiceConsts.Context.NAME);
-        Ctx.GetInstance().PutData(VelvinexServiceConsts.Context.NAME, VelvinexServiceConsts.Context.KEY__URL, server.Url, true);
         Debug.Logged += countFailures;
-        // The player's id, made and saved as at a first start.
-        ServiceLocator.Instance.Register(new PersistencyService(), typeof(IPersistencyService));
-        var users = ServiceLocator.Instance.Register(new UserService(), typeof(IUserService));
-        ServiceLocator.Instance.StartServices();
-        userId = users.GetUserID();
-        ServiceLocator.Shutdown();
+        Boot();
+        userId = GGServices.GetUserService().GetUserID();
+        EngineLoop.Quit();
     }
 
     void countFailures(string line)
@@ -35,17 +26,15 @@ public class ModerationTests : GameTest
         if (line.Contains("[80002]")) informFailures++;
     }
 
-    // A start of the game's services as GameLoader makes them, on the same save.
+    void StopServer() { server.Stop(); serverStopped = true; }
+    void StartServer() { server.Start(); serverStopped = false; }
+
+    // A new start of the game on the same save, as the host makes it.
     static VelvinexService Boot()
     {
         Restart();
-        var locator = ServiceLocator.Instance;
-        locator.Register(new PersistencyService(), typeof(IPersistencyService));
-        locator.Register(new UserService(), typeof(IUserService));
-        locator.Register(new AnalyticsService(), typeof(IAnalyticsService));
-        var velvinex = locator.Register(new VelvinexService(), typeof(IVelvinexService));
-        locator.StartServices();
-        return velvinex;
+        GameHost.Boot();
+        return (VelvinexService)GGServices.GetVelvinexService();
     }
 
     [Fact]
@@ -55,7 +44,7 @@ public class ModerationTests : GameTest
         Task<bool> sent = velvinex.SubmitReport("friend-1", new ReportReason("other", "Other", "rude name"), "de");
         Assert.True(EngineLoop.RunUntil(() => sent.IsCompleted, 150) && sent.Result);
 
-        var report = Assert.Single(server.Reports);
+        var report = Assert.Single(server.Reports, r => r.ReporterUserId == userId);
         Assert.Equal(new[] { userId, "friend-1", "other", "rude name", "de" }, new[] { report.ReporterUserId, report.ReportedUserId, report.ReasonId, report.ReasonText, report.Language });
         Assert.False(velvinex.CanReport("friend-1"));
         Assert.True(velvinex.CanReport("friend-2"));
@@ -70,14 +59,14 @@ public class ModerationTests : GameTest
         Assert.True(EngineLoop.RunUntil(() => velvinex.GetUserState().IsBanned(), 150));
         Assert.Equal(1900000000000, velvinex.GetUserState().expireTimestamp);
 
-        server.Stop();
+        StopServer();
         Assert.True(Boot().GetUserState().IsBanned());
     }
 
     [Fact]
     public void FailedStateFetch_IsRetriedAfter60SecondsThenAfter300()
     {
-        server.Stop();
+        StopServer();
         var velvinex = Boot();
         Assert.True(EngineLoop.RunUntil(() => stateFailures == 1, 150));
         EngineLoop.Tick(55);
@@ -86,7 +75,7 @@ public class ModerationTests : GameTest
         Assert.True(EngineLoop.RunUntil(() => stateFailures == 2, 150));
 
         server.SetUserState(userId, "BANNED", "ban-1", null, "other");
-        server.Start();
+        StartServer();
         EngineLoop.Tick(290);
         Assert.False(EngineLoop.RunUntil(() => velvinex.GetUserState().IsBanned(), 10));
         EngineLoop.Tick(10);
@@ -105,12 +94,12 @@ public class ModerationTests : GameTest
         server.SetUserState(userId, "WARNED", "warning-2", 1900000000000, "other");
         velvinex = Boot();
         Assert.True(EngineLoop.RunUntil(() => velvinex.GetUserState().expireTimestamp == 1900000000000, 150));
-        server.Stop();
+        StopServer();
         velvinex.SetUserInformed();
         Assert.True(velvinex.GetUserState().IsClear());
         Assert.True(EngineLoop.RunUntil(() => informFailures == 1, 150));
 
-        server.Start();
+        StartServer();
         Assert.True(Boot().GetUserState().IsClear());
         Assert.True(EngineLoop.RunUntil(() => server.GetUserState(userId).IsInformed, 150));
     }
@@ -119,7 +108,6 @@ public class ModerationTests : GameTest
     {
         Debug.Logged -= countFailures;
         base.Dispose();
-        server.Dispose();
-        Ctx.GetInstance().RemoveData(VelvinexServiceConsts.Context.NAME, VelvinexServiceConsts.Context.KEY__URL);
+        if (serverStopped) server.Start();
     }
 }
