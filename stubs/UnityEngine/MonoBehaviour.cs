@@ -82,14 +82,19 @@ namespace UnityEngine
         {
             var m = EngineLoop.FindMethod(GetType(), methodName);
             var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            return StartCoroutine(routine);
+            var co = StartCoroutine(routine);
+            co.methodName = methodName;
+            return co;
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.done = true; coroutines.Remove(routine); } }
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (var co in coroutines.Where(c => c.root == routine).ToArray()) StopCoroutine(co);
         }
-        public void StopCoroutine(string methodName) { }
+        public void StopCoroutine(string methodName)
+        {
+            foreach (var co in coroutines.Where(c => c.methodName == methodName).ToArray()) StopCoroutine(co);
+        }
         public void StopAllCoroutines()
         {
             foreach (var co in coroutines.ToArray()) co.done = true;
@@ -112,6 +117,7 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator root;
+        internal string methodName;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object waitingOn;
         float resumeAt;
