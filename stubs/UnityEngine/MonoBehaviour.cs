@@ -29,8 +29,7 @@ namespace UnityEngine
             awoken = started = enableCalled = false;
             coroutines = new List<Coroutine>();
             invocations = new List<EngineLoop.Invocation>();
-            EngineLoop.Register(this);
-            if (gameObject.activeInHierarchy) { Awaken(); if (enabled) CallEnable(); }
+            OnAdded();
         }
         void Awaken()
         {
