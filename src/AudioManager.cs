@@ -11,6 +11,13 @@ public class AudioManager : Singleton<AudioManager>
 	public AudioClip SFX_Points_MeterTickUp_Bonus;
 	public AudioClip SFX_Celebrate_FirstDragon;
 	public AudioClip SFX_Celebrate_FirstDragon_NameComplete;
+	public AudioClip SFX_PremiumPurchased;
+	public AudioClip SFX_BuyFromShop;
+	public AudioClip SFX_Bundle_ModularPointsBanked;
+	public AudioClip SFX_Moon_GaugeUp;
+	public AudioClip SFX_Moon_RewardObtained;
+	public AudioClip SFX_FloatingTextPop;
+	public AudioClip SFX_Moon_GachaHit;
 
 	public static void PlayDialogClosedSound()
 	{
@@ -19,6 +26,19 @@ public class AudioManager : Singleton<AudioManager>
 
 	public void Play(AudioClip clip, float volume)
 	{
+	}
+
+	public void Play(AudioClip clip)
+	{
+		Play(clip, 1f);
+	}
+
+	/// <summary>
+	/// A clip of a bundle, played the way the bundle is set to play.
+	/// </summary>
+	public void Play(AudioClip clip, BundlePlayTypeID playType)
+	{
+		Play(clip, 1f);
 	}
 
 	public void PlayAt(AudioClip clip, Vector3 position, float volume)

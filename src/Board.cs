@@ -1,20 +1,72 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// The camp's grid of cells; each cell holds at most one object.
+/// The camp's grid of cells; each cell holds at most one object. A cell's centre stands at its
+/// (x, y) in the world, one unit per cell.
 /// </summary>
-public class Board
+public class Board : Singleton<Board>
 {
 	public const int WIDTH = 8;
 	public const int HEIGHT = 8;
 
-	public static Board Instance { get; private set; } = new Board();
+	private DrawnObject[,] cells = new DrawnObject[WIDTH, HEIGHT];
 
-	private readonly DrawnObject[,] cells = new DrawnObject[WIDTH, HEIGHT];
+	private Cell[] land = newLand();
+
+	/// <summary>
+	/// The land's cells by state, listed afresh on each read.
+	/// </summary>
+	public List<Cell> LivingCells
+	{
+		get { return land.Where(c => !c.IsDead).ToList(); }
+	}
+
+	public List<Cell> DeadCells
+	{
+		get { return land.Where(c => c.IsDead).ToList(); }
+	}
+
+	public readonly FogMap m_fogMap = new FogMap();
+
+	public float CenterX
+	{
+		get { return (WIDTH - 1) / 2f; }
+	}
+
+	public float CenterY
+	{
+		get { return (HEIGHT - 1) / 2f; }
+	}
 
 	public static void Reset()
 	{
-		Instance = new Board();
+		Instance.cells = new DrawnObject[WIDTH, HEIGHT];
+		Instance.land = newLand();
+	}
+
+	private static Cell[] newLand()
+	{
+		return Enumerable.Range(0, WIDTH * HEIGHT).Select(i => new Cell(i % WIDTH, i / WIDTH)).ToArray();
+	}
+
+	/// <summary>
+	/// The cell nearest a world point, on the board.
+	/// </summary>
+	public static Vector2 CellAt(Vector2 point)
+	{
+		return new Vector2(Mathf.Clamp(Mathf.RoundToInt(point.x), 0, WIDTH - 1), Mathf.Clamp(Mathf.RoundToInt(point.y), 0, HEIGHT - 1));
+	}
+
+	/// <summary>
+	/// The free cell nearest the middle of the screen, or null when the board is full.
+	/// </summary>
+	public Vector2? GetClosestMetaCellToScreenCenter()
+	{
+		Vector2 center = CellAt(GuiManager.GetScreenCenterInWorldSpace());
+		Vector2 cell;
+		return TryFindFreeCell((int)center.x, (int)center.y, out cell) ? cell : (Vector2?)null;
 	}
 
 	public bool IsFree(int x, int y)
@@ -57,4 +109,12 @@ public class Board
 			cells[x, y] = null;
 		}
 	}
+}
+
+/// <summary>
+/// The fog areas that cover parts of the camp, by area ID.
+/// </summary>
+public class FogMap
+{
+	public readonly Dictionary<string, Component_FogArea> FogAreas = new Dictionary<string, Component_FogArea>();
 }

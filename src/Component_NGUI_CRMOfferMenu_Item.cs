@@ -14,7 +14,7 @@ public class Component_NGUI_CRMOfferMenu_Item : MonoBehaviour
     public void SetInfo(string itemId, int count)
     {
         // The name falls back to the raw id when no definition is found.
-        string name = (MatchObjectDefinition.Definitions[itemId] != null) ? MatchObjectDefinition.Definitions[itemId].Name : itemId;
+        string name = MatchObjectDefinition.Definitions.ContainsKey(itemId) ? MatchObjectDefinition.Definitions[itemId].Name : itemId;
         m_itemDesc.text = name + " x" + count;
         m_itemDrawnObject = DrawnObject.CreateIcon_ForNGUI(itemId, this.itemIcon, true);
         this.itemIcon.enabled = true;

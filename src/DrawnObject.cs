@@ -70,11 +70,75 @@ public class DrawnObject : MonoBehaviour
 		obj.Definition = def;
 		obj.X = (int)cell.x;
 		obj.Y = (int)cell.y;
+		obj.transform.position = cell;
 		Board.Instance.Occupy(obj.X, obj.Y, obj);
 		obj.Register();
 		DiscoveryChain.Discover(def);
 		OnObjectSpawn?.Invoke(obj);
 		return obj;
+	}
+
+	/// <summary>
+	/// Creates an object of that prefab on the free cell nearest the world point.
+	/// </summary>
+	public static DrawnObject CreateAtPointAndSwoopToFreeCell(string prefabName, Vector2 point)
+	{
+		Vector2 cell = Board.CellAt(point);
+		return Create(MatchObjectDefinition.Definitions[prefabName], (int)cell.x, (int)cell.y);
+	}
+
+	/// <summary>
+	/// Creates an object of that prefab on the free cell nearest the world point, raised by
+	/// i_yOffset, with the particles on it; i_save saves the camp. Sound and the drop animation are
+	/// not played here.
+	/// </summary>
+	public static DrawnObject CreateInFreeCell(string prefabName, GameObject particles, bool i_playSound, bool i_animate, bool i_save, Vector3 point, float i_yOffset = 0f, bool i_locked = false)
+	{
+		DrawnObject obj = CreateAtPointAndSwoopToFreeCell(prefabName, point + new Vector3(0f, i_yOffset, 0f));
+		if (obj != null)
+		{
+			obj.AttachParticles(particles, 1f);
+			obj.Locked = i_locked;
+		}
+		if (i_save)
+		{
+			GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		}
+		return obj;
+	}
+
+	/// <summary>
+	/// Every object in the camp.
+	/// </summary>
+	public static List<DrawnObject> GetAllDrawnObjects()
+	{
+		return GuidMap.Values.ToList();
+	}
+
+	private static int s_cheatDragonPower;
+
+	/// <summary>
+	/// The camp's dragon power: its dragons' power plus what a cheat added.
+	/// </summary>
+	public static int GetCampDragonPower()
+	{
+		return TotalDragonPower + s_cheatDragonPower;
+	}
+
+	/// <summary>
+	/// Makes the camp's dragon power read the given value with the dragons it has now.
+	/// </summary>
+	public static void CheatDragonPowerTo(int power)
+	{
+		s_cheatDragonPower = power - TotalDragonPower;
+	}
+
+	/// <summary>
+	/// The record of a new object of that definition, not yet in the camp.
+	/// </summary>
+	public static SaveData_DrawnObject Create_SaveData(MatchObjectDefinition def)
+	{
+		return new SaveData_DrawnObject { prefab = def.PrefabName };
 	}
 
 	/// <summary>
@@ -93,8 +157,18 @@ public class DrawnObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Brings back a saved object with its GUID, cell and name.
+	/// Brings back a saved object with its GUID, cell and name; i_save saves the camp with it.
 	/// </summary>
+	public static DrawnObject LoadFromSave_Entity(SaveData_DrawnObject data, bool i_save)
+	{
+		DrawnObject obj = LoadFromSave_Entity(data);
+		if (obj != null && i_save)
+		{
+			GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		}
+		return obj;
+	}
+
 	public static DrawnObject LoadFromSave_Entity(SaveData_DrawnObject data)
 	{
 		DrawnObject obj = Create(MatchObjectDefinition.Definitions[data.prefab], data.x, data.y, data.guid);
@@ -123,6 +197,185 @@ public class DrawnObject : MonoBehaviour
 		obj.Definition = def;
 		obj.IsIcon = true;
 		return obj;
+	}
+
+	/// <summary>
+	/// As above; the draw-order arguments matter only to the engine's renderer, which this build
+	/// does not have.
+	/// </summary>
+	public static DrawnObject CreateIcon_ForNGUI(string prefabName, Component_NGUI_DrawnObjectIcon icon, bool isEgg, bool i_scaleToFit, RenderQueueModifierID i_renderQueue, bool i_transferSortOrder, SortOrderTransferTypeID i_sortOrderType)
+	{
+		return CreateIcon_ForNGUI(prefabName, icon, isEgg);
+	}
+
+	/// <summary>
+	/// Where the object is drawn in the world.
+	/// </summary>
+	public Vector2 Position2D
+	{
+		get { return transform.position; }
+	}
+
+	public void SetDrawnPosition(Vector3 position)
+	{
+		transform.position = position;
+	}
+
+	/// <summary>
+	/// Moves the object to the free cell nearest the world point; its own cell counts as free.
+	/// </summary>
+	public void MoveToFreeCellNear(Vector2 point)
+	{
+		Board.Instance.Free(X, Y, this);
+		Vector2 near = Board.CellAt(point);
+		Vector2 cell;
+		if (Board.Instance.TryFindFreeCell((int)near.x, (int)near.y, out cell))
+		{
+			X = (int)cell.x;
+			Y = (int)cell.y;
+		}
+		Board.Instance.Occupy(X, Y, this);
+		transform.position = new Vector2(X, Y);
+	}
+
+	/// <summary>
+	/// Puts a copy of the particles prefab on the object at that scale; nothing for a null prefab.
+	/// </summary>
+	public void AttachParticles(GameObject prefab, float scale)
+	{
+		if (prefab == null)
+		{
+			return;
+		}
+		GameObject particles = Instantiate(prefab, transform);
+		particles.transform.localScale = Vector3.one * scale;
+	}
+
+	/// <summary>
+	/// A locked object (a bundle or a chest not paid for yet) opens only once its lock is removed.
+	/// </summary>
+	public bool Locked;
+
+	/// <summary>
+	/// The bar over the object that shows its unlock progress.
+	/// </summary>
+	public GameObject ProgressBar;
+
+	/// <summary>
+	/// Opens the lock; i_save saves the camp then.
+	/// </summary>
+	public bool TryRemoveLock(bool i_save = false)
+	{
+		if (!Locked)
+		{
+			return false;
+		}
+		Locked = false;
+		if (i_save)
+		{
+			GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// What the object gives when it is opened.
+	/// </summary>
+	public LootBundle CustomLootBundle = new LootBundle();
+
+	/// <summary>
+	/// The text shown over the object.
+	/// </summary>
+	public string Label;
+
+	public void SetLabel(string text)
+	{
+		Label = text;
+	}
+
+	private Vector3 m_restingScale = Vector3.one;
+
+	/// <summary>
+	/// Makes the object's scale at rest bigger or smaller by the factor.
+	/// </summary>
+	public void ScaleRestingScale(float factor)
+	{
+		m_restingScale = m_restingScale * factor;
+	}
+
+	/// <summary>
+	/// Puts the object back at its scale at rest.
+	/// </summary>
+	public void RestoreLocalScale()
+	{
+		transform.localScale = m_restingScale;
+	}
+
+	/// <summary>
+	/// Sells the object: it leaves the camp. A locked object is sold only when i_force is set;
+	/// i_save saves the camp. False when nothing was sold.
+	/// </summary>
+	public bool TrySell(bool i_force, bool i_save)
+	{
+		if (!Verify() || (Locked && !i_force))
+		{
+			return false;
+		}
+		DestroyDrawnObject();
+		if (i_save)
+		{
+			GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		}
+		return true;
+	}
+
+	public void DetachProgressBar()
+	{
+		if (ProgressBar != null)
+		{
+			Destroy(ProgressBar);
+			ProgressBar = null;
+		}
+	}
+
+	public DeathReasonID DeathReason { get; private set; }
+
+	/// <summary>
+	/// Kills the object for that reason; false when it is not alive in the camp.
+	/// </summary>
+	public bool TrySetToSetToDying(DeathReasonID reason)
+	{
+		if (!Verify())
+		{
+			return false;
+		}
+		DeathReason = reason;
+		DestroyDrawnObject();
+		return true;
+	}
+
+	/// <summary>
+	/// The object as a dragons' home: itself for a monster house, else null.
+	/// </summary>
+	public DrawnObject Home
+	{
+		get { return HasCategory(CategoryID.MonsterHouse) ? this : null; }
+	}
+
+	/// <summary>
+	/// Wakes the dragons resting in this home: a dragon rests only inside its home, so they leave it.
+	/// </summary>
+	public void SpedUp_WakeAllDragons()
+	{
+		EjectAllMonstersWithoutRest();
+	}
+
+	public void EjectAllMonstersWithoutRest()
+	{
+		foreach (Monster monster in Monster.Monsters.Where(m => m.Home == this).ToList())
+		{
+			monster.TryEjectFromHome();
+		}
 	}
 
 	/// <summary>

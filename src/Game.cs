@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Saving;
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 
 /// <summary>
@@ -22,7 +23,51 @@ public class Game : MonoBehaviour
 	/// </summary>
 	public static bool PreferDragonMerge5 { get; set; }
 
+	/// <summary>
+	/// While on, nothing can be bought, with gems or in the store.
+	/// </summary>
+	public static bool NoPurchaseModeOn { get; set; }
+
+	public static bool CanMakePurchase()
+	{
+		return !NoPurchaseModeOn;
+	}
+
 	public Level CurrentLevel;
+
+	/// <summary>
+	/// The level won for the first time most recently, until the world map has made use of it.
+	/// </summary>
+	public string m_levelIDJustCompletedForFirstTime;
+
+	/// <summary>
+	/// The signed-in player; null until one exists.
+	/// </summary>
+	public Player player;
+
+	public static bool InLevelOrHome
+	{
+		get { return GameState == GameStateID.InLevel && Instance != null && Instance.CurrentLevel != null; }
+	}
+
+	public static bool InAHomeArea
+	{
+		get { return InLevelOrHome && Instance.CurrentLevel.IsHomeLevel(); }
+	}
+
+	public static bool InWorld
+	{
+		get { return GameState == GameStateID.WorldMap; }
+	}
+
+	/// <summary>
+	/// True in a frame where the Android back button or Escape was pressed, or while the console's
+	/// simulated press is waiting to be used.
+	/// </summary>
+	public static bool AndroidBackButtonOrESCPressed()
+	{
+		return Input.GetKeyDown(KeyCode.Escape) || ConsoleCommands.TEST_SimulateAndroidBackButtonPress;
+	}
 
 	void Awake()
 	{
@@ -35,6 +80,10 @@ public class Game : MonoBehaviour
 	public void LoadHomeCamp()
 	{
 		Board.Reset();
+		LevelData levelData;
+		LevelDataManager.LevelData.TryGetValue(Level.HOME_LEVEL_ID, out levelData);
+		CurrentLevel = new Level { ID = Level.HOME_LEVEL_ID, Data = levelData };
+		GameState = GameStateID.InLevel;
 		SaveData_PlayerData data = GGSaveLoad.LoadPlayerData();
 		if (data != null)
 		{
@@ -54,7 +103,68 @@ public class Game : MonoBehaviour
 
 	void OnApplicationQuit()
 	{
-		GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		if (InAHomeArea)
+		{
+			GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		}
+	}
+
+	/// <summary>
+	/// Records the win of the current level and returns to the world map.
+	/// </summary>
+	public void LevelCompleted()
+	{
+		LevelData data = CurrentLevel.Data;
+		if (data.TimesWon == 0)
+		{
+			m_levelIDJustCompletedForFirstTime = CurrentLevel.ID;
+		}
+		data.TimesWon++;
+		GGSaveLoad.SaveLevelStats(data.GetSaveDataObject(), CurrentLevel.ID);
+		Request_LoadWorldMap(false);
+	}
+
+	/// <summary>
+	/// Leaves the level for the world map, saving the camp when leaving it; i_reload enters the map
+	/// again when already there, so that it shows changed level data.
+	/// </summary>
+	public void Request_LoadWorldMap(bool i_reload)
+	{
+		if (InWorld && !i_reload)
+		{
+			return;
+		}
+		if (InAHomeArea)
+		{
+			GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		}
+		if (CurrentLevel != null)
+		{
+			DrawnObject.ClearAll();
+			CurrentLevel = null;
+		}
+		GameState = GameStateID.WorldMap;
+	}
+
+	/// <summary>
+	/// Asks whether the player enjoys the game; yes leads to the store's rating prompt.
+	/// </summary>
+	public void ShowPreRateDialog()
+	{
+		PopupManager.Show(ModalGeneric2ButtonDefinition.Presets.Simple2Button(I2.Loc.ScriptLocalization.Get("Script/Dialog_PreRate_Title"), I2.Loc.ScriptLocalization.Get("Script/Dialog_PreRate_Body"), I2.Loc.ScriptLocalization.Get("Script/Button_Yes"), I2.Loc.ScriptLocalization.Get("Script/Button_No"), UniRate.Instance.PromptIfNetworkAvailable));
+	}
+
+	/// <summary>
+	/// Shows the rating question on the world map right after a level's first win; false otherwise.
+	/// </summary>
+	public bool TryShowRatingDialog()
+	{
+		if (!InWorld || string.IsNullOrEmpty(m_levelIDJustCompletedForFirstTime))
+		{
+			return false;
+		}
+		ShowPreRateDialog();
+		return true;
 	}
 
 	/// <summary>

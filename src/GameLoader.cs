@@ -1,6 +1,7 @@
 using System;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.ABTest;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameTimer;
@@ -40,6 +41,9 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new AnalyticsService(), typeof(IAnalyticsService));
 		locator.Register(new TimerServiceManager());
 		locator.Register(new VelvinexService(), typeof(IVelvinexService));
+		locator.Register(new ZIDService(), typeof(IZIDService));
+		locator.Register(new ABTestService());
+		locator.Register(new BundleService());
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 
@@ -48,7 +52,7 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, startup logging");
 
 		GameData.Load();
 		gameObject.AddComponent<Game>().LoadHomeCamp();

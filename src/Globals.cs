@@ -17,4 +17,54 @@ public class Globals : Singleton<Globals>
 	{
 		FireworksPlayed += count;
 	}
+
+	/// <summary>
+	/// A new object made from the prefab of that ID; null when there is no such prefab.
+	/// </summary>
+	public static GameObject CreateFromPrefab(string prefabID)
+	{
+		GameObject prefab = PrefabDB.GetPrefab(prefabID);
+		return prefab == null ? null : Instantiate(prefab);
+	}
+
+	/// <summary>
+	/// The member of the enum with that name; throws for an unknown name.
+	/// </summary>
+	public static T GetEnumValue<T>(string name)
+	{
+		return (T)System.Enum.Parse(typeof(T), name);
+	}
+
+	public static void LogUnityMessage(string message)
+	{
+		Debug.Log(message);
+	}
+
+	/// <summary>
+	/// Drops the object on the free cell nearest where it is drawn, with the particles on it. An
+	/// object on the board always has its own cell to keep, so it never needs the orb.
+	/// </summary>
+	public static void JumpDropToFreeMetaCell_OrShoveIntoOrb(DrawnObject obj, bool i_playSound, GameObject particles, bool i_animate, bool i_save)
+	{
+		obj.MoveToFreeCellNear(obj.Position2D);
+		obj.AttachParticles(particles, 1f);
+		if (i_save)
+		{
+			BrataRen.MergeDragons.GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		}
+	}
+
+	/// <summary>
+	/// Moves the object from where it is drawn to the cell, or to the free cell nearest it.
+	/// </summary>
+	public static void SwoopDropToMetaCell(DrawnObject obj, Vector2? cell, Vector2 from)
+	{
+		obj.SetDrawnPosition(from);
+		obj.MoveToFreeCellNear(cell ?? from);
+	}
+
+	public static void SwoopDropToFreeMetaCell(DrawnObject obj)
+	{
+		obj.MoveToFreeCellNear(obj.Position2D);
+	}
 }

@@ -5,7 +5,10 @@ public enum CategoryID
 {
 	ANY,
 	Eggs,
-	Dragons
+	Dragons,
+	MonsterHouse,
+	StarterBundle_1,
+	TreasureChests
 }
 
 /// <summary>
@@ -36,6 +39,26 @@ public class MatchObjectDefinition
 	public string DescriptionShort_Base;
 	public List<CategoryID> Categories = new List<CategoryID>();
 	public MatchRecipe MatchRecipe;
+	public MatchObjectDefinitionTypeID Type;
+	public DiscoveryItemStateID m_discoveryState;
+
+	/// <summary>
+	/// False for a definition that comes into the camp only in another way (as a reward, say).
+	/// </summary>
+	public bool CanSpawnDirectly = true;
+
+	/// <summary>
+	/// True for an object that belongs to a chain.
+	/// </summary>
+	public bool HasChain
+	{
+		get { return !string.IsNullOrEmpty(ChainLocID); }
+	}
+
+	public bool IsEgg
+	{
+		get { return Categories.Contains(CategoryID.Eggs); }
+	}
 
 	public int VisibleLevel
 	{
@@ -118,4 +141,9 @@ public class BeingDefinition : MatchObjectDefinition
 public class MonsterDefinition : BeingDefinition
 {
 	public int WorkCapacity;
+
+	public MonsterDefinition()
+	{
+		Type = MatchObjectDefinitionTypeID.Monster;
+	}
 }

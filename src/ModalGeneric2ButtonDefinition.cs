@@ -21,6 +21,11 @@ public class ModalGeneric2ButtonDefinition : ModalDialogDefinition
 
 	public static class Presets
 	{
+		public static ModalGeneric2ButtonDefinition Simple2Button(string header, string body, string confirmButton, bool buttonSfx, Action onConfirm)
+		{
+			return Simple2Button(header, body, confirmButton, I2.Loc.ScriptLocalization.Script.Button_Cancel, onConfirm, null, null, buttonSfx);
+		}
+
 		public static ModalGeneric2ButtonDefinition Simple2Button(string header, string body, string confirmButton, string cancelButton, Action onConfirm, Action onCancel = null, Action onClose = null, bool buttonSfx = false, bool showRays = false, MatchObjectDefinition focalObject = null)
 		{
 			return new ModalGeneric2ButtonDefinition

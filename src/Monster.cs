@@ -9,10 +9,14 @@ public class Monster : DrawnObject
 {
 	public static readonly List<Monster> Monsters = new List<Monster>();
 
+	/// <summary>
+	/// Cheat: every dragon acts on its own, without the player's orders.
+	/// </summary>
+	public static bool Cheat_AllAutonomyOn;
+
 	internal string firstName;
 
 	public bool Selected;
-	public string Label;
 	public DrawnObject Home;
 
 	/// <summary>
@@ -22,11 +26,6 @@ public class Monster : DrawnObject
 	{
 		get { return firstName ?? Definition.Name; }
 		set { firstName = value; }
-	}
-
-	public void SetLabel(string text)
-	{
-		Label = text;
 	}
 
 	public void TryEjectFromHome()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Saving;
 
 /// <summary>
@@ -12,6 +13,8 @@ public class SaveData_DrawnObject
 	public int x;
 	public int y;
 	public string firstName;
+	/// <summary>True when the cost to open the object by tapping it is already paid.</summary>
+	public bool m_onTapCostPaid;
 }
 
 /// <summary>
@@ -21,16 +24,22 @@ public class SaveData_PlayerData
 {
 	public List<SaveData_DrawnObject> campObjects = new List<SaveData_DrawnObject>();
 	public List<string> discovered = new List<string>();
+	/// <summary>
+	/// The records of every live event the player has seen.
+	/// </summary>
+	public List<SaveData_Event> eventsData = new List<SaveData_Event>();
 
 	/// <summary>
 	/// The player's data as it stands now.
 	/// </summary>
 	public static SaveData_PlayerData GetSaveDataObject()
 	{
-		return new SaveData_PlayerData
+		SaveData_PlayerData data = new SaveData_PlayerData
 		{
 			campObjects = DrawnObject.GuidMap.Values.Where(o => !o.Dead).OrderBy(o => o.GUID).Select(DrawnObject.Create_SaveData).ToList(),
 			discovered = DiscoveryChain.Discovered.ToList()
 		};
+		GGEventManager.OnSave(data);
+		return data;
 	}
 }

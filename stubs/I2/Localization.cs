@@ -72,6 +72,34 @@ namespace I2.Loc
             public static string DragonBook_Discoveries { get { return Get("Script/DragonBook_Discoveries"); } }
             public static string TapToSetName { get { return Get("Script/TapToSetName"); } }
             public static string FirstDragon_Header { get { return Get("Script/FirstDragon_Header"); } }
+            public static string Dialog_Purcahase_Cancelled_Title { get { return Get("Script/Dialog_Purcahase_Cancelled_Title"); } }
+            public static string Dialog_Purcahase_Declined_Title { get { return Get("Script/Dialog_Purcahase_Declined_Title"); } }
+            public static string Dialog_Purcahase_NotAvailable_Body { get { return Get("Script/Dialog_Purcahase_NotAvailable_Body"); } }
+            public static string Dialog_Purcahase_NotInitialized_Body { get { return Get("Script/Dialog_Purcahase_NotInitialized_Body"); } }
+            public static string Dialog_Purcahase_Unavailable_Title { get { return Get("Script/Dialog_Purcahase_Unavailable_Title"); } }
+            public static string Dialog_Purcahse_BillingNotReady_Body { get { return Get("Script/Dialog_Purcahse_BillingNotReady_Body"); } }
+            public static string Dialog_Purcahse_Declined_Body { get { return Get("Script/Dialog_Purcahse_Declined_Body"); } }
+            public static string Dialog_Purcahse_ErrorUnknown_Body { get { return Get("Script/Dialog_Purcahse_ErrorUnknown_Body"); } }
+            public static string Dialog_Purcahse_StillPending_Body { get { return Get("Script/Dialog_Purcahse_StillPending_Body"); } }
+            public static string Dialog_Purcahse_Unavailable_Body { get { return Get("Script/Dialog_Purcahse_Unavailable_Body"); } }
+            public static string Dialog_Purcahse_UserCancelled_Body { get { return Get("Script/Dialog_Purcahse_UserCancelled_Body"); } }
+            public static string Dialog_Purchase_Error { get { return Get("Script/Dialog_Purchase_Error"); } }
+            public static string Dialog_Purchase_Incomplete_Title { get { return Get("Script/Dialog_Purchase_Incomplete_Title"); } }
+            public static string CRM_Offer_One_Time { get { return Get("Script/CRM_Offer_One_Time"); } }
+            public static string Level_OrbRewardsLable { get { return Get("Script/Level_OrbRewardsLable"); } }
+            public static string Time_Day_Plural { get { return Get("Script/Time_Day_Plural"); } }
+            public static string Time_Hour_Plural { get { return Get("Script/Time_Hour_Plural"); } }
+            public static string Time_Hour_Unit { get { return Get("Script/Time_Hour_Unit"); } }
+            public static string Time_Minute_Plural { get { return Get("Script/Time_Minute_Plural"); } }
+            public static string Time_Minute_Unit { get { return Get("Script/Time_Minute_Unit"); } }
+            public static string Time_Second_Plural { get { return Get("Script/Time_Second_Plural"); } }
+            public static string Time_Second_Unit { get { return Get("Script/Time_Second_Unit"); } }
+            public static string Daily_Quest__Giver_UI_TimeLeft { get { return Get("Script/Daily_Quest__Giver_UI_TimeLeft"); } }
+            public static string Discount_Off { get { return Get("Script/Discount_Off"); } }
+            public static string Dialog_PurchaseFail_NoPurchaseMode_Title { get { return Get("Script/Dialog_PurchaseFail_NoPurchaseMode_Title"); } }
+            public static string Dialog_PurchaseFail_NoPurchaseMode_Body { get { return Get("Script/Dialog_PurchaseFail_NoPurchaseMode_Body"); } }
+            public static string Dialog_BoughtGems_Title { get { return Get("Script/Dialog_BoughtGems_Title"); } }
+            public static string Dialog_BoughtGems_Body { get { return Get("Script/Dialog_BoughtGems_Body"); } }
         }
     }
 }

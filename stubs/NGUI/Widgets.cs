@@ -43,6 +43,11 @@ public class UISprite : UIWidget
     public string spriteName;
 }
 
+public class UITexture : UIWidget
+{
+    public Texture2D mainTexture;
+}
+
 public class UIRoot : MonoBehaviour
 {
     public int manualHeight = 1280;
@@ -166,6 +171,12 @@ public class UICamera : MonoBehaviour
 
 public static class NGUITools
 {
+    /// <summary>A new instance of the prefab, placed under the parent.</summary>
+    public static GameObject AddChild(GameObject parent, GameObject prefab)
+    {
+        return UnityEngine.Object.Instantiate(prefab, parent.transform);
+    }
+
     /// <summary>The screen's corners in world space, centred on the origin: bottom left, top left, top right, bottom right.</summary>
     public static Vector3[] GetWorldCorners(this Camera cam)
     {

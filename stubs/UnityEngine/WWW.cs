@@ -55,6 +55,8 @@ namespace UnityEngine
             }
         }
 
+        public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
+
         public void Dispose() { }
     }
 }

@@ -5,9 +5,9 @@ namespace BrataRen.MergeDragons
     /// <summary>
     /// A plain property bag that the assignment success handler fills from one experiment variant.
     /// </summary>
-    public class CRMOffer
+    public class MDCRMOffer
     {
-        public CRMOffer() { }
+        public MDCRMOffer() { }
 
         public string Id { get; set; }
 
@@ -40,6 +40,30 @@ namespace BrataRen.MergeDragons
         public string ImageLink { get; set; }
 
         public string Currency { get; set; }
+
+        /// <summary>
+        /// An offer with an image link shows that image instead of its item list.
+        /// </summary>
+        public bool HasImage
+        {
+            get
+            {
+                return !string.IsNullOrEmpty(ImageLink);
+            }
+        }
+
+        /// <summary>
+        /// Name and Description hold localization terms; a term missing from the table shows as is.
+        /// </summary>
+        public string GetLocalizedName()
+        {
+            return I2.Loc.ScriptLocalization.Get(Name);
+        }
+
+        public string GetLocalizedDescription()
+        {
+            return I2.Loc.ScriptLocalization.Get(Description);
+        }
 
         /// <summary>
         /// Currency must be set before this or IsRealMoneyPurchase is read, because Equals is

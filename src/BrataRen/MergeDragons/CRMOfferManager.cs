@@ -1,13 +1,12 @@
 namespace BrataRen.MergeDragons
 {
-    using BrataRen.Framework.Logger;
-    using BrataRen.Mergedragons.Utils;
+    using global::BrataRen.Framework.Logger;
     using System;
     using UnityEngine;
     using UnityEngine.Purchasing;
 
-    using BrataRen.Framework.Services.GameBackend.Common;
-    using BrataRen.Framework.Services.GameBackend;
+    using global::BrataRen.Framework.Services.GameBackend.Common;
+    using global::BrataRen.Framework.Services.GameBackend;
 
     /// <summary>
     /// Singleton that grants purchased CRM offers, decides whether an offer is valid or may be
@@ -59,7 +58,7 @@ namespace BrataRen.MergeDragons
                             // The indexer throws if ItemId has no definition. IsValidOffer checks
                             // this beforehand for bundle offers.
                             MatchObjectDefinition matchObjectDef = MatchObjectDefinition.Definitions[offerItem.ItemId];
-                            DataModels.SaveData_DrawnObject item = DrawnObject.Create_SaveData(matchObjectDef);
+                            SaveData_DrawnObject item = DrawnObject.Create_SaveData(matchObjectDef);
                             item.m_onTapCostPaid = true;
 
                             // Outside a home area there is no scene entity to spawn, so the item
@@ -163,20 +162,20 @@ namespace BrataRen.MergeDragons
 
         private void PurchasePL2()
         {
-            if (BrataRen.MergeDragons.ShopSaveManager.DidPurchasePremiumLand2)
+            if (ShopSaveManager.DidPurchasePremiumLand2)
             {
                 this.logger.Info("User already has premium land 2");
                 return;
             }
-            BrataRen.MergeDragons.ShopSaveManager.DidPurchasePremiumLand2 = true;
-            BrataRen.MergeDragons.Goal premiumLandGoal2 = BrataRen.MergeDragons.GoalManager.GetPremiumLandGoal2();
+            ShopSaveManager.DidPurchasePremiumLand2 = true;
+            Goal premiumLandGoal2 = GoalManager.GetPremiumLandGoal2();
             if (premiumLandGoal2 != null)
             {
                 premiumLandGoal2.ForceComplete();
             }
-            if (BrataRen.MergeDragons.Singleton<BrataRen.MergeDragons.InLevel_UIEventHandler>.Exists)
+            if (Singleton<InLevel_UIEventHandler>.Exists)
             {
-                BrataRen.MergeDragons.Singleton<BrataRen.MergeDragons.InLevel_UIEventHandler>.Instance.CompletePremiumLandPurchase2();
+                Singleton<InLevel_UIEventHandler>.Instance.CompletePremiumLandPurchase2();
             }
 
             logger.Info("Purchased Premium Land 2 via CRM Offer.");

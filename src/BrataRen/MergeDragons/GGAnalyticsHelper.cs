@@ -32,7 +32,63 @@ namespace BrataRen.MergeDragons
 			send("dragon_book", parameters);
 		}
 
-		private static void send(string i_eventName, Dictionary<string, string> i_parameters)
+		public static void SendStoreFunnelIAPEvent(string i_kind, string i_step, PremiumCurrencyPackDefinition i_pack, string i_location, string i_transactionId = null)
+		{
+			send("store_funnel_iap", new Dictionary<string, string> { { "kind", i_kind }, { "step", i_step }, { "pack", i_pack.UnityID }, { "location", i_location }, { "transaction_id", i_transactionId ?? string.Empty } });
+		}
+
+		public static void SendRevenueEvent(PremiumCurrencyPackDefinition i_pack, UnityEngine.Purchasing.Product i_product)
+		{
+			send("revenue", new Dictionary<string, string> { { "pack", i_pack.UnityID }, { "cost", i_pack.Cost.ToString(System.Globalization.CultureInfo.InvariantCulture) }, { "transaction_id", i_product.transactionID ?? string.Empty } });
+		}
+
+		public static void SendTimedBundleEvent(string i_kind, string i_step, string i_bundleId, double i_timeLeft)
+		{
+			send("timed_bundle", new Dictionary<string, string> { { "kind", i_kind }, { "step", i_step }, { "bundle_id", i_bundleId }, { "time_left", ((int)i_timeLeft).ToString() } });
+		}
+
+		/// <summary>
+		/// Currency spent: on what, where, for which object (may be null), how much.
+		/// </summary>
+		public static void SendEconSpendEvent(CurrencyID i_currency, EnumEconSpendType i_spendType, string i_location, MatchObjectDefinition item_id, long quantity, int amountSpent, string i_offerId = null, string i_transactionId = null)
+		{
+			send("econ_spend", new Dictionary<string, string> { { "currency", i_currency.ToString() }, { "type", i_spendType.ToString() }, { "location", i_location }, { "item", item_id == null ? string.Empty : item_id.PrefabName }, { "quantity", quantity.ToString() }, { "amount", amountSpent.ToString() }, { "offer_id", i_offerId ?? string.Empty }, { "transaction_id", i_transactionId ?? string.Empty } });
+		}
+
+		public static void SendCRMOfferEvent(string i_step, MDCRMOffer i_offer, string i_transactionId = null)
+		{
+			send("crm_offer", new Dictionary<string, string> { { "step", i_step }, { "offer_id", i_offer == null ? string.Empty : i_offer.Id.ToString() }, { "transaction_id", i_transactionId ?? string.Empty } });
+		}
+
+		/// <summary>
+		/// Gems spent on a CRM offer.
+		/// </summary>
+		public static void SendCRMOfferEconSpendEvent(string i_offerId, int i_amount)
+		{
+			send("econ_spend", new Dictionary<string, string> { { "source", "crm_offer" }, { "offer_id", i_offerId }, { "amount", i_amount.ToString() } });
+		}
+
+		public static void SendAlarmFunnelEvent(string i_step, string i_alarmId, ulong i_drawnObjectGuid)
+		{
+			send("alarm_funnel", new Dictionary<string, string> { { "step", i_step }, { "alarm_id", i_alarmId }, { "object_guid", i_drawnObjectGuid.ToString() } });
+		}
+
+		public static void SendEventFunnelEvent(string i_eventName, string i_step)
+		{
+			send("event_funnel", new Dictionary<string, string> { { "event", i_eventName }, { "step", i_step } });
+		}
+
+		public static void SendEventRewardEvent(string i_eventName, string i_tier, MatchObjectDefinition i_reward)
+		{
+			send("event_reward", new Dictionary<string, string> { { "event", i_eventName }, { "tier", i_tier }, { "reward", i_reward.PrefabName } });
+		}
+
+		public static void SendEventScoreEvent(string i_eventName, string i_action, string i_objectName, int i_points, int i_total)
+		{
+			send("event_score", new Dictionary<string, string> { { "event", i_eventName }, { "action", i_action }, { "object", i_objectName }, { "points", i_points.ToString() }, { "total", i_total.ToString() } });
+		}
+
+		internal static void send(string i_eventName, Dictionary<string, string> i_parameters)
 		{
 			IAnalyticsService analytics = ServiceLocator.Instance.GetService<IAnalyticsService>();
 			if (analytics != null)

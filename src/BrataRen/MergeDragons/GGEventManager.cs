@@ -12,7 +12,6 @@ using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.DragonBook;
 using BrataRen.MergeDragons.Goals;
 using Newtonsoft.Json;
-using SRF;
 using UnityEngine;
 using GGTimerService = BrataRen.Framework.Services.GameTimer.TimerServiceManager;
 
@@ -205,7 +204,7 @@ namespace BrataRen.MergeDragons
             // This check has side effects. A true result marks the teaser shown, saves, and sends
             // analytics, so it is true only once per level id, and the caller has to show the
             // teaser when it gets true.
-            if (eventDefinition.GetEventState() == GGEventDefinition.EventState.Locked && !HasEventBeenTeased(eventDefinition.GetLevelId()))
+            if (eventDefinition.GetEventState() == GGEventDefinition.EventState.Countdown && !HasEventBeenTeased(eventDefinition.GetLevelId()))
             {
                 SetLevelToTeaserShown(eventDefinition.GetLevelId());
                 GGAnalyticsHelper.SendEventFunnelEvent(GetCurrentEvent().GetEventName(), "pre_event");
@@ -568,7 +567,7 @@ namespace BrataRen.MergeDragons
 
         public static bool DoesCurrentAndActiveEventExist()
         {
-            // Both Locked and Live count as active; only Finished is excluded. A dirty timer
+            // Both Countdown and Live count as active; only Finished is excluded. A dirty timer
             // service hides every event.
             return CanSeeEventPopup() &&
                    !GGServices.GetTimerService().isDirty &&

@@ -12,6 +12,8 @@ namespace BrataRen.MergeDragons
 	{
 		private const string PLAYER_DATA_FILE = "playerdata.json";
 		private const string DRAGON_BOOK_FILE = "dragonbook.json";
+		private const string METRICS_FILE = "metrics.json";
+		private const string TUTORIAL_FILE = "tutorial.json";
 
 		public static void SavePlayerData(SaveData_PlayerData data)
 		{
@@ -34,6 +36,44 @@ namespace BrataRen.MergeDragons
 		public static SaveData_DragonBook LoadDragonBook()
 		{
 			return read<SaveData_DragonBook>(DRAGON_BOOK_FILE);
+		}
+
+		public static void SaveMetrics(SaveData_InnerMetrics data)
+		{
+			write(METRICS_FILE, data);
+		}
+
+		/// <summary>
+		/// The stats of one level, in a file of its own.
+		/// </summary>
+		public static void SaveLevelStats(SaveData_LevelStats data, string levelID)
+		{
+			write("level_" + levelID + ".json", data);
+		}
+
+		public static SaveData_LevelStats LoadLevelStats(string levelID)
+		{
+			return read<SaveData_LevelStats>("level_" + levelID + ".json");
+		}
+
+		/// <summary>
+		/// What must not be lost after a purchase: the metrics, and the camp while it is loaded.
+		/// </summary>
+		public static void SaveEssentials()
+		{
+			SaveMetrics(InnerMetrics.GetSaveDataObject());
+			if (Game.InAHomeArea)
+			{
+				SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+			}
+		}
+
+		/// <summary>
+		/// Forgets the tutorial's saved progress, so that it runs again.
+		/// </summary>
+		public static void ClearTutorialData()
+		{
+			File.Delete(Path.Combine(Application.persistentDataPath, TUTORIAL_FILE));
 		}
 
 		private static void write(string i_file, object i_data)

@@ -1,9 +1,12 @@
 using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.ABTest;
+using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.Framework.Services.GameTimer;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
+using BrataRen.MergeDragons.BrataRen.Framework.Wellezo;
 
 namespace BrataRen.MergeDragons
 {
@@ -40,6 +43,31 @@ namespace BrataRen.MergeDragons
 		public static IGameBackendService GetGameBackendService()
 		{
 			return ServiceLocator.Instance.GetService<IGameBackendService>();
+		}
+
+		public static IZIDService GetZIDService()
+		{
+			return ServiceLocator.Instance.GetService<IZIDService>();
+		}
+
+		public static ABTestService GetABTestService()
+		{
+			return ServiceLocator.Instance.GetService<ABTestService>();
+		}
+
+		public static IAssetBundleService GetAssetBundleService()
+		{
+			return ServiceLocator.Instance.GetService<IAssetBundleService>();
+		}
+
+		public static BundleService GetBundleService()
+		{
+			return ServiceLocator.Instance.GetService<BundleService>();
+		}
+
+		public static ICRMServiceForOffer GetCRMOfferService()
+		{
+			return ServiceLocator.Instance.GetService<ICRMServiceForOffer>();
 		}
 	}
 }

@@ -1,8 +1,5 @@
 using BrataRen.Framework.Services.GameBackend;
-using BrataRen.Framework.Services.GameBackend.Events;
-using BrataRen.Framework.Services.GameBackend.GameData;
 using BrataRen.Framework.Services.Localization;
-using RSG;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons

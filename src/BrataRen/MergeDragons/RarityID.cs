@@ -2,6 +2,7 @@ namespace BrataRen.MergeDragons
 {
 	public enum RarityID
 	{
+		NONE,
 		Common,
 		Rare,
 		Epic,

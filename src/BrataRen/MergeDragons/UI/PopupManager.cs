@@ -19,8 +19,7 @@ namespace BrataRen.MergeDragons.UI
 	/// <summary>
 	/// The game's popups. The queue's last entry is the one on screen. A popup that closes while on
 	/// top leaves the queue and the one under it shows again; a popup hidden while another is on top
-	/// stays queued until RemoveFromQueue takes it out. Show without a mode puts the popup at the
-	/// bottom of the queue, so it waits for every popup before it.
+	/// stays queued until RemoveFromQueue takes it out. Show without a mode stacks the popup.
 	/// </summary>
 	public static class PopupManager
 	{
@@ -44,11 +43,7 @@ namespace BrataRen.MergeDragons.UI
 
 		public static void Show(ModalDialogDefinition i_definition)
 		{
-			queue.Insert(0, new Entry { definition = i_definition });
-			if (queue.Count == 1)
-			{
-				showTop();
-			}
+			Show(i_definition, PopupAdditionMode.STACK);
 		}
 
 		public static void Show(ModalDialogDefinition i_definition, PopupAdditionMode i_mode)

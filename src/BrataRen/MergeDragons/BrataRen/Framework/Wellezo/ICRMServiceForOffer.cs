@@ -8,5 +8,31 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo
         /// Requests an offer triggered by a named event and its value.
         /// </summary>
         void RequestOffer(string i_eventName, string i_eventValue);
+
+        /// <summary>
+        /// The offer whose store purchase is under way, or null.
+        /// </summary>
+        MDCRMOffer GetPendingPurchaseOffer();
+
+        void SetPendingPurchaseOffer(MDCRMOffer i_offer);
+
+        void ExpireOffer(string i_offerId);
+
+        void OnOfferPurchased(string i_offerId);
+
+        /// <summary>
+        /// The offers currently running.
+        /// </summary>
+        System.Collections.Generic.List<MDCRMOffer> GetOffers();
+
+        /// <summary>
+        /// Shows the next offer that may be shown now; false if none was shown.
+        /// </summary>
+        bool ShowOffer();
+
+        /// <summary>
+        /// Hands the offer's image to the callback once it has been fetched.
+        /// </summary>
+        void GetOfferImage(MDCRMOffer i_offer, System.Action<Texture2D> i_onLoaded);
     }
 }

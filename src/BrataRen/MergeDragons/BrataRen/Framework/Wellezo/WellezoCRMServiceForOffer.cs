@@ -189,7 +189,7 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo
                     {
                         // Duration arrives in seconds, so 3600 becomes one hour. Items is a JSON
                         // string, parsed separately into the item list.
-                        CRMOffer offer = new CRMOffer()
+                        MDCRMOffer offer = new MDCRMOffer()
                         {
                             Id = data.Variables.Id,
                             OfferType = data.Variables.OfferType,

@@ -1,0 +1,18 @@
+using System;
+
+namespace BrataRen.Framework.Services.GameBackend
+{
+    /// <summary>
+    /// Dates as the backend sends them.
+    /// </summary>
+    public static class GGDate
+    {
+        /// <summary>
+        /// Unix seconds to a UTC date.
+        /// </summary>
+        public static DateTime FromUnixTime(long i_seconds)
+        {
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(i_seconds);
+        }
+    }
+}

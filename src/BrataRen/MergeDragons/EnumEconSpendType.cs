@@ -1,0 +1,10 @@
+namespace BrataRen.MergeDragons
+{
+	/// <summary>
+	/// What the player spends currency on.
+	/// </summary>
+	public enum EnumEconSpendType
+	{
+		BUY_BUNDLE
+	}
+}

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
+using I2.Loc;
+using UnityEngine.Purchasing;
+
+/// <summary>
+/// The wallet: one balance and one cap per currency, kept in the DB. Setting a balance keeps it
+/// under its cap; credits (purchases, offers) may go over it.
+/// </summary>
+public static class Currencies
+{
+	internal const string k_dbKeyAmount = "md__currency_";
+	internal const string k_dbKeyCap = "md__currencycap_";
+	private const int k_defaultCap = 100;
+
+	/// <summary>
+	/// When the next energy unit is due.
+	/// </summary>
+	public static TimeStamp s_nextEnergyTime;
+
+	/// <summary>
+	/// Raised when the shop's pips (what can be afforded) must be shown again.
+	/// </summary>
+	public static event Action OnShopPipsChanged;
+
+	internal static int GetAmount(CurrencyID i_id)
+	{
+		return GGServices.GetDB().GetInt(k_dbKeyAmount + i_id);
+	}
+
+	private static int getCap(CurrencyID i_id)
+	{
+		return i_id == CurrencyID.Premium ? int.MaxValue : GGServices.GetDB().GetInt(k_dbKeyCap + i_id, k_defaultCap);
+	}
+
+	private static void save(string i_key, int i_value)
+	{
+		GGServices.GetDB().SetInt(i_key, i_value, true);
+	}
+
+	/// <summary>
+	/// Adds to a balance; returns the new balance.
+	/// </summary>
+	public static int Credit(CurrencyID i_id, int i_amount, EnumEconEarnType i_earnType, object i_caller, PremiumCurrencyPackDefinition i_pack = null, Product i_product = null, MDCRMOffer i_offer = null)
+	{
+		int amount = GetAmount(i_id) + i_amount;
+		save(k_dbKeyAmount + i_id, amount);
+		UpdateShopPips();
+		return amount;
+	}
+
+	/// <summary>
+	/// The object drawn as each currency's icon.
+	/// </summary>
+	public static readonly Dictionary<CurrencyID, string> CurrencyIconPrefabs = new Dictionary<CurrencyID, string>
+	{
+		{ CurrencyID.Premium, "Currency_Gem" }
+	};
+
+	public static bool CanAfford(CurrencyID i_id, int i_amount)
+	{
+		return GetAmount(i_id) >= i_amount;
+	}
+
+	/// <summary>
+	/// Takes from a balance, never below 0; returns the new balance.
+	/// </summary>
+	public static int Charge(CurrencyID i_id, int i_amount)
+	{
+		int amount = Math.Max(0, GetAmount(i_id) - i_amount);
+		save(k_dbKeyAmount + i_id, amount);
+		UpdateShopPips();
+		return amount;
+	}
+
+	/// <summary>
+	/// Tells the player that they have too few gems: on top of the open popups, or in their place
+	/// with i_replace. i_fromOffer marks the call of an offer screen that waits behind the dialog.
+	/// </summary>
+	public static void ShowNotEnoughPremiumCurrency(bool i_replace, bool i_fromOffer)
+	{
+		PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Title"), ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Body")), i_replace ? PopupAdditionMode.REPLACE : PopupAdditionMode.STACK);
+	}
+
+	/// <summary>
+	/// Sets a balance, clamped to 0..cap.
+	/// </summary>
+	public static void SetCurrencyAmount(CurrencyID i_id, int i_amount, bool i_updateShopPips)
+	{
+		save(k_dbKeyAmount + i_id, Math.Max(0, Math.Min(i_amount, getCap(i_id))));
+		if (i_updateShopPips)
+		{
+			UpdateShopPips();
+		}
+	}
+
+	/// <summary>
+	/// Raises the cap to i_cap if it is lower.
+	/// </summary>
+	public static void MakeSureCapIsAtLeast(CurrencyID i_id, int i_cap)
+	{
+		if (getCap(i_id) < i_cap)
+		{
+			save(k_dbKeyCap + i_id, i_cap);
+		}
+	}
+
+	/// <summary>
+	/// Sets the cap, lower or higher; a balance over the new cap is cut down to it.
+	/// </summary>
+	public static void DEBUG_CheatCapTo(CurrencyID i_id, int i_cap)
+	{
+		save(k_dbKeyCap + i_id, i_cap);
+		if (GetAmount(i_id) > getCap(i_id))
+		{
+			SetCurrencyAmount(i_id, i_cap, true);
+		}
+	}
+
+	public static void UpdateShopPips()
+	{
+		if (OnShopPipsChanged != null)
+		{
+			OnShopPipsChanged();
+		}
+	}
+}

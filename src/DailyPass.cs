@@ -1,0 +1,45 @@
+using BrataRen.Framework.Services.Database;
+using BrataRen.MergeDragons;
+
+/// <summary>
+/// The daily pass: a subscription that gives its pack's gems once a day for a number of days.
+/// Its state is kept in the DB: days left, gems a day and the last day collected.
+/// </summary>
+public static class DailyPass
+{
+	private const int k_passDays = 30;
+	private const string k_daysLeftKey = "dailypass/days_left";
+	private const string k_gemsPerDayKey = "dailypass/gems_per_day";
+	private const string k_lastCollectedKey = "dailypass/last_collected";
+
+	/// <summary>
+	/// A new pass adds its days to those left and sets the gems a day to the pack's.
+	/// </summary>
+	public static void NewDailyPassPurchased(PremiumCurrencyPackDefinition def)
+	{
+		IPersistencyService db = GGServices.GetDB();
+		db.SetInt(k_daysLeftKey, db.GetInt(k_daysLeftKey, 0) + k_passDays);
+		db.SetInt(k_gemsPerDayKey, def.NumberOfGems, true);
+	}
+
+	public static void Debug_ClearDailyPass()
+	{
+		IPersistencyService db = GGServices.GetDB();
+		db.Remove(k_daysLeftKey);
+		db.Remove(k_gemsPerDayKey);
+		db.Remove(k_lastCollectedKey);
+		db.PersistData();
+	}
+
+	public static void Debug_SetTodayAsNotCollected()
+	{
+		IPersistencyService db = GGServices.GetDB();
+		db.Remove(k_lastCollectedKey);
+		db.PersistData();
+	}
+
+	public static void Debug_SetDaysLeft(int numDaysLeft)
+	{
+		GGServices.GetDB().SetInt(k_daysLeftKey, numDaysLeft, true);
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Why an object or enemy dies.
+/// </summary>
+public enum DeathReasonID
+{
+	CheatUsed
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// The camp's quest chains.
+/// </summary>
+public enum GoalChainID
+{
+	NONE,
+	A,
+	B,
+	C
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Linq;
+using BrataRen.MergeDragons;
+
+/// <summary>
+/// The levels from the levels sheet, in map order, with the results saved for each
+/// (GGSaveLoad.SaveLevelStats writes them).
+/// </summary>
+public static class LevelDataManager
+{
+	private const string FILE_LEVELS = "_Data_Levels";
+	internal const string k_dbKeyLevelStars = "md__levelstars";
+
+	private static Dictionary<string, LevelData> levelData;
+
+	public static Dictionary<string, LevelData> LevelData
+	{
+		get
+		{
+			if (levelData == null)
+			{
+				levelData = new Dictionary<string, LevelData>();
+				foreach (ExcelRow row in new ExcelTextDatabase(FILE_LEVELS).Rows)
+				{
+					string enemies = (string)row["Enemy Scenario"];
+					LevelData data = new LevelData
+					{
+						LevelID = (string)row["Level ID"],
+						IsAHomeArea = (bool)row["Home Area"],
+						IsEventLevel = (bool)row["Event Level"],
+						EnemyScenario = enemies.Length == 0 ? null : enemies.Split(',').Select(e => e.Trim()).ToList(),
+						EnergyCost = (int)row["Energy Cost"]
+					};
+					SaveData_LevelStats stats = GGSaveLoad.LoadLevelStats(data.LevelID);
+					if (stats != null)
+					{
+						data.TimesWon = stats.m_timesWon;
+						data.BestTime = stats.m_bestTime;
+						data.HighScore = stats.m_highScore;
+						data.MaxStarsAchieved = stats.m_maxStarsAchieved;
+					}
+					levelData.Add(data.LevelID, data);
+				}
+			}
+			return levelData;
+		}
+	}
+
+	/// <summary>
+	/// The stars earned on the map's levels.
+	/// </summary>
+	public static int TotalLevelStarsEarned
+	{
+		get { return GGServices.GetDB().GetInt(k_dbKeyLevelStars); }
+		set { GGServices.GetDB().SetInt(k_dbKeyLevelStars, value, true); }
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Moves the object the player holds; m_activeObject is that object, or null.
+/// </summary>
+public class MasterObjectMover : Singleton<MasterObjectMover>
+{
+	public DrawnObject m_activeObject;
+}

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.IO;
+using BrataRen.Framework.Services.Database;
+using BrataRen.MergeDragons;
+using Newtonsoft.Json;
+using UnityEngine;
+
+/// <summary>
+/// Rewards won away from home wait in the DB until they are brought home; and wiping every save.
+/// </summary>
+public static class SaveLoad
+{
+	private const string k_dbKeyBringHome = "md__bringhomerewards";
+
+	private static List<SaveData_DrawnObject> getBringHomeRewards()
+	{
+		string saved = GGServices.GetDB().GetString(k_dbKeyBringHome);
+		return saved == null ? new List<SaveData_DrawnObject>() : JsonConvert.DeserializeObject<List<SaveData_DrawnObject>>(saved);
+	}
+
+	public static void AddItemToSavedBringHomeRewards(string i_prefab)
+	{
+		AddItemToSavedBringHomeRewards(new SaveData_DrawnObject { prefab = i_prefab });
+	}
+
+	public static void AddItemToSavedBringHomeRewards(SaveData_DrawnObject i_item)
+	{
+		List<SaveData_DrawnObject> rewards = getBringHomeRewards();
+		rewards.Add(i_item);
+		GGServices.GetDB().SetString(k_dbKeyBringHome, JsonConvert.SerializeObject(rewards), true);
+	}
+
+	/// <summary>
+	/// Deletes the save files and the DB's saved game state.
+	/// </summary>
+	public static void DELETE_ALL_SAVES()
+	{
+		foreach (string file in Directory.GetFiles(Application.persistentDataPath, "*.json"))
+		{
+			if (Path.GetFileName(file) != "db.json")
+			{
+				File.Delete(file);
+			}
+		}
+		IPersistencyService db = GGServices.GetDB();
+		foreach (CurrencyID id in System.Enum.GetValues(typeof(CurrencyID)))
+		{
+			db.Remove(Currencies.k_dbKeyAmount + id);
+			db.Remove(Currencies.k_dbKeyCap + id);
+		}
+		foreach (Goal goal in GoalManager.AllGoals)
+		{
+			db.Remove(Goal.k_dbKey + goal.GoalID);
+		}
+		db.Remove(LevelDataManager.k_dbKeyLevelStars);
+		db.Remove(TomeTip.k_dbKeySeen);
+		db.Remove(k_dbKeyBringHome);
+		db.PersistData();
+	}
+}

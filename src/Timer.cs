@@ -1,0 +1,26 @@
+using System;
+using I2.Loc;
+
+/// <summary>
+/// Time display for countdowns.
+/// </summary>
+public class Timer
+{
+	/// <summary>
+	/// The seconds as "1h 2m 3s", "2m 3s" or "3s"; whole hours include the days, and a negative time shows "0s".
+	/// </summary>
+	public static string GetDisplayString(float i_seconds)
+	{
+		TimeSpan time = TimeSpan.FromSeconds(Math.Max(0f, Math.Floor(i_seconds)));
+		string seconds = string.Format(ScriptLocalization.Script.Time_Second_Unit, time.Seconds);
+		if (time.TotalHours >= 1)
+		{
+			return string.Format("{0} {1} {2}", string.Format(ScriptLocalization.Script.Time_Hour_Unit, (int)time.TotalHours), string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes), seconds);
+		}
+		if (time.TotalMinutes >= 1)
+		{
+			return string.Format("{0} {1}", string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes), seconds);
+		}
+		return seconds;
+	}
+}

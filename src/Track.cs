@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Analytics;
+
+/// <summary>
+/// The game's tracking events, handed to the analytics service. Nothing is sent while Disabled.
+/// </summary>
+public static class Track
+{
+	public static bool Disabled { get; set; }
+
+	public static void PurchaseGems(PremiumCurrencyPackDefinition i_pack, int i_purchaseNumber, int i_gems)
+	{
+		send("purchase_gems", new Dictionary<string, string> { { "pack", i_pack.UnityID }, { "purchase_number", i_purchaseNumber.ToString() }, { "gems", i_gems.ToString() } });
+	}
+
+	public static void PurchaseGems_Failed(string i_reason)
+	{
+		send("purchase_gems_failed", new Dictionary<string, string> { { "reason", i_reason } });
+	}
+
+	public static void ResetTutorial()
+	{
+		send("reset_tutorial", new Dictionary<string, string>());
+	}
+
+	private static void send(string i_eventName, Dictionary<string, string> i_parameters)
+	{
+		if (Disabled)
+		{
+			return;
+		}
+		IAnalyticsService analytics = ServiceLocator.Instance.GetService<IAnalyticsService>();
+		if (analytics != null)
+		{
+			analytics.TrackEvent(i_eventName, i_parameters);
+		}
+	}
+}

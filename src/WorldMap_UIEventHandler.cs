@@ -1,0 +1,19 @@
+using BrataRen.MergeDragons.Components;
+using UnityEngine;
+
+/// <summary>
+/// The world map's HUD: the level panel, its dialogs and the debug labels.
+/// </summary>
+public class WorldMap_UIEventHandler : Singleton<WorldMap_UIEventHandler>
+{
+	public UILabel Label_Debug_CameraText;
+	public UILabel Label_Debug_CameraState;
+	public Component_NGUI_LevelInfoPanel LevelInfoPanelScript;
+	public Modal_TimedBundle ModalTimedBundle;
+	public Modal_CRMOffer ModalCRMOffer;
+
+	public void UnlockAllLevelsButtonClicked()
+	{
+		WorldMapManager.Instance.m_allLevelsUnlocked = true;
+	}
+}
