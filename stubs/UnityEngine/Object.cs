@@ -237,6 +237,8 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed) return;
+            // Every behaviour is disabled before any leaves, so OnDisable still finds its siblings.
+            foreach (var mb in components.OfType<MonoBehaviour>().ToArray()) mb.OnBecameInactive();
             foreach (var child in transform.children.ToArray()) child.gameObject.DestroyNow();
             foreach (var comp in components.ToArray()) comp.DestroyNow();
             transform.Detach();
