@@ -20,11 +20,6 @@ namespace BrataRen.MergeDragons
 	{
 		private static readonly List<GGAlarmClock> s_alarmClocks = new List<GGAlarmClock>();
 
-		public static void Register(GGAlarmClock i_alarmClock)
-		{
-			s_alarmClocks.Add(i_alarmClock);
-		}
-
 		public static GGAlarmClock GetAlarmClockWithStoreId(string i_storeId)
 		{
 			return s_alarmClocks.Find(a => a.storeId == i_storeId);
