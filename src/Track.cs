@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.Analytics;
 
 /// <summary>
 /// The game's tracking events, handed to the analytics service. Nothing is sent while Disabled.
@@ -26,14 +24,9 @@ public static class Track
 
 	private static void send(string i_eventName, Dictionary<string, string> i_parameters)
 	{
-		if (Disabled)
+		if (!Disabled)
 		{
-			return;
-		}
-		IAnalyticsService analytics = ServiceLocator.Instance.GetService<IAnalyticsService>();
-		if (analytics != null)
-		{
-			analytics.TrackEvent(i_eventName, i_parameters);
+			BrataRen.MergeDragons.GGAnalyticsHelper.send(i_eventName, i_parameters);
 		}
 	}
 }

@@ -11,7 +11,7 @@ public class Tween : Singleton<Tween>
 	/// </summary>
 	public static void ShakeCamera(float i_amount, float i_seconds)
 	{
-		CameraManager cameras = FindObjectOfType<CameraManager>();
+		CameraManager cameras = CameraManager.Instance;
 		if (cameras == null || cameras.MainCamera == null)
 		{
 			return;

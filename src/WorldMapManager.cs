@@ -46,7 +46,7 @@ public class WorldMapManager : Singleton<WorldMapManager>
 	public static bool TryEnterLevelAndChargeProperEnergyCost(string i_levelID, bool i_chargeEnergy, Action i_onEntered, Action i_onFailed)
 	{
 		LevelData data;
-		if (!LevelDataManager.LevelData.TryGetValue(i_levelID, out data) || (i_chargeEnergy && Currencies.GetAmount(CurrencyID.Energy) < data.EnergyCost))
+		if (!LevelDataManager.LevelData.TryGetValue(i_levelID, out data) || (i_chargeEnergy && !Currencies.CanAfford(CurrencyID.Energy, data.EnergyCost)))
 		{
 			if (i_onFailed != null)
 			{
@@ -56,9 +56,9 @@ public class WorldMapManager : Singleton<WorldMapManager>
 		}
 		if (i_chargeEnergy)
 		{
-			Currencies.SetCurrencyAmount(CurrencyID.Energy, Currencies.GetAmount(CurrencyID.Energy) - data.EnergyCost, true);
+			Currencies.Charge(CurrencyID.Energy, data.EnergyCost);
 		}
-		Game.Instance.CurrentLevel = new Level { Data = data };
+		Game.Instance.CurrentLevel = new Level { ID = i_levelID, Data = data };
 		Game.GameState = GameStateID.InLevel;
 		if (i_onEntered != null)
 		{
