@@ -98,7 +98,7 @@ public class CampTests : GameTest
         Assert.Equal(dragon.FirstName, dialog.NameInputText.text);
 
         dialog.Input.value = "Sparky";
-        dialog.Event_OkayPressed();
+        Press(dialog, "okayButton");
         Assert.Equal("\"Sparky\"", dragon.FirstName);
         Assert.Equal(new[] { "\"Sparky\"" }, names);
         Assert.Null(GameObject.Find("ModalSetDragonName"));
@@ -106,12 +106,16 @@ public class CampTests : GameTest
         PopupManager.Show(new SetDragonNamePopupDefinition(false, dragon, names.Add));
         dialog = GameObject.Find("ModalSetDragonName").GetComponent<Modal_SetDragonName>();
         dialog.Input.value = "Stupid Head";
-        dialog.Event_OkayPressed();
+        Press(dialog, "okayButton");
         Assert.Equal("\"Sparky\"", dragon.FirstName);
-        Assert.Contains("is not allowed", GameObject.Find("Modal_Dialog1ButtonPlain").GetComponent<Component_NGUI_ModalDialog1ButtonPlain>().Body.text);
+        var notice = GameObject.Find("Modal_Dialog1ButtonPlain").GetComponent<Component_NGUI_ModalDialog1ButtonPlain>();
+        Assert.Contains("is not allowed", notice.Body.text);
+        Press(notice, "closeButton");
+        Frames(1);
+        Assert.Null(GameObject.Find("Modal_Dialog1ButtonPlain"));
 
-        PopupManager.Show(new SetDragonNamePopupDefinition(false, dragon, names.Add), PopupAdditionMode.REPLACE);
-        GameObject.Find("ModalSetDragonName").GetComponent<Modal_SetDragonName>().Event_ClosePressed();
+        PopupManager.Show(new SetDragonNamePopupDefinition(false, dragon, names.Add));
+        Press(GameObject.Find("ModalSetDragonName").transform, "closeButton");
         Assert.Equal("\"Sparky\"", dragon.FirstName);
         Assert.Equal(new[] { "\"Sparky\"", null }, names);
     }
@@ -124,14 +128,14 @@ public class CampTests : GameTest
         var dialog = Object.Instantiate(Resources.Load<GameObject>("Modal_SetFirstDragonName")).GetComponent<Modal_SetFirstDragonName>();
         dialog.ShowFor(dragon);
         dialog.m_input.value = "Damn";
-        dialog.Event_OkayPressed();
+        Press(dialog, "okayButton");
         Assert.False(dialog.gameObject.activeSelf);
         Assert.Equal(dragon.Definition.Name, dragon.FirstName);
-        GameObject.Find("Modal_Dialog1ButtonPlain").GetComponent<Component_NGUI_ModalDialog1ButtonPlain>().MainButtonPressed();
+        Press(GameObject.Find("Modal_Dialog1ButtonPlain").transform, "Button");
         Assert.True(dialog.gameObject.activeSelf);
 
         dialog.m_input.value = "Ember";
-        dialog.Event_OkayPressed();
+        Press(dialog, "okayButton");
         Assert.Equal("\"Ember\"", dragon.FirstName);
         Assert.Equal(1, Globals.Instance.FireworksPlayed);
     }

@@ -20,11 +20,6 @@ public class DragonBookTests : GameTest
         return view.transform.Find(name).GetComponent<UILabel>().text;
     }
 
-    static void Press(Component view, string button = null)
-    {
-        (button == null ? view.transform : view.transform.Find(button)).GetComponent<UIButton>().OnClick();
-    }
-
     static Component_NGUI_ModalDialog2Button Question()
     {
         return GameObject.Find("Modal_Dialog2Button").GetComponent<Component_NGUI_ModalDialog2Button>();
@@ -52,16 +47,16 @@ public class DragonBookTests : GameTest
         Press(items[0]);
         var info = GameObject.Find("Modal_Dialog1ButtonPlain").GetComponent<Component_NGUI_ModalDialog1ButtonPlain>();
         Assert.Contains("Dragon Power", info.Body.text);
-        info.MainButtonPressed();
+        Press(info, "Button");
 
         Press(items[1], "renameContainer");
         var rename = GameObject.Find("ModalSetDragonName").GetComponent<Modal_SetDragonName>();
         rename.Input.value = "Sparky";
-        rename.Event_OkayPressed();
+        Press(rename, "okayButton");
         Assert.Equal("\"Sparky\"", Label(items[1], "nameLabel"));
 
         Press(items[0], "mergeButton");
-        Question().ConfirmButtonPressed();
+        Press(Question(), "ConfirmButton");
         Assert.Equal(0, Count("Dragon_Wonder_1"));
         Assert.Equal(1, Count("Dragon_Wonder_2"));
         Assert.Empty(book.GetItems());
@@ -99,11 +94,15 @@ public class DragonBookTests : GameTest
         {
             Press(book.GetItems()[0], "mergeButton");
             DrawnObject.GuidMap.Values.Last(o => o.Definition.PrefabName == "Dragon_Wonder_1").DestroyDrawnObject();
-            Question().ConfirmButtonPressed();
+            Press(Question(), "ConfirmButton");
         }
         finally { Debug.Logged -= errors.Add; }
         Assert.Contains(errors, e => e.Contains("List of dragons to match is not the right size: 2 of expected 3"));
         Assert.Equal(2, Count("Dragon_Wonder_1"));
         Assert.Equal(0, Count("Dragon_Wonder_2"));
+
+        Press(book, "closeButton");
+        Frames(1);
+        Assert.Null(GameObject.Find("ModalDragonBook_v2"));
     }
 }

@@ -40,6 +40,12 @@ public abstract class GameTest : IDisposable
         BrataRen.MergeDragons.Saving.DiscoveryChain.Discovered.Clear();
     }
 
+    /// <summary>A tap on a screen's button: its child by that name, or the screen itself.</summary>
+    protected static void Press(Component view, string button = null)
+    {
+        (button == null ? view.transform : view.transform.Find(button)).GetComponent<UIButton>().OnClick();
+    }
+
     protected static void Frames(int count)
     {
         for (int i = 0; i < count; i++) EngineLoop.Tick(GameHost.FrameSeconds);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using BrataRen.Framework.Core;
 using BrataRen.MergeDragons;
@@ -23,7 +24,7 @@ public class ModerationScreenTests : GameTest
         PopupManager.Show(new ModalBlockOrReportDefinition(friend, null));
         var choice = Screen<Component_NGUI_ModalBlockOrReport>("Modal_BlockOrReport");
         Assert.Equal("Rex", choice.profileNameLabel.text);
-        choice.reportButton.OnClick();
+        Press(choice, "reportButton");
 
         var report = Screen<Component_NGUI_ModalReport>("Modal_Report");
         Assert.Null(Screen<Component_NGUI_ModalBlockOrReport>("Modal_BlockOrReport"));
@@ -33,12 +34,13 @@ public class ModerationScreenTests : GameTest
         Assert.True(reasons[0].value);
         report.detailInput.value = "   ";
         Assert.False(report.reportButton.isEnabled);
-        report.reportButton.OnClick();
+        Press(report, "reportButton");
         Assert.NotNull(Screen<Component_NGUI_ModalReport>("Modal_Report"));
 
         reasons[1].OnClick();
+        Assert.Equal(new[] { false, true }, reasons.Select(r => r.value));
         report.detailInput.value = "rude name";
-        report.reportButton.OnClick();
+        Press(report, "reportButton");
 
         Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.Reports.Any(r => r.ReportedUserId == friend.ServogramId), 150));
         var sent = GameHost.Moderation.Reports.Last(r => r.ReportedUserId == friend.ServogramId);
@@ -48,7 +50,7 @@ public class ModerationScreenTests : GameTest
         Assert.NotNull(okay);
         Assert.True(EngineLoop.RunUntil(() => !GGServices.GetVelvinexService().CanReport(friend.ServogramId), 10));
 
-        okay.OnExitClicked();
+        Press(okay, "exitButton");
         Frames(1);
         Assert.Null(GameObject.Find("Modal_ReportOkay"));
         Assert.Null(GameObject.Find("Modal_BlockOrReport"));
@@ -57,6 +59,9 @@ public class ModerationScreenTests : GameTest
         choice = Screen<Component_NGUI_ModalBlockOrReport>("Modal_BlockOrReport");
         Assert.Equal("You have already reported this player.", choice.actionLabel.text);
         Assert.False(choice.reportButton.isEnabled);
+        Press(choice, "exitButton");
+        Frames(1);
+        Assert.Null(GameObject.Find("Modal_BlockOrReport"));
     }
 
     [Fact]
@@ -67,17 +72,25 @@ public class ModerationScreenTests : GameTest
         var hud = InLevel_UIEventHandler.Instance;
         hud.BlockOrReportPanel.gameObject.SetActive(true);
         hud.BlockOrReportPanel.Init(friend);
-        hud.BlockOrReportPanel.reportButton.OnClick();
+        Press(hud.BlockOrReportPanel, "exitButton");
+        Assert.False(hud.BlockOrReportPanel.gameObject.activeSelf);
+        Assert.True(hud.FriendHubPanel.activeSelf);
+
+        hud.BlockOrReportPanel.gameObject.SetActive(true);
+        hud.BlockOrReportPanel.Init(friend);
+        Press(hud.BlockOrReportPanel, "reportButton");
 
         Assert.False(hud.BlockOrReportPanel.gameObject.activeSelf);
         Assert.True(hud.ReportPanel.gameObject.activeSelf);
         hud.ReportPanel.detailInput.value = "spam";
         Assert.Equal(string.Empty, hud.ReportPanel.detailPlaceholderLabel.text);
-        hud.ReportPanel.OnReportUserClicked();
+        Press(hud.ReportPanel, "reportButton");
 
         Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.Reports.Any(r => r.ReportedUserId == friend.ServogramId && r.ReasonText == "spam"), 150));
         Assert.True(hud.ReportOkayPanel.gameObject.activeSelf);
         Assert.False(hud.ReportPanel.gameObject.activeSelf);
+        Press(hud.ReportOkayPanel, "exitButton");
+        Assert.False(hud.ReportOkayPanel.gameObject.activeSelf);
     }
 
     [Fact]
@@ -97,6 +110,9 @@ public class ModerationScreenTests : GameTest
         Assert.Equal("Inappropriate or rude name", ban.reportReasonLabel.text);
         Assert.Equal("1h 59m", ban.countDownLabel.text);
         Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.GetUserState(userId).IsInformed && velvinex.GetUserState().IsInformed(), 150));
+        Press(ban, "exitButton");
+        Frames(1);
+        Assert.Null(GameObject.Find("Modal_BanReceived"));
 
         GameHost.Moderation.SetUserState(userId, "WARNED", "warn-" + userId, null, "other");
         Restart();
@@ -104,8 +120,16 @@ public class ModerationScreenTests : GameTest
         velvinex = GGServices.GetVelvinexService();
         Assert.True(EngineLoop.RunUntil(() => velvinex.GetUserState().IsWarned(), 150));
         PopupManager.Show(new ModalReportReceivedDefinition(velvinex.GetUserState()));
-        Assert.Equal("Other", Screen<Component_NGUI_ModalReportReceived>("Modal_ReportReceived").reportReasonLabel.text);
+        var warning = Screen<Component_NGUI_ModalReportReceived>("Modal_ReportReceived");
+        Assert.Equal("Other", warning.reportReasonLabel.text);
         Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.GetUserState(userId).IsInformed && velvinex.GetUserState().IsInformed(), 150));
+        var logged = new List<string>();
+        Debug.Logged += logged.Add;
+        try { Press(warning, "actionButton"); }
+        finally { Debug.Logged -= logged.Add; }
+        Assert.Contains("Player support requested", logged);
+        Frames(1);
+        Assert.Null(GameObject.Find("Modal_ReportReceived"));
 
         GameHost.Moderation.SetUserState(userId, "BANNED_PERMANENTLY", "perm-" + userId, null, "other");
         Restart();
@@ -113,6 +137,9 @@ public class ModerationScreenTests : GameTest
         velvinex = GGServices.GetVelvinexService();
         Assert.True(EngineLoop.RunUntil(() => velvinex.GetUserState().IsBannedPermanently(), 150));
         InLevel_UIEventHandler.Instance.ShowBanReceived(velvinex.GetUserState());
-        Assert.Equal("∞", InLevel_UIEventHandler.Instance.BanReceivedPanel.countDownLabel.text);
+        var panel = InLevel_UIEventHandler.Instance.BanReceivedPanel;
+        Assert.Equal("∞", panel.countDownLabel.text);
+        Press(panel, "exitButton");
+        Assert.False(panel.gameObject.activeSelf);
     }
 }

@@ -19,6 +19,8 @@ public class StartTests : GameTest
         Assert.Equal(Application.version, loader.GGStartupLoggingUI.VersionLabel.text);
         Assert.NotNull(GGServices.GetTimerService());
         Assert.False(GGServices.GetTimerService().isDirty);
+        Assert.Equal("SpawnMass needs its arguments: prefabSubstring", GameHost.Execute("SpawnMass"));
+        Assert.Equal("Unknown command: Fly", GameHost.Execute("Fly"));
 
         EngineLoop.Quit();
         Restart();

@@ -107,12 +107,26 @@ public class UIButton : UIButtonColor
 
 public class UIToggle : UIWidget
 {
+    static readonly List<UIToggle> active = new List<UIToggle>();
+
     public bool value;
+    /// <summary>Of the active toggles that share a group other than 0, turning one on turns the others off.</summary>
+    public int group;
     public List<EventDelegate> onChange = new List<EventDelegate>();
     public MonoBehaviour clickTarget;
     public string clickMethod;
 
-    public void Set(bool state) { if (value == state) return; value = state; EventDelegate.Execute(onChange); }
+    void OnEnable() { active.Add(this); }
+    void OnDisable() { active.Remove(this); }
+
+    public void Set(bool state)
+    {
+        if (value == state) return;
+        value = state;
+        if (state && group != 0)
+            foreach (var other in active.ToArray()) if (other != this && other.group == group) other.Set(false);
+        EventDelegate.Execute(onChange);
+    }
 
     public void OnClick()
     {

@@ -5,8 +5,9 @@
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
 // a child object of its own, built the same way (a panel's child by the view named after its
 // component type, if there is one), unless the root holds a component of that type, which the field
-// then points at; "parents" moves a field's child under another's. Missing art stays blank. Not the
-// engine's.
+// then points at; a button that no field holds gets a child named after it; "parents" moves a
+// child under another's; "group" is the toggle group of the root's UIToggle. Missing art stays
+// blank. Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +27,7 @@ namespace UnityEngine
             public Dictionary<string, string> clicks = new Dictionary<string, string>();
             public Dictionary<string, string> changes = new Dictionary<string, string>();
             public Dictionary<string, string> parents = new Dictionary<string, string>();
+            public int group;
         }
 
         static Dictionary<string, View> views;
@@ -83,9 +85,16 @@ namespace UnityEngine
                     }
                 }
             }
-            if (view != null && view.clicks.TryGetValue("", out var own)) Wire(go, go.GetComponents<MonoBehaviour>().Last(), own);
-            if (view != null)
-                foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);
+            if (view == null) return;
+            foreach (var click in view.clicks.Where(c => c.Key == "" || go.transform.Find(c.Key) == null))
+            {
+                // "" is the root; a button that no field holds, such as an exit button, gets a child of its own.
+                var button = click.Key == "" ? go : new GameObject(click.Key);
+                if (button != go) button.transform.SetParent(go.transform, false);
+                Wire(button, go.GetComponents<MonoBehaviour>().Last(), click.Value);
+            }
+            if (view.group != 0) go.GetComponent<UIToggle>().group = view.group;
+            foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);
         }
 
         static void Wire(GameObject clickable, MonoBehaviour target, string method)
