@@ -85,6 +85,7 @@ public class Game : MonoBehaviour
 		CurrentLevel = new Level { ID = Level.HOME_LEVEL_ID, Data = levelData };
 		GameState = GameStateID.InLevel;
 		SaveData_PlayerData data = GGSaveLoad.LoadPlayerData();
+		GGEventManager.OnLoad(data ?? new SaveData_PlayerData());
 		if (data != null)
 		{
 			DiscoveryChain.Discovered = new HashSet<string>(data.discovered);

@@ -3,6 +3,7 @@ using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.ABTest;
 using BrataRen.Framework.Services.Analytics;
+using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameTimer;
 using BrataRen.Framework.Services.User;
@@ -44,6 +45,7 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new ZIDService(), typeof(IZIDService));
 		locator.Register(new ABTestService());
 		locator.Register(new BundleService());
+		locator.Register(new AssetBundleService(), typeof(IAssetBundleService));
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 
@@ -52,11 +54,17 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, startup logging");
 
 		GameData.Load();
 		gameObject.AddComponent<Game>().LoadHomeCamp();
 		log("Home camp: " + DrawnObject.GuidMap.Count + " objects, dragon power " + DrawnObject.TotalDragonPower);
+
+		GGEventManager.Init();
+		if (GGEventManager.ShouldTryLoadEvent())
+		{
+			GGEventManager.LoadEvent();
+		}
 
 		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
 	}

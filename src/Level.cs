@@ -1,5 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using BrataRen.Framework.SceneAttach;
+using BrataRen.Framework.Services.AssetBundles;
+using BrataRen.MergeDragons;
+using UnityEngine;
 
 /// <summary>
 /// A level being played: its ID, its data and the points scored in it.
@@ -19,11 +25,25 @@ public class Level
 
 	/// <summary>
 	/// Loads the asset bundles the level needs, then calls i_done with the bundles loaded and an
-	/// error (null on success). Levels here ship inside the game with no bundles of their own, so
-	/// there is nothing to load.
+	/// error (null on success): the bundle that the asset map puts the level's own asset in, with its
+	/// dependencies, once the map is loaded. A level that no bundle holds ships inside the game.
 	/// </summary>
 	public static void LoadAllRequiredAssetBundlesForLevel(string i_levelID, Action<float, ulong, string> i_progress, Action<List<string>, string> i_done)
 	{
-		i_done(new List<string>(), null);
+		SceneAttachment.AttachCoroutine(loadAllRequiredAssetBundlesForLevel(i_levelID, i_progress, i_done));
+	}
+
+	private static IEnumerator loadAllRequiredAssetBundlesForLevel(string i_levelID, Action<float, ulong, string> i_progress, Action<List<string>, string> i_done)
+	{
+		IAssetBundleService bundles = GGServices.GetAssetBundleService();
+		yield return new WaitUntil(bundles.IsReady);
+		AssetMapBundle levelBundle = bundles.GetBundleInfoForAsset(i_levelID);
+		if (levelBundle == null)
+		{
+			i_done(new List<string>(), null);
+			yield break;
+		}
+		bundles.LoadAssetBundlesAsync(new List<string> { levelBundle.name }, (progress, bytes, bundleName) => i_progress(progress, bytes, bundleName),
+			(loaded, error) => i_done(loaded.Where(b => b.Value != null).Select(b => b.Key).ToList(), error));
 	}
 }

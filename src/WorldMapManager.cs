@@ -22,11 +22,11 @@ public class WorldMapManager : Singleton<WorldMapManager>
 	public bool m_allLevelsUnlocked;
 
 	/// <summary>
-	/// The last map level that is unlocked; null when the map has no levels.
+	/// The last map level that is unlocked; null when the map has no levels. Event levels are not on the map.
 	/// </summary>
 	public MapLocation GetHighestUnlockedLevel()
 	{
-		LevelData[] levels = LevelDataManager.LevelData.Values.Where(l => !l.IsAHomeArea).ToArray();
+		LevelData[] levels = LevelDataManager.LevelData.Values.Where(l => !l.IsAHomeArea && !l.IsEventLevel).ToArray();
 		if (levels.Length == 0)
 		{
 			return null;

@@ -3,6 +3,8 @@ using System.IO;
 using System.Reflection;
 using BrataRen.Framework.Core;
 using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.AssetBundles;
+using BrataRen.MergeDragons;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +40,21 @@ public abstract class GameTest : IDisposable
         DrawnObject.CategoryObjects.Clear();
         Monster.Monsters.Clear();
         BrataRen.MergeDragons.Saving.DiscoveryChain.Discovered.Clear();
+        ResetStatics(typeof(GGEventManager), "eventFetchStatus", "eventDefinition", "eventApi", "retry", "_lastWaitAndFetchTime");
+        ResetStatics(typeof(BrataRen.MergeDragons.Goals.GameActionHandler), "OnAction");
+        ResetStatics(typeof(GGTimedEventOfferManager), "_timedEventOffer");
+        ResetStatics(typeof(AssetMap), "_loadState", "_assetMap", "_assetDictionary");
+        ResetStatics(typeof(AssetBundleUtility), "_endpointUrl", "_bakedAssetMap", "_bakedAssetBundleNames");
+        AssetBundle.UnloadAllAssetBundles(false);
+    }
+
+    static void ResetStatics(Type type, params string[] fields)
+    {
+        foreach (var name in fields)
+        {
+            var field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+            field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+        }
     }
 
     protected static void Frames(int count)

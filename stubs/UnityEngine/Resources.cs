@@ -5,8 +5,8 @@
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
 // a child object of its own, built the same way (a panel's child by the view named after its
 // component type, if there is one), unless the root holds a component of that type, which the field
-// then points at; "parents" moves a field's child under another's. Missing art stays blank. Not the
-// engine's.
+// then points at; "parents" moves a field's child under another's. A text file there (.txt, .json)
+// loads as a TextAsset. Missing art stays blank. Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,12 +41,19 @@ namespace UnityEngine
             if (views == null) views = JsonConvert.DeserializeObject<Dictionary<string, View>>(File.ReadAllText(ViewsPath));
             var name = Path.GetFileName(path);
             if (loaded.TryGetValue(name, out var prefab)) return prefab;
-            if (!views.TryGetValue(name, out var view)) return null;
+            if (!views.TryGetValue(name, out var view)) return LoadText(path);
             prefab = GameObject.CreateAsset(name);
             loaded[name] = prefab;
             foreach (var typeName in view.components) prefab.AddComponent(FindType(typeName));
             Fill(prefab, view, 0);
             return prefab;
+        }
+
+        /// <summary>A text file beside the view data (path.txt or path.json) as a TextAsset; null when there is none.</summary>
+        static Object LoadText(string path)
+        {
+            var file = new[] { ".txt", ".json" }.Select(e => Path.Combine(Path.GetDirectoryName(ViewsPath), path + e)).FirstOrDefault(File.Exists);
+            return file == null ? null : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
         }
 
         static void Fill(GameObject go, View view, int depth)

@@ -88,6 +88,14 @@ namespace BrataRen.MergeDragons
 			send("event_score", new Dictionary<string, string> { { "event", i_eventName }, { "action", i_action }, { "object", i_objectName }, { "points", i_points.ToString() }, { "total", i_total.ToString() } });
 		}
 
+		/// <summary>
+		/// One attempt at a bundle: from the shipped file or the remote server, and whether it loaded.
+		/// </summary>
+		public static void SendAssetBundleEvent(string i_bundleName, string i_source, bool i_success)
+		{
+			send("asset_bundle", new Dictionary<string, string> { { "bundle", i_bundleName }, { "source", i_source }, { "success", i_success.ToString() } });
+		}
+
 		internal static void send(string i_eventName, Dictionary<string, string> i_parameters)
 		{
 			IAnalyticsService analytics = ServiceLocator.Instance.GetService<IAnalyticsService>();

@@ -21,7 +21,7 @@ namespace BrataRen.Framework.Services.AssetBundles
         {
         }
 
-        public void Start()
+        public override void Start()
         {
             // Loading the asset map is what makes the service ready; IsReady reflects its state.
             AssetMap.Load();

@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BrataRen.Framework.Services.AssetBundles;
+using BrataRen.MergeDragons;
+using UnityEngine;
+using Xunit;
+
+public class AssetBundleTests : GameTest
+{
+    readonly List<string> log = new List<string>();
+
+    public AssetBundleTests() { Debug.Logged += log.Add; }
+
+    static int Count(string prefab) { return DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == prefab); }
+
+    static AssetBundleService Boot()
+    {
+        Restart();
+        GameHost.Boot();
+        Assert.True(EngineLoop.RunUntil(AssetMap.IsLoaded, 100));
+        return (AssetBundleService)GGServices.GetAssetBundleService();
+    }
+
+    static Dictionary<string, AssetBundle> Load(AssetBundleService bundles, string bundle)
+    {
+        Dictionary<string, AssetBundle> loaded = null;
+        bundles.LoadAssetBundlesAsync(new List<string> { bundle }, null, (b, error) => loaded = b);
+        Assert.True(EngineLoop.RunUntil(() => loaded != null, 100));
+        return loaded;
+    }
+
+    [Fact]
+    public void SpawnObjectType_LoadsABundledObjectThroughItsBundle_AndBundlesLoadWithTheirDependenciesHandOutAssetsAndUnload()
+    {
+        var bundles = Boot();
+        Assert.Equal(1, AssetMap.GetVersion());
+        Assert.Equal("ok: SpawnObjectType", GameHost.Execute("SpawnObjectType Dragon_Event_1"));
+        Assert.True(EngineLoop.RunUntil(() => Count("Dragon_Event_1") == 1, 100));
+        Assert.True(bundles.IsAssetBundleLoaded("event_shared"));
+
+        Assert.Null(PrefabDB.GetPrefab("Level_Event"));
+        Assert.Equal(new[] { "event_shared", "level_event" }, Load(bundles, "level_event").Keys.OrderBy(k => k));
+        Assert.Equal("Level_Event", PrefabDB.GetPrefab("Level_Event").name);
+        bundles.UnloadAssetBundle("level_event");
+        Assert.Null(bundles.GetAsset<GameObject>("Level_Event"));
+        Assert.NotNull(bundles.GetAsset<GameObject>("Dragon_Event_1"));
+    }
+
+    [Fact]
+    public void AssetMap_IsTheRemoteOneWhenNewer_ThenTheCachedOne_ThenTheBuiltInOne_AndOnlyBakedBundlesWithTheSameCrcLoadFromFile()
+    {
+        var folder = Path.Combine(dataPath, "cdn", "Android");
+        Directory.CreateDirectory(Path.Combine(folder, "version"));
+        Directory.CreateDirectory(Path.Combine(folder, "5"));
+        File.WriteAllText(Path.Combine(folder, "version", Application.version), "5");
+        File.WriteAllText(Path.Combine(folder, "5", "assetmap_a.json"), "{'version':5,'bundles':[" +
+            "{'name':'event_shared','crc':7,'bytes':10,'assets':['Dragon_Event_1'],'deps':[]}," +
+            "{'name':'level_event','crc':0,'bytes':10,'assets':['Level_Event'],'deps':['event_shared']}]}");
+        File.WriteAllText(Path.Combine(folder, "5", "event_shared"), "Dragon_Event_1");
+        GameHost.Assets.Folder = Path.Combine(dataPath, "cdn");
+        try
+        {
+            var bundles = Boot();
+            Assert.Equal(5, AssetMap.GetVersion());
+            Assert.Null(bundles.GetBundleInfoForAsset("Event_Token"));
+            Load(bundles, "level_event");
+            Assert.Contains(log, l => l.Contains("{bundle=event_shared, source=remote, success=True}"));
+            Assert.Contains(log, l => l.Contains("{bundle=level_event, source=file, success=True}"));
+
+            File.WriteAllText(Path.Combine(folder, "version", Application.version), "4");
+            Boot();
+            Assert.Equal(5, AssetMap.GetVersion());
+        }
+        finally { GameHost.Assets.Folder = null; }
+        Boot();
+        Assert.Equal(5, AssetMap.GetVersion());
+        AssetBundleUtility.ClearCache();
+        Boot();
+        Assert.Equal(1, AssetMap.GetVersion());
+    }
+
+    public override void Dispose()
+    {
+        Debug.Logged -= log.Add;
+        base.Dispose();
+    }
+}
