@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -66,5 +68,43 @@ public class Globals : Singleton<Globals>
 	public static void SwoopDropToFreeMetaCell(DrawnObject obj)
 	{
 		obj.MoveToFreeCellNear(obj.Position2D);
+	}
+
+	/// <summary>
+	/// A whole number from min to max, both included.
+	/// </summary>
+	public static int RandomInt(int min, int max)
+	{
+		return Random.Range(min, max + 1);
+	}
+
+	/// <summary>
+	/// True with the given probability (0 never, 1 always).
+	/// </summary>
+	public static bool Chance(float probability)
+	{
+		return Random.value < probability;
+	}
+
+	public static T RandomElement<T>(List<T> list)
+	{
+		return list[Random.Range(0, list.Count)];
+	}
+
+	/// <summary>
+	/// One key, each drawn in proportion to its weight.
+	/// </summary>
+	public static T RandomElementWeighted<T>(Dictionary<T, float> weights)
+	{
+		float roll = Random.value * weights.Values.Sum();
+		foreach (KeyValuePair<T, float> pair in weights)
+		{
+			roll -= pair.Value;
+			if (roll < 0f)
+			{
+				return pair.Key;
+			}
+		}
+		return weights.Keys.Last(key => weights[key] > 0f);
 	}
 }
