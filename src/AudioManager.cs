@@ -18,6 +18,17 @@ public class AudioManager : Singleton<AudioManager>
 	public AudioClip SFX_Moon_RewardObtained;
 	public AudioClip SFX_FloatingTextPop;
 	public AudioClip SFX_Moon_GachaHit;
+	public AudioClip SFX_OptionToggleOn;
+	public AudioClip SFX_OptionToggleOff;
+	public AudioClip SFX_MediumCelebration_4;
+	public AudioClip ConfirmEggDecision;
+	public AudioClip OpenedEggBank;
+	public AudioClip BuyingEggBankContents;
+	public AudioClip SFX_VictoryChest_UnlockNow;
+	public AudioClip SFX_DupeAppears;
+	public AudioClip SFX_DupeGlassCracks_1;
+	public AudioClip SFX_DupeGlassCracks_2;
+	public AudioClip SFX_DupeGlassShatters;
 
 	public static void PlayDialogClosedSound()
 	{

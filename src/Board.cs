@@ -69,6 +69,15 @@ public class Board : Singleton<Board>
 		return TryFindFreeCell((int)center.x, (int)center.y, out cell) ? cell : (Vector2?)null;
 	}
 
+	/// <summary>
+	/// True when no cell is free for an object of that prefab.
+	/// </summary>
+	public bool BoardTooFullFor(string prefabName)
+	{
+		Vector2 cell;
+		return !TryFindFreeCell(0, 0, out cell);
+	}
+
 	public bool IsFree(int x, int y)
 	{
 		return x >= 0 && y >= 0 && x < WIDTH && y < HEIGHT && cells[x, y] == null;

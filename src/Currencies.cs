@@ -79,9 +79,28 @@ public static class Currencies
 	/// Tells the player that they have too few gems: on top of the open popups, or in their place
 	/// with i_replace. i_fromOffer marks the call of an offer screen that waits behind the dialog.
 	/// </summary>
-	public static void ShowNotEnoughPremiumCurrency(bool i_replace, bool i_fromOffer)
+	public static void ShowNotEnoughPremiumCurrency(bool i_replace = false, bool i_fromOffer = false)
 	{
 		PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Title"), ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Body")), i_replace ? PopupAdditionMode.REPLACE : PopupAdditionMode.STACK);
+	}
+
+	private const int k_energyRefillCost = 10;
+
+	/// <summary>
+	/// Offers to fill the energy up to its cap for gems.
+	/// </summary>
+	public static void ShowRefillEnergyDialog()
+	{
+		GuiManager.ShowModal_2Button(ScriptLocalization.Get("Script/Dialog_RefillEnergy_Title"), string.Format(ScriptLocalization.Get("Script/Dialog_RefillEnergy_Body"), k_energyRefillCost), ScriptLocalization.Script.Button_Okay, ScriptLocalization.Script.Button_Cancel, () =>
+		{
+			if (!CanAfford(CurrencyID.Premium, k_energyRefillCost))
+			{
+				ShowNotEnoughPremiumCurrency();
+				return;
+			}
+			Charge(CurrencyID.Premium, k_energyRefillCost);
+			SetCurrencyAmount(CurrencyID.Energy, getCap(CurrencyID.Energy), true);
+		});
 	}
 
 	/// <summary>

@@ -1,5 +1,6 @@
 using BrataRen.Framework.Services.Database;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
 
 /// <summary>
 /// The daily pass: a subscription that gives its pack's gems once a day for a number of days.
@@ -20,6 +21,31 @@ public static class DailyPass
 		IPersistencyService db = GGServices.GetDB();
 		db.SetInt(k_daysLeftKey, db.GetInt(k_daysLeftKey, 0) + k_passDays);
 		db.SetInt(k_gemsPerDayKey, def.NumberOfGems, true);
+		Singleton<HUDButtonSpotManager>.Instance.UpdateButtonVisibility();
+	}
+
+	public static int DaysLeft
+	{
+		get { return GGServices.GetDB().GetInt(k_daysLeftKey, 0); }
+	}
+
+	/// <summary>
+	/// Gives today's gems while the pass has days left and today's are not collected yet, and shows
+	/// what today gave.
+	/// </summary>
+	public static void ShowDailyGemsCollectedDialogAndTryGiveGems()
+	{
+		IPersistencyService db = GGServices.GetDB();
+		string today = System.DateTime.UtcNow.ToString("yyyy-MM-dd");
+		int gems = 0;
+		if (DaysLeft > 0 && db.GetString(k_lastCollectedKey, string.Empty) != today)
+		{
+			gems = db.GetInt(k_gemsPerDayKey, 0);
+			Currencies.Credit(CurrencyID.Premium, gems, EnumEconEarnType.IAP, null);
+			db.SetInt(k_daysLeftKey, DaysLeft - 1);
+			db.SetString(k_lastCollectedKey, today, true);
+		}
+		PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(I2.Loc.ScriptLocalization.Get("Script/Dialog_DailyPass_Title"), string.Format(I2.Loc.ScriptLocalization.Get("Script/Dialog_DailyPass_Body"), gems, DaysLeft)), PopupAdditionMode.STACK);
 	}
 
 	public static void Debug_ClearDailyPass()

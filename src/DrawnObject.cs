@@ -63,19 +63,222 @@ public class DrawnObject : MonoBehaviour
 		{
 			return null;
 		}
-		var go = new GameObject(def.PrefabName);
+		DrawnObject obj = build(def, guid);
+		obj.placeOn(cell);
+		return obj;
+	}
+
+	/// <summary>
+	/// Creates an object of that prefab off the board, at depth i_z under the parent: it joins the
+	/// camp when it is dropped on a cell (Globals' swoops).
+	/// </summary>
+	public static DrawnObject Create(string prefabName, Transform parent = null, float i_z = 0f)
+	{
+		DrawnObject obj = build(MatchObjectDefinition.Definitions[prefabName], 0);
+		obj.transform.SetParent(parent, false);
+		obj.SetLocalRootPosition(0f, 0f, i_z);
+		return obj;
+	}
+
+	/// <summary>
+	/// The object, from the prefab's view where there is one, with its renderer.
+	/// </summary>
+	private static DrawnObject build(MatchObjectDefinition def, ulong guid)
+	{
+		GameObject prefab = PrefabDB.GetPrefab(def.PrefabName);
+		var go = prefab != null ? Instantiate(prefab) : new GameObject();
+		go.name = def.PrefabName;
+		go.AddComponent<Renderer>();
 		DrawnObject obj = def.IsAMonsterDef ? go.AddComponent<Monster>() : go.AddComponent<DrawnObject>();
 		obj.GUID = guid != 0 ? guid : nextGuid;
 		nextGuid = Math.Max(nextGuid, obj.GUID + 1);
 		obj.Definition = def;
-		obj.X = (int)cell.x;
-		obj.Y = (int)cell.y;
-		obj.transform.position = cell;
-		Board.Instance.Occupy(obj.X, obj.Y, obj);
-		obj.Register();
-		DiscoveryChain.Discover(def);
-		OnObjectSpawn?.Invoke(obj);
 		return obj;
+	}
+
+	private bool m_onBoard;
+
+	/// <summary>
+	/// Puts the object on the free cell and into the camp.
+	/// </summary>
+	private void placeOn(Vector2 cell)
+	{
+		X = (int)cell.x;
+		Y = (int)cell.y;
+		transform.SetParent(null, false);
+		transform.position = cell;
+		Board.Instance.Occupy(X, Y, this);
+		if (!m_onBoard)
+		{
+			m_onBoard = true;
+			Register();
+			DiscoveryChain.Discover(Definition);
+			OnObjectSpawn?.Invoke(this);
+		}
+	}
+
+	/// <summary>
+	/// Drops the object on the free cell nearest the point; false when the board is full.
+	/// </summary>
+	public bool TryDropOnFreeCellNear(Vector2 point)
+	{
+		Board.Instance.Free(X, Y, this);
+		Vector2 near = Board.CellAt(point);
+		Vector2 cell;
+		if (!Board.Instance.TryFindFreeCell((int)near.x, (int)near.y, out cell))
+		{
+			if (m_onBoard)
+			{
+				Board.Instance.Occupy(X, Y, this);
+			}
+			return false;
+		}
+		placeOn(cell);
+		return true;
+	}
+
+	/// <summary>
+	/// Creates an object of that prefab on the free cell nearest the point, raised by i_yOffset,
+	/// holding the loot prefab.
+	/// </summary>
+	public static DrawnObject CreateAndSwoopAndSetCustomLootBundle(string prefabName, Vector3 point, string lootPrefab, GameObject particles, bool i_playSound, float i_yOffset)
+	{
+		DrawnObject obj = CreateInFreeCell(prefabName, particles, i_playSound, true, false, point, i_yOffset);
+		if (obj != null)
+		{
+			obj.CustomLootBundle.AddLoot(lootPrefab);
+		}
+		return obj;
+	}
+
+	/// <summary>
+	/// Destroys the object and creates one of the definition on its cell.
+	/// </summary>
+	public DrawnObject DestroyAndReplaceWith(MatchObjectDefinition def)
+	{
+		int x = X, y = Y;
+		DestroyDrawnObject();
+		return Create(def, x, y);
+	}
+
+	public string GUID_String
+	{
+		get { return GUID.ToString(); }
+	}
+
+	public Vector3 DrawnCenter
+	{
+		get { return transform.position; }
+	}
+
+	public GameObject Root
+	{
+		get { return gameObject; }
+	}
+
+	public float Z
+	{
+		get { return transform.position.z; }
+	}
+
+	public void SetRootPosition(float x, float y)
+	{
+		SetRootPosition(x, y, Z);
+	}
+
+	public void SetRootPosition(float x, float y, float z)
+	{
+		transform.position = new Vector3(x, y, z);
+	}
+
+	public void SetLocalRootPosition(float x, float y, float z)
+	{
+		transform.localPosition = new Vector3(x, y, z);
+	}
+
+	/// <summary>
+	/// The depth that draws objects lower on the board in front of those above them.
+	/// </summary>
+	public float GetProperZDepth()
+	{
+		return Y * 0.01f;
+	}
+
+	public void UpdateZ()
+	{
+		SetRootPosition(transform.position.x, transform.position.y, GetProperZDepth());
+	}
+
+	/// <summary>
+	/// Makes the object one that is only drawn, as a picture inside another: it never joins the camp.
+	/// </summary>
+	public void InitAsDrawOnly()
+	{
+		IsIcon = true;
+	}
+
+	/// <summary>
+	/// Nothing is selected in this build: there is no selection to clear.
+	/// </summary>
+	public void Deselect()
+	{
+	}
+
+	/// <summary>
+	/// Shows over the object that a tap opens it.
+	/// </summary>
+	public void ShowConfirmationPopup()
+	{
+		SetLabel(I2.Loc.ScriptLocalization.Get("Script/TapToOpen"));
+	}
+
+	/// <summary>
+	/// Puts the bar prefab over the object (or the parent), raised by i_yOffset, in place of any bar
+	/// it had.
+	/// </summary>
+	public Component_ProgressMeter AttachProgressBar(string prefabName, bool i_flipped = false, float i_yOffset = 0f, GameObject i_parent = null)
+	{
+		DetachProgressBar();
+		ProgressBar = Globals.CreateFromPrefab(prefabName);
+		ProgressBar.transform.SetParent((i_parent != null ? i_parent : gameObject).transform, false);
+		ProgressBar.transform.position = transform.position + new Vector3(0f, i_yOffset, 0f);
+		return GetProgressBar();
+	}
+
+	public Component_ProgressMeter GetProgressBar()
+	{
+		return ProgressBar == null ? null : ProgressBar.GetComponent<Component_ProgressMeter>();
+	}
+
+	/// <summary>
+	/// A tap on the object in the camp runs its definition's tap behaviour: a custom call of the
+	/// progression dupe controller, with the object.
+	/// </summary>
+	void OnClick()
+	{
+		if (!IsIcon && Verify() && Definition.TapBehavior != null)
+		{
+			Singleton<GGProgressionDupeController>.Instance.SendMessage(Definition.TapBehavior, this);
+		}
+	}
+
+	/// <summary>
+	/// A glass case starts its offer, or shows its bought copy, once it is set up with its loot.
+	/// </summary>
+	void Start()
+	{
+		if (IsIcon || !m_onBoard)
+		{
+			return;
+		}
+		if (HasCategory(CategoryID.ProgressionDupeCase))
+		{
+			Singleton<GGProgressionDupeController>.Instance.OnProgressionDupeCaseCreation(this);
+		}
+		else if (HasCategory(CategoryID.ProgressionDupeCasePurchased))
+		{
+			Singleton<GGProgressionDupeController>.Instance.OnProgressionDupeCasePurchasedCreation(this);
+		}
 	}
 
 	/// <summary>
@@ -152,7 +355,9 @@ public class DrawnObject : MonoBehaviour
 			prefab = obj.Definition.PrefabName,
 			x = obj.X,
 			y = obj.Y,
-			firstName = obj.IsAMonster ? obj.AsMonster.firstName : null
+			firstName = obj.IsAMonster ? obj.AsMonster.firstName : null,
+			m_exists_customLootBundle = obj.CustomLootBundle.HasLoot,
+			m_customLootData = obj.CustomLootBundle.HasLoot ? obj.CustomLootBundle.GetSaveDataObject() : null
 		};
 	}
 
@@ -175,6 +380,10 @@ public class DrawnObject : MonoBehaviour
 		if (obj != null && obj.IsAMonster && data.firstName != null)
 		{
 			obj.AsMonster.FirstName = data.firstName;
+		}
+		if (obj != null && data.m_exists_customLootBundle)
+		{
+			obj.CustomLootBundle = LootBundle.FromSaveData(data.m_customLootData);
 		}
 		return obj;
 	}
@@ -431,7 +640,11 @@ public class DrawnObject : MonoBehaviour
 		}
 		for (int i = 0; i < results; i++)
 		{
-			Create(Definition.MatchRecipe.Result, x, y);
+			DrawnObject result = Create(Definition.MatchRecipe.Result, x, y);
+			if (result != null)
+			{
+				Singleton<GGProgressionDupeController>.Instance.CreateCase(result);
+			}
 		}
 		GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
 		return true;
@@ -445,7 +658,10 @@ public class DrawnObject : MonoBehaviour
 		}
 		Dead = true;
 		Board.Instance.Free(X, Y, this);
-		Unregister();
+		if (m_onBoard)
+		{
+			Unregister();
+		}
 		OnObjectDestroy?.Invoke(this);
 		Destroy(gameObject);
 	}

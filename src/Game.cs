@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
 using BrataRen.MergeDragons.Saving;
 using BrataRen.MergeDragons.UI;
 using UnityEngine;
@@ -24,9 +25,18 @@ public class Game : MonoBehaviour
 	public static bool PreferDragonMerge5 { get; set; }
 
 	/// <summary>
-	/// While on, nothing can be bought, with gems or in the store.
+	/// While on, nothing can be bought, with gems or in the store. It is the child mode of the app
+	/// config, kept in PlayerPrefs.
 	/// </summary>
-	public static bool NoPurchaseModeOn { get; set; }
+	public static bool NoPurchaseModeOn
+	{
+		get { return MergeDragonsAppConfig.CHILD_MODE_ON; }
+		set
+		{
+			MergeDragonsAppConfig.CHILD_MODE_ON = value;
+			PlayerPrefs.SetInt("child_mode_on", value ? 1 : 0);
+		}
+	}
 
 	public static bool CanMakePurchase()
 	{
@@ -53,6 +63,11 @@ public class Game : MonoBehaviour
 	public static bool InAHomeArea
 	{
 		get { return InLevelOrHome && Instance.CurrentLevel.IsHomeLevel(); }
+	}
+
+	public static bool InAnEventArea
+	{
+		get { return InLevelOrHome && Instance.CurrentLevel.Data != null && Instance.CurrentLevel.Data.IsEventLevel; }
 	}
 
 	public static bool InWorld
@@ -89,6 +104,7 @@ public class Game : MonoBehaviour
 		if (data != null)
 		{
 			DiscoveryChain.Discovered = new HashSet<string>(data.discovered);
+			BrataRen.MergeDragons.BrataRen.Game.EggBank.GGEggBankManager.LoadEggsFromSaveData(data.eggBankEggs);
 			foreach (SaveData_DrawnObject obj in data.campObjects)
 			{
 				DrawnObject.LoadFromSave_Entity(obj);
@@ -111,7 +127,7 @@ public class Game : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Records the win of the current level and returns to the world map.
+	/// Records the win of the current level, which wins a victory chest, and returns to the world map.
 	/// </summary>
 	public void LevelCompleted()
 	{
@@ -121,6 +137,7 @@ public class Game : MonoBehaviour
 			m_levelIDJustCompletedForFirstTime = CurrentLevel.ID;
 		}
 		data.TimesWon++;
+		VictoryChestManager.AwardChest(VictoryChestManager.k_chestPrefab);
 		GGSaveLoad.SaveLevelStats(data.GetSaveDataObject(), CurrentLevel.ID);
 		Request_LoadWorldMap(false);
 	}

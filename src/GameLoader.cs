@@ -9,6 +9,7 @@ using BrataRen.Framework.Services.GameTimer;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using UnityEngine;
 
 /// <summary>
@@ -57,6 +58,10 @@ public class GameLoader : MonoBehaviour
 		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, startup logging");
 
 		GameData.Load();
+		InnerMetrics.Init(GGSaveLoad.LoadMetrics());
+		Billing.Initialize();
+		GGEggBankItemDropManager.Init();
+		log("Store: " + Billing.State + ", " + PremiumCurrencyPackDefinition.Definitions.Count + " packs");
 		gameObject.AddComponent<Game>().LoadHomeCamp();
 		log("Home camp: " + DrawnObject.GuidMap.Count + " objects, dragon power " + DrawnObject.TotalDragonPower);
 

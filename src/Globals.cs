@@ -71,6 +71,76 @@ public class Globals : Singleton<Globals>
 	}
 
 	/// <summary>
+	/// Drops the object on the free cell nearest the middle of the screen and returns it. When the
+	/// board is full it waits among the bring-home rewards instead, and null is returned.
+	/// </summary>
+	public static DrawnObject SwoopDropToFreeMetaCell_OrShoveIntoOrb(DrawnObject obj, bool i_save)
+	{
+		if (!obj.TryDropOnFreeCellNear(GuiManager.GetScreenCenterInWorldSpace()))
+		{
+			SaveLoad.AddItemToSavedBringHomeRewards(DrawnObject.Create_SaveData(obj));
+			obj.DestroyDrawnObject();
+			return null;
+		}
+		if (i_save)
+		{
+			BrataRen.MergeDragons.GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		}
+		return obj;
+	}
+
+	/// <summary>
+	/// A new object made from the prefab, at the position; null when there is no such prefab.
+	/// </summary>
+	public static GameObject CreateFromPrefabAt(string prefabID, Vector3 position)
+	{
+		GameObject obj = CreateFromPrefab(prefabID);
+		if (obj != null)
+		{
+			obj.transform.position = position;
+		}
+		return obj;
+	}
+
+	public static GameObject CreateParticlesOverUI(string prefabID, UIWidget locator, GameObject parent)
+	{
+		GameObject particles = CreateFromPrefab(prefabID);
+		if (particles != null)
+		{
+			particles.transform.SetParent(parent.transform, false);
+			particles.transform.position = locator.transform.position;
+		}
+		return particles;
+	}
+
+	/// <summary>
+	/// Scales the object evenly so that its largest side measures x.
+	/// </summary>
+	public static void SetLocalScaleToXOnLargestSide(GameObject obj, float x)
+	{
+		Bounds bounds = obj.GetComponent<Renderer>().bounds;
+		float largest = Mathf.Max(bounds.size.x, bounds.size.y);
+		if (largest > 0f)
+		{
+			obj.transform.localScale = obj.transform.localScale * (x / largest);
+		}
+	}
+
+	/// <summary>
+	/// Runs the action after the seconds have passed.
+	/// </summary>
+	public void WaitThenDo(float seconds, System.Action action)
+	{
+		StartCoroutine(waitThenDo(seconds, action));
+	}
+
+	private static System.Collections.IEnumerator waitThenDo(float seconds, System.Action action)
+	{
+		yield return new WaitForSeconds(seconds);
+		action();
+	}
+
+	/// <summary>
 	/// A whole number from min to max, both included.
 	/// </summary>
 	public static int RandomInt(int min, int max)

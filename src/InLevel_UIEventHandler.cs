@@ -2,7 +2,10 @@ using System;
 using System.Linq;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.EggBank;
+using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
 using BrataRen.MergeDragons.Components;
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 
 /// <summary>
@@ -34,6 +37,60 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public GameObject PremiumLandOffer3;
 
 	public Modal_CRMOffer ModalCRMOffer;
+
+	public Component_NGUI_PremiumPurchaseButton PremiumPurchaseButton;
+	public Component_NGUI_ShopButton ShopButton;
+	public GameObject DailyPassHudButton;
+	public GGCinematicController GGCinematicController;
+	public Modal_EggBank ModalEggBank;
+	public Modal_DecisionEgg ModalDecisionEgg;
+	public Component_NGUI_DecisionEggOptions DecisionEggOptions;
+	public Modal_ProgressionDupeOffer ModalProgressionDupeOffer;
+	public Component_NGUI_ModalVictoryChestRoom VictoryChestRoom;
+	public Component_NGUI_ModalVictoryChest_PurchaseConfirmationItem VictoryChestPurchaseConfirmation;
+	public Component_NGUI_LevelLootWorldButton LevelLootWorldButton;
+
+	/// <summary>
+	/// Shows the bundle on offer while its timer runs.
+	/// </summary>
+	public void TimedBundleButtonPressed()
+	{
+		ModalTimedBundle.Show(GGServices.GetBundleService().GetOfferedBundle());
+	}
+
+	public void ShopButtonPressed()
+	{
+		Component_NGUI_PremiumCurrencyMenu.TriggerMenu(false, true);
+	}
+
+	public void EggBankButtonPressed()
+	{
+		ModalEggBank.Show();
+	}
+
+	public void NoPurchaseModeButtonPressed()
+	{
+		PopupManager.Show("ModalChildModeEntry", PopupAdditionMode.STACK);
+	}
+
+	/// <summary>
+	/// Offers the decision egg's three options; OK opens the egg as the one chosen.
+	/// </summary>
+	public void ShowDecisionEggSelection(GGEggBankItemDefinition egg)
+	{
+		GGDecisionEggManager.ProcessedEgg = egg;
+		ModalDecisionEgg.Show();
+	}
+
+	public void HideDecisionEggSelection()
+	{
+		ModalDecisionEgg.Hide();
+	}
+
+	public void ShowProgressionDupeOffer(DrawnObject glassCase, string itemInCase)
+	{
+		ModalProgressionDupeOffer.Show(glassCase, itemInCase);
+	}
 
 	public void CompletePremiumLandPurchase()
 	{

@@ -8,7 +8,11 @@ public enum CategoryID
 	Dragons,
 	MonsterHouse,
 	StarterBundle_1,
-	TreasureChests
+	TreasureChests,
+	HideLootInfoButtonInBuyConf,
+	ProgressionDupeCase,
+	ProgressionDupeCasePurchased,
+	VictoryChests
 }
 
 /// <summary>
@@ -26,6 +30,14 @@ public class MatchRecipe
 public class MatchObjectDefinition
 {
 	public const string FILE_OBJECTS = "_Data_Objects";
+	/// <summary>
+	/// The objects that purchases give or hold (eggs of the egg bank, glass cases, victory chests).
+	/// </summary>
+	public const string FILE_PURCHASE_OBJECTS = "_Data_Objects_Purchases";
+	/// <summary>
+	/// The objects that can come with a copy in a glass case: its chance and price.
+	/// </summary>
+	public const string FILE_PROGRESSION_DUPES = "_Data_ProgressionDupes";
 
 	public static Dictionary<string, MatchObjectDefinition> Definitions = new Dictionary<string, MatchObjectDefinition>();
 
@@ -48,6 +60,58 @@ public class MatchObjectDefinition
 	public bool CanSpawnDirectly = true;
 
 	/// <summary>
+	/// What tapping the object in the camp does: the name of a custom call, or null for nothing.
+	/// </summary>
+	public string TapBehavior;
+
+	/// <summary>
+	/// The gems that open the object at once when tapped (a chest's unlock).
+	/// </summary>
+	public int OnTapGemCost;
+
+	/// <summary>
+	/// How long the object (a chest) takes to unlock by itself.
+	/// </summary>
+	public int UnlockSeconds;
+
+	/// <summary>
+	/// Every object here stands on one cell.
+	/// </summary>
+	public int WidthInTiles
+	{
+		get { return 1; }
+	}
+
+	public int HeightInTiles
+	{
+		get { return 1; }
+	}
+
+	/// <summary>
+	/// The chance that making this object also offers a copy of it in a glass case, and that
+	/// copy's price in gems; each in the home camp and in an event area.
+	/// </summary>
+	private float m_dupeChance;
+	private float m_dupeChanceEvent;
+	private int m_dupeCost;
+	private int m_dupeCostEvent;
+
+	public bool HasDupeChance(bool i_inEvent)
+	{
+		return GetDupeChance(i_inEvent) > 0f;
+	}
+
+	public float GetDupeChance(bool i_inEvent)
+	{
+		return i_inEvent ? m_dupeChanceEvent : m_dupeChance;
+	}
+
+	public int GetDupeCostGems(bool i_inEvent)
+	{
+		return i_inEvent ? m_dupeCostEvent : m_dupeCost;
+	}
+
+	/// <summary>
 	/// True for an object that belongs to a chain.
 	/// </summary>
 	public bool HasChain
@@ -63,6 +127,19 @@ public class MatchObjectDefinition
 	public int VisibleLevel
 	{
 		get { return ItemLevel; }
+	}
+
+	public bool HasVisibleLevel
+	{
+		get { return ItemLevel > 0; }
+	}
+
+	/// <summary>
+	/// "(Level 2)".
+	/// </summary>
+	public string GetVisibleLevelTextShortParenthetical()
+	{
+		return "(" + string.Format(I2.Loc.ScriptLocalization.Script.ObjectLevelLabel_WithNumber, VisibleLevel) + ")";
 	}
 
 	/// <summary>
@@ -89,13 +166,22 @@ public class MatchObjectDefinition
 	}
 
 	/// <summary>
+	/// Every definition in one of the categories, named as in the object sheet.
+	/// </summary>
+	public static List<MatchObjectDefinition> GetDefinitionsForCategories(string[] categories)
+	{
+		var ids = categories.Select(c => (CategoryID)System.Enum.Parse(typeof(CategoryID), c.Trim())).ToList();
+		return Definitions.Values.Where(d => d.Categories.Any(ids.Contains)).ToList();
+	}
+
+	/// <summary>
 	/// Reads the object sheet; each row's "Merges Into" names the next object of its chain.
 	/// </summary>
 	public static void LoadDefinitions()
 	{
 		Definitions = new Dictionary<string, MatchObjectDefinition>();
 		var mergesInto = new Dictionary<MatchObjectDefinition, string>();
-		foreach (ExcelRow row in new ExcelTextDatabase(FILE_OBJECTS).Rows)
+		foreach (ExcelRow row in new ExcelTextDatabase(new[] { FILE_OBJECTS, FILE_PURCHASE_OBJECTS }).Rows)
 		{
 			var category = (CategoryID)System.Enum.Parse(typeof(CategoryID), (string)row["Category"]);
 			MatchObjectDefinition def = category == CategoryID.Dragons ? new MonsterDefinition { WorkCapacity = (int)row["Work Capacity"] } : new MatchObjectDefinition();
@@ -108,11 +194,22 @@ public class MatchObjectDefinition
 			def.DragonPower = (int)row["Dragon Power"];
 			def.DescriptionShort_Base = (string)row["Description"];
 			def.Categories.Add(category);
+			def.TapBehavior = row["Tap Behavior"].HasValue ? (string)row["Tap Behavior"] : null;
+			def.OnTapGemCost = (int)row["On Tap Gem Cost"];
+			def.UnlockSeconds = (int)row["Unlock Seconds"];
 			AddDefinitionToDictionary(def);
 			if (row["Merges Into"].HasValue)
 			{
 				mergesInto[def] = (string)row["Merges Into"];
 			}
+		}
+		foreach (ExcelRow row in new ExcelTextDatabase(FILE_PROGRESSION_DUPES).Rows)
+		{
+			MatchObjectDefinition def = Definitions[(string)row["Prefab Name"]];
+			def.m_dupeChance = (float)row["Chance"];
+			def.m_dupeChanceEvent = (float)row["Chance Event"];
+			def.m_dupeCost = (int)row["Cost"];
+			def.m_dupeCostEvent = (int)row["Cost Event"];
 		}
 		foreach (KeyValuePair<MatchObjectDefinition, string> pair in mergesInto)
 		{

@@ -15,4 +15,23 @@ public class ModalDialogDefinition
 	{
 		return new ModalDialogDefinition(popupName);
 	}
+
+	public static class Presets
+	{
+		public static BrataRen.MergeDragons.Components.ModalConfirmPurchaseDefinition PurchaseConfirmation(string header, string body, CurrencyID currency, int cost, bool obscureScreen, MatchObjectDefinition focalObject, bool showRays, System.Action onConfirm, System.Action onClose)
+		{
+			return new BrataRen.MergeDragons.Components.ModalConfirmPurchaseDefinition
+			{
+				HeaderText = header,
+				BodyText = body,
+				CurrencyType = currency,
+				Cost = cost,
+				ObscureScreen = obscureScreen,
+				FocalObjectDefinition = focalObject,
+				ShowRaysForFocalObject = showRays,
+				ConfirmCallback = onConfirm,
+				CloseCallback = onClose
+			};
+		}
+	}
 }

@@ -11,5 +11,6 @@ public enum RenderQueueModifierID
 /// </summary>
 public enum SortOrderTransferTypeID
 {
-	CollapseToZ
+	CollapseToZ,
+	RemapTo1AsMinimum
 }

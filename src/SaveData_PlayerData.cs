@@ -15,6 +15,18 @@ public class SaveData_DrawnObject
 	public string firstName;
 	/// <summary>True when the cost to open the object by tapping it is already paid.</summary>
 	public bool m_onTapCostPaid;
+	/// <summary>True when the object holds loot of its own, kept in m_customLootData.</summary>
+	public bool m_exists_customLootBundle;
+	public SaveData_LootBundle m_customLootData;
+}
+
+/// <summary>
+/// The loot an object holds: objects with their own records, and prefabs by name.
+/// </summary>
+public class SaveData_LootBundle
+{
+	public List<SaveData_DrawnObject> m_instanceLoot = new List<SaveData_DrawnObject>();
+	public List<string> m_lootPrefabNames = new List<string>();
 }
 
 /// <summary>
@@ -28,6 +40,10 @@ public class SaveData_PlayerData
 	/// The records of every live event the player has seen.
 	/// </summary>
 	public List<SaveData_Event> eventsData = new List<SaveData_Event>();
+	/// <summary>
+	/// The eggs in the egg bank, by prefab.
+	/// </summary>
+	public List<string> eggBankEggs = new List<string>();
 
 	/// <summary>
 	/// The player's data as it stands now.
@@ -37,7 +53,8 @@ public class SaveData_PlayerData
 		SaveData_PlayerData data = new SaveData_PlayerData
 		{
 			campObjects = DrawnObject.GuidMap.Values.Where(o => !o.Dead).OrderBy(o => o.GUID).Select(DrawnObject.Create_SaveData).ToList(),
-			discovered = DiscoveryChain.Discovered.ToList()
+			discovered = DiscoveryChain.Discovered.ToList(),
+			eggBankEggs = BrataRen.MergeDragons.BrataRen.Game.EggBank.GGEggBankManager.CollectedEggs.Select(e => e.Name).ToList()
 		};
 		GGEventManager.OnSave(data);
 		return data;

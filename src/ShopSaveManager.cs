@@ -59,6 +59,16 @@ public static class ShopSaveManager
 		addTimedEntry("bundle/" + saveId);
 	}
 
+	public static void PurchasedProgressionDupe(string dupeId)
+	{
+		addTimedEntry("dupe/" + dupeId);
+	}
+
+	public static bool HasPurchasedProgressionDupe(string dupeId)
+	{
+		return load().timedEntries.Contains("dupe/" + dupeId);
+	}
+
 	public static void EventTimedOfferPurchased(string eventId)
 	{
 		addTimedEntry("event/" + eventId);

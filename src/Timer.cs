@@ -9,6 +9,21 @@ public class Timer
 	/// <summary>
 	/// The seconds as "1h 2m 3s", "2m 3s" or "3s"; whole hours include the days, and a negative time shows "0s".
 	/// </summary>
+	/// <summary>
+	/// With i_short, only the largest unit: "2 h" for 2 h 5 min 9 s.
+	/// </summary>
+	public static string GetDisplayString(float i_seconds, bool i_short)
+	{
+		TimeSpan time = TimeSpan.FromSeconds(Math.Max(0f, Math.Floor(i_seconds)));
+		if (!i_short)
+		{
+			return GetDisplayString(i_seconds);
+		}
+		return time.TotalHours >= 1 ? string.Format(ScriptLocalization.Script.Time_Hour_Unit, (int)time.TotalHours)
+			: time.TotalMinutes >= 1 ? string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes)
+			: string.Format(ScriptLocalization.Script.Time_Second_Unit, time.Seconds);
+	}
+
 	public static string GetDisplayString(float i_seconds)
 	{
 		TimeSpan time = TimeSpan.FromSeconds(Math.Max(0f, Math.Floor(i_seconds)));

@@ -17,6 +17,11 @@ public static class Track
 		send("purchase_gems_failed", new Dictionary<string, string> { { "reason", i_reason } });
 	}
 
+	public static void SettingChanged(string i_setting, bool i_on)
+	{
+		send("setting_changed", new Dictionary<string, string> { { "setting", i_setting }, { "on", i_on.ToString() } });
+	}
+
 	public static void ResetTutorial()
 	{
 		send("reset_tutorial", new Dictionary<string, string>());

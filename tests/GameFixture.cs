@@ -5,6 +5,7 @@ using BrataRen.Framework.Core;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using UnityEngine;
 using Xunit;
 
@@ -46,6 +47,14 @@ public abstract class GameTest : IDisposable
         ResetStatics(typeof(AssetMap), "_loadState", "_assetMap", "_assetDictionary");
         ResetStatics(typeof(AssetBundleUtility), "_endpointUrl", "_bakedAssetMap", "_bakedAssetBundleNames");
         AssetBundle.UnloadAllAssetBundles(false);
+        MergeDragonsAppConfig.CHILD_MODE_ON = PlayerPrefs.GetInt("child_mode_on", 0) == 1;
+        UnityEngine.Purchasing.UnityPurchasing.TestCompletesPurchases = false;
+        GGEggBankManager.CollectedEggs.Clear();
+        GGEggBankItemDropManager.MysteryEggLoots.Clear();
+        foreach (var table in new[] { "DropChances", "EggContent" })
+            ((System.Collections.IDictionary)typeof(GGEggBankItemDropManager).GetField(table, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        ((System.Collections.IDictionary)typeof(GGDecisionEggManager).GetField("_eggContentCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        GGDecisionEggManager.SelectedSlot = EggContentSlot.None;
     }
 
     static void ResetStatics(Type type, params string[] fields)

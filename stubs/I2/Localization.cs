@@ -100,6 +100,39 @@ namespace I2.Loc
             public static string Dialog_PurchaseFail_NoPurchaseMode_Body { get { return Get("Script/Dialog_PurchaseFail_NoPurchaseMode_Body"); } }
             public static string Dialog_BoughtGems_Title { get { return Get("Script/Dialog_BoughtGems_Title"); } }
             public static string Dialog_BoughtGems_Body { get { return Get("Script/Dialog_BoughtGems_Body"); } }
+            public static string Chest_Room_Collect { get { return Get("Script/Chest_Room_Collect"); } }
+            public static string Victory_Chest_Misc_5 { get { return Get("Script/Victory_Chest_Misc_5"); } }
+            public static string Button_Disable { get { return Get("Script/Button_Disable"); } }
+            public static string Button_Enable { get { return Get("Script/Button_Enable"); } }
+            public static string On { get { return Get("Script/On"); } }
+            public static string Off { get { return Get("Script/Off"); } }
+            public static string NoPurchaseMode_CurrentSetting { get { return Get("Script/NoPurchaseMode_CurrentSetting"); } }
+            public static string NoPurchaseMode_Enable { get { return Get("Script/NoPurchaseMode_Enable"); } }
+            public static string NoPurchaseMode_Disable { get { return Get("Script/NoPurchaseMode_Disable"); } }
+            public static string Dialog_NoPurchaseMode_Directions_Enable { get { return Get("Script/Dialog_NoPurchaseMode_Directions_Enable"); } }
+            public static string Dialog_NoPurchaseMode_Directions_Disable { get { return Get("Script/Dialog_NoPurchaseMode_Directions_Disable"); } }
+            public static string NoPurchaseMode_IncorrectCode { get { return Get("Script/NoPurchaseMode_IncorrectCode"); } }
+            public static string Dialog_EnableNoPurchaseMode_Title { get { return Get("Script/Dialog_EnableNoPurchaseMode_Title"); } }
+            public static string Dialog_EnableNoPurchaseMode_Body { get { return Get("Script/Dialog_EnableNoPurchaseMode_Body"); } }
+            public static string Dialog_DisableNoPurchaseMode_Title { get { return Get("Script/Dialog_DisableNoPurchaseMode_Title"); } }
+            public static string Dialog_DisableNoPurchaseMode_Body { get { return Get("Script/Dialog_DisableNoPurchaseMode_Body"); } }
+            public static string Number_0 { get { return Get("Script/Number_0"); } }
+            public static string Number_1 { get { return Get("Script/Number_1"); } }
+            public static string Number_2 { get { return Get("Script/Number_2"); } }
+            public static string Number_3 { get { return Get("Script/Number_3"); } }
+            public static string Number_4 { get { return Get("Script/Number_4"); } }
+            public static string Number_5 { get { return Get("Script/Number_5"); } }
+            public static string Number_6 { get { return Get("Script/Number_6"); } }
+            public static string Number_7 { get { return Get("Script/Number_7"); } }
+            public static string Number_8 { get { return Get("Script/Number_8"); } }
+            public static string Number_9 { get { return Get("Script/Number_9"); } }
+            public static string Dialog_ConfirmPurchase_Header { get { return Get("Script/Dialog_ConfirmPurchase_Header"); } }
+            public static string Dialog_ConfirmPurchase_Body { get { return Get("Script/Dialog_ConfirmPurchase_Body"); } }
+            public static string EggBank_Modal_MysteryBody_A { get { return Get("Script/EggBank_Modal_MysteryBody_A"); } }
+            public static string EggBank_Modal_MysteryBody_B { get { return Get("Script/EggBank_Modal_MysteryBody_B"); } }
+            public static string ProgressionDupe_TimerLabel { get { return Get("Script/ProgressionDupe_TimerLabel"); } }
+            public static string Expired { get { return Get("Script/Expired"); } }
+            public static string ContentsPerished { get { return Get("Script/ContentsPerished"); } }
         }
     }
 }

@@ -48,6 +48,17 @@ public class UITexture : UIWidget
     public Texture2D mainTexture;
 }
 
+public class UIPanel : UIRect
+{
+    public float alpha = 1f;
+    public int depth;
+}
+
+public class UISlider : UIWidget
+{
+    public float value;
+}
+
 public class UIRoot : MonoBehaviour
 {
     public int manualHeight = 1280;
@@ -174,9 +185,23 @@ public class UIScrollView : UIWidget
     public void SetDragAmount(float x, float y, bool updateScrollbars) { }
 }
 
-/// <summary>NGUI's input camera; its main camera is the scene's first camera, made on demand.</summary>
+/// <summary>
+/// NGUI's input camera; its main camera is the scene's first camera, made on demand. Tap is a touch
+/// on the screen, as a user gives it: the object under it (a widget or a camp object; null: none)
+/// takes the click, and during the next frame the touch is down over it.
+/// </summary>
 public class UICamera : MonoBehaviour
 {
+    public static GameObject hoveredObject { get; private set; }
+    internal static int touchFrame = -1;
+
+    public static void Tap(GameObject touched)
+    {
+        hoveredObject = touched;
+        touchFrame = Time.frameCount;
+        if (touched != null) touched.SendMessage("OnClick");
+    }
+
     public static Camera mainCamera
     {
         get { return UnityEngine.Object.FindObjectOfType<Camera>() ?? new GameObject("UICamera").AddComponent<Camera>(); }

@@ -1,9 +1,11 @@
 // Stand-in for the engine's cameras, immediate-mode GUI and input. Nothing is rendered: a camera maps
-// points one to one, the immediate-mode GUI draws nothing and reports no clicks, and no key is ever down.
+// points one to one, the immediate-mode GUI draws nothing and reports no clicks, no key is ever down and a touch is only what UICamera.Tap gives.
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
+        /// <summary>The scene's first camera, made on demand.</summary>
+        public static Camera main { get { return Object.FindObjectOfType<Camera>() ?? new GameObject("Main Camera").AddComponent<Camera>(); } }
         public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
         public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
     }
@@ -31,10 +33,12 @@ namespace UnityEngine
 {
     public enum KeyCode { None, Escape, Space, Return }
 
-    /// <summary>Stand-in for the engine's input: this host has no keyboard or touch, so nothing is ever down.</summary>
+    /// <summary>Stand-in for the engine's input: this host has no keyboard, and no touch but UICamera.Tap's.</summary>
     public static class Input
     {
         public static bool GetKeyDown(KeyCode key) { return false; }
+        /// <summary>True in the frame after a touch that UICamera.Tap gives.</summary>
+        public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == UICamera.touchFrame; }
         public static bool GetButtonDown(string buttonName) { return false; }
         public static bool GetButton(string buttonName) { return false; }
     }

@@ -3,11 +3,13 @@
 // the program): for each prefab name, the components on its root, which prefab each prefab-typed
 // field holds, which children start inactive, and which handler each button or input calls. Every
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
-// a child object of its own, built the same way (a panel's child by the view named after its
-// component type, if there is one), unless the root holds a component of that type, which the field
-// then points at; a button that no field holds gets a child named after it; "parents" moves a
-// child under another's; "group" is the toggle group of the root's UIToggle. A text file there
-// (.txt, .json) loads as a TextAsset. Missing art stays blank. Not the engine's.
+// a child object of its own, built the same way (a panel's child by the view that "views" names for
+// the field, with that view's components, or else by the view named after its component type, if
+// there is one), unless the root holds a component of that type, which the field then points at; a
+// button that no field holds gets a child named after it; "parents" moves a child under another's;
+// "group" is the toggle group of the root's UIToggle; "lists" gives a list field that many
+// children; "refs" points a field at the object at that path from the prefab's root. A text file
+// there (.txt, .json) loads as a TextAsset. Missing art stays blank. Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,10 +30,14 @@ namespace UnityEngine
             public Dictionary<string, string> changes = new Dictionary<string, string>();
             public Dictionary<string, string> parents = new Dictionary<string, string>();
             public int group;
+            public Dictionary<string, int> lists = new Dictionary<string, int>();
+            public Dictionary<string, string> views = new Dictionary<string, string>();
+            public Dictionary<string, string> refs = new Dictionary<string, string>();
         }
 
         static Dictionary<string, View> views;
         static readonly Dictionary<string, GameObject> loaded = new Dictionary<string, GameObject>();
+        static readonly List<(MonoBehaviour comp, FieldInfo field, string path)> pendingRefs = new List<(MonoBehaviour, FieldInfo, string)>();
 
         /// <summary>The view data file; by default Resources/Views.json beside the program.</summary>
         public static string ViewsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources", "Views.json");
@@ -47,7 +53,14 @@ namespace UnityEngine
             prefab = GameObject.CreateAsset(name);
             loaded[name] = prefab;
             foreach (var typeName in view.components) prefab.AddComponent(FindType(typeName));
+            int firstRef = pendingRefs.Count;
             Fill(prefab, view, 0);
+            foreach (var (comp, f, refPath) in pendingRefs.Skip(firstRef))
+            {
+                var target = prefab.transform.Find(refPath);
+                f.SetValue(comp, f.FieldType == typeof(GameObject) ? target.gameObject : f.FieldType == typeof(Transform) ? target : (object)target.GetComponent(f.FieldType));
+            }
+            pendingRefs.RemoveRange(firstRef, pendingRefs.Count - firstRef);
             return prefab;
         }
 
@@ -73,20 +86,32 @@ namespace UnityEngine
                             f.SetValue(comp, f.FieldType == typeof(GameObject) ? prefab : (object)prefab.GetComponent(f.FieldType));
                             continue;
                         }
+                        if (view != null && view.refs.TryGetValue(f.Name, out var refPath))
+                        {
+                            pendingRefs.Add((comp, f, refPath));
+                            continue;
+                        }
+                        if (view != null && view.lists.TryGetValue(f.Name, out var count))
+                        {
+                            var list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                            for (int i = 0; i < count; i++)
+                            {
+                                var item = (Component)Child(go, f.Name + i, f.FieldType.GetGenericArguments()[0], view, depth);
+                                list.Add(item);
+                                if (view.clicks.TryGetValue(f.Name + i, out var itemClick)) Wire(item.gameObject, comp, itemClick);
+                            }
+                            f.SetValue(comp, list);
+                            continue;
+                        }
                         if (depth > 3 || !(f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract))) continue;
                         if (f.FieldType != typeof(Transform) && typeof(Component).IsAssignableFrom(f.FieldType) && go.GetComponent(f.FieldType) != null)
                         {
                             f.SetValue(comp, go.GetComponent(f.FieldType));
                             continue;
                         }
-                        var child = new GameObject(f.Name);
-                        child.transform.SetParent(go.transform, false);
-                        if (view != null && view.inactive.Contains(f.Name)) child.SetActive(false);
-                        object value = f.FieldType == typeof(GameObject) ? child : f.FieldType == typeof(Transform) ? child.transform : (object)child.AddComponent(f.FieldType);
+                        var value = Child(go, f.Name, f.FieldType, view, depth);
                         f.SetValue(comp, value);
-                        View childView = null;
-                        if (value is MonoBehaviour) views.TryGetValue(f.FieldType.Name, out childView);
-                        Fill(child, childView, depth + 1);
+                        var child = value is Component c ? c.gameObject : (GameObject)value;
                         if (view != null && view.clicks.TryGetValue(f.Name, out var click)) Wire(child, comp, click);
                         if (view != null && view.changes.TryGetValue(f.Name, out var change) && value is UIInput input) { input.changeTarget = comp; input.changeMethod = change; }
                     }
@@ -102,6 +127,24 @@ namespace UnityEngine
             }
             if (view.group != 0) go.GetComponent<UIToggle>().group = view.group;
             foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);
+        }
+
+        /// <summary>A child object for a field of that type, built by the view the parent's view names for it, or else by the view named after its type.</summary>
+        static object Child(GameObject go, string name, Type fieldType, View view, int depth)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(go.transform, false);
+            if (view != null && view.inactive.Contains(name)) child.SetActive(false);
+            View childView = null;
+            if (view != null && view.views.TryGetValue(name, out var viewName))
+            {
+                childView = views[viewName];
+                foreach (var type in childView.components) child.AddComponent(FindType(type));
+            }
+            object value = fieldType == typeof(GameObject) ? child : fieldType == typeof(Transform) ? child.transform : (object)(child.GetComponent(fieldType) ?? child.AddComponent(fieldType));
+            if (childView == null && value is MonoBehaviour) views.TryGetValue(fieldType.Name, out childView);
+            Fill(child, childView, depth + 1);
+            return value;
         }
 
         static void Wire(GameObject clickable, MonoBehaviour target, string method)

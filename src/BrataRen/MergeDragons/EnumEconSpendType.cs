@@ -5,6 +5,8 @@ namespace BrataRen.MergeDragons
 	/// </summary>
 	public enum EnumEconSpendType
 	{
-		BUY_BUNDLE
+		BUY_BUNDLE,
+		SPEEDUP,
+		DUPLICATE
 	}
 }

@@ -34,6 +34,11 @@ namespace BrataRen.MergeDragons
 			return create(i_text, i_color, i_target.transform.position + offset);
 		}
 
+		public static FloatingText CreateCelebrationText(Vector3 i_position)
+		{
+			return create(I2.Loc.ScriptLocalization.Get("Script/Celebration"), InfoTextColorID.Green, i_position);
+		}
+
 		public static FloatingText CreateEventCurrencyAtLocation(Vector3 i_position, int i_amount)
 		{
 			return create("+" + i_amount, InfoTextColorID.White, i_position);

@@ -34,7 +34,7 @@ namespace BrataRen.MergeDragons
 
 		public static void SendStoreFunnelIAPEvent(string i_kind, string i_step, PremiumCurrencyPackDefinition i_pack, string i_location, string i_transactionId = null)
 		{
-			send("store_funnel_iap", new Dictionary<string, string> { { "kind", i_kind }, { "step", i_step }, { "pack", i_pack.UnityID }, { "location", i_location }, { "transaction_id", i_transactionId ?? string.Empty } });
+			send("store_funnel_iap", new Dictionary<string, string> { { "kind", i_kind }, { "step", i_step }, { "pack", i_pack == null ? string.Empty : i_pack.UnityID }, { "location", i_location }, { "transaction_id", i_transactionId ?? string.Empty } });
 		}
 
 		public static void SendRevenueEvent(PremiumCurrencyPackDefinition i_pack, UnityEngine.Purchasing.Product i_product)
@@ -94,6 +94,30 @@ namespace BrataRen.MergeDragons
 		public static void SendAssetBundleEvent(string i_bundleName, string i_source, bool i_success)
 		{
 			send("asset_bundle", new Dictionary<string, string> { { "bundle", i_bundleName }, { "source", i_source }, { "success", i_success.ToString() } });
+		}
+
+		public static void SendNoPurchaseModeEvent(bool i_on)
+		{
+			send("no_purchase_mode", new Dictionary<string, string> { { "on", i_on.ToString() } });
+		}
+
+		/// <summary>
+		/// A progression dupe's step (visible, click, purchase, expire), its item, the time left on
+		/// its case and the gems spent (-1: none).
+		/// </summary>
+		public static void SendProgressionDupeEvent(string i_step, MatchObjectDefinition i_item, int i_quantity, double i_timeLeft, int i_cost)
+		{
+			send("progression_dupe", new Dictionary<string, string> { { "step", i_step }, { "item", i_item.PrefabName }, { "quantity", i_quantity.ToString() }, { "time_left", ((int)i_timeLeft).ToString() }, { "cost", i_cost.ToString() } });
+		}
+
+		public static void SendEggBankEvent(string i_step, string i_levelId)
+		{
+			send("egg_bank", new Dictionary<string, string> { { "step", i_step }, { "level", i_levelId } });
+		}
+
+		public static void SendEggBankEconSpendEvent(int i_amount, CurrencyID i_currency)
+		{
+			send("econ_spend", new Dictionary<string, string> { { "currency", i_currency.ToString() }, { "type", "EGG_BANK" }, { "amount", i_amount.ToString() } });
 		}
 
 		internal static void send(string i_eventName, Dictionary<string, string> i_parameters)

@@ -44,6 +44,14 @@ namespace BrataRen.MergeDragons
 		}
 
 		/// <summary>
+		/// Null when nothing was saved yet.
+		/// </summary>
+		public static SaveData_InnerMetrics LoadMetrics()
+		{
+			return read<SaveData_InnerMetrics>(METRICS_FILE);
+		}
+
+		/// <summary>
 		/// The stats of one level, in a file of its own.
 		/// </summary>
 		public static void SaveLevelStats(SaveData_LevelStats data, string levelID)
@@ -57,11 +65,13 @@ namespace BrataRen.MergeDragons
 		}
 
 		/// <summary>
-		/// What must not be lost after a purchase: the metrics, and the camp while it is loaded.
+		/// What must not be lost after a purchase or a change of settings: the metrics, the
+		/// PlayerPrefs, and the camp while it is loaded.
 		/// </summary>
 		public static void SaveEssentials()
 		{
 			SaveMetrics(InnerMetrics.GetSaveDataObject());
+			PlayerPrefs.Save();
 			if (Game.InAHomeArea)
 			{
 				SavePlayerData(SaveData_PlayerData.GetSaveDataObject());

@@ -72,9 +72,9 @@ namespace BrataRen.MergeDragons.Components
             ShopSaveManager.PurchasedProgressionDupe(timerId);
 
             glassCase.Deselect();
-            // The case is replaced by a container sized for the item, which then holds the item as
+            // The case is replaced by a bought case sized for the item, which then holds the item as
             // loot.
-            var newDrawnObject = glassCase.DestroyAndReplaceWith(MatchObjectDefinition.Definitions[Singleton<GGProgressionDupeController>.Instance.GetPrefabForWidthAndHeight(matchObjectDefinition)]);
+            var newDrawnObject = glassCase.DestroyAndReplaceWith(MatchObjectDefinition.Definitions[Singleton<GGProgressionDupeController>.Instance.GetPrefabForWidthAndHeight(matchObjectDefinition, true)]);
             newDrawnObject.UpdateZ();
             newDrawnObject.CustomLootBundle.AddLoot(matchObjectDefinition.PrefabName);
             // Stopped and removed so Update no longer finds the timer and the offer does not come

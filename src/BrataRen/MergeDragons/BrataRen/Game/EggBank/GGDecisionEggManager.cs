@@ -39,7 +39,7 @@ namespace BrataRen.MergeDragons.BrataRen.Game.EggBank
             return _eggContentCache[slot];
         }
 
-        private static string GetEggNameForSlot(EggContentSlot slot)
+        public static string GetEggNameForSlot(EggContentSlot slot)
         {
             var content = GGEggBankItemDropManager.GetEggContent(slot);
 

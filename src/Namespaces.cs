@@ -1,0 +1,3 @@
+// Namespaces that the files import and that hold none of the types they use.
+namespace BrataRen.MergeDragons.BrataRen.Achievements { }
+namespace BrataRen.MergeDragons.BrataRen.Game.Economy { }
