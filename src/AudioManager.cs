@@ -18,6 +18,17 @@ public class AudioManager : Singleton<AudioManager>
 	public AudioClip SFX_Moon_RewardObtained;
 	public AudioClip SFX_FloatingTextPop;
 	public AudioClip SFX_Moon_GachaHit;
+	public AudioClip SFX_ButtonClick1;
+	public AudioClip SFX_SpendLow;
+	public AudioClip SFX_SpendHigh;
+	public AudioClip SFX_SpendEpic;
+	public AudioClip SFX_LockInFreeRewards;
+	public AudioClip SFX_Appear_HighLevelObject;
+	public AudioClip SFX_Appear_HeroObject;
+	public AudioClip SFX_Challenge_DoubleReward;
+	public AudioClip SFX_Kala_TapGiveButton;
+	public AudioClip SFX_ObjectGrowsOrMiscAppears;
+	public AudioClip SFX_OptionToggleOn;
 
 	public static void PlayDialogClosedSound()
 	{
@@ -43,5 +54,10 @@ public class AudioManager : Singleton<AudioManager>
 
 	public void PlayAt(AudioClip clip, Vector3 position, float volume)
 	{
+	}
+
+	public void PlayAt(AudioClip clip, GameObject source)
+	{
+		PlayAt(clip, source.transform.position, 1f);
 	}
 }

@@ -30,6 +30,14 @@ public class Board : Singleton<Board>
 
 	public readonly FogMap m_fogMap = new FogMap();
 
+	/// <summary>
+	/// The board's area in the world, its cells' edges included.
+	/// </summary>
+	public Bounds m_bounds
+	{
+		get { return new Bounds(new Vector3(CenterX, CenterY, 0f), new Vector3(WIDTH, HEIGHT, 0f)); }
+	}
+
 	public float CenterX
 	{
 		get { return (WIDTH - 1) / 2f; }
@@ -104,7 +112,7 @@ public class Board : Singleton<Board>
 
 	public void Free(int x, int y, DrawnObject obj)
 	{
-		if (cells[x, y] == obj)
+		if (x >= 0 && y >= 0 && x < WIDTH && y < HEIGHT && cells[x, y] == obj)
 		{
 			cells[x, y] = null;
 		}

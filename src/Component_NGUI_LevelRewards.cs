@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FullInspector;
 using BrataRen.MergeDragons;
 using UnityEngine;
 
@@ -536,13 +535,13 @@ public class Component_NGUI_LevelRewards : Singleton<Component_NGUI_LevelRewards
 
     private void UpdateRewardUI()
     {
-        DrawnObject.CreateIcon_ForNGUI(PrefabDB.GetPrefab("Reward_Chest_Free"), RewardFree.m_treasureIcon, true);
-        DrawnObject.CreateIcon_ForNGUI(PrefabDB.GetPrefab("Reward_Chest_Elite"), RewardElite.m_treasureIcon, true);
-        DrawnObject.CreateIcon_ForNGUI(PrefabDB.GetPrefab("Reward_Chest_Exalted"), RewardExalted.m_treasureIcon, true);
+        DrawnObject.CreateIcon_ForNGUI("Reward_Chest_Free", RewardFree.m_treasureIcon, true);
+        DrawnObject.CreateIcon_ForNGUI("Reward_Chest_Elite", RewardElite.m_treasureIcon, true);
+        DrawnObject.CreateIcon_ForNGUI("Reward_Chest_Exalted", RewardExalted.m_treasureIcon, true);
 
 
-        DrawnObject.CreateIcon_ForNGUI(PrefabDB.GetPrefab("Premium_1_Root"), RewardElite.m_drawnCurrencyIcon, true);
-        DrawnObject.CreateIcon_ForNGUI(PrefabDB.GetPrefab("Premium_1_Root"), RewardExalted.m_drawnCurrencyIcon, true);
+        DrawnObject.CreateIcon_ForNGUI("Premium_1_Root", RewardElite.m_drawnCurrencyIcon, true);
+        DrawnObject.CreateIcon_ForNGUI("Premium_1_Root", RewardExalted.m_drawnCurrencyIcon, true);
 
         RewardElite.m_cost.text = string.Format("{0:n0}", EliteCost);
         RewardExalted.m_cost.text = string.Format("{0:n0}", ExaltedCost);

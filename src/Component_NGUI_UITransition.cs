@@ -17,4 +17,12 @@ public class Component_NGUI_UITransition : MonoBehaviour
 		gameObject.SetActive(false);
 		PopupManager.OnHidden(gameObject);
 	}
+
+	/// <summary>
+	/// Hides the screen; i_immediate skips the closing animation, which is not drawn here.
+	/// </summary>
+	public void HideWithParams(bool i_immediate)
+	{
+		Hide();
+	}
 }

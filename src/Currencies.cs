@@ -59,6 +59,22 @@ public static class Currencies
 		{ CurrencyID.Premium, "Currency_Gem" }
 	};
 
+	/// <summary>
+	/// Each currency's cap as it stands now.
+	/// </summary>
+	public static Dictionary<CurrencyID, int> CurrencyCaps
+	{
+		get
+		{
+			var caps = new Dictionary<CurrencyID, int>();
+			foreach (CurrencyID id in Enum.GetValues(typeof(CurrencyID)))
+			{
+				caps[id] = getCap(id);
+			}
+			return caps;
+		}
+	}
+
 	public static bool CanAfford(CurrencyID i_id, int i_amount)
 	{
 		return GetAmount(i_id) >= i_amount;
@@ -79,7 +95,7 @@ public static class Currencies
 	/// Tells the player that they have too few gems: on top of the open popups, or in their place
 	/// with i_replace. i_fromOffer marks the call of an offer screen that waits behind the dialog.
 	/// </summary>
-	public static void ShowNotEnoughPremiumCurrency(bool i_replace, bool i_fromOffer)
+	public static void ShowNotEnoughPremiumCurrency(bool i_replace = false, bool i_fromOffer = false)
 	{
 		PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Title"), ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Body")), i_replace ? PopupAdditionMode.REPLACE : PopupAdditionMode.STACK);
 	}

@@ -63,8 +63,12 @@ public class DrawnObject : MonoBehaviour
 		{
 			return null;
 		}
-		var go = new GameObject(def.PrefabName);
-		DrawnObject obj = def.IsAMonsterDef ? go.AddComponent<Monster>() : go.AddComponent<DrawnObject>();
+		GameObject prefab = PrefabDB.GetPrefab(def.PrefabName);
+		var go = prefab != null ? Instantiate(prefab) : new GameObject();
+		go.name = def.PrefabName;
+		go.AddComponent<Renderer>();
+		DrawnObject obj = def.IsAMonsterDef ? go.AddComponent<Monster>() : go.GetComponent<DrawnObject>() ?? go.AddComponent<DrawnObject>();
+		obj.CustomLootBundle = new LootBundle();
 		obj.GUID = guid != 0 ? guid : nextGuid;
 		nextGuid = Math.Max(nextGuid, obj.GUID + 1);
 		obj.Definition = def;
@@ -74,8 +78,25 @@ public class DrawnObject : MonoBehaviour
 		Board.Instance.Occupy(obj.X, obj.Y, obj);
 		obj.Register();
 		DiscoveryChain.Discover(def);
+		obj.AttachBehaviours();
 		OnObjectSpawn?.Invoke(obj);
 		return obj;
+	}
+
+	/// <summary>
+	/// The behaviours that the object's data gives it: spawning around itself, drifting on the wind.
+	/// </summary>
+	private void AttachBehaviours()
+	{
+		if (Definition.SpawnDefinition != null)
+		{
+			m_spawnChargesLeft = Definition.SpawnDefinition.SpawnCycleCharges;
+			gameObject.AddComponent<Component_Spawner>().Init(this);
+		}
+		if (Definition.WindSpeed > 0f)
+		{
+			gameObject.AddComponent<Component_WindCarried>().Init(Definition.WindSpeed);
+		}
 	}
 
 	/// <summary>
@@ -152,8 +173,18 @@ public class DrawnObject : MonoBehaviour
 			prefab = obj.Definition.PrefabName,
 			x = obj.X,
 			y = obj.Y,
-			firstName = obj.IsAMonster ? obj.AsMonster.firstName : null
+			firstName = obj.IsAMonster ? obj.AsMonster.firstName : null,
+			spawnChargesLeft = obj.Definition.SpawnDefinition != null ? obj.m_spawnChargesLeft : (int?)null,
+			m_objectLabel = obj.GetComponent<Component_ObjectLabel>() != null ? obj.GetComponent<Component_ObjectLabel>().GetSaveDataObject() : null
 		};
+	}
+
+	/// <summary>
+	/// The object's record, as it is saved to be brought home.
+	/// </summary>
+	public SaveData_DrawnObject GetSaveDataObject()
+	{
+		return Create_SaveData(this);
 	}
 
 	/// <summary>
@@ -172,9 +203,22 @@ public class DrawnObject : MonoBehaviour
 	public static DrawnObject LoadFromSave_Entity(SaveData_DrawnObject data)
 	{
 		DrawnObject obj = Create(MatchObjectDefinition.Definitions[data.prefab], data.x, data.y, data.guid);
-		if (obj != null && obj.IsAMonster && data.firstName != null)
+		if (obj == null)
+		{
+			return null;
+		}
+		obj.LoadedFromSave = true;
+		if (obj.IsAMonster && data.firstName != null)
 		{
 			obj.AsMonster.FirstName = data.firstName;
+		}
+		if (data.spawnChargesLeft != null)
+		{
+			obj.m_spawnChargesLeft = data.spawnChargesLeft.Value;
+		}
+		if (data.m_objectLabel != null)
+		{
+			obj.SetLabel(data.m_objectLabel.m_labelText);
 		}
 		return obj;
 	}
@@ -239,7 +283,8 @@ public class DrawnObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Puts a copy of the particles prefab on the object at that scale; nothing for a null prefab.
+	/// Puts a copy of the particles prefab on the object at that scale, counted by
+	/// CriticalMassRemoval so that too many at once are all cleared; nothing for a null prefab.
 	/// </summary>
 	public void AttachParticles(GameObject prefab, float scale)
 	{
@@ -249,6 +294,9 @@ public class DrawnObject : MonoBehaviour
 		}
 		GameObject particles = Instantiate(prefab, transform);
 		particles.transform.localScale = Vector3.one * scale;
+		CriticalMassRemoval removal = particles.AddComponent<CriticalMassRemoval>();
+		removal.m_removalType = MassRemovalTypeID.MiscParticles;
+		removal.m_objectToRemoveForOptimization = particles;
 	}
 
 	/// <summary>
@@ -259,7 +307,7 @@ public class DrawnObject : MonoBehaviour
 	/// <summary>
 	/// The bar over the object that shows its unlock progress.
 	/// </summary>
-	public GameObject ProgressBar;
+	[NonSerialized] public GameObject ProgressBar;
 
 	/// <summary>
 	/// Opens the lock; i_save saves the camp then.
@@ -284,13 +332,19 @@ public class DrawnObject : MonoBehaviour
 	public LootBundle CustomLootBundle = new LootBundle();
 
 	/// <summary>
-	/// The text shown over the object.
+	/// Shows the text over the object, in a label made the first time.
 	/// </summary>
-	public string Label;
-
 	public void SetLabel(string text)
 	{
-		Label = text;
+		Component_ObjectLabel label = GetComponent<Component_ObjectLabel>();
+		if (label == null)
+		{
+			Component_ObjectLabel.Create(this, text);
+		}
+		else
+		{
+			label.SetLabel(text);
+		}
 	}
 
 	private Vector3 m_restingScale = Vector3.one;
@@ -327,6 +381,29 @@ public class DrawnObject : MonoBehaviour
 			GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
 		}
 		return true;
+	}
+
+	public bool HasProgressMeter
+	{
+		get { return ProgressBar != null; }
+	}
+
+	public Component_ProgressMeter GetProgressBar()
+	{
+		return ProgressBar == null ? null : ProgressBar.GetComponent<Component_ProgressMeter>();
+	}
+
+	/// <summary>
+	/// Puts a progress meter of that prefab over the object, i_yOffset above it, under the parent
+	/// (the object itself by default); i_flipped only changes how it is drawn.
+	/// </summary>
+	public Component_ProgressMeter AttachProgressBar(string prefabName, bool i_flipped = false, float i_yOffset = 0f, GameObject i_parent = null)
+	{
+		DetachProgressBar();
+		ProgressBar = Globals.CreateFromPrefab(prefabName);
+		ProgressBar.transform.SetParent((i_parent != null ? i_parent : gameObject).transform, false);
+		ProgressBar.transform.position = transform.position + new Vector3(0f, i_yOffset, 0f);
+		return GetProgressBar();
 	}
 
 	public void DetachProgressBar()
@@ -382,6 +459,106 @@ public class DrawnObject : MonoBehaviour
 	/// True for an object drawn in a UI icon rather than standing in the camp.
 	/// </summary>
 	public bool IsIcon { get; private set; }
+
+	/// <summary>
+	/// Removes an icon's object from its icon.
+	/// </summary>
+	public void DestroyDrawnObject_UI_Icon()
+	{
+		if (IsIcon)
+		{
+			transform.SetParent(null);
+			Destroy(gameObject);
+		}
+	}
+
+	/// <summary>
+	/// True for an object that came back from the save rather than being made in this session.
+	/// </summary>
+	public bool LoadedFromSave { get; private set; }
+
+	/// <summary>
+	/// What a spawner on the object may still spawn, in pulses (negative: no end).
+	/// </summary>
+	public int m_spawnChargesLeft;
+
+	public bool IsABeing
+	{
+		get { return Definition is BeingDefinition; }
+	}
+
+	public Renderer Renderer
+	{
+		get { return GetComponent<Renderer>(); }
+	}
+
+	/// <summary>
+	/// The object that stands for the whole drawn object, and the one its animations move.
+	/// </summary>
+	public GameObject Root
+	{
+		get { return gameObject; }
+	}
+
+	public GameObject LocalPositionAnimTarget
+	{
+		get { return gameObject; }
+	}
+
+	public float Z
+	{
+		get { return transform.position.z; }
+	}
+
+	/// <summary>
+	/// True while the player is not moving the object.
+	/// </summary>
+	public bool Idle()
+	{
+		return MasterObjectMover.Instance.m_activeObject != this;
+	}
+
+	/// <summary>
+	/// A locked object spawns nothing.
+	/// </summary>
+	public bool CanSpawnObjectsRightNow()
+	{
+		return Verify() && !Locked;
+	}
+
+	/// <summary>
+	/// Places the object at a world point off the grid: it leaves its cell, and its cell
+	/// coordinates follow the point.
+	/// </summary>
+	public void SetRootPosition(float x, float y)
+	{
+		Board.Instance.Free(X, Y, this);
+		transform.position = new Vector3(x, y, transform.position.z);
+		X = Mathf.RoundToInt(x);
+		Y = Mathf.RoundToInt(y);
+	}
+
+	public void MoveRootPositionAtSpeedInDirection(Vector2 direction, float speed)
+	{
+		Vector3 position = transform.position + (Vector3)(direction * (speed * Time.deltaTime));
+		SetRootPosition(position.x, position.y);
+	}
+
+	/// <summary>
+	/// The objects made in this level that may be taken home in a reward package.
+	/// </summary>
+	public static List<DrawnObject> GetCanBringHomeList()
+	{
+		return GuidMap.Values.Where(o => o.Verify() && o.Definition.TakeHomeTier > 0 && !o.Definition.ForceTakeHome).ToList();
+	}
+
+	/// <summary>
+	/// The objects made in this level that always go home.
+	/// </summary>
+	public static List<DrawnObject> GetForceBringHomeList()
+	{
+		return GuidMap.Values.Where(o => o.Verify() && o.Definition.ForceTakeHome).ToList();
+	}
 
 	public bool HasCategory(CategoryID category)
 	{

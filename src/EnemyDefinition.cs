@@ -1,5 +1,4 @@
 using System;
-using LoadDatabases;
 using UnityEngine;
 
 /// <summary>

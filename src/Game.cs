@@ -45,6 +45,27 @@ public class Game : MonoBehaviour
 	/// </summary>
 	public Player player;
 
+	/// <summary>
+	/// The daily quest, made when the home camp is first loaded.
+	/// </summary>
+	public DailyQuestManager DailyQuestManager;
+
+	/// <summary>
+	/// The camp stands still while time does (the console's TimeScale 0).
+	/// </summary>
+	public static bool IsSimulationPaused()
+	{
+		return Time.timeScale == 0f;
+	}
+
+	/// <summary>
+	/// True in a live event's level.
+	/// </summary>
+	public static bool InAnEventArea_Type2_ScorePuzzle
+	{
+		get { return InLevelOrHome && Instance.CurrentLevel.Data.IsEventLevel; }
+	}
+
 	public static bool InLevelOrHome
 	{
 		get { return GameState == GameStateID.InLevel && Instance != null && Instance.CurrentLevel != null; }
@@ -72,6 +93,15 @@ public class Game : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
+		gameObject.AddComponent<CurrencyStorage_FixUp>();
+	}
+
+	void Update()
+	{
+		if (DailyQuestManager != null)
+		{
+			DailyQuestManager.Update();
+		}
 	}
 
 	/// <summary>
@@ -80,11 +110,16 @@ public class Game : MonoBehaviour
 	public void LoadHomeCamp()
 	{
 		Board.Reset();
+		CriticalMassRemoval.SceneChangeCleanup();
 		LevelData levelData;
 		LevelDataManager.LevelData.TryGetValue(Level.HOME_LEVEL_ID, out levelData);
 		CurrentLevel = new Level { ID = Level.HOME_LEVEL_ID, Data = levelData };
 		GameState = GameStateID.InLevel;
 		SaveData_PlayerData data = GGSaveLoad.LoadPlayerData();
+		if (DailyQuestManager == null)
+		{
+			DailyQuestManager = new DailyQuestManager(data != null ? data.dailyQuest : null);
+		}
 		if (data != null)
 		{
 			DiscoveryChain.Discovered = new HashSet<string>(data.discovered);
@@ -92,13 +127,16 @@ public class Game : MonoBehaviour
 			{
 				DrawnObject.LoadFromSave_Entity(obj);
 			}
-			return;
 		}
-		foreach (string[] start in STARTING_CAMP)
+		else
 		{
-			DrawnObject.Create(MatchObjectDefinition.Definitions[start[0]], int.Parse(start[1]), int.Parse(start[2]));
+			foreach (string[] start in STARTING_CAMP)
+			{
+				DrawnObject.Create(MatchObjectDefinition.Definitions[start[0]], int.Parse(start[1]), int.Parse(start[2]));
+			}
+			GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
 		}
-		GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		DailyQuestManager.OnEnterCamp();
 	}
 
 	void OnApplicationQuit()
@@ -110,7 +148,8 @@ public class Game : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Records the win of the current level and returns to the world map.
+	/// Records the win of the current level and shows its reward screen (the challenge victory for a
+	/// challenge level), which returns to the world map when it is done.
 	/// </summary>
 	public void LevelCompleted()
 	{
@@ -121,7 +160,14 @@ public class Game : MonoBehaviour
 		}
 		data.TimesWon++;
 		GGSaveLoad.SaveLevelStats(data.GetSaveDataObject(), CurrentLevel.ID);
-		Request_LoadWorldMap(false);
+		if (data.GetChallengeV2Data() != null)
+		{
+			InLevel_UIEventHandler.Instance.ShowChallengeVictory(data.GetChallengeV2Data().Reward);
+		}
+		else
+		{
+			InLevel_UIEventHandler.Instance.ShowLevelRewards();
+		}
 	}
 
 	/// <summary>
@@ -141,6 +187,7 @@ public class Game : MonoBehaviour
 		if (CurrentLevel != null)
 		{
 			DrawnObject.ClearAll();
+			CriticalMassRemoval.SceneChangeCleanup();
 			CurrentLevel = null;
 		}
 		GameState = GameStateID.WorldMap;
@@ -176,7 +223,8 @@ public class Game : MonoBehaviour
 		new[] { "Dragon_Wonder_1", "2", "1" },
 		new[] { "Dragon_Wonder_1", "3", "1" },
 		new[] { "Egg_Nature", "1", "3" },
-		new[] { "Dragon_Nature_1", "2", "3" }
+		new[] { "Dragon_Nature_1", "2", "3" },
+		new[] { "Daily_Chest", "6", "6" }
 	};
 }
 

@@ -44,6 +44,7 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new ZIDService(), typeof(IZIDService));
 		locator.Register(new ABTestService());
 		locator.Register(new BundleService());
+		locator.Register(new GameStatsService(), typeof(IGameStatsService));
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 
@@ -52,13 +53,14 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, game stats, startup logging");
 
+		LanguageManager.Init();
 		GameData.Load();
+		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
+		Instantiate(Resources.Load<GameObject>("WorldMapHUD")).name = "WorldMapHUD";
 		gameObject.AddComponent<Game>().LoadHomeCamp();
 		log("Home camp: " + DrawnObject.GuidMap.Count + " objects, dragon power " + DrawnObject.TotalDragonPower);
-
-		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
 	}
 
 	void Update()

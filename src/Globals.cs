@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -12,6 +13,94 @@ public class Globals : Singleton<Globals>
 	public const string k_defaultDialogTextColorRed = "[b02e36]";
 
 	public int FireworksPlayed;
+
+	/// <summary>
+	/// The chance that a level's free reward holds the rare egg instead of the free one.
+	/// </summary>
+	public const float k_rareEggChance = 0.1f;
+
+	/// <summary>
+	/// What each currency can hold before any storage building adds to it.
+	/// </summary>
+	public static readonly Dictionary<CurrencyID, int> CurrencyBaseStorageAmounts = new Dictionary<CurrencyID, int>
+	{
+		{ CurrencyID.Emblems, 100 },
+		{ CurrencyID.Stone, 100 }
+	};
+
+	/// <summary>
+	/// True with the chance given, from 0 (never) to 1 (always).
+	/// </summary>
+	public static bool Chance(float chance)
+	{
+		return UnityEngine.Random.value < chance;
+	}
+
+	public static bool CoinFlip()
+	{
+		return Chance(0.5f);
+	}
+
+	/// <summary>
+	/// A whole number from min to max, both included.
+	/// </summary>
+	public static int RandomInt(int min, int max)
+	{
+		return UnityEngine.Random.Range(min, max + 1);
+	}
+
+	public static float Random(float min, float max)
+	{
+		return UnityEngine.Random.Range(min, max);
+	}
+
+	public static T RandomElement<T>(List<T> list)
+	{
+		return list[UnityEngine.Random.Range(0, list.Count)];
+	}
+
+	public static T RemoveRandomElement<T>(List<T> list)
+	{
+		T element = RandomElement(list);
+		list.Remove(element);
+		return element;
+	}
+
+	/// <summary>
+	/// The loot table of that ID; null when there is none.
+	/// </summary>
+	public static LootTable TryGetLoot(string lootID)
+	{
+		LootTable table;
+		return !string.IsNullOrEmpty(lootID) && LootTable.Tables.TryGetValue(lootID, out table) ? table : null;
+	}
+
+	/// <summary>
+	/// The bounds of everything drawn under the object.
+	/// </summary>
+	public static Bounds GetTotalBounds(GameObject root)
+	{
+		Bounds bounds = new Bounds(root.transform.position, Vector3.zero);
+		foreach (Renderer renderer in root.GetComponentsInChildren<Renderer>())
+		{
+			bounds.Encapsulate(renderer.bounds);
+		}
+		return bounds;
+	}
+
+	/// <summary>
+	/// Puts the particles of that prefab over a UI widget, under the parent.
+	/// </summary>
+	public static GameObject CreateParticlesOverUI(string prefabID, UIWidget locator, GameObject parent)
+	{
+		GameObject particles = CreateFromPrefab(prefabID);
+		if (particles != null)
+		{
+			particles.transform.SetParent(parent.transform, false);
+			particles.transform.position = locator.transform.position;
+		}
+		return particles;
+	}
 
 	public void PlayFireworks(int count)
 	{

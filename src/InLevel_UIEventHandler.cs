@@ -35,6 +35,89 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
 	public Modal_CRMOffer ModalCRMOffer;
 
+	/// <summary>
+	/// The level-end screens, made anew for each level won, with the buttons that finish the reward
+	/// choice and leave the level.
+	/// </summary>
+	private Component_NGUI_LevelRewards m_levelRewards;
+	public UIButton LevelRewardsDoneButton;
+	public UIButton LevelRewardsContinueButton;
+	private Component_NGUI_ChallengeVictory m_challengeVictory;
+
+	/// <summary>
+	/// The daily quest's progress in the camp, and its popup, opened by tapping the progress.
+	/// </summary>
+	public Component_NGUI_DailyQuest_Progress DailyQuestProgress;
+	public UIButton DailyQuestButton;
+	public Modal_DailyQuest DailyQuestPanel;
+
+	/// <summary>
+	/// The current level's goal, made anew for each level.
+	/// </summary>
+	private Component_ToWinPanel m_toWinPanel;
+
+	public void Event_LevelRewardsDoneClicked()
+	{
+		if (m_levelRewards.TryCompleteRewardChoice())
+		{
+			m_levelRewards.SwapToReview();
+		}
+	}
+
+	public void Event_LevelRewardsContinueClicked()
+	{
+		m_levelRewards.Hide();
+		Game.Instance.CurrentLevel.BringHomeMenuDone();
+	}
+
+	public void ShowDailyQuest()
+	{
+		DailyQuestPanel.Show();
+	}
+
+	/// <summary>
+	/// The settings' language button opens the language selector.
+	/// </summary>
+	public UIButton LanguageButton;
+
+	public void Event_LanguageButtonClicked()
+	{
+		BrataRen.MergeDragons.UI.PopupManager.Show("Modal_LanguageSelector");
+	}
+
+	public void ShowLevelRewards()
+	{
+		m_levelRewards = replace(m_levelRewards, "LevelRewards");
+		m_levelRewards.Show();
+	}
+
+	public void ShowChallengeVictory(MatchObjectDefinition i_reward)
+	{
+		m_challengeVictory = replace(m_challengeVictory, "ChallengeVictory");
+		m_challengeVictory.Init(i_reward);
+	}
+
+	/// <summary>
+	/// Shows the goal of the level just entered, in place of the last level's.
+	/// </summary>
+	public void ShowToWinPanel()
+	{
+		m_toWinPanel = replace(m_toWinPanel, "ToWinPanel");
+		m_toWinPanel.Show();
+	}
+
+	/// <summary>
+	/// A new copy of the screen's prefab in the HUD, in place of the old one.
+	/// </summary>
+	private T replace<T>(T i_old, string i_prefab) where T : Component
+	{
+		if (i_old != null)
+		{
+			Destroy(i_old.gameObject);
+		}
+		return NGUITools.AddChild(gameObject, PrefabDB.GetPrefab(i_prefab)).GetComponent<T>();
+	}
+
 	public void CompletePremiumLandPurchase()
 	{
 		PremiumLandOffer.SetActive(false);

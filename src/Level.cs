@@ -18,6 +18,14 @@ public class Level
 	}
 
 	/// <summary>
+	/// The level-end screen is done: back to the world map.
+	/// </summary>
+	public void BringHomeMenuDone()
+	{
+		Game.Instance.Request_LoadWorldMap(false);
+	}
+
+	/// <summary>
 	/// Loads the asset bundles the level needs, then calls i_done with the bundles loaded and an
 	/// error (null on success). Levels here ship inside the game with no bundles of their own, so
 	/// there is nothing to load.

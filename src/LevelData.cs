@@ -15,6 +15,44 @@ public class LevelData
 	public List<string> EnemyScenario;
 	public int EnergyCost;
 
+	/// <summary>
+	/// The level-end rewards: the free egg (or, by chance, the rare one) and up to two more free
+	/// objects; how many objects made in the level each package takes home; the nests of the paid
+	/// packages; how many free rewards at most (below 1: no limit).
+	/// </summary>
+	public MatchObjectDefinition FreeRewardEgg;
+	public MatchObjectDefinition RareRewardEgg;
+	public MatchObjectDefinition FreeReward_Chance1;
+	public MatchObjectDefinition FreeReward_Chance2;
+	public RangeI FreeReward_CreationLootCount;
+	public RangeI EliteReward_CreationLootCount;
+	public RangeI ExaltedReward_CreationLootCount;
+	public MatchObjectDefinition EliteReward_Nest;
+	public MatchObjectDefinition ExaltedReward_Nest;
+	public int MaxFreeLoot;
+
+	/// <summary>
+	/// What the level is won by making, and how many; none for a free-play level.
+	/// </summary>
+	public string LevelCompletion_PrefabName;
+	public int LevelCompletion_PrefabAmount;
+
+	public bool HasWinCondition
+	{
+		get { return !string.IsNullOrEmpty(LevelCompletion_PrefabName); }
+	}
+
+	/// <summary>
+	/// A challenge level's reward and the gems that double it; null for a level that is no
+	/// challenge.
+	/// </summary>
+	public ChallengeLevelV2Data ChallengeData;
+
+	public ChallengeLevelV2Data GetChallengeV2Data()
+	{
+		return ChallengeData;
+	}
+
 	public int TimesWon;
 	public float BestTime;
 	public int HighScore;
@@ -47,4 +85,13 @@ public class LevelData
 			m_maxStarsAchieved = MaxStarsAchieved
 		};
 	}
+}
+
+/// <summary>
+/// What winning a challenge level gives.
+/// </summary>
+public class ChallengeLevelV2Data
+{
+	public MatchObjectDefinition Reward;
+	public int RewardDupeCostGems;
 }

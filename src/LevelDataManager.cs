@@ -29,8 +29,24 @@ public static class LevelDataManager
 						IsAHomeArea = (bool)row["Home Area"],
 						IsEventLevel = (bool)row["Event Level"],
 						EnemyScenario = enemies.Length == 0 ? null : enemies.Split(',').Select(e => e.Trim()).ToList(),
-						EnergyCost = (int)row["Energy Cost"]
+						EnergyCost = (int)row["Energy Cost"],
+						FreeRewardEgg = definition(row["Free Reward Egg"]),
+						RareRewardEgg = definition(row["Rare Reward Egg"]),
+						FreeReward_Chance1 = definition(row["Free Reward Chance 1"]),
+						FreeReward_Chance2 = definition(row["Free Reward Chance 2"]),
+						FreeReward_CreationLootCount = (RangeI)row["Free Reward Creation Loot"],
+						EliteReward_CreationLootCount = (RangeI)row["Elite Reward Creation Loot"],
+						ExaltedReward_CreationLootCount = (RangeI)row["Exalted Reward Creation Loot"],
+						EliteReward_Nest = definition(row["Elite Reward Nest"]),
+						ExaltedReward_Nest = definition(row["Exalted Reward Nest"]),
+						MaxFreeLoot = (int)row["Max Free Loot"],
+						LevelCompletion_PrefabName = (string)row["Win Object"],
+						LevelCompletion_PrefabAmount = (int)row["Win Amount"]
 					};
+					if (row["Challenge Reward"].HasValue)
+					{
+						data.ChallengeData = new ChallengeLevelV2Data { Reward = definition(row["Challenge Reward"]), RewardDupeCostGems = (int)row["Challenge Reward Dupe Gems"] };
+					}
 					SaveData_LevelStats stats = GGSaveLoad.LoadLevelStats(data.LevelID);
 					if (stats != null)
 					{
@@ -44,6 +60,11 @@ public static class LevelDataManager
 			}
 			return levelData;
 		}
+	}
+
+	private static MatchObjectDefinition definition(ExcelCell i_prefab)
+	{
+		return i_prefab.HasValue ? MatchObjectDefinition.Definitions[(string)i_prefab] : null;
 	}
 
 	/// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using BrataRen.MergeDragons;
 
 public enum CategoryID
 {
@@ -8,7 +9,9 @@ public enum CategoryID
 	Dragons,
 	MonsterHouse,
 	StarterBundle_1,
-	TreasureChests
+	TreasureChests,
+	CoinStorage,
+	StoneStorage
 }
 
 /// <summary>
@@ -46,6 +49,38 @@ public class MatchObjectDefinition
 	/// False for a definition that comes into the camp only in another way (as a reward, say).
 	/// </summary>
 	public bool CanSpawnDirectly = true;
+
+	/// <summary>
+	/// The level-end reward package (1 to 3) that an object made in a level may be taken home in,
+	/// 0 for none; its price in gems; whether it always goes home.
+	/// </summary>
+	public int TakeHomeTier;
+	public int TakeHomeCost;
+	public bool ForceTakeHome;
+	public Rarity Rarity = Rarity.Rarities[RarityID.Common];
+
+	/// <summary>
+	/// What the object adds to its kind of storage; the speed the wind carries it at (0: it stands
+	/// still); what it spawns around itself (null: nothing).
+	/// </summary>
+	public float Strength;
+	public float WindSpeed;
+	public SpawnBehaviorDefinition SpawnDefinition;
+
+	public bool HasVisibleLevel
+	{
+		get { return ItemLevel > 0; }
+	}
+
+	public string GetVisibleLevelText()
+	{
+		return I2.Loc.ScriptLocalization.Script.ObjectLevelLabel + " " + VisibleLevel;
+	}
+
+	public float GetStrength()
+	{
+		return Strength;
+	}
 
 	/// <summary>
 	/// True for an object that belongs to a chain.
@@ -108,6 +143,19 @@ public class MatchObjectDefinition
 			def.DragonPower = (int)row["Dragon Power"];
 			def.DescriptionShort_Base = (string)row["Description"];
 			def.Categories.Add(category);
+			def.TakeHomeTier = (int)row["Take Home Tier"];
+			def.TakeHomeCost = (int)row["Take Home Cost"];
+			def.ForceTakeHome = (bool)row["Force Take Home"];
+			if (row["Rarity"].HasValue)
+			{
+				def.Rarity = Rarity.Rarities[(RarityID)System.Enum.Parse(typeof(RarityID), (string)row["Rarity"])];
+			}
+			def.Strength = (float)row["Strength"];
+			def.WindSpeed = (float)row["Wind Speed"];
+			if (row["Loot Spawn Nearby"].HasValue)
+			{
+				def.SpawnDefinition = new SpawnBehaviorDefinition(row);
+			}
 			AddDefinitionToDictionary(def);
 			if (row["Merges Into"].HasValue)
 			{
@@ -133,6 +181,21 @@ public class MatchObjectDefinition
 /// </summary>
 public class BeingDefinition : MatchObjectDefinition
 {
+	public float WalkSpeed;
+	public float FastSpeed;
+	public bool RequiresCellPlacement = true;
+	public bool ImmuneToDeathComponent;
+
+	/// <summary>
+	/// The fields every creature's sheet has: its prefab and name.
+	/// </summary>
+	protected void LoadRowBaseData(ExcelRow row)
+	{
+		PrefabName = (string)row["Prefab"];
+		Name = (string)row["Name"];
+		NamePlural = Name;
+		CanSpawnDirectly = false;
+	}
 }
 
 /// <summary>

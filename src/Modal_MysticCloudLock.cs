@@ -8,12 +8,12 @@ public class Modal_MysticCloudLock : MonoBehaviour
 	public Component_NGUI_DrawnObjectIcon m_drawnIcon_lock;
 	public Component_NGUI_DrawnObjectIcon m_drawnIcon_howTo;
 
-	private BrataRen.MergeDragons.Components.Component_NGUI_UITransition m_transitioner;
+	private Component_NGUI_UITransition m_transitioner;
 
 	public void Show()
 	{
 		if (m_transitioner == null)
-			m_transitioner = GetComponent<BrataRen.MergeDragons.Components.Component_NGUI_UITransition>();
+			m_transitioner = GetComponent<Component_NGUI_UITransition>();
 
 		m_transitioner.Show();
 	}

@@ -15,6 +15,9 @@ public class SaveData_DrawnObject
 	public string firstName;
 	/// <summary>True when the cost to open the object by tapping it is already paid.</summary>
 	public bool m_onTapCostPaid;
+	/// <summary>What a spawner on the object may still spawn; null for an object without one.</summary>
+	public int? spawnChargesLeft;
+	public SaveData_ObjectLabelComponent m_objectLabel;
 }
 
 /// <summary>
@@ -28,6 +31,10 @@ public class SaveData_PlayerData
 	/// The records of every live event the player has seen.
 	/// </summary>
 	public List<SaveData_Event> eventsData = new List<SaveData_Event>();
+	/// <summary>
+	/// The daily quest; null in a save made before it existed.
+	/// </summary>
+	public SaveData_DailyQuest dailyQuest;
 
 	/// <summary>
 	/// The player's data as it stands now.
@@ -37,7 +44,8 @@ public class SaveData_PlayerData
 		SaveData_PlayerData data = new SaveData_PlayerData
 		{
 			campObjects = DrawnObject.GuidMap.Values.Where(o => !o.Dead).OrderBy(o => o.GUID).Select(DrawnObject.Create_SaveData).ToList(),
-			discovered = DiscoveryChain.Discovered.ToList()
+			discovered = DiscoveryChain.Discovered.ToList(),
+			dailyQuest = Game.Instance != null && Game.Instance.DailyQuestManager != null ? Game.Instance.DailyQuestManager.Quest.GetSaveDataObject() : null
 		};
 		GGEventManager.OnSave(data);
 		return data;

@@ -31,6 +31,37 @@ public static class SaveLoad
 	}
 
 	/// <summary>
+	/// Saves the level-end rewards just chosen with those already waiting to be brought home.
+	/// </summary>
+	public static void SaveBringHomeItems()
+	{
+		SaveData_BringHome data = Component_NGUI_LevelRewards.GetSaveDataObject();
+		if (data != null)
+		{
+			GGServices.GetDB().SetString(k_dbKeyBringHome, JsonConvert.SerializeObject(data.m_drawnObjectsData), true);
+		}
+	}
+
+	/// <summary>
+	/// The rewards waiting to be brought home; null when none wait.
+	/// </summary>
+	public static SaveData_BringHome Load_GetBringHomeItems()
+	{
+		List<SaveData_DrawnObject> rewards = getBringHomeRewards();
+		return rewards.Count == 0 ? null : new SaveData_BringHome { m_drawnObjectsData = rewards };
+	}
+
+	/// <summary>
+	/// An object made in a level goes home as a reward ready to use: unlocked, without the level's
+	/// progress bar.
+	/// </summary>
+	public static void ProcessRewardObjectForSave(DrawnObject i_obj)
+	{
+		i_obj.TryRemoveLock();
+		i_obj.DetachProgressBar();
+	}
+
+	/// <summary>
 	/// Deletes the save files and the DB's saved game state.
 	/// </summary>
 	public static void DELETE_ALL_SAVES()

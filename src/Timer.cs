@@ -2,10 +2,34 @@ using System;
 using I2.Loc;
 
 /// <summary>
-/// Time display for countdowns.
+/// A countdown of a set number of seconds, moved on by the caller; and the time display for
+/// countdowns.
 /// </summary>
 public class Timer
 {
+	private readonly float m_seconds;
+	private float m_elapsed;
+
+	public Timer(float seconds)
+	{
+		m_seconds = seconds;
+	}
+
+	public bool Done
+	{
+		get { return m_elapsed >= m_seconds; }
+	}
+
+	public void Update(float deltaTime)
+	{
+		m_elapsed += deltaTime;
+	}
+
+	public void Reset()
+	{
+		m_elapsed = 0f;
+	}
+
 	/// <summary>
 	/// The seconds as "1h 2m 3s", "2m 3s" or "3s"; whole hours include the days, and a negative time shows "0s".
 	/// </summary>

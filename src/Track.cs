@@ -17,6 +17,32 @@ public static class Track
 		send("purchase_gems_failed", new Dictionary<string, string> { { "reason", i_reason } });
 	}
 
+	/// <summary>
+	/// Gems spent in a level on a reward package, named by its package.
+	/// </summary>
+	public static void SpendGems(string i_levelID, int i_gems, string i_reason)
+	{
+		send("spend_gems", new Dictionary<string, string> { { "level", i_levelID }, { "gems", i_gems.ToString() }, { "reason", i_reason } });
+	}
+
+	/// <summary>
+	/// The player's answer to the rating dialog.
+	/// </summary>
+	public static void RatingPopUp_Okay()
+	{
+		send("rating_popup", new Dictionary<string, string> { { "answer", "okay" } });
+	}
+
+	public static void RatingPopUp_Never()
+	{
+		send("rating_popup", new Dictionary<string, string> { { "answer", "never" } });
+	}
+
+	public static void RatingPopUp_RemindMe()
+	{
+		send("rating_popup", new Dictionary<string, string> { { "answer", "remind_me" } });
+	}
+
 	public static void ResetTutorial()
 	{
 		send("reset_tutorial", new Dictionary<string, string>());

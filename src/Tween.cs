@@ -7,9 +7,10 @@ using UnityEngine;
 public class Tween : Singleton<Tween>
 {
 	/// <summary>
-	/// Shakes the main camera by up to i_amount for i_seconds, then puts it back.
+	/// Shakes the main camera by up to i_amount for i_seconds (half a second by default), then puts
+	/// it back.
 	/// </summary>
-	public static void ShakeCamera(float i_amount, float i_seconds)
+	public static void ShakeCamera(float i_amount, float i_seconds = 0.5f)
 	{
 		CameraManager cameras = CameraManager.Instance;
 		if (cameras == null || cameras.MainCamera == null)

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
-using DarkTonic.MasterAudio;
 
 public class UIPanelManager : Singleton<UIPanelManager> 
 {

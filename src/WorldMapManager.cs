@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using BrataRen.MergeDragons;
 using UnityEngine;
 
 /// <summary>
@@ -60,6 +61,11 @@ public class WorldMapManager : Singleton<WorldMapManager>
 		}
 		Game.Instance.CurrentLevel = new Level { ID = i_levelID, Data = data };
 		Game.GameState = GameStateID.InLevel;
+		GGChallengeLevelController.Instance.Begin();
+		if (data.HasWinCondition)
+		{
+			InLevel_UIEventHandler.Instance.ShowToWinPanel();
+		}
 		if (i_onEntered != null)
 		{
 			i_onEntered();

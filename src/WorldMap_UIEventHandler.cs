@@ -12,6 +12,21 @@ public class WorldMap_UIEventHandler : Singleton<WorldMap_UIEventHandler>
 	public Modal_TimedBundle ModalTimedBundle;
 	public Modal_CRMOffer ModalCRMOffer;
 
+	/// <summary>
+	/// Opens the rating dialog, which hides the button once the player has answered.
+	/// </summary>
+	public GameObject RateButton;
+
+	public void Event_RateButtonClicked()
+	{
+		BrataRen.MergeDragons.UI.PopupManager.Show("Modal_RateApp");
+	}
+
+	public void HideRateButton()
+	{
+		RateButton.SetActive(false);
+	}
+
 	public void UnlockAllLevelsButtonClicked()
 	{
 		WorldMapManager.Instance.m_allLevelsUnlocked = true;

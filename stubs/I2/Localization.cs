@@ -1,6 +1,8 @@
 // Stand-in for the I2 Localization plugin: terms are read from the plain table that ships with the
-// game (Resources/I2Languages.tsv beside the program: a header "Key<TAB>language...", then one term
-// a line). A term missing from it shows its key. Not the plugin itself.
+// game (Resources/I2Languages.tsv beside the program: a header "Key<TAB>language...", a language
+// written "Name [code]" where its code isn't its name's first two letters, then one term a line).
+// A term missing from the table shows its key; a term left empty in a language shows the first
+// language's text. Not the plugin itself.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,25 +13,45 @@ namespace I2.Loc
     public static class LocalizationManager
     {
         static List<string> languages;
+        static List<string> codes;
         static Dictionary<string, string[]> terms;
 
         public static string TermsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources", "I2Languages.tsv");
         public static string CurrentLanguage { get; set; } = "English";
-        public static string CurrentLanguageCode { get { return CurrentLanguage == "English" ? "en" : CurrentLanguage.Substring(0, 2).ToLowerInvariant(); } }
+        public static string CurrentLanguageCode
+        {
+            get { return GetLanguageCode(CurrentLanguage); }
+            set { Load(); int i = codes.IndexOf(value); if (i >= 0) CurrentLanguage = languages[i]; }
+        }
+
+        /// <summary>The languages of the table, in its column order.</summary>
+        public static List<string> GetAllLanguages() { Load(); return languages.ToList(); }
+
+        public static string GetLanguageCode(string language)
+        {
+            Load();
+            int i = languages.IndexOf(language);
+            return i >= 0 ? codes[i] : language.Substring(0, 2).ToLowerInvariant();
+        }
 
         public static string GetTranslation(string term)
         {
-            if (terms == null)
-            {
-                var lines = File.ReadAllLines(TermsPath).Where(l => l.Length > 0).Select(l => l.Split('\t')).ToList();
-                languages = lines[0].Skip(1).ToList();
-                terms = lines.Skip(1).ToDictionary(l => l[0], l => l.Skip(1).ToArray());
-            }
+            Load();
             int index = languages.IndexOf(CurrentLanguage);
             if (index < 0) index = 0;
-            return term != null && terms.TryGetValue(term, out var texts) && index < texts.Length && texts[index].Length > 0
-                ? texts[index].Replace("\\n", "\n")
-                : term;
+            if (term == null || !terms.TryGetValue(term, out var texts)) return term;
+            string text = index < texts.Length && texts[index].Length > 0 ? texts[index] : texts.Length > 0 && texts[0].Length > 0 ? texts[0] : term;
+            return text.Replace("\\n", "\n");
+        }
+
+        static void Load()
+        {
+            if (terms != null) return;
+            var lines = File.ReadAllLines(TermsPath).Where(l => l.Length > 0).Select(l => l.Split('\t')).ToList();
+            var header = lines[0].Skip(1).Select(h => h.Split(new[] { " [", "]" }, StringSplitOptions.RemoveEmptyEntries)).ToList();
+            languages = header.Select(h => h[0]).ToList();
+            codes = header.Select(h => h.Length > 1 ? h[1] : h[0].Substring(0, 2).ToLowerInvariant()).ToList();
+            terms = lines.Skip(1).ToDictionary(l => l[0], l => l.Skip(1).ToArray());
         }
     }
 
@@ -100,6 +122,19 @@ namespace I2.Loc
             public static string Dialog_PurchaseFail_NoPurchaseMode_Body { get { return Get("Script/Dialog_PurchaseFail_NoPurchaseMode_Body"); } }
             public static string Dialog_BoughtGems_Title { get { return Get("Script/Dialog_BoughtGems_Title"); } }
             public static string Dialog_BoughtGems_Body { get { return Get("Script/Dialog_BoughtGems_Body"); } }
+            public static string MenuItem_BonusItem { get { return Get("Script/MenuItem_BonusItem"); } }
+            public static string MenuItem_BonusItems { get { return Get("Script/MenuItem_BonusItems"); } }
+            public static string Dialog_SelectAReward_Title { get { return Get("Script/Dialog_SelectAReward_Title"); } }
+            public static string Dialog_SelectAReward_Body { get { return Get("Script/Dialog_SelectAReward_Body"); } }
+            public static string Rewards_Elite { get { return Get("Script/Rewards_Elite"); } }
+            public static string Rewards_Exalted { get { return Get("Script/Rewards_Exalted"); } }
+            public static string ObjectLevelLabel { get { return Get("Script/ObjectLevelLabel"); } }
+            public static string Daily_Quest_Complete { get { return Get("Script/Daily_Quest_Complete"); } }
+            public static string Daily_Quest__Giver_UI_YourHelp { get { return Get("Script/Daily_Quest__Giver_UI_YourHelp"); } }
+            public static string Chest_Room_Collect { get { return Get("Script/Chest_Room_Collect"); } }
+            public static string Event_Camp_Side_Button_Before { get { return Get("Script/Event_Camp_Side_Button_Before"); } }
+            public static string Dialog_Rate_Success_Title { get { return Get("Script/Dialog_Rate_Success_Title"); } }
+            public static string Dialog_Rate_Success_Body { get { return Get("Script/Dialog_Rate_Success_Body"); } }
         }
     }
 }

@@ -12,11 +12,22 @@ public class UIWidget : UIRect
     public int width = 100;
     public int height = 100;
     public int depth;
+
+    /// <summary>Places the widget's rect: its centre and size, in the parent's units.</summary>
+    public void SetRect(float x, float y, float w, float h)
+    {
+        width = Mathf.RoundToInt(w);
+        height = Mathf.RoundToInt(h);
+        transform.localPosition = new Vector3(x + w * 0.5f, y + h * 0.5f, transform.localPosition.z);
+    }
 }
 
 public class UILabel : UIWidget
 {
+    public enum Effect { None, Shadow, Outline, Outline8 }
     public string text = string.Empty;
+    public Effect effectStyle;
+    public Color effectColor = Color.black;
     public void ResizeCollider() { }
 }
 
@@ -48,6 +59,17 @@ public class UITexture : UIWidget
     public Texture2D mainTexture;
 }
 
+public class UIPanel : UIRect
+{
+    public float alpha = 1f;
+    public int depth;
+}
+
+public class UISlider : UIWidget
+{
+    public float value;
+}
+
 public class UIRoot : MonoBehaviour
 {
     public int manualHeight = 1280;
@@ -67,6 +89,13 @@ public class EventDelegate
     {
         if (callback != null) callback();
         else if (target != null) target.SendMessage(methodName, arg);
+    }
+
+    public static EventDelegate Add(List<EventDelegate> list, Action call)
+    {
+        var d = new EventDelegate(call);
+        list.Add(d);
+        return d;
     }
 
     public static void Execute(List<EventDelegate> list, object arg = null)
@@ -150,6 +179,31 @@ public class UIInput : UIWidget
     public void UpdateLabel() { if (label != null) label.text = _value; }
 }
 
+/// <summary>A drop-down list: choosing an entry (setting value) tells the onChange handlers, with the list as current.</summary>
+public class UIPopupList : UIWidget
+{
+    public static UIPopupList current;
+    public List<string> items = new List<string>();
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+    string _value;
+
+    public string value
+    {
+        get { return _value; }
+        set
+        {
+            if (_value == value) return;
+            _value = value;
+            var previous = current;
+            current = this;
+            EventDelegate.Execute(onChange);
+            current = previous;
+        }
+    }
+
+    public void Clear() { items.Clear(); }
+}
+
 public class UIGrid : UIWidget
 {
     public void Reposition() { }
@@ -158,6 +212,7 @@ public class UIGrid : UIWidget
 public class UIScrollView : UIWidget
 {
     public void SetDragAmount(float x, float y, bool updateScrollbars) { }
+    public void ResetPosition() { }
 }
 
 /// <summary>NGUI's input camera; its main camera is the scene's first camera, made on demand.</summary>
@@ -171,6 +226,9 @@ public class UICamera : MonoBehaviour
 
 public static class NGUITools
 {
+    /// <summary>The screen's size in pixels.</summary>
+    public static Vector2 screenSize { get { return new Vector2(Screen.width, Screen.height); } }
+
     /// <summary>A new instance of the prefab, placed under the parent.</summary>
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {

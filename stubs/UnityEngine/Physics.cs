@@ -7,4 +7,6 @@ namespace UnityEngine
     }
 
     public class BoxCollider : Collider { }
+
+    public class Collider2D : Collider { }
 }

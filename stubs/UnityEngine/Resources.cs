@@ -5,8 +5,8 @@
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
 // a child object of its own, built the same way (a panel's child by the view named after its
 // component type, if there is one), unless the root holds a component of that type, which the field
-// then points at; "parents" moves a field's child under another's. Missing art stays blank. Not the
-// engine's.
+// then points at; "parents" moves a field's child under another's. A field marked NonSerialized is
+// left alone, as the engine leaves it. Missing art stays blank. Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,7 +57,7 @@ namespace UnityEngine
                 {
                     foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(comp) != null) continue;
+                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.GetValue(comp) != null) continue;
                         if (view != null && view.prefabs.TryGetValue(f.Name, out var prefabName))
                         {
                             var prefab = (GameObject)Load(prefabName);

@@ -65,6 +65,11 @@ namespace BrataRen.MergeDragons
 			return ServiceLocator.Instance.GetService<BundleService>();
 		}
 
+		public static IGameStatsService GetGameStatsService()
+		{
+			return ServiceLocator.Instance.GetService<IGameStatsService>();
+		}
+
 		public static ICRMServiceForOffer GetCRMOfferService()
 		{
 			return ServiceLocator.Instance.GetService<ICRMServiceForOffer>();

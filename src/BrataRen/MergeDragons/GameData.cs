@@ -12,6 +12,11 @@ namespace BrataRen.MergeDragons
 		public static void Load()
 		{
 			MatchObjectDefinition.LoadDefinitions();
+			EnemyDefinition.LoadEnemyDefs();
+			if (DailyChestDefinition.Definitions.Count == 0)
+			{
+				DailyChestDefinition.LoadDailyChestDefinitions();
+			}
 			breeds = DragonBreedLoader.Load(DragonBreedLoader.FILE_MAIN, DragonBreedLoader.FILE_EVENT);
 		}
 	}
