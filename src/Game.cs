@@ -120,6 +120,7 @@ public class Game : MonoBehaviour
 		{
 			DailyQuestManager = new DailyQuestManager(data != null ? data.dailyQuest : null);
 		}
+		GGEventManager.OnLoad(data ?? new SaveData_PlayerData());
 		if (data != null)
 		{
 			DiscoveryChain.Discovered = new HashSet<string>(data.discovered);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -28,35 +29,14 @@ public class Globals : Singleton<Globals>
 		{ CurrencyID.Stone, 100 }
 	};
 
-	/// <summary>
-	/// True with the chance given, from 0 (never) to 1 (always).
-	/// </summary>
-	public static bool Chance(float chance)
-	{
-		return UnityEngine.Random.value < chance;
-	}
-
 	public static bool CoinFlip()
 	{
 		return Chance(0.5f);
 	}
 
-	/// <summary>
-	/// A whole number from min to max, both included.
-	/// </summary>
-	public static int RandomInt(int min, int max)
-	{
-		return UnityEngine.Random.Range(min, max + 1);
-	}
-
 	public static float Random(float min, float max)
 	{
 		return UnityEngine.Random.Range(min, max);
-	}
-
-	public static T RandomElement<T>(List<T> list)
-	{
-		return list[UnityEngine.Random.Range(0, list.Count)];
 	}
 
 	public static T RemoveRandomElement<T>(List<T> list)
@@ -155,5 +135,43 @@ public class Globals : Singleton<Globals>
 	public static void SwoopDropToFreeMetaCell(DrawnObject obj)
 	{
 		obj.MoveToFreeCellNear(obj.Position2D);
+	}
+
+	/// <summary>
+	/// A whole number from min to max, both included.
+	/// </summary>
+	public static int RandomInt(int min, int max)
+	{
+		return UnityEngine.Random.Range(min, max + 1);
+	}
+
+	/// <summary>
+	/// True with the given probability (0 never, 1 always).
+	/// </summary>
+	public static bool Chance(float probability)
+	{
+		return UnityEngine.Random.value < probability;
+	}
+
+	public static T RandomElement<T>(List<T> list)
+	{
+		return list[UnityEngine.Random.Range(0, list.Count)];
+	}
+
+	/// <summary>
+	/// One key, each drawn in proportion to its weight.
+	/// </summary>
+	public static T RandomElementWeighted<T>(Dictionary<T, float> weights)
+	{
+		float roll = UnityEngine.Random.value * weights.Values.Sum();
+		foreach (KeyValuePair<T, float> pair in weights)
+		{
+			roll -= pair.Value;
+			if (roll < 0f)
+			{
+				return pair.Key;
+			}
+		}
+		return weights.Keys.Last(key => weights[key] > 0f);
 	}
 }

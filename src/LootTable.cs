@@ -13,7 +13,7 @@ public class LootTable
 	private static Dictionary<string, LootTable> s_tables;
 
 	public string LootID;
-	private readonly List<KeyValuePair<string, float>> m_loots = new List<KeyValuePair<string, float>>();
+	private readonly Dictionary<string, float> m_loots = new Dictionary<string, float>();
 
 	public static Dictionary<string, LootTable> Tables
 	{
@@ -29,7 +29,7 @@ public class LootTable
 					{
 						s_tables[id] = new LootTable { LootID = id };
 					}
-					s_tables[id].m_loots.Add(new KeyValuePair<string, float>((string)row["Prefab"], (float)row["Weight"]));
+					s_tables[id].m_loots[(string)row["Prefab"]] = (float)row["Weight"];
 				}
 			}
 			return s_tables;
@@ -38,24 +38,7 @@ public class LootTable
 
 	public List<string> GetAllLoots()
 	{
-		return m_loots.Select(loot => loot.Key).ToList();
-	}
-
-	/// <summary>
-	/// One object of the table, picked by weight.
-	/// </summary>
-	public string GetRandomLoot()
-	{
-		float draw = Random.value * m_loots.Sum(loot => loot.Value);
-		foreach (KeyValuePair<string, float> loot in m_loots)
-		{
-			draw -= loot.Value;
-			if (draw < 0f)
-			{
-				return loot.Key;
-			}
-		}
-		return m_loots[m_loots.Count - 1].Key;
+		return m_loots.Keys.ToList();
 	}
 
 	/// <summary>
@@ -69,7 +52,7 @@ public class LootTable
 		{
 			return null;
 		}
-		return DrawnObject.Create(MatchObjectDefinition.Definitions[GetRandomLoot()], (int)cell.x, (int)cell.y);
+		return DrawnObject.Create(MatchObjectDefinition.Definitions[Globals.RandomElementWeighted(m_loots)], (int)cell.x, (int)cell.y);
 	}
 }
 

@@ -15,7 +15,7 @@ public class RangeI
 
 	public int Random()
 	{
-		return UnityEngine.Random.Range(Min, Max + 1);
+		return Globals.RandomInt(Min, Max);
 	}
 
 	public bool Contains(int value)

@@ -87,8 +87,7 @@ namespace BrataRen.MergeDragons
 			{
 				return;
 			}
-			int draw = UnityEngine.Random.Range(0, candidates.Sum(q => q.weight));
-			DailyQuestData picked = candidates.First(q => (draw -= q.weight) < 0);
+			DailyQuestData picked = Globals.RandomElementWeighted(candidates.ToDictionary(q => q, q => (float)q.weight));
 			Quest.activeQuestInfo = new DailyQuestActiveInfo(picked, Globals.RandomElement(new List<string>(k_questTextKeys)));
 			Quest.lastRefreshTime = DateTime.UtcNow;
 			Quest.playerHasLookedAtQuest = false;
