@@ -41,14 +41,22 @@ public static class Currencies
 	}
 
 	/// <summary>
-	/// Adds to a balance; returns the new balance.
+	/// Adds to a balance; returns the amount added.
 	/// </summary>
-	public static int Credit(CurrencyID i_id, int i_amount, EnumEconEarnType i_earnType, object i_caller, PremiumCurrencyPackDefinition i_pack = null, Product i_product = null, MDCRMOffer i_offer = null)
+	public static int Credit(CurrencyID i_id, int i_amount, EnumEconEarnType i_earnType, object i_caller = null, PremiumCurrencyPackDefinition i_pack = null, Product i_product = null, MDCRMOffer i_offer = null)
 	{
-		int amount = GetAmount(i_id) + i_amount;
-		save(k_dbKeyAmount + i_id, amount);
+		save(k_dbKeyAmount + i_id, GetAmount(i_id) + i_amount);
 		UpdateShopPips();
-		return amount;
+		return i_amount;
+	}
+
+	/// <summary>
+	/// Shows a credited amount arriving in the camp. The camp's currency effects are the engine's
+	/// and are not drawn here; the balance is already credited.
+	/// </summary>
+	public static void CreateCurrencyInCamp(CurrencyID i_id, int i_amount)
+	{
+		UnityEngine.Debug.Log("Camp receives " + i_amount + " " + i_id);
 	}
 
 	/// <summary>
@@ -67,7 +75,7 @@ public static class Currencies
 	/// <summary>
 	/// Takes from a balance, never below 0; returns the new balance.
 	/// </summary>
-	public static int Charge(CurrencyID i_id, int i_amount)
+	public static int Charge(CurrencyID i_id, int i_amount, EnumEconSpendType i_spendType = EnumEconSpendType.BUY_BUNDLE)
 	{
 		int amount = Math.Max(0, GetAmount(i_id) - i_amount);
 		save(k_dbKeyAmount + i_id, amount);

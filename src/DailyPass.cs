@@ -22,6 +22,14 @@ public static class DailyPass
 		db.SetInt(k_gemsPerDayKey, def.NumberOfGems, true);
 	}
 
+	/// <summary>
+	/// A CRM gift of the daily pass: the store's pass, credited without a purchase.
+	/// </summary>
+	public static void CRM_CreditDailyGemPack()
+	{
+		NewDailyPassPurchased(PremiumCurrencyPackDefinition.Definitions.Find(def => def.PackType == "DailyPass"));
+	}
+
 	public static void Debug_ClearDailyPass()
 	{
 		IPersistencyService db = GGServices.GetDB();

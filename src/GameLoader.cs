@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
+using BrataRen.Framework.Context;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.ABTest;
+using BrataRen.Framework.Services.CRMService;
+using BrataRen.Framework.Services.CRMService.UserSegmentation;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameTimer;
@@ -44,6 +48,9 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new ZIDService(), typeof(IZIDService));
 		locator.Register(new ABTestService());
 		locator.Register(new BundleService());
+		putCRMContext();
+		locator.Register(new BrataRenCRMService(), typeof(ICRMService));
+		ICRMUserSegmentationService segmentation = locator.Register(new CRMUserSegmentationService(), typeof(ICRMUserSegmentationService));
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 
@@ -59,6 +66,22 @@ public class GameLoader : MonoBehaviour
 		log("Home camp: " + DrawnObject.GuidMap.Count + " objects, dragon power " + DrawnObject.TotalDragonPower);
 
 		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
+		segmentation.FetchUserSegments(() => InLevel_UIEventHandler.Instance.ModalHype.Show(segmentation.GetUserSegments()), () => log("User segments couldn't be fetched"));
+	}
+
+	/// <summary>
+	/// The CRM context: the impl that completes each product's promo codes, and the gift impl.
+	/// </summary>
+	private static void putCRMContext()
+	{
+		ContextBuilder.Create().BeginContext(CRMServiceConsts.CTX_CRM_SERVICE)
+			.PutData(CRMServiceConsts.CTX_CRM_SVC_KEY_REDEEM_CODE_IMPL, new ICRMServiceRedeemCodeImpl[]
+			{
+				new CRMServiceCurrencyGemRedeemCodeImpl(), new CRMServiceCurrencyGemReturnCodeImpl(),
+				new CRMServiceCurrencyEmblemRedeemCodeImpl(), new CRMServiceCurrencyEmblemReturnCodeImpl(),
+				new CRMServiceCurrencyStoneRedeemCodeImpl(), new CRMServiceCurrencyStoneReturnCodeImpl(),
+			}.ToDictionary(i_impl => i_impl.GetProductType()), true)
+			.PutData(CRMServiceConsts.CTX_CRM_SVC_KEY_REDEEM_GIFT_IMPL, new CRMServiceRedeemGiftImpl(), true);
 	}
 
 	void Update()

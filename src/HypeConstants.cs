@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Analytics;
 
 /// <summary>
 /// Keys and translated texts for the teaser popup shown to the HYPE_SEGMENT player group.

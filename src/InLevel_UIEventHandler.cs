@@ -34,6 +34,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public GameObject PremiumLandOffer3;
 
 	public Modal_CRMOffer ModalCRMOffer;
+	public Modal_Hype ModalHype;
+	public Modal_CRMCodeRedeemPopup CRMCodeRedeemPopup;
+	public UIButton CRMCodeRedeemButton;
+
+	public void ShowCRMCodeRedeemPopup()
+	{
+		CRMCodeRedeemPopup.Show();
+	}
 
 	public void CompletePremiumLandPurchase()
 	{

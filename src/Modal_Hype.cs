@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
-using BrataRen.MergeDragons.Segments;
 using I2.Loc;
 using UnityEngine;
 

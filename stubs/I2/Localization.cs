@@ -86,6 +86,9 @@ namespace I2.Loc
             public static string Dialog_Purchase_Error { get { return Get("Script/Dialog_Purchase_Error"); } }
             public static string Dialog_Purchase_Incomplete_Title { get { return Get("Script/Dialog_Purchase_Incomplete_Title"); } }
             public static string CRM_Offer_One_Time { get { return Get("Script/CRM_Offer_One_Time"); } }
+            public static string Dialog_Purchase_Fail_Title { get { return Get("Script/Dialog_Purchase_Fail_Title"); } }
+            public static string SuccessExclamation { get { return Get("Script/SuccessExclamation"); } }
+            public static string Button_OkayExclaim { get { return Get("Script/Button_OkayExclaim"); } }
             public static string Level_OrbRewardsLable { get { return Get("Script/Level_OrbRewardsLable"); } }
             public static string Time_Day_Plural { get { return Get("Script/Time_Day_Plural"); } }
             public static string Time_Hour_Plural { get { return Get("Script/Time_Hour_Plural"); } }

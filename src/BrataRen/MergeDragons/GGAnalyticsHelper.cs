@@ -55,7 +55,7 @@ namespace BrataRen.MergeDragons
 			send("econ_spend", new Dictionary<string, string> { { "currency", i_currency.ToString() }, { "type", i_spendType.ToString() }, { "location", i_location }, { "item", item_id == null ? string.Empty : item_id.PrefabName }, { "quantity", quantity.ToString() }, { "amount", amountSpent.ToString() }, { "offer_id", i_offerId ?? string.Empty }, { "transaction_id", i_transactionId ?? string.Empty } });
 		}
 
-		public static void SendCRMOfferEvent(string i_step, MDCRMOffer i_offer, string i_transactionId = null)
+		public static void SendCRMOfferEvent(string i_step, MDCRMOffer i_offer = null, string i_transactionId = null)
 		{
 			send("crm_offer", new Dictionary<string, string> { { "step", i_step }, { "offer_id", i_offer == null ? string.Empty : i_offer.Id.ToString() }, { "transaction_id", i_transactionId ?? string.Empty } });
 		}
@@ -86,6 +86,29 @@ namespace BrataRen.MergeDragons
 		public static void SendEventScoreEvent(string i_eventName, string i_action, string i_objectName, int i_points, int i_total)
 		{
 			send("event_score", new Dictionary<string, string> { { "event", i_eventName }, { "action", i_action }, { "object", i_objectName }, { "points", i_points.ToString() }, { "total", i_total.ToString() } });
+		}
+
+		/// <summary>
+		/// Currency that a CRM code (or, with a gift's ID, a CRM gift) granted or took back.
+		/// </summary>
+		public static void SendCRMCodeRedeemEconEarnEvent(CurrencyID i_currency, int i_amount, string i_code)
+		{
+			send("econ_earn", new Dictionary<string, string> { { "source", "crm_code" }, { "currency", i_currency.ToString() }, { "amount", i_amount.ToString() }, { "code", i_code } });
+		}
+
+		public static void SendCRMGiftRedeemEconEarnEvent(CurrencyID i_currency, int i_amount, string i_giftId)
+		{
+			send("econ_earn", new Dictionary<string, string> { { "source", "crm_gift" }, { "currency", i_currency.ToString() }, { "amount", i_amount.ToString() }, { "code", i_giftId } });
+		}
+
+		public static void SendCRMCodeReturnEconSpendEvent(CurrencyID i_currency, int i_amount, string i_code)
+		{
+			send("econ_spend", new Dictionary<string, string> { { "source", "crm_code_return" }, { "currency", i_currency.ToString() }, { "amount", i_amount.ToString() }, { "code", i_code } });
+		}
+
+		public static void SendHypeEvent(string i_popup, string i_action)
+		{
+			send("popup", new Dictionary<string, string> { { "popup", i_popup }, { "action", i_action } });
 		}
 
 		internal static void send(string i_eventName, Dictionary<string, string> i_parameters)

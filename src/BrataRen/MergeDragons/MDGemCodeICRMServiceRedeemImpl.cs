@@ -35,7 +35,7 @@ namespace BrataRen.MergeDragons
                 GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
                 // The event gets the requested amount minus what Credit returned, so a full credit
                 // reports zero. For example, requesting 500 with 450 credited reports 50.
-                GGAnalyticsHelper.SendCRMCodeRedeenEconEarnEvent(CurrencyID.Premium, i_redeemedCodeData.Amount - amount, i_redeemedCodeData.Code);
+                GGAnalyticsHelper.SendCRMCodeRedeemEconEarnEvent(CurrencyID.Premium, i_redeemedCodeData.Amount - amount, i_redeemedCodeData.Code);
 
                 return true;
             }

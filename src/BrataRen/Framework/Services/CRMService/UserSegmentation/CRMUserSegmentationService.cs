@@ -28,15 +28,15 @@ namespace BrataRen.Framework.Services.CRMService.UserSegmentation
         #region ** Service Lifecycle
         public CRMUserSegmentationService() : base(null) { }
 
-        public void Awake()
+        public override void Awake()
         {
             // Always the real adapter. The mock adapter is not chosen here.
             adapter = new BrataRenCRMServiceAPIAdapter();
         }
 
-        public void Start(){ }
+        public override void Start(){ }
 
-        public void Destroy() { }
+        public override void Destroy() { }
         #endregion
 
         /// <summary>
