@@ -5,8 +5,9 @@
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
 // a child object of its own, built the same way (a panel's child by the view named after its
 // component type, if there is one), unless the root holds a component of that type, which the field
-// then points at; "parents" moves a field's child under another's. Missing art stays blank. Not the
-// engine's.
+// then points at; a button that no field holds gets a child named after it; "parents" moves a
+// child under another's; "group" is the toggle group of the root's UIToggle. A text file there
+// (.txt, .json) loads as a TextAsset. Missing art stays blank. Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +27,7 @@ namespace UnityEngine
             public Dictionary<string, string> clicks = new Dictionary<string, string>();
             public Dictionary<string, string> changes = new Dictionary<string, string>();
             public Dictionary<string, string> parents = new Dictionary<string, string>();
+            public int group;
         }
 
         static Dictionary<string, View> views;
@@ -41,12 +43,19 @@ namespace UnityEngine
             if (views == null) views = JsonConvert.DeserializeObject<Dictionary<string, View>>(File.ReadAllText(ViewsPath));
             var name = Path.GetFileName(path);
             if (loaded.TryGetValue(name, out var prefab)) return prefab;
-            if (!views.TryGetValue(name, out var view)) return null;
+            if (!views.TryGetValue(name, out var view)) return LoadText(path);
             prefab = GameObject.CreateAsset(name);
             loaded[name] = prefab;
             foreach (var typeName in view.components) prefab.AddComponent(FindType(typeName));
             Fill(prefab, view, 0);
             return prefab;
+        }
+
+        /// <summary>A text file beside the view data (path.txt or path.json) as a TextAsset; null when there is none.</summary>
+        static Object LoadText(string path)
+        {
+            var file = new[] { ".txt", ".json" }.Select(e => Path.Combine(Path.GetDirectoryName(ViewsPath), path + e)).FirstOrDefault(File.Exists);
+            return file == null ? null : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
         }
 
         static void Fill(GameObject go, View view, int depth)
@@ -83,9 +92,16 @@ namespace UnityEngine
                     }
                 }
             }
-            if (view != null && view.clicks.TryGetValue("", out var own)) Wire(go, go.GetComponents<MonoBehaviour>().Last(), own);
-            if (view != null)
-                foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);
+            if (view == null) return;
+            foreach (var click in view.clicks.Where(c => c.Key == "" || go.transform.Find(c.Key) == null))
+            {
+                // "" is the root; a button that no field holds, such as an exit button, gets a child of its own.
+                var button = click.Key == "" ? go : new GameObject(click.Key);
+                if (button != go) button.transform.SetParent(go.transform, false);
+                Wire(button, go.GetComponents<MonoBehaviour>().Last(), click.Value);
+            }
+            if (view.group != 0) go.GetComponent<UIToggle>().group = view.group;
+            foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);
         }
 
         static void Wire(GameObject clickable, MonoBehaviour target, string method)
