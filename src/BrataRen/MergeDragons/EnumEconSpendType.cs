@@ -6,6 +6,7 @@ namespace BrataRen.MergeDragons
 	public enum EnumEconSpendType
 	{
 		BUY_BUNDLE,
-		DOUBLE_REWARD
+		DOUBLE_REWARD,
+		CODE_RETURN
 	}
 }
