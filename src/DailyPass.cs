@@ -48,6 +48,14 @@ public static class DailyPass
 		PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(I2.Loc.ScriptLocalization.Get("Script/Dialog_DailyPass_Title"), string.Format(I2.Loc.ScriptLocalization.Get("Script/Dialog_DailyPass_Body"), gems, DaysLeft)), PopupAdditionMode.STACK);
 	}
 
+	/// <summary>
+	/// A CRM gift of the daily pass: the store's pass, credited without a purchase.
+	/// </summary>
+	public static void CRM_CreditDailyGemPack()
+	{
+		NewDailyPassPurchased(PremiumCurrencyPackDefinition.Definitions.Find(def => def.PackType == "DailyPass"));
+	}
+
 	public static void Debug_ClearDailyPass()
 	{
 		IPersistencyService db = GGServices.GetDB();

@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
+using BrataRen.Framework.Context;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.ABTest;
+using BrataRen.Framework.Services.CRMService;
+using BrataRen.Framework.Services.CRMService.UserSegmentation;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Services.Database;
@@ -47,6 +51,10 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new ABTestService());
 		locator.Register(new BundleService());
 		locator.Register(new AssetBundleService(), typeof(IAssetBundleService));
+		locator.Register(new GameStatsService(), typeof(IGameStatsService));
+		putCRMContext();
+		locator.Register(new BrataRenCRMService(), typeof(ICRMService));
+		ICRMUserSegmentationService segmentation = locator.Register(new CRMUserSegmentationService(), typeof(ICRMUserSegmentationService));
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 
@@ -55,13 +63,16 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game stats, startup logging");
 
+		LanguageManager.Init();
 		GameData.Load();
 		InnerMetrics.Init(GGSaveLoad.LoadMetrics());
 		Billing.Initialize();
 		GGEggBankItemDropManager.Init();
 		log("Store: " + Billing.State + ", " + PremiumCurrencyPackDefinition.Definitions.Count + " packs");
+		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
+		Instantiate(Resources.Load<GameObject>("WorldMapHUD")).name = "WorldMapHUD";
 		gameObject.AddComponent<Game>().LoadHomeCamp();
 		log("Home camp: " + DrawnObject.GuidMap.Count + " objects, dragon power " + DrawnObject.TotalDragonPower);
 
@@ -71,7 +82,22 @@ public class GameLoader : MonoBehaviour
 			GGEventManager.LoadEvent();
 		}
 
-		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
+		segmentation.FetchUserSegments(() => InLevel_UIEventHandler.Instance.ModalHype.Show(segmentation.GetUserSegments()), () => log("User segments couldn't be fetched"));
+	}
+
+	/// <summary>
+	/// The CRM context: the impl that completes each product's promo codes, and the gift impl.
+	/// </summary>
+	private static void putCRMContext()
+	{
+		ContextBuilder.Create().BeginContext(CRMServiceConsts.CTX_CRM_SERVICE)
+			.PutData(CRMServiceConsts.CTX_CRM_SVC_KEY_REDEEM_CODE_IMPL, new ICRMServiceRedeemCodeImpl[]
+			{
+				new CRMServiceCurrencyGemRedeemCodeImpl(), new CRMServiceCurrencyGemReturnCodeImpl(),
+				new CRMServiceCurrencyEmblemRedeemCodeImpl(), new CRMServiceCurrencyEmblemReturnCodeImpl(),
+				new CRMServiceCurrencyStoneRedeemCodeImpl(), new CRMServiceCurrencyStoneReturnCodeImpl(),
+			}.ToDictionary(i_impl => i_impl.GetProductType()), true)
+			.PutData(CRMServiceConsts.CTX_CRM_SVC_KEY_REDEEM_GIFT_IMPL, new CRMServiceRedeemGiftImpl(), true);
 	}
 
 	void Update()

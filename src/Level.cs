@@ -24,6 +24,14 @@ public class Level
 	}
 
 	/// <summary>
+	/// The level-end screen is done: back to the world map.
+	/// </summary>
+	public void BringHomeMenuDone()
+	{
+		Game.Instance.Request_LoadWorldMap(false);
+	}
+
+	/// <summary>
 	/// Loads the asset bundles the level needs, then calls i_done with the bundles loaded and an
 	/// error (null on success): the bundle that the asset map puts the level's own asset in, with its
 	/// dependencies, once the map is loaded. A level that no bundle holds ships inside the game.

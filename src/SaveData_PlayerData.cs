@@ -15,6 +15,9 @@ public class SaveData_DrawnObject
 	public string firstName;
 	/// <summary>True when the cost to open the object by tapping it is already paid.</summary>
 	public bool m_onTapCostPaid;
+	/// <summary>What a spawner on the object may still spawn; null for an object without one.</summary>
+	public int? spawnChargesLeft;
+	public SaveData_ObjectLabelComponent m_objectLabel;
 	/// <summary>True when the object holds loot of its own, kept in m_customLootData.</summary>
 	public bool m_exists_customLootBundle;
 	public SaveData_LootBundle m_customLootData;
@@ -44,6 +47,10 @@ public class SaveData_PlayerData
 	/// The eggs in the egg bank, by prefab.
 	/// </summary>
 	public List<string> eggBankEggs = new List<string>();
+	/// <summary>
+	/// The daily quest; null in a save made before it existed.
+	/// </summary>
+	public SaveData_DailyQuest dailyQuest;
 
 	/// <summary>
 	/// The player's data as it stands now.
@@ -54,7 +61,8 @@ public class SaveData_PlayerData
 		{
 			campObjects = DrawnObject.GuidMap.Values.Where(o => !o.Dead).OrderBy(o => o.GUID).Select(DrawnObject.Create_SaveData).ToList(),
 			discovered = DiscoveryChain.Discovered.ToList(),
-			eggBankEggs = BrataRen.MergeDragons.BrataRen.Game.EggBank.GGEggBankManager.CollectedEggs.Select(e => e.Name).ToList()
+			eggBankEggs = BrataRen.MergeDragons.BrataRen.Game.EggBank.GGEggBankManager.CollectedEggs.Select(e => e.Name).ToList(),
+			dailyQuest = Game.Instance != null && Game.Instance.DailyQuestManager != null ? Game.Instance.DailyQuestManager.Quest.GetSaveDataObject() : null
 		};
 		GGEventManager.OnSave(data);
 		return data;

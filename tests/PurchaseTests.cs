@@ -12,10 +12,10 @@ using Xunit;
 /// </summary>
 public class PurchaseTests : GameTest
 {
-    /// <summary>The balance; a credit of nothing reads it.</summary>
+    /// <summary>The balance; a charge of nothing reads it.</summary>
     protected static int Gems()
     {
-        return Currencies.Credit(CurrencyID.Premium, 0, EnumEconEarnType.IAP, null);
+        return Currencies.Charge(CurrencyID.Premium, 0);
     }
 
     /// <summary>The popup of that name on top of the others.</summary>
@@ -111,7 +111,7 @@ public class PurchaseTests : GameTest
         Press(hud.PremiumPurchaseButton, "RefillEnergyButton");
         Press(Top<Component_NGUI_ModalDialog2Button>("Modal_Dialog2Button"), "ConfirmButton");
         Assert.Equal(5, Gems());
-        Assert.Equal(100, Currencies.Credit(CurrencyID.Energy, 0, EnumEconEarnType.IAP, null));
+        Assert.Equal(100, Currencies.Charge(CurrencyID.Energy, 0));
 
         UnityPurchasing.TestCompletesPurchases = true;
         SetPolicy(0);

@@ -8,8 +8,9 @@
 // there is one), unless the root holds a component of that type, which the field then points at; a
 // button that no field holds gets a child named after it; "parents" moves a child under another's;
 // "group" is the toggle group of the root's UIToggle; "lists" gives a list field that many
-// children; "refs" points a field at the object at that path from the prefab's root. A text file
-// there (.txt, .json) loads as a TextAsset. Missing art stays blank. Not the engine's.
+// children; "refs" points a field at the object at that path from the prefab's root. A field
+// marked NonSerialized is left alone, as the engine leaves it. A text file there (.txt, .json)
+// loads as a TextAsset. Missing art stays blank. Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,7 +80,7 @@ namespace UnityEngine
                 {
                     foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(comp) != null) continue;
+                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.GetValue(comp) != null) continue;
                         if (view != null && view.prefabs.TryGetValue(f.Name, out var prefabName))
                         {
                             var prefab = (GameObject)Load(prefabName);

@@ -6,6 +6,8 @@ namespace BrataRen.MergeDragons
 	public enum EnumEconSpendType
 	{
 		BUY_BUNDLE,
+		DOUBLE_REWARD,
+		CODE_RETURN,
 		SPEEDUP,
 		DUPLICATE
 	}
