@@ -1,5 +1,6 @@
 using I2.Loc;
 using System.Collections.Generic;
+using BrataRen.MergeDragons;
 using UnityEngine;
 
 /// <summary>

@@ -148,6 +148,20 @@ public class Game : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Leaves the level for the home camp, brought back from its save; i_reload loads the camp again
+	/// when already there.
+	/// </summary>
+	public void Request_LoadHome(bool i_reload)
+	{
+		if (InAHomeArea && !i_reload)
+		{
+			return;
+		}
+		Request_LoadWorldMap(true);
+		LoadHomeCamp();
+	}
+
+	/// <summary>
 	/// Asks whether the player enjoys the game; yes leads to the store's rating prompt.
 	/// </summary>
 	public void ShowPreRateDialog()

@@ -46,6 +46,15 @@ public class GuiManager : Singleton<GuiManager>
 	}
 
 	/// <summary>
+	/// Shows a message with one button about an object, on top of the popups already showing; the
+	/// callback runs when the button is pressed.
+	/// </summary>
+	public static void ShowModal_1Button( string title, string body, string buttonText, bool buttonSfx, string focalObjectId, bool showRays, Action onConfirm )
+	{
+		PopupManager.Show( ModalGeneric1ButtonDefinition.Presets.Simple1Button( title, body, buttonText, buttonSfx, MatchObjectDefinition.Definitions[focalObjectId], showRays, onConfirm ), PopupAdditionMode.STACK );
+	}
+
+	/// <summary>
 	/// Asks a question with a confirm and a cancel button, on top of the popups already showing.
 	/// </summary>
 	public static void ShowModal_2Button( string title, string body, string confirmText, string cancelText, Action onConfirm, Action onCancel = null, Action onClose = null, bool buttonSfx = false )

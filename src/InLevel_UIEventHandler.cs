@@ -3,6 +3,7 @@ using System.Linq;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 
 /// <summary>
@@ -34,6 +35,61 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public GameObject PremiumLandOffer3;
 
 	public Modal_CRMOffer ModalCRMOffer;
+	public Component_NGUI_ModalLiveEvent_EventOver EventOverPanel;
+	public Component_NGUI_Gacha GachaPanel;
+
+	/// <summary>
+	/// In the camp, shows what the live event asks to show once no popup is up: its entry screen as
+	/// the teaser before it starts and as the promo once it is live, and after it the offers of the
+	/// next tier (the up-sell popup, then the end-of-event panel as the second offer).
+	/// </summary>
+	void Update()
+	{
+		if (!Game.InAHomeArea || Component_NGUI_IsModal.AreAnyPopupsShowing())
+		{
+			return;
+		}
+		if (GGEventManager.IsEventLoaded() && (GGEventManager.ShouldShowEventTeaser() || GGEventManager.ShouldShowEventPromo()))
+		{
+			ShowEventEntry();
+		}
+		SaveData_Event endedEvent = GGEventManager.ShouldShowUpSellPopup();
+		if (endedEvent != null)
+		{
+			PopupManager.Show(new EventRewardPopupDefinition("ModalDialog_LiveEvent_Upsell", endedEvent));
+		}
+		else if ((endedEvent = GGEventManager.ShouldShowEventDoublePopup()) != null)
+		{
+			endedEvent.m_hasUserSeenDoubleOffer = true;
+			EventOverPanel.gameObject.SetActive(true);
+			EventOverPanel.InitEventEnd(endedEvent);
+		}
+	}
+
+	/// <summary>
+	/// The event button: the live event's entry screen.
+	/// </summary>
+	public void ShowEventEntry()
+	{
+		if (GGEventManager.GetCurrentEvent() != null)
+		{
+			PopupManager.Show("Modal_EventEntry");
+		}
+	}
+
+	/// <summary>
+	/// The gacha button: the live event's gacha.
+	/// </summary>
+	public void ShowGacha()
+	{
+		GGEventDefinition currentEvent = GGEventManager.GetCurrentEvent();
+		if (currentEvent != null)
+		{
+			GachaPanel.gameObject.SetActive(true);
+			GachaPanel.Init(currentEvent.GetEventResourceIconSpriteName(), GGGachaManager.GetGachaDefinition());
+			GachaPanel.Show();
+		}
+	}
 
 	public void CompletePremiumLandPurchase()
 	{

@@ -24,6 +24,29 @@ public class Level
 	}
 
 	/// <summary>
+	/// An orb on the board holding the objects: made of the first, with the others as its treasures.
+	/// </summary>
+	public static DrawnObject CreateLevelLootOrb(List<SaveData_DrawnObject> i_objects)
+	{
+		DrawnObject orb = LootOrb.Create(i_objects[0].prefab);
+		LootOrb loot = orb.GetComponent<LootOrb>();
+		foreach (SaveData_DrawnObject obj in i_objects.Skip(1))
+		{
+			loot.AddTreasure(obj.prefab);
+		}
+		orb.CustomLootBundle.IsLevelReward = true;
+		return orb;
+	}
+
+	/// <summary>
+	/// Drops the orb on the free cell nearest the middle of the screen.
+	/// </summary>
+	public static void DropLevelLootOrb(DrawnObject i_orb)
+	{
+		Globals.SwoopDropToMetaCell(i_orb, Board.Instance.GetClosestMetaCellToScreenCenter(), i_orb.Position2D);
+	}
+
+	/// <summary>
 	/// Loads the asset bundles the level needs, then calls i_done with the bundles loaded and an
 	/// error (null on success): the bundle that the asset map puts the level's own asset in, with its
 	/// dependencies, once the map is loaded. A level that no bundle holds ships inside the game.

@@ -66,6 +66,11 @@ public class Modal_EventEntry : MonoBehaviour, BrataRen.MergeDragons.Components.
     public void OnAffirmativeButtonClick()
 	{
         Hide();
+        // Once the event has started the button reads as play, and enters it.
+        if (GGEventManager.GetCurrentEvent().GetEventState() == GGEventDefinition.EventState.Live)
+        {
+            GGEventManager.EnterEvent();
+        }
     }
 
     public void OnCancelClick()

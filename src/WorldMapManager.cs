@@ -40,8 +40,9 @@ public class WorldMapManager : Singleton<WorldMapManager>
 	}
 
 	/// <summary>
-	/// Enters a level, paying its energy cost first when i_chargeEnergy is set. Returns false, and
-	/// calls i_onFailed, when the level is unknown or the energy is short.
+	/// Enters a level, paying its energy cost first when i_chargeEnergy is set; entering an event's
+	/// level starts the event. Returns false, and calls i_onFailed, when the level is unknown or the
+	/// energy is short.
 	/// </summary>
 	public static bool TryEnterLevelAndChargeProperEnergyCost(string i_levelID, bool i_chargeEnergy, Action i_onEntered, Action i_onFailed)
 	{
@@ -59,6 +60,10 @@ public class WorldMapManager : Singleton<WorldMapManager>
 			Currencies.Charge(CurrencyID.Energy, data.EnergyCost);
 		}
 		Game.Instance.CurrentLevel = new Level { ID = i_levelID, Data = data };
+		if (data.IsEventLevel)
+		{
+			BrataRen.MergeDragons.GGEventManager.AddLevelToStartedList(i_levelID);
+		}
 		Game.GameState = GameStateID.InLevel;
 		if (i_onEntered != null)
 		{

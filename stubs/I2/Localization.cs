@@ -87,6 +87,17 @@ namespace I2.Loc
             public static string Dialog_Purchase_Incomplete_Title { get { return Get("Script/Dialog_Purchase_Incomplete_Title"); } }
             public static string CRM_Offer_One_Time { get { return Get("Script/CRM_Offer_One_Time"); } }
             public static string Level_OrbRewardsLable { get { return Get("Script/Level_OrbRewardsLable"); } }
+            public static string Event_Title { get { return Get("Script/Event_Title"); } }
+            public static string ComingSoon { get { return Get("Script/ComingSoon"); } }
+            public static string Pre_Event_Popup_Requirements { get { return Get("Script/Pre_Event_Popup_Requirements"); } }
+            public static string Level_Play { get { return Get("Script/Level_Play"); } }
+            public static string Thanksgiving_End_of_Event_Title { get { return Get("Script/Thanksgiving_End_of_Event_Title"); } }
+            public static string Thanksgiving_End_of_Event_Offer1 { get { return Get("Script/Thanksgiving_End_of_Event_Offer1"); } }
+            public static string Thanksgiving_End_of_Event_Offer2_Confirm_Exit { get { return Get("Script/Thanksgiving_End_of_Event_Offer2_Confirm_Exit"); } }
+            public static string Event_Reward_Title { get { return Get("Script/Event_Reward_Title"); } }
+            public static string Event_Reward_Description { get { return Get("Script/Event_Reward_Description"); } }
+            public static string Thanksgiving_Event_Gacha_Title { get { return Get("Script/Thanksgiving_Event_Gacha_Title"); } }
+            public static string XChances { get { return Get("Script/XChances"); } }
             public static string Time_Day_Plural { get { return Get("Script/Time_Day_Plural"); } }
             public static string Time_Hour_Plural { get { return Get("Script/Time_Hour_Plural"); } }
             public static string Time_Hour_Unit { get { return Get("Script/Time_Hour_Unit"); } }

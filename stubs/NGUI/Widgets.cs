@@ -41,7 +41,11 @@ public class UIRect : MonoBehaviour
 public class UISprite : UIWidget
 {
     public string spriteName;
+    public UIAtlas atlas;
 }
+
+/// <summary>A sprite sheet; its sprites are not drawn here.</summary>
+public class UIAtlas : MonoBehaviour { }
 
 public class UITexture : UIWidget
 {

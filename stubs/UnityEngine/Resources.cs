@@ -4,9 +4,11 @@
 // field holds, which children start inactive, and which handler each button or input calls. Every
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
 // a child object of its own, built the same way (a panel's child by the view named after its
-// component type, if there is one), unless the root holds a component of that type, which the field
-// then points at; "parents" moves a field's child under another's. A text file there (.txt, .json)
-// loads as a TextAsset. Missing art stays blank. Not the engine's.
+// component type, if there is one, with that view's components), unless the root holds a component of
+// that type, which the field then points at; a button that no field holds is a child of the name that
+// "clicks" gives it, calling the root's component that has the handler; an array field gets the number of children
+// that "counts" gives it. "parents" moves a field's child under another's. A text file there (.txt,
+// .json) loads as a TextAsset. Missing art stays blank. Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +28,7 @@ namespace UnityEngine
             public Dictionary<string, string> clicks = new Dictionary<string, string>();
             public Dictionary<string, string> changes = new Dictionary<string, string>();
             public Dictionary<string, string> parents = new Dictionary<string, string>();
+            public Dictionary<string, int> counts = new Dictionary<string, int>();
         }
 
         static Dictionary<string, View> views;
@@ -71,6 +74,18 @@ namespace UnityEngine
                             f.SetValue(comp, f.FieldType == typeof(GameObject) ? prefab : (object)prefab.GetComponent(f.FieldType));
                             continue;
                         }
+                        if (f.FieldType.IsArray && view != null && view.counts.TryGetValue(f.Name, out var count))
+                        {
+                            var items = Array.CreateInstance(f.FieldType.GetElementType(), count);
+                            for (int i = 0; i < count; i++)
+                            {
+                                var item = new GameObject(f.Name + i);
+                                item.transform.SetParent(go.transform, false);
+                                items.SetValue(item.AddComponent(f.FieldType.GetElementType()), i);
+                            }
+                            f.SetValue(comp, items);
+                            continue;
+                        }
                         if (depth > 3 || !(f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract))) continue;
                         if (f.FieldType != typeof(Transform) && typeof(Component).IsAssignableFrom(f.FieldType) && go.GetComponent(f.FieldType) != null)
                         {
@@ -84,6 +99,8 @@ namespace UnityEngine
                         f.SetValue(comp, value);
                         View childView = null;
                         if (value is MonoBehaviour) views.TryGetValue(f.FieldType.Name, out childView);
+                        foreach (var typeName in childView?.components ?? new List<string>())
+                            if (child.GetComponent(FindType(typeName)) == null) child.AddComponent(FindType(typeName));
                         Fill(child, childView, depth + 1);
                         if (view != null && view.clicks.TryGetValue(f.Name, out var click)) Wire(child, comp, click);
                         if (view != null && view.changes.TryGetValue(f.Name, out var change) && value is UIInput input) { input.changeTarget = comp; input.changeMethod = change; }
@@ -91,6 +108,12 @@ namespace UnityEngine
                 }
             }
             if (view != null && view.clicks.TryGetValue("", out var own)) Wire(go, go.GetComponents<MonoBehaviour>().Last(), own);
+            foreach (var click in view?.clicks.Where(c => c.Key != "" && go.transform.Find(c.Key) == null).ToList() ?? new List<KeyValuePair<string, string>>())
+            {
+                var button = new GameObject(click.Key);
+                button.transform.SetParent(go.transform, false);
+                Wire(button, go.GetComponents<MonoBehaviour>().Last(m => m.GetType().GetMethod(click.Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null), click.Value);
+            }
             if (view != null)
                 foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);
         }

@@ -5,6 +5,7 @@ namespace BrataRen.MergeDragons
 	/// </summary>
 	public enum EnumEconSpendType
 	{
-		BUY_BUNDLE
+		BUY_BUNDLE,
+		EVENT_FINAL_ITEM
 	}
 }

@@ -89,6 +89,15 @@ namespace BrataRen.MergeDragons
 		}
 
 		/// <summary>
+		/// The end-of-event offer closed: whether its reward was bought, the reward, and the progress
+		/// and price shown.
+		/// </summary>
+		public static void SendEventOverPopupEvent(string i_purchased, MatchObjectDefinition i_reward, int i_step, string i_progress, string i_cost)
+		{
+			send("event_over_popup", new Dictionary<string, string> { { "purchased", i_purchased }, { "reward", i_reward.PrefabName }, { "step", i_step.ToString() }, { "progress", i_progress }, { "cost", i_cost } });
+		}
+
+		/// <summary>
 		/// One attempt at a bundle: from the shipped file or the remote server, and whether it loaded.
 		/// </summary>
 		public static void SendAssetBundleEvent(string i_bundleName, string i_source, bool i_success)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Newtonsoft.Json.Linq;
 
 namespace BrataRen.Framework.Services.GameBackend.LiveEvent
 {
@@ -17,7 +16,7 @@ namespace BrataRen.Framework.Services.GameBackend.LiveEvent
         /// <summary>
         /// The event gacha's definition, kept as sent.
         /// </summary>
-        public JObject GachaData;
+        public LiveEventGachaRO GachaData;
         /// <summary>
         /// Image URLs by name ("icon", "teaser").
         /// </summary>
