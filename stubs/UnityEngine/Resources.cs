@@ -5,10 +5,11 @@
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
 // a child object of its own, built the same way (a panel's child by the view named after its
 // component type, if there is one, with that view's components), unless the root holds a component of
-// that type, which the field then points at; a button that no field holds is a child of the name that
-// "clicks" gives it, calling the root's component that has the handler; an array field gets the number of children
-// that "counts" gives it. "parents" moves a field's child under another's. A text file there (.txt,
-// .json) loads as a TextAsset. Missing art stays blank. Not the engine's.
+// that type, which the field then points at; a button that no field holds gets a child named after it,
+// calling the root's component that has the handler; an array field gets the number of children that
+// "counts" gives it; "parents" moves a child under another's; "group" is the toggle group of the root's
+// UIToggle. A text file there (.txt, .json) loads as a TextAsset. Missing art stays blank. Not the
+// engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,6 +30,7 @@ namespace UnityEngine
             public Dictionary<string, string> changes = new Dictionary<string, string>();
             public Dictionary<string, string> parents = new Dictionary<string, string>();
             public Dictionary<string, int> counts = new Dictionary<string, int>();
+            public int group;
         }
 
         static Dictionary<string, View> views;
@@ -107,15 +109,17 @@ namespace UnityEngine
                     }
                 }
             }
-            if (view != null && view.clicks.TryGetValue("", out var own)) Wire(go, go.GetComponents<MonoBehaviour>().Last(), own);
-            foreach (var click in view?.clicks.Where(c => c.Key != "" && go.transform.Find(c.Key) == null).ToList() ?? new List<KeyValuePair<string, string>>())
+            if (view == null) return;
+            foreach (var click in view.clicks.Where(c => c.Key == "" || go.transform.Find(c.Key) == null))
             {
-                var button = new GameObject(click.Key);
-                button.transform.SetParent(go.transform, false);
-                Wire(button, go.GetComponents<MonoBehaviour>().Last(m => m.GetType().GetMethod(click.Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null), click.Value);
+                // "" is the root; a button that no field holds, such as an exit button, gets a child of its own.
+                var button = click.Key == "" ? go : new GameObject(click.Key);
+                if (button != go) button.transform.SetParent(go.transform, false);
+                var components = go.GetComponents<MonoBehaviour>();
+                Wire(button, components.LastOrDefault(m => m.GetType().GetMethod(click.Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) ?? components.Last(), click.Value);
             }
-            if (view != null)
-                foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);
+            if (view.group != 0) go.GetComponent<UIToggle>().group = view.group;
+            foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);
         }
 
         static void Wire(GameObject clickable, MonoBehaviour target, string method)
