@@ -9,14 +9,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
 {
-    public class EosServer : IDisposable
+    public class EosServer : LoopbackServer
     {
         class Variant
         {
@@ -26,43 +24,11 @@ namespace Stubs.Servers
 
         readonly List<Variant> variants = new List<Variant>();
         readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
-        HttpListener listener;
 
         /// <summary>The body of every assignments request received, in order.</summary>
         public readonly List<JObject> Requests = new List<JObject>();
 
-        public int Port { get; private set; }
-        public string Url { get { return "http://127.0.0.1:" + Port; } }
-
-        /// <summary>Port 0 picks a free port. The server keeps its data across Stop and Start.</summary>
-        public EosServer(int port = 0)
-        {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Port = port;
-        }
-
-        public void Start()
-        {
-            listener = new HttpListener();
-            listener.Prefixes.Add(Url + "/");
-            listener.Start();
-            var running = listener;
-            Task.Run(() => Serve(running));
-        }
-
-        public void Stop()
-        {
-            listener?.Close();
-            listener = null;
-        }
-
-        public void Dispose() { Stop(); }
+        public EosServer(int port = 0) : base(port) { }
 
         /// <summary>
         /// Puts a variant of the experiment, replacing one of the same name: its variables (an object,
@@ -95,19 +61,12 @@ namespace Stubs.Servers
             return Url + "/files/" + name;
         }
 
-        async Task Serve(HttpListener running)
+        protected override byte[] ErrorBody(Exception error)
         {
-            while (true)
-            {
-                HttpListenerContext context;
-                try { context = await running.GetContextAsync(); }
-                catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception e) { Answer(context, 400, Encoding.UTF8.GetBytes(new JObject { ["errorCode"] = 400, ["errorMessage"] = e.Message }.ToString())); }
-            }
+            return Encoding.UTF8.GetBytes(new JObject { ["errorCode"] = 400, ["errorMessage"] = error.Message }.ToString());
         }
 
-        void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             string path = context.Request.Url.AbsolutePath;
             if (context.Request.HttpMethod == "GET" && path.StartsWith("/files/"))
@@ -138,15 +97,6 @@ namespace Stubs.Servers
                     : new JObject { ["experiment"] = experiment, ["variant"] = chosen.Name, ["variables"] = chosen.Variables });
             }
             Answer(context, 200, Encoding.UTF8.GetBytes(new JObject { ["data"] = data }.ToString()));
-        }
-
-        static void Answer(HttpListenerContext context, int code, byte[] bytes)
-        {
-            context.Response.StatusCode = code;
-            context.Response.KeepAlive = false;
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
         }
     }
 }

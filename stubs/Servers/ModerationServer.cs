@@ -5,14 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
 {
-    public class ModerationServer : IDisposable
+    public class ModerationServer : LoopbackServer
     {
         public class Report
         {
@@ -30,40 +28,8 @@ namespace Stubs.Servers
         public readonly List<Report> Reports = new List<Report>();
 
         private readonly Dictionary<string, UserState> users = new Dictionary<string, UserState>();
-        private HttpListener listener;
 
-        public int Port { get; private set; }
-        public string Url { get { return "http://127.0.0.1:" + Port; } }
-
-        /// <summary>Port 0 picks a free port. The server keeps its data across Stop and Start.</summary>
-        public ModerationServer(int port = 0)
-        {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Port = port;
-        }
-
-        public void Start()
-        {
-            listener = new HttpListener();
-            listener.Prefixes.Add(Url + "/");
-            listener.Start();
-            var running = listener;
-            Task.Run(() => Serve(running));
-        }
-
-        public void Stop()
-        {
-            listener?.Close();
-            listener = null;
-        }
-
-        public void Dispose() { Stop(); }
+        public ModerationServer(int port = 0) : base(port) { }
 
         /// <summary>Gives the user a new incident (or CLEAR); the player has not been informed of it yet.</summary>
         public void SetUserState(string userId, string state, string incidentTag, long? expireTimestamp, string reasonId)
@@ -83,19 +49,12 @@ namespace Stubs.Servers
             return userId != null && users.TryGetValue(userId, out u) ? u : new UserState();
         }
 
-        private async Task Serve(HttpListener running)
+        protected override byte[] ErrorBody(Exception error)
         {
-            while (true)
-            {
-                HttpListenerContext context;
-                try { context = await running.GetContextAsync(); }
-                catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception) { Answer(context, 400, new JObject { ["status"] = "error" }); }
-            }
+            return Body(new JObject { ["status"] = "error" });
         }
 
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             JObject request;
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) request = JObject.Parse(reader.ReadToEnd());
@@ -133,24 +92,18 @@ namespace Stubs.Servers
                         answer["expireTimestamp"] = user.ExpireTimestamp;
                         break;
                     default:
-                        Answer(context, 404, new JObject { ["status"] = "error" });
+                        Answer(context, 404, Body(new JObject { ["status"] = "error" }), "application/json");
                         return;
                 }
             }
             answer["status"] = "ok";
-            Answer(context, 200, answer);
+            Answer(context, 200, Body(answer), "application/json");
         }
 
-        private static void Answer(HttpListenerContext context, int code, JObject body)
+        private static byte[] Body(JObject body)
         {
             body["responseTimestamp"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            byte[] bytes = Encoding.UTF8.GetBytes(body.ToString());
-            context.Response.StatusCode = code;
-            context.Response.KeepAlive = false;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            return Encoding.UTF8.GetBytes(body.ToString());
         }
     }
 }
