@@ -1,16 +1,13 @@
 // Stand-in for the moderation ("Velvinex") server: the three user endpoints that the game's
 // VelvinexAdapter posts to, on 127.0.0.1. Not the real server: it keeps the reports it is sent and
 // each user's state in memory, and only a test's SetUserState gives a warning or a ban.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
 {
-    public class ModerationServer : LoopbackServer
+    public class ModerationServer : RestServer
     {
         public class Report
         {
@@ -49,20 +46,13 @@ namespace Stubs.Servers
             return userId != null && users.TryGetValue(userId, out u) ? u : new UserState();
         }
 
-        protected override byte[] ErrorBody(Exception error)
+        protected override void Handle(HttpListenerContext context, string path, JObject request)
         {
-            return Body(new JObject { ["status"] = "error" });
-        }
-
-        protected override void Handle(HttpListenerContext context)
-        {
-            JObject request;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) request = JObject.Parse(reader.ReadToEnd());
             string userId = (string)request["userId"];
             var answer = new JObject();
             lock (users)
             {
-                switch (context.Request.Url.AbsolutePath)
+                switch (path)
                 {
                     case "/user/report":
                         lock (Reports) Reports.Add(new Report
@@ -92,18 +82,12 @@ namespace Stubs.Servers
                         answer["expireTimestamp"] = user.ExpireTimestamp;
                         break;
                     default:
-                        Answer(context, 404, Body(new JObject { ["status"] = "error" }), "application/json");
+                        Answer(context, 404, new JObject { ["status"] = "error" });
                         return;
                 }
             }
             answer["status"] = "ok";
-            Answer(context, 200, Body(answer), "application/json");
-        }
-
-        private static byte[] Body(JObject body)
-        {
-            body["responseTimestamp"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            return Encoding.UTF8.GetBytes(body.ToString());
+            Answer(context, 200, answer);
         }
     }
 }

@@ -6,6 +6,7 @@ namespace BrataRen.MergeDragons
 	public enum EnumEconSpendType
 	{
 		BUY_BUNDLE,
-		EVENT_FINAL_ITEM
+		EVENT_FINAL_ITEM,
+		CODE_RETURN
 	}
 }
