@@ -50,6 +50,7 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new ABTestService());
 		locator.Register(new BundleService());
 		locator.Register(new AssetBundleService(), typeof(IAssetBundleService));
+		locator.Register(new GameStatsService(), typeof(IGameStatsService));
 		putCRMContext();
 		locator.Register(new BrataRenCRMService(), typeof(ICRMService));
 		ICRMUserSegmentationService segmentation = locator.Register(new CRMUserSegmentationService(), typeof(ICRMUserSegmentationService));
@@ -61,9 +62,12 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game stats, startup logging");
 
+		LanguageManager.Init();
 		GameData.Load();
+		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
+		Instantiate(Resources.Load<GameObject>("WorldMapHUD")).name = "WorldMapHUD";
 		gameObject.AddComponent<Game>().LoadHomeCamp();
 		log("Home camp: " + DrawnObject.GuidMap.Count + " objects, dragon power " + DrawnObject.TotalDragonPower);
 
@@ -73,7 +77,6 @@ public class GameLoader : MonoBehaviour
 			GGEventManager.LoadEvent();
 		}
 
-		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
 		segmentation.FetchUserSegments(() => InLevel_UIEventHandler.Instance.ModalHype.Show(segmentation.GetUserSegments()), () => log("User segments couldn't be fetched"));
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using BrataRen.MergeDragons;
 using UnityEngine;
 
 /// <summary>
@@ -65,6 +66,11 @@ public class WorldMapManager : Singleton<WorldMapManager>
 			BrataRen.MergeDragons.GGEventManager.AddLevelToStartedList(i_levelID);
 		}
 		Game.GameState = GameStateID.InLevel;
+		GGChallengeLevelController.Instance.Begin();
+		if (data.HasWinCondition)
+		{
+			InLevel_UIEventHandler.Instance.ShowToWinPanel();
+		}
 		if (i_onEntered != null)
 		{
 			i_onEntered();

@@ -8,8 +8,8 @@
 // that type, which the field then points at; a button that no field holds gets a child named after it,
 // calling the root's component that has the handler; an array field gets the number of children that
 // "counts" gives it; "parents" moves a child under another's; "group" is the toggle group of the root's
-// UIToggle. A text file there (.txt, .json) loads as a TextAsset. Missing art stays blank. Not the
-// engine's.
+// UIToggle. A field marked NonSerialized is left alone, as the engine leaves it. A text file there
+// (.txt, .json) loads as a TextAsset. Missing art stays blank. Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,7 +69,7 @@ namespace UnityEngine
                 {
                     foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(comp) != null) continue;
+                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.GetValue(comp) != null) continue;
                         if (view != null && view.prefabs.TryGetValue(f.Name, out var prefabName))
                         {
                             var prefab = (GameObject)Load(prefabName);

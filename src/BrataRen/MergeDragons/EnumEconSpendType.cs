@@ -7,6 +7,7 @@ namespace BrataRen.MergeDragons
 	{
 		BUY_BUNDLE,
 		EVENT_FINAL_ITEM,
+		DOUBLE_REWARD,
 		CODE_RETURN
 	}
 }
