@@ -24,6 +24,29 @@ public class Level
 	}
 
 	/// <summary>
+	/// An orb on the board holding the objects: made of the first, with the others as its treasures.
+	/// </summary>
+	public static DrawnObject CreateLevelLootOrb(List<SaveData_DrawnObject> i_objects)
+	{
+		DrawnObject orb = LootOrb.Create(i_objects[0].prefab);
+		LootOrb loot = orb.GetComponent<LootOrb>();
+		foreach (SaveData_DrawnObject obj in i_objects.Skip(1))
+		{
+			loot.AddTreasure(obj.prefab);
+		}
+		orb.CustomLootBundle.IsLevelReward = true;
+		return orb;
+	}
+
+	/// <summary>
+	/// Drops the orb on the free cell nearest the middle of the screen.
+	/// </summary>
+	public static void DropLevelLootOrb(DrawnObject i_orb)
+	{
+		Globals.SwoopDropToMetaCell(i_orb, Board.Instance.GetClosestMetaCellToScreenCenter(), i_orb.Position2D);
+	}
+
+	/// <summary>
 	/// The level-end screen is done: back to the world map.
 	/// </summary>
 	public void BringHomeMenuDone()

@@ -4,13 +4,15 @@
 // field holds, which children start inactive, and which handler each button or input calls. Every
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
 // a child object of its own, built the same way (a panel's child by the view that "views" names for
-// the field, with that view's components, or else by the view named after its component type, if
-// there is one), unless the root holds a component of that type, which the field then points at; a
-// button that no field holds gets a child named after it; "parents" moves a child under another's;
-// "group" is the toggle group of the root's UIToggle; "lists" gives a list field that many
-// children; "refs" points a field at the object at that path from the prefab's root. A field
-// marked NonSerialized is left alone, as the engine leaves it. A text file there (.txt, .json)
-// loads as a TextAsset. Missing art stays blank. Not the engine's.
+// the field, with that view's components first, or else by the view named after its component type,
+// if there is one, with that view's components), unless the root holds a component of that type,
+// which the field then points at; a button that no field holds gets a child named after it, calling
+// the root's component that has the handler; an array field gets the number of children that
+// "counts" gives it, a list field the number that "lists" gives it; "refs" points a field at the
+// object at that path from the prefab's root; "parents" moves a child under another's; "group" is
+// the toggle group of the root's UIToggle. A field marked NonSerialized is left alone, as the
+// engine leaves it. A text file there (.txt, .json) loads as a TextAsset. Missing art stays blank.
+// Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +32,7 @@ namespace UnityEngine
             public Dictionary<string, string> clicks = new Dictionary<string, string>();
             public Dictionary<string, string> changes = new Dictionary<string, string>();
             public Dictionary<string, string> parents = new Dictionary<string, string>();
+            public Dictionary<string, int> counts = new Dictionary<string, int>();
             public int group;
             public Dictionary<string, int> lists = new Dictionary<string, int>();
             public Dictionary<string, string> views = new Dictionary<string, string>();
@@ -92,16 +95,28 @@ namespace UnityEngine
                             pendingRefs.Add((comp, f, refPath));
                             continue;
                         }
-                        if (view != null && view.lists.TryGetValue(f.Name, out var count))
+                        if (view != null && view.lists.TryGetValue(f.Name, out var listCount))
                         {
                             var list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
-                            for (int i = 0; i < count; i++)
+                            for (int i = 0; i < listCount; i++)
                             {
                                 var item = (Component)Child(go, f.Name + i, f.FieldType.GetGenericArguments()[0], view, depth);
                                 list.Add(item);
                                 if (view.clicks.TryGetValue(f.Name + i, out var itemClick)) Wire(item.gameObject, comp, itemClick);
                             }
                             f.SetValue(comp, list);
+                            continue;
+                        }
+                        if (f.FieldType.IsArray && view != null && view.counts.TryGetValue(f.Name, out var count))
+                        {
+                            var items = Array.CreateInstance(f.FieldType.GetElementType(), count);
+                            for (int i = 0; i < count; i++)
+                            {
+                                var item = new GameObject(f.Name + i);
+                                item.transform.SetParent(go.transform, false);
+                                items.SetValue(item.AddComponent(f.FieldType.GetElementType()), i);
+                            }
+                            f.SetValue(comp, items);
                             continue;
                         }
                         if (depth > 3 || !(f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract))) continue;
@@ -124,13 +139,14 @@ namespace UnityEngine
                 // "" is the root; a button that no field holds, such as an exit button, gets a child of its own.
                 var button = click.Key == "" ? go : new GameObject(click.Key);
                 if (button != go) button.transform.SetParent(go.transform, false);
-                Wire(button, go.GetComponents<MonoBehaviour>().Last(), click.Value);
+                var components = go.GetComponents<MonoBehaviour>();
+                Wire(button, components.LastOrDefault(m => m.GetType().GetMethod(click.Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) ?? components.Last(), click.Value);
             }
             if (view.group != 0) go.GetComponent<UIToggle>().group = view.group;
             foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);
         }
 
-        /// <summary>A child object for a field of that type, built by the view the parent's view names for it, or else by the view named after its type.</summary>
+        /// <summary>A child object for a field of that type, built by its view.</summary>
         static object Child(GameObject go, string name, Type fieldType, View view, int depth)
         {
             var child = new GameObject(name);
@@ -143,7 +159,9 @@ namespace UnityEngine
                 foreach (var type in childView.components) child.AddComponent(FindType(type));
             }
             object value = fieldType == typeof(GameObject) ? child : fieldType == typeof(Transform) ? child.transform : (object)(child.GetComponent(fieldType) ?? child.AddComponent(fieldType));
-            if (childView == null && value is MonoBehaviour) views.TryGetValue(fieldType.Name, out childView);
+            if (childView == null && value is MonoBehaviour && views.TryGetValue(fieldType.Name, out childView))
+                foreach (var typeName in childView.components)
+                    if (child.GetComponent(FindType(typeName)) == null) child.AddComponent(FindType(typeName));
             Fill(child, childView, depth + 1);
             return value;
         }
