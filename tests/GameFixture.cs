@@ -55,6 +55,8 @@ public abstract class GameTest : IDisposable
             ((System.Collections.IDictionary)typeof(GGEggBankItemDropManager).GetField(table, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         ((System.Collections.IDictionary)typeof(GGDecisionEggManager).GetField("_eggContentCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         GGDecisionEggManager.SelectedSlot = EggContentSlot.None;
+        foreach (var type in new[] { typeof(GGEggBankManager), typeof(GGDecisionEggManager) })
+            type.GetField("Updated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, (Action)(() => { }));
     }
 
     static void ResetStatics(Type type, params string[] fields)

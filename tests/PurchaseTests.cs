@@ -7,10 +7,9 @@ using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>
-/// The store, the HUD's purchase buttons and the no-purchase mode, through the HUD and screens that
-/// GameHost.Boot puts up.
+/// What the purchase tests read: the gem balance and the popups on top.
 /// </summary>
-public class PurchaseTests : GameTest
+public abstract class PurchaseTest : GameTest
 {
     /// <summary>The balance; a charge of nothing reads it.</summary>
     protected static int Gems()
@@ -30,6 +29,14 @@ public class PurchaseTests : GameTest
         return dialog == null ? null : dialog.Header.text;
     }
 
+}
+
+/// <summary>
+/// The store, the HUD's purchase buttons and the no-purchase mode, through the HUD and screens that
+/// GameHost.Boot puts up.
+/// </summary>
+public class PurchaseTests : PurchaseTest
+{
     static void BuyInStore(string pack)
     {
         Press(InLevel_UIEventHandler.Instance.PremiumPurchaseButton, "m_button");

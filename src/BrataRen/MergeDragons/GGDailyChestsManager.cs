@@ -1,4 +1,5 @@
 using System;
+using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons
@@ -73,7 +74,8 @@ namespace BrataRen.MergeDragons
 
 		/// <summary>
 		/// Collects an unlocked chest: its contents drop on the free cells nearest the chest's
-		/// object, and the wait for the next one starts. False while the chest is locked.
+		/// object, the eggs it rolls go to the egg bank, and the wait for the next one starts. False
+		/// while the chest is locked.
 		/// </summary>
 		public static bool CollectDailyChest(DrawnObject i_chest)
 		{
@@ -84,6 +86,11 @@ namespace BrataRen.MergeDragons
 			foreach (string loot in Globals.TryGetLoot(GetNextChest().ChestId).GetAllLoots())
 			{
 				DrawnObject.CreateAtPointAndSwoopToFreeCell(loot, i_chest.Position2D);
+			}
+			if (GGEggBankManager.IsFeatureActive())
+			{
+				GGEggBankItemDropManager.TrySpawnEggBankItems(GGEggBankItemDropEvent.DailyChest).ForEach(egg => GGEggBankManager.AddEgg(false));
+				GGEggBankManager.ConfirmUpdate();
 			}
 			GGServices.GetDB().SetInt(k_dbKeyChestsCollected, GetTotalChestsCollected() + 1, false);
 			GGServices.GetDB().SetLong(k_dbKeyNextChest, (DateTime.UtcNow + k_timeBetweenChests).Ticks, true);

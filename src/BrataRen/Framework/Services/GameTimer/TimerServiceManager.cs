@@ -78,10 +78,13 @@ namespace BrataRen.Framework.Services.GameTimer
             return timers.Keys.ToList();
         }
 
+        /// <summary>
+        /// Stops a running timer; one that has expired stays expired.
+        /// </summary>
         public void StopTimer(string i_timerID)
         {
             TimerData timer = GetTimer(i_timerID);
-            if (timer != null)
+            if (timer != null && timer.Status == EnumTimerStatus.STARTED)
             {
                 timer.Status = EnumTimerStatus.STOPPED;
                 save();
