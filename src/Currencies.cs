@@ -119,6 +119,33 @@ public static class Currencies
 		}
 	}
 
+	/// <summary>
+	/// The balances and caps as the wallet's save keeps them.
+	/// </summary>
+	public static SaveData_Wallet GetWallet()
+	{
+		return new SaveData_Wallet
+		{
+			m_emblems = GetAmount(CurrencyID.Emblems), m_stone = GetAmount(CurrencyID.Stone), m_premium = GetAmount(CurrencyID.Premium), m_energy = GetAmount(CurrencyID.Energy),
+			m_cap_emblems = getCap(CurrencyID.Emblems), m_cap_stone = getCap(CurrencyID.Stone), m_cap_premium = getCap(CurrencyID.Premium), m_cap_energy = getCap(CurrencyID.Energy)
+		};
+	}
+
+	/// <summary>
+	/// Takes the balances and caps of a saved wallet.
+	/// </summary>
+	public static void SetWallet(SaveData_Wallet i_wallet)
+	{
+		int[] amounts = { i_wallet.m_emblems, i_wallet.m_stone, i_wallet.m_premium, i_wallet.m_energy };
+		int[] caps = { i_wallet.m_cap_emblems, i_wallet.m_cap_stone, i_wallet.m_cap_premium, i_wallet.m_cap_energy };
+		foreach (CurrencyID id in new[] { CurrencyID.Emblems, CurrencyID.Stone, CurrencyID.Premium, CurrencyID.Energy })
+		{
+			save(k_dbKeyCap + id, caps[(int)id]);
+			save(k_dbKeyAmount + id, amounts[(int)id]);
+		}
+		UpdateShopPips();
+	}
+
 	public static void UpdateShopPips()
 	{
 		if (OnShopPipsChanged != null)

@@ -36,6 +36,11 @@ public class Game : MonoBehaviour
 	public Level CurrentLevel;
 
 	/// <summary>
+	/// The cloud save of the player's game; the start initializes it.
+	/// </summary>
+	public readonly GGCloudSaveManager CloudSaveManager = new GGCloudSaveManager();
+
+	/// <summary>
 	/// The level won for the first time most recently, until the world map has made use of it.
 	/// </summary>
 	public string m_levelIDJustCompletedForFirstTime;

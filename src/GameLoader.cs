@@ -4,7 +4,10 @@ using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.ABTest;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.GameBackend;
+using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.Framework.Services.GameTimer;
+using BrataRen.Framework.Services.SocialNetwork.Facebook;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
@@ -44,6 +47,8 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new ZIDService(), typeof(IZIDService));
 		locator.Register(new ABTestService());
 		locator.Register(new BundleService());
+		locator.Register(new GameBackendService(), typeof(IGameBackendService));
+		locator.Register(new FacebookAdapter(), typeof(IFacebook));
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 
@@ -52,10 +57,12 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, game backend, Facebook, startup logging");
 
 		GameData.Load();
-		gameObject.AddComponent<Game>().LoadHomeCamp();
+		Game game = gameObject.AddComponent<Game>();
+		startCloudSave(game.CloudSaveManager);
+		game.LoadHomeCamp();
 		log("Home camp: " + DrawnObject.GuidMap.Count + " objects, dragon power " + DrawnObject.TotalDragonPower);
 
 		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
@@ -71,6 +78,18 @@ public class GameLoader : MonoBehaviour
 		ServiceLocator.Shutdown();
 		PlayerPrefs.Save();
 		Instance = null;
+	}
+
+	/// <summary>
+	/// Signs in to the backend for the cloud save, and starts the sync manager against the save
+	/// server, syncing while the cloud save is on.
+	/// </summary>
+	private void startCloudSave(GGCloudSaveManager i_cloudSave)
+	{
+		i_cloudSave.Initialize(() => log("Cloud save: " + (i_cloudSave.isActive ? "on" : "off")));
+		GGSyncManager.SetEnabled(i_cloudSave.isActive);
+		string url = BrataRen.Framework.Context.Context.GetInstance().GetData(GameBackendService.CONTEXT, GameBackendService.KEY__URL) as string;
+		GGSyncManager.CreateInstance(new GGHttpSyncManager(url, this), this);
 	}
 
 	private void log(string i_message)

@@ -61,7 +61,7 @@ public class Modal_CloudSaveUploadChoice : MonoBehaviour, BrataRen.MergeDragons.
         GGAnalyticsHelper.SendCloudSaveEvent ("dont_upload", "cloud_upload_choice", null);
 
         // Disable cloud save.
-        Game.Instance.CloudSaveManager.ResolveMismatch(_mismatchData, GGCloudSaveMismatch.Action.KeepLocalAndDisconnect);
+        Game.Instance.CloudSaveManager.ResolveMismatch(_mismatchData, GGCloudSaveMismatch.Action.KeepLocalAndDisconnect, null);
         // Cleared after resolving so the same mismatch cannot be resolved twice from this popup.
         _mismatchData = null;
         // The cloud button state depends on whether cloud save is still active, so it is refreshed

@@ -1,8 +1,8 @@
 using BrataRen.MergeDragons;
 
 /// <summary>
-/// Wallet balances and their caps; only the sync path (Export/Import) carries data, the binary
-/// Write/Read leave the stream untouched.
+/// Wallet balances and their caps, kept as a sync object (Export/Import) or in the binary save
+/// format (Write/Read).
 /// </summary>
 public class SaveData_Wallet : IBinarySerialization, ISyncObject
 {
@@ -51,11 +51,30 @@ public class SaveData_Wallet : IBinarySerialization, ISyncObject
 
 	public void Write( GGBinaryWriter w )
 	{
+		w.Write(m_emblems);
+		w.Write(m_stone);
+		w.Write(m_premium);
+		w.Write(m_energy);
 
+		w.Write(m_cap_emblems);
+		w.Write(m_cap_stone);
+		w.Write(m_cap_premium);
+		w.Write(m_cap_energy);
 	}
 
+	/// <summary>
+	/// Reads the fields in the order Write writes them.
+	/// </summary>
 	public void Read( GGBinaryReader r )
 	{
+		m_emblems = r.Read<int>();
+		m_stone = r.Read<int>();
+		m_premium = r.Read<int>();
+		m_energy = r.Read<int>();
 
+		m_cap_emblems = r.Read<int>();
+		m_cap_stone = r.Read<int>();
+		m_cap_premium = r.Read<int>();
+		m_cap_energy = r.Read<int>();
 	}
 }

@@ -100,6 +100,12 @@ namespace I2.Loc
             public static string Dialog_PurchaseFail_NoPurchaseMode_Body { get { return Get("Script/Dialog_PurchaseFail_NoPurchaseMode_Body"); } }
             public static string Dialog_BoughtGems_Title { get { return Get("Script/Dialog_BoughtGems_Title"); } }
             public static string Dialog_BoughtGems_Body { get { return Get("Script/Dialog_BoughtGems_Body"); } }
+            public static string CloudSave_SaveFound_When { get { return Get("Script/CloudSave_SaveFound_When"); } }
+            public static string CloudSave_StarProgress { get { return Get("Script/CloudSave_StarProgress"); } }
+            public static string CloudSave_DragonPowerProgress { get { return Get("Script/CloudSave_DragonPowerProgress"); } }
+            public static string CurrentGame { get { return Get("Script/CurrentGame"); } }
+            public static string CloudSave { get { return Get("Script/CloudSave"); } }
+            public static string CloudSave_SaveFound_MostProgress { get { return Get("Script/CloudSave_SaveFound_MostProgress"); } }
         }
     }
 }

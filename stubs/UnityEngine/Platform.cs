@@ -150,3 +150,11 @@ namespace UnityEngine
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 }
+
+namespace UnityEngine.SceneManagement
+{
+    /// <summary>The engine's scene manager: nothing calls it; the save folder code imports its namespace.</summary>
+    public static class SceneManager
+    {
+    }
+}

@@ -88,6 +88,30 @@ namespace BrataRen.MergeDragons
 			send("event_score", new Dictionary<string, string> { { "event", i_eventName }, { "action", i_action }, { "object", i_objectName }, { "points", i_points.ToString() }, { "total", i_total.ToString() } });
 		}
 
+		/// <summary>
+		/// A cloud save step (i_action) taken on a screen; i_detail may be null.
+		/// </summary>
+		public static void SendCloudSaveEvent(string i_action, string i_screen, string i_detail)
+		{
+			send("cloud_save", new Dictionary<string, string> { { "action", i_action }, { "screen", i_screen }, { "detail", i_detail ?? string.Empty } });
+		}
+
+		/// <summary>
+		/// A save sync event, such as an error code or a refused progress loss.
+		/// </summary>
+		public static void SendSaveEvent(string i_event)
+		{
+			send("save", new Dictionary<string, string> { { "event", i_event ?? string.Empty } });
+		}
+
+		/// <summary>
+		/// Where the player is: the game's state.
+		/// </summary>
+		public static string GetCurrentScreenId()
+		{
+			return Game.GameState.ToString();
+		}
+
 		internal static void send(string i_eventName, Dictionary<string, string> i_parameters)
 		{
 			IAnalyticsService analytics = ServiceLocator.Instance.GetService<IAnalyticsService>();

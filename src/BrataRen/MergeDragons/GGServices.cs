@@ -4,6 +4,7 @@ using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.Framework.Services.GameTimer;
+using BrataRen.Framework.Services.SocialNetwork.Facebook;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons.BrataRen.Framework.Wellezo;
@@ -43,6 +44,11 @@ namespace BrataRen.MergeDragons
 		public static IGameBackendService GetGameBackendService()
 		{
 			return ServiceLocator.Instance.GetService<IGameBackendService>();
+		}
+
+		public static IFacebook GetFacebookAdapter()
+		{
+			return ServiceLocator.Instance.GetService<IFacebook>();
 		}
 
 		public static IZIDService GetZIDService()

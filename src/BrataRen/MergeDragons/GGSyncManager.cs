@@ -181,7 +181,7 @@ namespace BrataRen.MergeDragons
         // Game state
         private GGMutableSnapshot _gameState = new GGMutableSnapshot();
         private readonly Queue<GGSyncAction> _pendingSnapshots = new Queue<GGSyncAction>();
-        private bool _isConnected = true;
+        protected bool _isConnected = true;
 
         // Return values
         private Queue<Action<bool>> _flushRequests = new Queue<Action<bool>>();

@@ -8,5 +8,6 @@ namespace BrataRen.MergeDragons
 	public interface ISocialModuleFriendService
 	{
 		void BlockPlayer(GGUserModel i_player, Action i_onSuccess, Action i_onError);
+		void HijackFacebookLink(Action<bool> callback);
 	}
 }

@@ -1,4 +1,6 @@
+using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.Framework.Services.GameBackend.LiveEvent;
+using BrataRen.Framework.Services.GameBackend.Persistency;
 
 namespace BrataRen.Framework.Services.GameBackend
 {
@@ -8,5 +10,14 @@ namespace BrataRen.Framework.Services.GameBackend
     public static class GameBackend
     {
         public static readonly LiveEventModule LiveEventModule = new LiveEventModule();
+
+        public static AuthenticationGBSModule AuthenticationModule { get { return module<AuthenticationGBSModule>(); } }
+
+        public static PersistencyGBSModule PersistencyModule { get { return module<PersistencyGBSModule>(); } }
+
+        private static T module<T>()
+        {
+            return ServiceLocator.Instance.GetService<IGameBackendService>().GetModule<T>();
+        }
     }
 }

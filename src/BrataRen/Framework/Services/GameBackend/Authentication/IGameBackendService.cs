@@ -8,6 +8,11 @@ namespace BrataRen.Framework.Services.GameBackend.Authentication
         bool IsAvailable { get; }
 
         /// <summary>
+        /// Whether this device is signed in to the backend.
+        /// </summary>
+        bool IsAuthenticated { get; }
+
+        /// <summary>
         /// The module of the given type that the service holds.
         /// </summary>
         T GetModule<T>();

@@ -1,0 +1,212 @@
+// Stand-in for the game's backend on 127.0.0.1: the GameSparks server (device sign-in and the
+// scripts that log-event requests run by event key, at /gs) and the save server that the game's
+// sync manager sends its file commands to (/sync) and loads its game state from (/load). Not the
+// real servers: it keeps in memory what it is sent and answers from that; Facebook tokens are not
+// checked (the request names the Facebook user).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Stubs.Servers
+{
+    public class BackendServer : IDisposable
+    {
+        /// <summary>The cloud save of one Facebook user: file id to data, its metadata, and the one device that may write it.</summary>
+        public class CloudSave
+        {
+            public Dictionary<string, string> Data = new Dictionary<string, string>();
+            public string Metadata, ActiveDevice;
+        }
+
+        /// <summary>
+        /// The scripts that log-event requests run, by event key: each gets the player id and the
+        /// request's attributes and returns the script's result ({status, type, data}).
+        /// </summary>
+        public readonly Dictionary<string, Func<string, JObject, JObject>> Events = new Dictionary<string, Func<string, JObject, JObject>>();
+
+        private readonly object gate = new object();
+        private readonly Dictionary<string, Dictionary<string, JObject>> files = new Dictionary<string, Dictionary<string, JObject>>();
+        private readonly Dictionary<string, CloudSave> saves = new Dictionary<string, CloudSave>();
+        private readonly Dictionary<string, string> facebookLinks = new Dictionary<string, string>();
+        private HttpListener listener;
+
+        public int Port { get; private set; }
+        public string Url { get { return "http://127.0.0.1:" + Port; } }
+
+        /// <summary>Port 0 picks a free port. The server keeps its data across Stop and Start.</summary>
+        public BackendServer(int port = 0)
+        {
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Port = port;
+            Events["syncDataWithFacebookAuth"] = SyncDataWithFacebookAuth;
+            Events["isPlayerActive"] = IsPlayerActive;
+            Events["uploadSaveData"] = UploadSaveData;
+        }
+
+        public void Start()
+        {
+            listener = new HttpListener();
+            listener.Prefixes.Add(Url + "/");
+            listener.Start();
+            var running = listener;
+            Task.Run(() => Serve(running));
+        }
+
+        public void Stop()
+        {
+            listener?.Close();
+            listener = null;
+        }
+
+        public void Dispose() { Stop(); }
+
+        /// <summary>The sync file the player's game state holds on the server, as JSON; null when there is none.</summary>
+        public string GetFile(string playerId, string fileId)
+        {
+            lock (gate) return files.TryGetValue(playerId, out var held) && held.TryGetValue(fileId, out var file) ? file.ToString(Formatting.None) : null;
+        }
+
+        /// <summary>A copy of the Facebook user's cloud save; null when there is none.</summary>
+        public CloudSave GetCloudSave(string facebookId)
+        {
+            lock (gate) return saves.TryGetValue(facebookId, out var s) ? new CloudSave { Data = new Dictionary<string, string>(s.Data), Metadata = s.Metadata, ActiveDevice = s.ActiveDevice } : null;
+        }
+
+        public static JObject Ok(JObject data) { return new JObject { ["status"] = "ok", ["type"] = "ok", ["data"] = data ?? new JObject() }; }
+
+        public static JObject Error(string type) { return new JObject { ["status"] = "error", ["type"] = type }; }
+
+        /// <summary>
+        /// Links the Facebook user's cloud save to the calling device, which becomes the one that may
+        /// write it. A save that another device wrote is sent back, for the player to choose.
+        /// </summary>
+        private JObject SyncDataWithFacebookAuth(string playerId, JObject request)
+        {
+            string facebookId = (string)request["facebookId"];
+            if (string.IsNullOrEmpty(facebookId) || string.IsNullOrEmpty((string)request["accessToken"])) return Error("ERROR_FACEBOOK_AUTH");
+            if (!saves.TryGetValue(facebookId, out var save)) saves[facebookId] = save = new CloudSave();
+            var data = new JObject();
+            if (save.ActiveDevice != playerId && save.Data.Count > 0)
+            {
+                data["save_data"] = JsonConvert.SerializeObject(save.Data);
+                data["save_metadata"] = save.Metadata;
+            }
+            save.ActiveDevice = playerId;
+            facebookLinks[playerId] = facebookId;
+            return Ok(data);
+        }
+
+        private JObject IsPlayerActive(string playerId, JObject request)
+        {
+            bool linked = facebookLinks.TryGetValue(playerId, out var facebookId);
+            bool active = linked && saves[facebookId].ActiveDevice == playerId;
+            return Ok(new JObject { ["isActive"] = active, ["reason"] = active ? string.Empty : linked ? "Another device uses this save" : "No save is linked" });
+        }
+
+        /// <summary>Stores the files sent: all of the save, or with isPartial only those it names.</summary>
+        private JObject UploadSaveData(string playerId, JObject request)
+        {
+            if (!facebookLinks.TryGetValue(playerId, out var facebookId) || saves[facebookId].ActiveDevice != playerId) return Error("ERROR_DEVICE_DEACTIVATED");
+            var save = saves[facebookId];
+            if ((long)request["isPartial"] == 0) save.Data.Clear();
+            foreach (var file in JsonConvert.DeserializeObject<Dictionary<string, string>>((string)request["data"])) save.Data[file.Key] = file.Value;
+            save.Metadata = (string)request["metadata"];
+            return Ok(null);
+        }
+
+        /// <summary>Applies one sync command (save, patch, unsafe_patch, clear_file, or a sequence of them) to the player's files.</summary>
+        private static void Apply(Dictionary<string, JObject> held, JObject command)
+        {
+            string action = (string)command["ActionID"];
+            if (action == "sequence")
+            {
+                foreach (var item in ((JObject)command["items"]).Properties().OrderBy(p => int.Parse(p.Name))) Apply(held, (JObject)item.Value);
+                return;
+            }
+            foreach (var pair in (JArray)command["data"])
+            {
+                string fileId = (string)pair["key"];
+                var value = JObject.Parse((string)pair["value"]);
+                switch (action)
+                {
+                    case "save": held[fileId] = value; break;
+                    case "clear_file": held[fileId] = new JObject(); break;
+                    case "patch":
+                    case "unsafe_patch":
+                        if (!held.TryGetValue(fileId, out var file)) held[fileId] = file = new JObject();
+                        file.Merge(value, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+                        break;
+                    default: throw new InvalidDataException("Unknown command " + action);
+                }
+            }
+        }
+
+        private async Task Serve(HttpListener running)
+        {
+            while (true)
+            {
+                HttpListenerContext context;
+                try { context = await running.GetContextAsync(); }
+                catch (Exception) { return; }
+                try { Answer(context, 200, Handle(context)); }
+                catch (Exception e) { Answer(context, 400, new JObject { ["status"] = "error", ["code"] = "INVALID_REQUEST", ["message"] = e.Message }); }
+            }
+        }
+
+        private JObject Handle(HttpListenerContext context)
+        {
+            JObject request;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) request = JObject.Parse(reader.ReadToEnd());
+            lock (gate)
+            {
+                switch (context.Request.Url.AbsolutePath)
+                {
+                    case "/gs":
+                        if ((string)request["@class"] == ".DeviceAuthenticationRequest")
+                        {
+                            string deviceId = (string)request["deviceId"];
+                            if (string.IsNullOrEmpty(deviceId)) return new JObject { ["error"] = new JObject { ["deviceId"] = "REQUIRED" } };
+                            return new JObject { ["@class"] = ".AuthenticationResponse", ["userId"] = deviceId, ["newPlayer"] = files.TryAdd(deviceId, new Dictionary<string, JObject>()) };
+                        }
+                        string playerId = (string)request["playerId"], eventKey = (string)request["eventKey"];
+                        if (playerId == null) return new JObject { ["error"] = new JObject { ["authentication"] = "NOTAUTHORIZED" } };
+                        if (eventKey == null || !Events.TryGetValue(eventKey, out var script)) return new JObject { ["error"] = new JObject { ["eventKey"] = "INVALID" } };
+                        return new JObject { ["@class"] = ".LogEventResponse", ["scriptData"] = new JObject { ["result"] = script(playerId, request) } };
+                    case "/sync":
+                    case "/load":
+                        string userId = (string)request["userId"];
+                        if (!files.TryGetValue(userId, out var held)) files[userId] = held = new Dictionary<string, JObject>();
+                        if (context.Request.Url.AbsolutePath == "/load") return new JObject { ["status"] = "ok", ["files"] = new JObject(held.Select(f => new JProperty(f.Key, f.Value.ToString(Formatting.None)))) };
+                        Apply(held, (JObject)request["command"]);
+                        return new JObject { ["status"] = "ok" };
+                    default:
+                        throw new InvalidDataException("No such path");
+                }
+            }
+        }
+
+        private static void Answer(HttpListenerContext context, int code, JObject body)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
+            context.Response.StatusCode = code;
+            context.Response.KeepAlive = false;
+            context.Response.ContentType = "application/json";
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+    }
+}
