@@ -119,6 +119,30 @@ namespace BrataRen.MergeDragons
 			send("asset_bundle", new Dictionary<string, string> { { "bundle", i_bundleName }, { "source", i_source }, { "success", i_success.ToString() } });
 		}
 
+		/// <summary>
+		/// A cloud save step (i_action) taken on a screen; i_detail may be null.
+		/// </summary>
+		public static void SendCloudSaveEvent(string i_action, string i_screen, string i_detail)
+		{
+			send("cloud_save", new Dictionary<string, string> { { "action", i_action }, { "screen", i_screen }, { "detail", i_detail ?? string.Empty } });
+		}
+
+		/// <summary>
+		/// A save sync event, such as an error code or a refused progress loss.
+		/// </summary>
+		public static void SendSaveEvent(string i_event)
+		{
+			send("save", new Dictionary<string, string> { { "event", i_event ?? string.Empty } });
+		}
+
+		/// <summary>
+		/// Where the player is: the game's state.
+		/// </summary>
+		public static string GetCurrentScreenId()
+		{
+			return Game.GameState.ToString();
+		}
+
 		internal static void send(string i_eventName, Dictionary<string, string> i_parameters)
 		{
 			IAnalyticsService analytics = ServiceLocator.Instance.GetService<IAnalyticsService>();
