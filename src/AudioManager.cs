@@ -8,6 +8,15 @@ public class AudioManager : Singleton<AudioManager>
 {
 	public AudioClip SFX_DialogClosed;
 	public AudioClip SFX_Friend_ShowHideFriend;
+	public AudioClip SFX_Friend_TextEntryCharacter;
+	public AudioClip SFX_Friend_Profile_SelectPortrait;
+	public AudioClip SFX_Friend_Profile_ProfanityFound;
+	public AudioClip SFX_Friend_Profile_Save;
+	public AudioClip SFX_Friend_MapToggleGroupExpand;
+	public AudioClip SFX_Friend_CollectGift;
+	public AudioClip SFX_Friend_AcceptFriend;
+	public AudioClip SFX_Friend_SocialDragonGet;
+	public AudioClip SFX_Friend_SocialDragonProgress;
 	public AudioClip SFX_Points_MeterTickUp_Bonus;
 	public AudioClip SFX_Celebrate_FirstDragon;
 	public AudioClip SFX_Celebrate_FirstDragon_NameComplete;

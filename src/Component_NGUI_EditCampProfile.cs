@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
-using BrataRen.MergeDragons.GGModelData;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using BrataRen.Framework.Core;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Components.GGCompetition;
 using System;
 using System.Collections;
 using UnityEngine;

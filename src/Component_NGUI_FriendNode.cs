@@ -1,5 +1,4 @@
 using UnityEngine;
-using BrataRen.Mergedragons.Brataren.Framework.Services.Modularity;
 
 /// <summary>
 /// A group of up to three friend portraits stacked on one map node that spread out or fold back on

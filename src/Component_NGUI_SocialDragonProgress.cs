@@ -1,7 +1,6 @@
 using System.Collections;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
-using ArabicSupport;
 using BrataRen.MergeDragons.BrataRen.Friends;
 using I2.Loc;
 using UnityEngine;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using BrataRen.Framework.Services.Saves;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Saving;
 using BrataRen.MergeDragons.UI;
@@ -9,6 +10,8 @@ using UnityEngine;
 /// </summary>
 public class Game : MonoBehaviour
 {
+	public const string FRIEND_CAMP_LEVEL_ID = "Level_FriendCamp";
+
 	public static Game Instance { get; private set; }
 
 	public static GameStateID GameState { get; set; }
@@ -60,6 +63,14 @@ public class Game : MonoBehaviour
 		get { return InLevelOrHome && Instance.CurrentLevel.IsHomeLevel(); }
 	}
 
+	/// <summary>
+	/// In the player's own camp (a friend's camp being visited is not).
+	/// </summary>
+	public static bool InHomeCampArea
+	{
+		get { return InLevelOrHome && Instance.CurrentLevel.IsHomeLevel(); }
+	}
+
 	public static bool InWorld
 	{
 		get { return GameState == GameStateID.WorldMap; }
@@ -105,6 +116,22 @@ public class Game : MonoBehaviour
 			DrawnObject.Create(MatchObjectDefinition.Definitions[start[0]], int.Parse(start[1]), int.Parse(start[2]));
 		}
 		GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+	}
+
+	/// <summary>
+	/// Leaves for a friend's camp: the home camp is saved, and the friend's objects are laid out in a
+	/// level of their own, which is never saved.
+	/// </summary>
+	public void LoadFriendCamp(GGUserModel i_friend, GGFriendCamp i_camp)
+	{
+		Request_LoadWorldMap(false);
+		Board.Reset();
+		CurrentLevel = new Level { ID = FRIEND_CAMP_LEVEL_ID };
+		GameState = GameStateID.InLevel;
+		foreach (SaveData_DrawnObject obj in i_camp.Objects)
+		{
+			DrawnObject.LoadFromSave_Entity(obj);
+		}
 	}
 
 	void OnApplicationQuit()

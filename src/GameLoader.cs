@@ -16,6 +16,7 @@ using BrataRen.Framework.Services.SocialNetwork.Facebook;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Friends;
 using UnityEngine;
 
 /// <summary>
@@ -58,6 +59,9 @@ public class GameLoader : MonoBehaviour
 		ICRMUserSegmentationService segmentation = locator.Register(new CRMUserSegmentationService(), typeof(ICRMUserSegmentationService));
 		locator.Register(new GameBackendService(), typeof(IGameBackendService));
 		locator.Register(new FacebookAdapter(), typeof(IFacebook));
+		var nakamaSession = new GGNakamaSessionApi(GGNakamaSessionApi.ServerProfile.FromContext());
+		locator.Register(new GGNakamaFriendService(nakamaSession), typeof(ISocialModuleFriendService));
+		locator.Register(new GGNakamaCloudService(nakamaSession), typeof(ICloudService));
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 
@@ -66,7 +70,7 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game backend, Facebook, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game backend, Facebook, friends, cloud, startup logging");
 
 		GameData.Load();
 		Game game = gameObject.AddComponent<Game>();

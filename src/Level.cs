@@ -24,6 +24,31 @@ public class Level
 	}
 
 	/// <summary>
+	/// An orb of the rewards brought into the camp: the first object is the orb, the others the
+	/// treasures inside it.
+	/// </summary>
+	public static DrawnObject CreateLevelLootOrb(List<SaveData_DrawnObject> i_rewards)
+	{
+		DrawnObject orb = LootOrb.Create(i_rewards[0].prefab);
+		for (int i = 1; i < i_rewards.Count; i++)
+		{
+			orb.GetComponent<LootOrb>().AddTreasure(i_rewards[i].prefab);
+		}
+		orb.CustomLootBundle.IsLevelReward = true;
+		return orb;
+	}
+
+	/// <summary>
+	/// Drops the orb with its glow on the free cell nearest the middle of the screen.
+	/// </summary>
+	public static void DropLevelLootOrb(DrawnObject i_orb)
+	{
+		GameObject glow = Globals.CreateFromPrefab("ParticleRoot_LevelLootOrb");
+		glow.transform.parent = i_orb.transform;
+		Globals.SwoopDropToMetaCell(i_orb, Singleton<Board>.Instance.GetClosestMetaCellToScreenCenter(), i_orb.Position2D);
+	}
+
+	/// <summary>
 	/// Loads the asset bundles the level needs, then calls i_done with the bundles loaded and an
 	/// error (null on success): the bundle that the asset map puts the level's own asset in, with its
 	/// dependencies, once the map is loaded. A level that no bundle holds ships inside the game.

@@ -22,6 +22,11 @@ public class LevelData
 	public int TimesWonSinceLastReward;
 
 	/// <summary>
+	/// The home camp's running score while the player is away from it; null until one is kept.
+	/// </summary>
+	public SaveData_HomeStats HomeStats;
+
+	/// <summary>
 	/// The first unfinished quest of each chain (A, B, C), null where a chain is done.
 	/// </summary>
 	public List<Goal> ActiveStarGoals

@@ -47,6 +47,14 @@ public static class LevelDataManager
 	}
 
 	/// <summary>
+	/// The stars earned in the home camp: one for each of its quests complete.
+	/// </summary>
+	public static int TotalHomeStarsEarned
+	{
+		get { return GoalManager.AllGoals.Count(goal => goal.Complete && goal.LevelID == Level.HOME_LEVEL_ID); }
+	}
+
+	/// <summary>
 	/// The stars earned on the map's levels.
 	/// </summary>
 	public static int TotalLevelStarsEarned

@@ -6,6 +6,16 @@ public class ModalDialogDefinition
 {
 	public readonly string PopupName;
 
+	/// <summary>
+	/// A persisting popup stays open under one that is shown in its place.
+	/// </summary>
+	public bool Persist { get; private set; }
+
+	/// <summary>
+	/// Whether a tap outside the popup closes it.
+	/// </summary>
+	public bool ExternalTapClose { get; private set; } = true;
+
 	public ModalDialogDefinition(string popupName)
 	{
 		this.PopupName = popupName;
@@ -14,5 +24,17 @@ public class ModalDialogDefinition
 	public static ModalDialogDefinition Create(string popupName)
 	{
 		return new ModalDialogDefinition(popupName);
+	}
+
+	public ModalDialogDefinition SetPersist(bool i_persist)
+	{
+		Persist = i_persist;
+		return this;
+	}
+
+	public ModalDialogDefinition SetExternalTapClose(bool i_externalTapClose)
+	{
+		ExternalTapClose = i_externalTapClose;
+		return this;
 	}
 }

@@ -11,15 +11,25 @@ public class Timer
 	/// </summary>
 	public static string GetDisplayString(float i_seconds)
 	{
+		return GetDisplayString(i_seconds, true);
+	}
+
+	/// <summary>
+	/// As above; without i_showSeconds, the seconds are left out once the time reaches a minute.
+	/// </summary>
+	public static string GetDisplayString(float i_seconds, bool i_showSeconds)
+	{
 		TimeSpan time = TimeSpan.FromSeconds(Math.Max(0f, Math.Floor(i_seconds)));
 		string seconds = string.Format(ScriptLocalization.Script.Time_Second_Unit, time.Seconds);
 		if (time.TotalHours >= 1)
 		{
-			return string.Format("{0} {1} {2}", string.Format(ScriptLocalization.Script.Time_Hour_Unit, (int)time.TotalHours), string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes), seconds);
+			string hoursAndMinutes = string.Format("{0} {1}", string.Format(ScriptLocalization.Script.Time_Hour_Unit, (int)time.TotalHours), string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes));
+			return i_showSeconds ? hoursAndMinutes + " " + seconds : hoursAndMinutes;
 		}
 		if (time.TotalMinutes >= 1)
 		{
-			return string.Format("{0} {1}", string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes), seconds);
+			string minutes = string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes);
+			return i_showSeconds ? minutes + " " + seconds : minutes;
 		}
 		return seconds;
 	}

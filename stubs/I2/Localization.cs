@@ -54,6 +54,10 @@ namespace I2.Loc
             public static string Unblock_Question { get { return Get("Dialogs/Unblock_Question"); } }
             public static string Block_Desc2 { get { return Get("Dialogs/Block_Desc2"); } }
             public static string Unblock_Desc2 { get { return Get("Dialogs/Unblock_Desc2"); } }
+            public static string Friend_Gift_Orb_Label { get { return Get("Dialogs/Friend_Gift_Orb_Label"); } }
+            public static string Friend_Sent_Button { get { return Get("Dialogs/Friend_Sent_Button"); } }
+            public static string Friend_Social_Dragon_Desc { get { return Get("Dialogs/Friend_Social_Dragon_Desc"); } }
+            public static string Friend_Social_Dragon_Desc_Short_Daily { get { return Get("Dialogs/Friend_Social_Dragon_Desc_Short_Daily"); } }
         }
 
         public static class Script
@@ -109,6 +113,17 @@ namespace I2.Loc
             public static string CurrentGame { get { return Get("Script/CurrentGame"); } }
             public static string CloudSave { get { return Get("Script/CloudSave"); } }
             public static string CloudSave_SaveFound_MostProgress { get { return Get("Script/CloudSave_SaveFound_MostProgress"); } }
+            public static string Event_Camp_Side_Button_Before { get { return Get("Script/Event_Camp_Side_Button_Before"); } }
+            public static string Friend_Social_Dragon_Come_Back { get { return Get("Script/Friend_Social_Dragon_Come_Back"); } }
+            public static string Setting_Edit_Profile_Title { get { return Get("Script/Setting_Edit_Profile_Title"); } }
+            public static string Setting_Edit_Profile_Default_Name { get { return Get("Script/Setting_Edit_Profile_Default_Name"); } }
+            public static string String_Not_Valid { get { return Get("Script/String_Not_Valid"); } }
+            public static string Settings_Change_Confirmation { get { return Get("Script/Settings_Change_Confirmation"); } }
+            public static string Friend_Show { get { return Get("Script/Friend_Show"); } }
+            public static string Friend_Hide { get { return Get("Script/Friend_Hide"); } }
+            public static string Smart_Timed_Shop_Quantity_Left { get { return Get("Script/Smart_Timed_Shop_Quantity_Left"); } }
+            public static string Friend_Social_Dragon_Title { get { return Get("Script/Friend_Social_Dragon_Title"); } }
+            public static string Friend_Social_Dragon_Obtained { get { return Get("Script/Friend_Social_Dragon_Obtained"); } }
         }
     }
 }

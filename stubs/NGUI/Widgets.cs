@@ -41,11 +41,12 @@ public class UIRect : MonoBehaviour
 public class UISprite : UIWidget
 {
     public string spriteName;
+    public float fillAmount = 1f;
 }
 
 public class UITexture : UIWidget
 {
-    public Texture2D mainTexture;
+    public Texture mainTexture;
 }
 
 public class UIRoot : MonoBehaviour
@@ -89,6 +90,7 @@ public class UIButton : UIButtonColor
     public List<EventDelegate> onClick = new List<EventDelegate>();
     public MonoBehaviour clickTarget;
     public string clickMethod;
+    public string normalSprite;
 
     public bool isEnabled
     {
@@ -160,6 +162,7 @@ public class UIInput : UIWidget
     }
 
     public string defaultText = string.Empty;
+    public int characterLimit;
 
     public void UpdateLabel() { if (label != null) label.text = _value; }
 }

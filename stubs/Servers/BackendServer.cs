@@ -54,6 +54,7 @@ namespace Stubs.Servers
             Events["syncDataWithFacebookAuth"] = SyncDataWithFacebookAuth;
             Events["isPlayerActive"] = IsPlayerActive;
             Events["uploadSaveData"] = UploadSaveData;
+            Events["getPlayerCampData"] = GetPlayerCampData;
         }
 
         public void Start()
@@ -125,6 +126,24 @@ namespace Stubs.Servers
             foreach (var file in JsonConvert.DeserializeObject<Dictionary<string, string>>((string)request["data"])) save.Data[file.Key] = file.Value;
             save.Metadata = (string)request["metadata"];
             return Ok(null);
+        }
+
+        /// <summary>Another player's camp and dragons files from their game state, each gzipped JSON in Base64.</summary>
+        private JObject GetPlayerCampData(string playerId, JObject request)
+        {
+            if (!files.TryGetValue((string)request["playerId"] ?? string.Empty, out var held) || !held.ContainsKey("Level_Home")) return Error("ERROR_NO_CAMP");
+            return Ok(new JObject { ["home"] = Gzip(held["Level_Home"]), ["monsters"] = held.TryGetValue("_ownedMonsters", out var m) ? Gzip(m) : null });
+        }
+
+        private static string Gzip(JObject file)
+        {
+            var bytes = new MemoryStream();
+            using (var gzip = new System.IO.Compression.GZipStream(bytes, System.IO.Compression.CompressionMode.Compress))
+            {
+                byte[] json = Encoding.UTF8.GetBytes(file.ToString(Formatting.None));
+                gzip.Write(json, 0, json.Length);
+            }
+            return Convert.ToBase64String(bytes.ToArray());
         }
 
         /// <summary>Applies one sync command (save, patch, unsafe_patch, clear_file, or a sequence of them) to the player's files.</summary>

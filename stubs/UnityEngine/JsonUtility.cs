@@ -10,5 +10,10 @@ namespace UnityEngine
         {
             return JsonConvert.DeserializeObject<T>(json);
         }
+
+        public static string ToJson(object obj)
+        {
+            return JsonConvert.SerializeObject(obj);
+        }
     }
 }

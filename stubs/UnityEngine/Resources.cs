@@ -5,9 +5,10 @@
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
 // a child object of its own, built the same way (a panel's child by the view named after its
 // component type, if there is one), unless the root holds a component of that type, which the field
-// then points at; a button that no field holds gets a child named after it; "parents" moves a
-// child under another's; "group" is the toggle group of the root's UIToggle. A text file there
-// (.txt, .json) loads as a TextAsset. Missing art stays blank. Not the engine's.
+// then points at; an array of components gets as many children as "counts" gives it; a button
+// that no field holds gets a child named after it; "parents" moves a child under another's; "group"
+// is the toggle group of the root's UIToggle. A text file there (.txt, .json) loads as a TextAsset,
+// an image (.png, a placeholder) as a texture. Missing art stays blank. Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +29,7 @@ namespace UnityEngine
             public Dictionary<string, string> changes = new Dictionary<string, string>();
             public Dictionary<string, string> parents = new Dictionary<string, string>();
             public int group;
+            public Dictionary<string, int> counts = new Dictionary<string, int>();
         }
 
         static Dictionary<string, View> views;
@@ -43,7 +45,7 @@ namespace UnityEngine
             if (views == null) views = JsonConvert.DeserializeObject<Dictionary<string, View>>(File.ReadAllText(ViewsPath));
             var name = Path.GetFileName(path);
             if (loaded.TryGetValue(name, out var prefab)) return prefab;
-            if (!views.TryGetValue(name, out var view)) return LoadText(path);
+            if (!views.TryGetValue(name, out var view)) return LoadText(path) ?? LoadImage(name);
             prefab = GameObject.CreateAsset(name);
             loaded[name] = prefab;
             foreach (var typeName in view.components) prefab.AddComponent(FindType(typeName));
@@ -56,6 +58,16 @@ namespace UnityEngine
         {
             var file = new[] { ".txt", ".json" }.Select(e => Path.Combine(Path.GetDirectoryName(ViewsPath), path + e)).FirstOrDefault(File.Exists);
             return file == null ? null : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
+        }
+
+        /// <summary>A placeholder image beside the view data (name.png) as a texture; null when there is none.</summary>
+        static Texture2D LoadImage(string name)
+        {
+            var file = Path.Combine(Path.GetDirectoryName(ViewsPath), name + ".png");
+            if (!File.Exists(file)) return null;
+            var texture = new Texture2D(0, 0);
+            texture.LoadImage(File.ReadAllBytes(file));
+            return texture;
         }
 
         static void Fill(GameObject go, View view, int depth)
@@ -71,6 +83,20 @@ namespace UnityEngine
                         {
                             var prefab = (GameObject)Load(prefabName);
                             f.SetValue(comp, f.FieldType == typeof(GameObject) ? prefab : (object)prefab.GetComponent(f.FieldType));
+                            continue;
+                        }
+                        if (view != null && f.FieldType.IsArray && view.counts.TryGetValue(f.Name, out var count))
+                        {
+                            var items = Array.CreateInstance(f.FieldType.GetElementType(), count);
+                            views.TryGetValue(f.FieldType.GetElementType().Name, out var itemView);
+                            for (int i = 0; i < count; i++)
+                            {
+                                var item = new GameObject(f.Name + i);
+                                item.transform.SetParent(go.transform, false);
+                                items.SetValue(item.AddComponent(f.FieldType.GetElementType()), i);
+                                Fill(item, itemView, depth + 1);
+                            }
+                            f.SetValue(comp, items);
                             continue;
                         }
                         if (depth > 3 || !(f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract))) continue;

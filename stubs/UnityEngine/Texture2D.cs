@@ -1,12 +1,18 @@
-// Stand-in for the engine's Texture2D: no pixels are decoded; the texture keeps the image bytes
-// it was given and hands them back when encoded.
+// Stand-in for the engine's textures and sprites: no pixels are decoded; a texture keeps the image
+// bytes it was given and hands them back when encoded, and a sprite renderer only holds its sprite.
 namespace UnityEngine
 {
-    public class Texture2D : Object
+    public class Texture : Object
+    {
+        public int width { get; protected set; }
+        public int height { get; protected set; }
+    }
+
+    public class Texture2D : Texture
     {
         byte[] data = new byte[0];
 
-        public Texture2D(int width, int height) { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
         public bool LoadImage(byte[] data)
         {
@@ -16,5 +22,21 @@ namespace UnityEngine
 
         public byte[] EncodeToPNG() { return data; }
         public byte[] EncodeToJPG() { return data; }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            return new Sprite { texture = texture };
+        }
+    }
+
+    public class SpriteRenderer : Component
+    {
+        public Sprite sprite;
+        public int sortingOrder;
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the engine's WWW class: a real HTTP request made with HttpClient in the background;
-// isDone turns true when the answer is in. GET without a payload, POST with one.
+// isDone turns true when the answer is in, and a coroutine that yields it waits for that. GET
+// without a payload, POST with one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task task;
@@ -23,6 +24,7 @@ namespace UnityEngine
 
         public string url { get; }
         public bool isDone { get { return task.IsCompleted; } }
+        public override bool keepWaiting { get { return !isDone; } }
         public string error { get; private set; }
         public byte[] bytes { get; private set; } = new byte[0];
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes ?? new byte[0]); } }
@@ -56,6 +58,8 @@ namespace UnityEngine
         }
 
         public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
+
+        public Texture2D texture { get { var t = new Texture2D(0, 0); t.LoadImage(bytes); return t; } }
 
         public void Dispose() { }
     }

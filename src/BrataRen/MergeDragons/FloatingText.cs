@@ -9,6 +9,11 @@ namespace BrataRen.MergeDragons
 		Green
 	}
 
+	public enum TextTypeID
+	{
+		Text
+	}
+
 	public enum TextAppearLocationID
 	{
 		Above,
@@ -55,16 +60,52 @@ namespace BrataRen.MergeDragons
 
 		private static FloatingText create(string i_text, InfoTextColorID i_color, Vector3 i_position)
 		{
+			return FinishCreation(CreateGameObject(i_color), i_text, TextTypeID.Text, i_position, 1f, 0f, 0f);
+		}
+
+		/// <summary>
+		/// The text's object with its label in the colour; FinishCreation sets it going.
+		/// </summary>
+		public static GameObject CreateGameObject(InfoTextColorID i_color)
+		{
 			var textObject = new GameObject("FloatingText");
-			textObject.transform.position = i_position;
-			UILabel label = textObject.AddComponent<UILabel>();
-			label.text = i_text;
-			label.color = i_color == InfoTextColorID.Green ? Color.green : Color.white;
+			textObject.AddComponent<UILabel>().color = i_color == InfoTextColorID.Green ? Color.green : Color.white;
+			return textObject;
+		}
+
+		public static void InitTextToggler(GameObject i_textObject, string i_text)
+		{
+			i_textObject.GetComponent<UILabel>().text = i_text;
+		}
+
+		/// <summary>
+		/// Shows the text at the position (moved by the offsets) and at the scale, and sets it rising.
+		/// </summary>
+		public static FloatingText FinishCreation(GameObject i_textObject, string i_text, TextTypeID i_type, Vector3 i_position, float i_scale, float i_offsetX, float i_offsetY)
+		{
+			i_textObject.transform.position = i_position + new Vector3(i_offsetX, i_offsetY, 0f);
+			i_textObject.transform.localScale = Vector3.one * i_scale;
+			i_textObject.GetComponent<UILabel>().text = i_text;
 			if (Time.time >= s_mutedUntil && Singleton<AudioManager>.Exists)
 			{
 				Singleton<AudioManager>.Instance.Play(Singleton<AudioManager>.Instance.SFX_FloatingTextPop, 1f);
 			}
-			return textObject.AddComponent<FloatingText>();
+			return i_textObject.AddComponent<FloatingText>();
+		}
+
+		/// <summary>
+		/// Puts the text over a widget of the screen.
+		/// </summary>
+		public FloatingText OverUI(UIWidget i_widget)
+		{
+			transform.position = i_widget.transform.position;
+			return this;
+		}
+
+		public FloatingText Reparent(GameObject i_parent)
+		{
+			transform.SetParent(i_parent.transform);
+			return this;
 		}
 
 		private void Update()

@@ -14,6 +14,11 @@ namespace BrataRen.MergeDragons
 			send("ui", new Dictionary<string, string> { { "screen", i_screen }, { "action", i_action } });
 		}
 
+		public static void SendProfileEvent(string i_campName)
+		{
+			send("profile", new Dictionary<string, string> { { "camp_name", i_campName } });
+		}
+
 		public static void SendFriendsEvent(string i_event, string i_servogramId, string i_tag)
 		{
 			send("friends", new Dictionary<string, string> { { "event", i_event }, { "servogram_id", i_servogramId }, { "tag", i_tag } });

@@ -41,6 +41,11 @@ namespace BrataRen.MergeDragons
 			return ServiceLocator.Instance.GetService<ISocialModuleFriendService>();
 		}
 
+		public static ICloudService GetCloudService()
+		{
+			return ServiceLocator.Instance.GetService<ICloudService>();
+		}
+
 		public static IGameBackendService GetGameBackendService()
 		{
 			return ServiceLocator.Instance.GetService<IGameBackendService>();

@@ -10,6 +10,8 @@ namespace BrataRen.MergeDragons
         public const string UPDATE_OPTIMISATION_ENABLED = "update_optimisation_enabled";
         public const string FRIENDS_NOTIFICATIONS_POLLING_INTERVAL_FIELD = "friends_notifications_polling_interval";
         public const int FRIENDS_NOTIFICATIONS_POLLING_INTERVAL_DEFAULT = 60;
+        public const string FRIENDS_ENABLED_FIELD = "friends_enabled";
+        public const bool FRIENDS_ENABLED_DEFAULT = true;
         public const string UPLOAD_CAMP_TO_NAKAMA = "upload_camp_to_nakama";
         public const string REPORTING_ENABLED = "reporting_enabled";
 

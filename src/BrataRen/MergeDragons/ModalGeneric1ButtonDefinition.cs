@@ -34,6 +34,13 @@ namespace BrataRen.MergeDragons
 					ConfirmCallback = onConfirm
 				};
 			}
+
+			public static ModalGeneric1ButtonDefinition Simple1Button(string header, string body, string button, bool buttonSfx, Action onConfirm, Action onClose)
+			{
+				ModalGeneric1ButtonDefinition definition = Simple1Button(header, body, button, buttonSfx, null, false, onConfirm);
+				definition.CloseCallback = onClose;
+				return definition;
+			}
 		}
 	}
 }

@@ -1,10 +1,16 @@
 namespace BrataRen.Framework.Services
 {
     /// <summary>
-    /// A service that the ServiceLocator hands out.
+    /// A service that the ServiceLocator hands out: Awake when registered, Start once every
+    /// service is registered, Destroy at shutdown.
     /// </summary>
     public interface IService
     {
+        void Awake() { }
+
+        void Start() { }
+
+        void Destroy() { }
     }
 
     /// <summary>

@@ -30,7 +30,7 @@ namespace BrataRen.Framework.Services
                 services[type] = i_service;
             }
             ordered.Add(i_service);
-            (i_service as AbstractService)?.Awake();
+            (i_service as IService)?.Awake();
             return i_service;
         }
 
@@ -68,7 +68,7 @@ namespace BrataRen.Framework.Services
             }
             foreach (object service in ordered.ToArray())
             {
-                (service as AbstractService)?.Start();
+                (service as IService)?.Start();
             }
         }
 
@@ -83,7 +83,7 @@ namespace BrataRen.Framework.Services
             }
             for (int i = instance.ordered.Count - 1; i >= 0; --i)
             {
-                (instance.ordered[i] as AbstractService)?.Destroy();
+                (instance.ordered[i] as IService)?.Destroy();
             }
             instance = null;
         }

@@ -11,7 +11,7 @@ namespace BrataRen.MergeDragons.UI
 		/// </summary>
 		STACK,
 		/// <summary>
-		/// Closes the popup on top and shows this one in its place.
+		/// Closes the popup on top (unless it persists) and shows this one in its place.
 		/// </summary>
 		REPLACE
 	}
@@ -48,7 +48,7 @@ namespace BrataRen.MergeDragons.UI
 
 		public static void Show(ModalDialogDefinition i_definition, PopupAdditionMode i_mode)
 		{
-			if (i_mode == PopupAdditionMode.REPLACE && queue.Count > 0)
+			if (i_mode == PopupAdditionMode.REPLACE && queue.Count > 0 && !queue[queue.Count - 1].definition.Persist)
 			{
 				close(queue[queue.Count - 1]);
 			}

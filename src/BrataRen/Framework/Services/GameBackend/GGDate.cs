@@ -14,5 +14,13 @@ namespace BrataRen.Framework.Services.GameBackend
         {
             return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(i_seconds);
         }
+
+        /// <summary>
+        /// The server's time now, from the device clock corrected by the timer service.
+        /// </summary>
+        public static DateTime UtcNow()
+        {
+            return BrataRen.MergeDragons.GGServices.GetTimerService().UtcNow();
+        }
     }
 }

@@ -15,6 +15,8 @@ namespace BrataRen.Framework.Services.GameBackend
 
         public static PersistencyGBSModule PersistencyModule { get { return module<PersistencyGBSModule>(); } }
 
+        public static Social.MDSocialGBSModule MDSocialModule { get { return module<Social.MDSocialGBSModule>(); } }
+
         private static T module<T>()
         {
             return ServiceLocator.Instance.GetService<IGameBackendService>().GetModule<T>();

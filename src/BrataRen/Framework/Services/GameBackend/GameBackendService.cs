@@ -23,6 +23,7 @@ namespace BrataRen.Framework.Services.GameBackend
             new AuthenticationGBSModule(),
             new PersistencyGBSModule(),
             new CommonGBSModule(),
+            new Social.MDSocialGBSModule(),
         };
 
         public GameBackendService() : base("GameBackendService")

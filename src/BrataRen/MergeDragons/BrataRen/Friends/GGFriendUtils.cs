@@ -98,7 +98,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 			return false;
 		}
 
-		private static void ShowGenericError()
+		public static void ShowGenericError()
 		{
 			
 			var msgBadConnection = IsConnectionActive()

@@ -214,7 +214,7 @@ public class GGNakamaFriendService : ISocialModuleFriendService, global::BrataRe
       GGFriendCamp friendCamp = ProcessFriendCamp(response.data.camp, response.data.dragons);
       if (friendCamp != null)
       {
-        Game.Instance.LoadFriendCamp(i_user, friendCamp);
+        global::Game.Instance.LoadFriendCamp(i_user, friendCamp);
         i_successCallback();
       }
       else
@@ -228,7 +228,7 @@ public class GGNakamaFriendService : ISocialModuleFriendService, global::BrataRe
         GGFriendCamp friendCamp = ProcessFriendCamp(response.PlayerHomeSaveData, response.PlayerMonstersSaveData);
         if (friendCamp != null)
         {
-          Game.Instance.LoadFriendCamp(i_user, friendCamp);
+          global::Game.Instance.LoadFriendCamp(i_user, friendCamp);
           i_successCallback();
         }
         else

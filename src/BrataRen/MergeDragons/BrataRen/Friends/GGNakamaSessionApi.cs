@@ -19,7 +19,25 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
             public string host;
             public int port;
             public bool isSecure;
+
+            /// <summary>
+            /// The server the settings name: the Context's "nakama" entries host, port and
+            /// server_key; plain HTTP unless "secure" is set.
+            /// </summary>
+            public static ServerProfile FromContext()
+            {
+                var context = global::BrataRen.Framework.Context.Context.GetInstance();
+                return new ServerProfile
+                {
+                    host = (string)context.GetData(CONTEXT, "host"),
+                    port = (int)context.GetData(CONTEXT, "port"),
+                    serverKey = (string)context.GetData(CONTEXT, "server_key"),
+                    isSecure = true.Equals(context.GetData(CONTEXT, "secure")),
+                };
+            }
         }
+
+        public const string CONTEXT = "nakama";
 
         public delegate void SessionHandler(GGNakamaSessionApi session);
 
@@ -55,7 +73,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 
         public GGNakamaSessionApi(ServerProfile profile)
         {
-            client = new Client(profile.serverKey, profile.host, profile.port, profile.isSecure);
+            client = new Client(profile.isSecure ? "https" : "http", profile.host, profile.port, profile.serverKey);
         }
         #endregion
 

@@ -4,9 +4,7 @@ using UnityEngine;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Core;
-using BrataRen.MergeDragons.BrataRen.Juice;
 using BrataRen.MergeDragons.BrataRen.Friends.UI;
-using BrataRen.Mergedragons.Brataren.Framework.Services.Modularity;
 using BrataRen.MergeDragons.UI;
 
 namespace BrataRen.MergeDragons.BrataRen.Friends.UI
