@@ -1,21 +1,21 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The bouncing arrows that point the player at a part of the screen, one for each kind of help.
-/// Drawing them is the engine's; this keeps which are showing.
+/// The bouncing arrows that point the player at a part of a screen. Drawing them is the engine's:
+/// here only which arrows are shown is kept.
 /// </summary>
 public static class BouncingArrow
 {
-	public static readonly HashSet<HelpArrowTypeID> Showing = new HashSet<HelpArrowTypeID>();
+	private static readonly HashSet<HelpArrowTypeID> s_shown = new HashSet<HelpArrowTypeID>();
 
-	public static void Enable(HelpArrowTypeID i_type)
+	public static void Enable(HelpArrowTypeID type)
 	{
-		Showing.Add(i_type);
+		s_shown.Add(type);
 	}
 
-	public static void Disable(HelpArrowTypeID i_type)
+	public static void Disable(HelpArrowTypeID type)
 	{
-		Showing.Remove(i_type);
+		s_shown.Remove(type);
 	}
 }
 

@@ -15,6 +15,73 @@ public class Globals : Singleton<Globals>
 
 	public int FireworksPlayed;
 
+	/// <summary>
+	/// The chance that a level's free reward holds the rare egg instead of the free one.
+	/// </summary>
+	public const float k_rareEggChance = 0.1f;
+
+	/// <summary>
+	/// What each currency can hold before any storage building adds to it.
+	/// </summary>
+	public static readonly Dictionary<CurrencyID, int> CurrencyBaseStorageAmounts = new Dictionary<CurrencyID, int>
+	{
+		{ CurrencyID.Emblems, 100 },
+		{ CurrencyID.Stone, 100 }
+	};
+
+	public static bool CoinFlip()
+	{
+		return Chance(0.5f);
+	}
+
+	public static float Random(float min, float max)
+	{
+		return UnityEngine.Random.Range(min, max);
+	}
+
+	public static T RemoveRandomElement<T>(List<T> list)
+	{
+		T element = RandomElement(list);
+		list.Remove(element);
+		return element;
+	}
+
+	/// <summary>
+	/// The loot table of that ID; null when there is none.
+	/// </summary>
+	public static LootTable TryGetLoot(string lootID)
+	{
+		LootTable table;
+		return !string.IsNullOrEmpty(lootID) && LootTable.Tables.TryGetValue(lootID, out table) ? table : null;
+	}
+
+	/// <summary>
+	/// The bounds of everything drawn under the object.
+	/// </summary>
+	public static Bounds GetTotalBounds(GameObject root)
+	{
+		Bounds bounds = new Bounds(root.transform.position, Vector3.zero);
+		foreach (Renderer renderer in root.GetComponentsInChildren<Renderer>())
+		{
+			bounds.Encapsulate(renderer.bounds);
+		}
+		return bounds;
+	}
+
+	/// <summary>
+	/// Puts the particles of that prefab over a UI widget, under the parent.
+	/// </summary>
+	public static GameObject CreateParticlesOverUI(string prefabID, UIWidget locator, GameObject parent)
+	{
+		GameObject particles = CreateFromPrefab(prefabID);
+		if (particles != null)
+		{
+			particles.transform.SetParent(parent.transform, false);
+			particles.transform.position = locator.transform.position;
+		}
+		return particles;
+	}
+
 	public void PlayFireworks(int count)
 	{
 		FireworksPlayed += count;
@@ -75,7 +142,7 @@ public class Globals : Singleton<Globals>
 	/// </summary>
 	public static int RandomInt(int min, int max)
 	{
-		return Random.Range(min, max + 1);
+		return UnityEngine.Random.Range(min, max + 1);
 	}
 
 	/// <summary>
@@ -83,12 +150,12 @@ public class Globals : Singleton<Globals>
 	/// </summary>
 	public static bool Chance(float probability)
 	{
-		return Random.value < probability;
+		return UnityEngine.Random.value < probability;
 	}
 
 	public static T RandomElement<T>(List<T> list)
 	{
-		return list[Random.Range(0, list.Count)];
+		return list[UnityEngine.Random.Range(0, list.Count)];
 	}
 
 	/// <summary>
@@ -96,7 +163,7 @@ public class Globals : Singleton<Globals>
 	/// </summary>
 	public static T RandomElementWeighted<T>(Dictionary<T, float> weights)
 	{
-		float roll = Random.value * weights.Values.Sum();
+		float roll = UnityEngine.Random.value * weights.Values.Sum();
 		foreach (KeyValuePair<T, float> pair in weights)
 		{
 			roll -= pair.Value;

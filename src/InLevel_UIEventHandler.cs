@@ -3,6 +3,7 @@ using System.Linq;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 
 /// <summary>
@@ -41,6 +42,145 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public void ShowCRMCodeRedeemPopup()
 	{
 		CRMCodeRedeemPopup.Show();
+	}
+
+	public Component_NGUI_ModalLiveEvent_EventOver EventOverPanel;
+	public Component_NGUI_Gacha GachaPanel;
+
+	/// <summary>
+	/// In the camp, shows what the live event asks to show once no popup is up: its entry screen as
+	/// the teaser before it starts and as the promo once it is live, and after it the offers of the
+	/// next tier (the up-sell popup, then the end-of-event panel as the second offer).
+	/// </summary>
+	void Update()
+	{
+		if (!Game.InAHomeArea || Component_NGUI_IsModal.AreAnyPopupsShowing())
+		{
+			return;
+		}
+		if (GGEventManager.IsEventLoaded() && (GGEventManager.ShouldShowEventTeaser() || GGEventManager.ShouldShowEventPromo()))
+		{
+			ShowEventEntry();
+		}
+		SaveData_Event endedEvent = GGEventManager.ShouldShowUpSellPopup();
+		if (endedEvent != null)
+		{
+			PopupManager.Show(new EventRewardPopupDefinition("ModalDialog_LiveEvent_Upsell", endedEvent));
+		}
+		else if ((endedEvent = GGEventManager.ShouldShowEventDoublePopup()) != null)
+		{
+			endedEvent.m_hasUserSeenDoubleOffer = true;
+			EventOverPanel.gameObject.SetActive(true);
+			EventOverPanel.InitEventEnd(endedEvent);
+		}
+	}
+
+	/// <summary>
+	/// The event button: the live event's entry screen.
+	/// </summary>
+	public void ShowEventEntry()
+	{
+		if (GGEventManager.GetCurrentEvent() != null)
+		{
+			PopupManager.Show("Modal_EventEntry");
+		}
+	}
+
+	/// <summary>
+	/// The gacha button: the live event's gacha.
+	/// </summary>
+	public void ShowGacha()
+	{
+		GGEventDefinition currentEvent = GGEventManager.GetCurrentEvent();
+		if (currentEvent != null)
+		{
+			GachaPanel.gameObject.SetActive(true);
+			GachaPanel.Init(currentEvent.GetEventResourceIconSpriteName(), GGGachaManager.GetGachaDefinition());
+			GachaPanel.Show();
+		}
+	}
+
+	/// <summary>
+	/// The level-end screens, made anew for each level won, with the buttons that finish the reward
+	/// choice and leave the level.
+	/// </summary>
+	private Component_NGUI_LevelRewards m_levelRewards;
+	public UIButton LevelRewardsDoneButton;
+	public UIButton LevelRewardsContinueButton;
+	private Component_NGUI_ChallengeVictory m_challengeVictory;
+
+	/// <summary>
+	/// The daily quest's progress in the camp, and its popup, opened by tapping the progress.
+	/// </summary>
+	public Component_NGUI_DailyQuest_Progress DailyQuestProgress;
+	public UIButton DailyQuestButton;
+	public Modal_DailyQuest DailyQuestPanel;
+
+	/// <summary>
+	/// The current level's goal, made anew for each level.
+	/// </summary>
+	private Component_ToWinPanel m_toWinPanel;
+
+	public void Event_LevelRewardsDoneClicked()
+	{
+		if (m_levelRewards.TryCompleteRewardChoice())
+		{
+			m_levelRewards.SwapToReview();
+		}
+	}
+
+	public void Event_LevelRewardsContinueClicked()
+	{
+		m_levelRewards.Hide();
+		Game.Instance.CurrentLevel.BringHomeMenuDone();
+	}
+
+	public void ShowDailyQuest()
+	{
+		DailyQuestPanel.Show();
+	}
+
+	/// <summary>
+	/// The settings' language button opens the language selector.
+	/// </summary>
+	public UIButton LanguageButton;
+
+	public void Event_LanguageButtonClicked()
+	{
+		BrataRen.MergeDragons.UI.PopupManager.Show("Modal_LanguageSelector");
+	}
+
+	public void ShowLevelRewards()
+	{
+		m_levelRewards = replace(m_levelRewards, "LevelRewards");
+		m_levelRewards.Show();
+	}
+
+	public void ShowChallengeVictory(MatchObjectDefinition i_reward)
+	{
+		m_challengeVictory = replace(m_challengeVictory, "ChallengeVictory");
+		m_challengeVictory.Init(i_reward);
+	}
+
+	/// <summary>
+	/// Shows the goal of the level just entered, in place of the last level's.
+	/// </summary>
+	public void ShowToWinPanel()
+	{
+		m_toWinPanel = replace(m_toWinPanel, "ToWinPanel");
+		m_toWinPanel.Show();
+	}
+
+	/// <summary>
+	/// A new copy of the screen's prefab in the HUD, in place of the old one.
+	/// </summary>
+	private T replace<T>(T i_old, string i_prefab) where T : Component
+	{
+		if (i_old != null)
+		{
+			Destroy(i_old.gameObject);
+		}
+		return NGUITools.AddChild(gameObject, PrefabDB.GetPrefab(i_prefab)).GetComponent<T>();
 	}
 
 	public void CompletePremiumLandPurchase()

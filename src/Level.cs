@@ -24,28 +24,34 @@ public class Level
 	}
 
 	/// <summary>
-	/// An orb of the rewards brought into the camp: the first object is the orb, the others the
-	/// treasures inside it.
+	/// An orb on the board holding the objects: made of the first, with the others as its treasures.
 	/// </summary>
-	public static DrawnObject CreateLevelLootOrb(List<SaveData_DrawnObject> i_rewards)
+	public static DrawnObject CreateLevelLootOrb(List<SaveData_DrawnObject> i_objects)
 	{
-		DrawnObject orb = LootOrb.Create(i_rewards[0].prefab);
-		for (int i = 1; i < i_rewards.Count; i++)
+		DrawnObject orb = LootOrb.Create(i_objects[0].prefab);
+		LootOrb loot = orb.GetComponent<LootOrb>();
+		foreach (SaveData_DrawnObject obj in i_objects.Skip(1))
 		{
-			orb.GetComponent<LootOrb>().AddTreasure(i_rewards[i].prefab);
+			loot.AddTreasure(obj.prefab);
 		}
 		orb.CustomLootBundle.IsLevelReward = true;
 		return orb;
 	}
 
 	/// <summary>
-	/// Drops the orb with its glow on the free cell nearest the middle of the screen.
+	/// Drops the orb on the free cell nearest the middle of the screen.
 	/// </summary>
 	public static void DropLevelLootOrb(DrawnObject i_orb)
 	{
-		GameObject glow = Globals.CreateFromPrefab("ParticleRoot_LevelLootOrb");
-		glow.transform.parent = i_orb.transform;
-		Globals.SwoopDropToMetaCell(i_orb, Singleton<Board>.Instance.GetClosestMetaCellToScreenCenter(), i_orb.Position2D);
+		Globals.SwoopDropToMetaCell(i_orb, Board.Instance.GetClosestMetaCellToScreenCenter(), i_orb.Position2D);
+	}
+
+	/// <summary>
+	/// The level-end screen is done: back to the world map.
+	/// </summary>
+	public void BringHomeMenuDone()
+	{
+		Game.Instance.Request_LoadWorldMap(false);
 	}
 
 	/// <summary>

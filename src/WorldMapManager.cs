@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using BrataRen.MergeDragons;
 using UnityEngine;
 
 /// <summary>
@@ -40,8 +41,9 @@ public class WorldMapManager : Singleton<WorldMapManager>
 	}
 
 	/// <summary>
-	/// Enters a level, paying its energy cost first when i_chargeEnergy is set. Returns false, and
-	/// calls i_onFailed, when the level is unknown or the energy is short.
+	/// Enters a level, paying its energy cost first when i_chargeEnergy is set; entering an event's
+	/// level starts the event. Returns false, and calls i_onFailed, when the level is unknown or the
+	/// energy is short.
 	/// </summary>
 	public static bool TryEnterLevelAndChargeProperEnergyCost(string i_levelID, bool i_chargeEnergy, Action i_onEntered, Action i_onFailed)
 	{
@@ -59,7 +61,16 @@ public class WorldMapManager : Singleton<WorldMapManager>
 			Currencies.Charge(CurrencyID.Energy, data.EnergyCost);
 		}
 		Game.Instance.CurrentLevel = new Level { ID = i_levelID, Data = data };
+		if (data.IsEventLevel)
+		{
+			BrataRen.MergeDragons.GGEventManager.AddLevelToStartedList(i_levelID);
+		}
 		Game.GameState = GameStateID.InLevel;
+		GGChallengeLevelController.Instance.Begin();
+		if (data.HasWinCondition)
+		{
+			InLevel_UIEventHandler.Instance.ShowToWinPanel();
+		}
 		if (i_onEntered != null)
 		{
 			i_onEntered();

@@ -4,11 +4,12 @@
 // field holds, which children start inactive, and which handler each button or input calls. Every
 // other widget-typed field (UILabel, UIButton, Transform, GameObject, a panel's component, ...) gets
 // a child object of its own, built the same way (a panel's child by the view named after its
-// component type, if there is one), unless the root holds a component of that type, which the field
-// then points at; an array of components gets as many children as "counts" gives it; a button
-// that no field holds gets a child named after it; "parents" moves a child under another's; "group"
-// is the toggle group of the root's UIToggle. A text file there (.txt, .json) loads as a TextAsset,
-// an image (.png, a placeholder) as a texture. Missing art stays blank. Not the engine's.
+// component type, if there is one, with that view's components), unless the root holds a component of
+// that type, which the field then points at; a button that no field holds gets a child named after it,
+// calling the root's component that has the handler; an array field gets the number of children that
+// "counts" gives it; "parents" moves a child under another's; "group" is the toggle group of the root's
+// UIToggle. A field marked NonSerialized is left alone, as the engine leaves it. A text file there
+// (.txt, .json) loads as a TextAsset, an image (.png, a placeholder) as a texture. Missing art stays blank. Not the engine's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,8 +29,8 @@ namespace UnityEngine
             public Dictionary<string, string> clicks = new Dictionary<string, string>();
             public Dictionary<string, string> changes = new Dictionary<string, string>();
             public Dictionary<string, string> parents = new Dictionary<string, string>();
-            public int group;
             public Dictionary<string, int> counts = new Dictionary<string, int>();
+            public int group;
         }
 
         static Dictionary<string, View> views;
@@ -78,14 +79,14 @@ namespace UnityEngine
                 {
                     foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(comp) != null) continue;
+                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.GetValue(comp) != null) continue;
                         if (view != null && view.prefabs.TryGetValue(f.Name, out var prefabName))
                         {
                             var prefab = (GameObject)Load(prefabName);
                             f.SetValue(comp, f.FieldType == typeof(GameObject) ? prefab : (object)prefab.GetComponent(f.FieldType));
                             continue;
                         }
-                        if (view != null && f.FieldType.IsArray && view.counts.TryGetValue(f.Name, out var count))
+                        if (f.FieldType.IsArray && view != null && view.counts.TryGetValue(f.Name, out var count))
                         {
                             var items = Array.CreateInstance(f.FieldType.GetElementType(), count);
                             views.TryGetValue(f.FieldType.GetElementType().Name, out var itemView);
@@ -112,6 +113,8 @@ namespace UnityEngine
                         f.SetValue(comp, value);
                         View childView = null;
                         if (value is MonoBehaviour) views.TryGetValue(f.FieldType.Name, out childView);
+                        foreach (var typeName in childView?.components ?? new List<string>())
+                            if (child.GetComponent(FindType(typeName)) == null) child.AddComponent(FindType(typeName));
                         Fill(child, childView, depth + 1);
                         if (view != null && view.clicks.TryGetValue(f.Name, out var click)) Wire(child, comp, click);
                         if (view != null && view.changes.TryGetValue(f.Name, out var change) && value is UIInput input) { input.changeTarget = comp; input.changeMethod = change; }
@@ -124,7 +127,8 @@ namespace UnityEngine
                 // "" is the root; a button that no field holds, such as an exit button, gets a child of its own.
                 var button = click.Key == "" ? go : new GameObject(click.Key);
                 if (button != go) button.transform.SetParent(go.transform, false);
-                Wire(button, go.GetComponents<MonoBehaviour>().Last(), click.Value);
+                var components = go.GetComponents<MonoBehaviour>();
+                Wire(button, components.LastOrDefault(m => m.GetType().GetMethod(click.Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) ?? components.Last(), click.Value);
             }
             if (view.group != 0) go.GetComponent<UIToggle>().group = view.group;
             foreach (var move in view.parents) go.transform.Find(move.Key).SetParent(go.transform.Find(move.Value), false);

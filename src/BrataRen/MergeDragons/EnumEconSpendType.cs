@@ -6,6 +6,8 @@ namespace BrataRen.MergeDragons
 	public enum EnumEconSpendType
 	{
 		BUY_BUNDLE,
+		EVENT_FINAL_ITEM,
+		DOUBLE_REWARD,
 		CODE_RETURN
 	}
 }
