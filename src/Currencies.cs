@@ -108,6 +108,25 @@ public static class Currencies
 		PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Title"), ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Body")), i_replace ? PopupAdditionMode.REPLACE : PopupAdditionMode.STACK);
 	}
 
+	private const int k_energyRefillCost = 10;
+
+	/// <summary>
+	/// Offers to fill the energy up to its cap for gems.
+	/// </summary>
+	public static void ShowRefillEnergyDialog()
+	{
+		GuiManager.ShowModal_2Button(ScriptLocalization.Get("Script/Dialog_RefillEnergy_Title"), string.Format(ScriptLocalization.Get("Script/Dialog_RefillEnergy_Body"), k_energyRefillCost), ScriptLocalization.Script.Button_Okay, ScriptLocalization.Script.Button_Cancel, () =>
+		{
+			if (!CanAfford(CurrencyID.Premium, k_energyRefillCost))
+			{
+				ShowNotEnoughPremiumCurrency();
+				return;
+			}
+			Charge(CurrencyID.Premium, k_energyRefillCost);
+			SetCurrencyAmount(CurrencyID.Energy, getCap(CurrencyID.Energy), true);
+		});
+	}
+
 	/// <summary>
 	/// Sets a balance, clamped to 0..cap.
 	/// </summary>

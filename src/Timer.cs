@@ -33,27 +33,32 @@ public class Timer
 	/// <summary>
 	/// The seconds as "1h 2m 3s", "2m 3s" or "3s"; whole hours include the days, and a negative time shows "0s".
 	/// </summary>
-	public static string GetDisplayString(float i_seconds)
+	/// <summary>
+	/// With i_short, only the largest unit: "2 h" for 2 h 5 min 9 s.
+	/// </summary>
+	public static string GetDisplayString(float i_seconds, bool i_short)
 	{
-		return GetDisplayString(i_seconds, true);
+		TimeSpan time = TimeSpan.FromSeconds(Math.Max(0f, Math.Floor(i_seconds)));
+		if (!i_short)
+		{
+			return GetDisplayString(i_seconds);
+		}
+		return time.TotalHours >= 1 ? string.Format(ScriptLocalization.Script.Time_Hour_Unit, (int)time.TotalHours)
+			: time.TotalMinutes >= 1 ? string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes)
+			: string.Format(ScriptLocalization.Script.Time_Second_Unit, time.Seconds);
 	}
 
-	/// <summary>
-	/// As above; without i_showSeconds, the seconds are left out once the time reaches a minute.
-	/// </summary>
-	public static string GetDisplayString(float i_seconds, bool i_showSeconds)
+	public static string GetDisplayString(float i_seconds)
 	{
 		TimeSpan time = TimeSpan.FromSeconds(Math.Max(0f, Math.Floor(i_seconds)));
 		string seconds = string.Format(ScriptLocalization.Script.Time_Second_Unit, time.Seconds);
 		if (time.TotalHours >= 1)
 		{
-			string hoursAndMinutes = string.Format("{0} {1}", string.Format(ScriptLocalization.Script.Time_Hour_Unit, (int)time.TotalHours), string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes));
-			return i_showSeconds ? hoursAndMinutes + " " + seconds : hoursAndMinutes;
+			return string.Format("{0} {1} {2}", string.Format(ScriptLocalization.Script.Time_Hour_Unit, (int)time.TotalHours), string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes), seconds);
 		}
 		if (time.TotalMinutes >= 1)
 		{
-			string minutes = string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes);
-			return i_showSeconds ? minutes + " " + seconds : minutes;
+			return string.Format("{0} {1}", string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes), seconds);
 		}
 		return seconds;
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the engine's textures and sprites: no pixels are decoded; a texture keeps the image
-// bytes it was given and hands them back when encoded, and a sprite renderer only holds its sprite.
+// bytes it was given and hands them back when encoded; a sprite only holds its texture.
 namespace UnityEngine
 {
     public class Texture : Object
@@ -32,11 +32,5 @@ namespace UnityEngine
         {
             return new Sprite { texture = texture };
         }
-    }
-
-    public class SpriteRenderer : Component
-    {
-        public Sprite sprite;
-        public int sortingOrder;
     }
 }
