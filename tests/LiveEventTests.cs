@@ -206,6 +206,23 @@ public class LiveEventTests : GameTest
     }
 
     [Fact]
+    public void TimedEventOffer_BoughtWithTheStoresTestSwitch_CreditsTheEventCurrency_AndDropsTheRewardsInAnOrb()
+    {
+        PutEvent();
+        Boot(GGEventManager.IsEventLoaded);
+        GameHost.Execute("TestPurchase event_offer");
+        Assert.Equal(0, GGEventManager.GetCurrentEventCurrency());
+
+        UnityEngine.Purchasing.UnityPurchasing.TestCompletesPurchases = true;
+        BrataRen.Framework.Context.Context.GetInstance().PutData("mdsettingsctx", "sttg/iapvpolicy", 0, true);
+        GameHost.Execute("TestPurchase event_offer");
+        Assert.Equal(30, GGEventManager.GetCurrentEventCurrency());
+        var orb = DrawnObject.GuidMap.Values.Select(o => o.GetComponent<LootOrb>()).Single(o => o != null);
+        Assert.Equal("Egg_Fire", orb.GetComponent<DrawnObject>().Definition.PrefabName);
+        Assert.Equal(new[] { "Egg_Gold", "Chest_Baby_Dragons", "Currency_Gem", "Dragon_Event_1" }, orb.Treasures);
+    }
+
+    [Fact]
     public void EosAnswers_TheKeyIsCachedUntilAnErrorAnswer_AndHoldoutOrDataWithoutDataMeanNoEvent()
     {
         PutEvent();
