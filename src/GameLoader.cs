@@ -1,8 +1,13 @@
 using System;
+using System.Linq;
+using BrataRen.Framework.Context;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.ABTest;
+using BrataRen.Framework.Services.CRMService;
+using BrataRen.Framework.Services.CRMService.UserSegmentation;
 using BrataRen.Framework.Services.Analytics;
+using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.Authentication;
@@ -49,6 +54,10 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new BundleService());
 		locator.Register(new GameBackendService(), typeof(IGameBackendService));
 		locator.Register(new FacebookAdapter(), typeof(IFacebook));
+		locator.Register(new AssetBundleService(), typeof(IAssetBundleService));
+		putCRMContext();
+		locator.Register(new BrataRenCRMService(), typeof(ICRMService));
+		ICRMUserSegmentationService segmentation = locator.Register(new CRMUserSegmentationService(), typeof(ICRMUserSegmentationService));
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 
@@ -57,7 +66,7 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, game backend, Facebook, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game backend, Facebook, startup logging");
 
 		GameData.Load();
 		Game game = gameObject.AddComponent<Game>();
@@ -65,7 +74,29 @@ public class GameLoader : MonoBehaviour
 		game.LoadHomeCamp();
 		log("Home camp: " + DrawnObject.GuidMap.Count + " objects, dragon power " + DrawnObject.TotalDragonPower);
 
+		GGEventManager.Init();
+		if (GGEventManager.ShouldTryLoadEvent())
+		{
+			GGEventManager.LoadEvent();
+		}
+
 		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
+		segmentation.FetchUserSegments(() => InLevel_UIEventHandler.Instance.ModalHype.Show(segmentation.GetUserSegments()), () => log("User segments couldn't be fetched"));
+	}
+
+	/// <summary>
+	/// The CRM context: the impl that completes each product's promo codes, and the gift impl.
+	/// </summary>
+	private static void putCRMContext()
+	{
+		ContextBuilder.Create().BeginContext(CRMServiceConsts.CTX_CRM_SERVICE)
+			.PutData(CRMServiceConsts.CTX_CRM_SVC_KEY_REDEEM_CODE_IMPL, new ICRMServiceRedeemCodeImpl[]
+			{
+				new CRMServiceCurrencyGemRedeemCodeImpl(), new CRMServiceCurrencyGemReturnCodeImpl(),
+				new CRMServiceCurrencyEmblemRedeemCodeImpl(), new CRMServiceCurrencyEmblemReturnCodeImpl(),
+				new CRMServiceCurrencyStoneRedeemCodeImpl(), new CRMServiceCurrencyStoneReturnCodeImpl(),
+			}.ToDictionary(i_impl => i_impl.GetProductType()), true)
+			.PutData(CRMServiceConsts.CTX_CRM_SVC_KEY_REDEEM_GIFT_IMPL, new CRMServiceRedeemGiftImpl(), true);
 	}
 
 	void Update()
