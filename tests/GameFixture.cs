@@ -40,6 +40,7 @@ public abstract class GameTest : IDisposable
         DrawnObject.CategoryObjects.Clear();
         Monster.Monsters.Clear();
         BrataRen.MergeDragons.Saving.DiscoveryChain.Discovered.Clear();
+        Stubs.Sdk.FacebookSdk.LogOut();
         ResetStatics(typeof(GGEventManager), "eventFetchStatus", "eventDefinition", "eventApi", "retry", "_lastWaitAndFetchTime");
         ResetStatics(typeof(BrataRen.MergeDragons.Goals.GameActionHandler), "OnAction");
         ResetStatics(typeof(GGTimedEventOfferManager), "_timedEventOffer");

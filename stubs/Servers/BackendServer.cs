@@ -18,11 +18,14 @@ namespace Stubs.Servers
 {
     public class BackendServer : IDisposable
     {
-        /// <summary>The cloud save of one Facebook user: file id to data, its metadata, and the one device that may write it.</summary>
+        /// <summary>
+        /// The cloud save of one Facebook user: file id to data, its metadata, the device linked last
+        /// (the one that may write it) and the device that wrote it last.
+        /// </summary>
         public class CloudSave
         {
             public Dictionary<string, string> Data = new Dictionary<string, string>();
-            public string Metadata, ActiveDevice;
+            public string Metadata, ActiveDevice, Writer;
         }
 
         /// <summary>
@@ -56,8 +59,10 @@ namespace Stubs.Servers
             Events["uploadSaveData"] = UploadSaveData;
         }
 
+        /// <summary>Starts listening, unless it already does.</summary>
         public void Start()
         {
+            if (listener != null) return;
             listener = new HttpListener();
             listener.Prefixes.Add(Url + "/");
             listener.Start();
@@ -82,7 +87,7 @@ namespace Stubs.Servers
         /// <summary>A copy of the Facebook user's cloud save; null when there is none.</summary>
         public CloudSave GetCloudSave(string facebookId)
         {
-            lock (gate) return saves.TryGetValue(facebookId, out var s) ? new CloudSave { Data = new Dictionary<string, string>(s.Data), Metadata = s.Metadata, ActiveDevice = s.ActiveDevice } : null;
+            lock (gate) return saves.TryGetValue(facebookId, out var s) ? new CloudSave { Data = new Dictionary<string, string>(s.Data), Metadata = s.Metadata, ActiveDevice = s.ActiveDevice, Writer = s.Writer } : null;
         }
 
         public static JObject Ok(JObject data) { return new JObject { ["status"] = "ok", ["type"] = "ok", ["data"] = data ?? new JObject() }; }
@@ -91,7 +96,8 @@ namespace Stubs.Servers
 
         /// <summary>
         /// Links the Facebook user's cloud save to the calling device, which becomes the one that may
-        /// write it. A save that another device wrote is sent back, for the player to choose.
+        /// write it (another device that held it is no longer active). A save that another device
+        /// wrote is sent back, for the player to choose.
         /// </summary>
         private JObject SyncDataWithFacebookAuth(string playerId, JObject request)
         {
@@ -99,7 +105,7 @@ namespace Stubs.Servers
             if (string.IsNullOrEmpty(facebookId) || string.IsNullOrEmpty((string)request["accessToken"])) return Error("ERROR_FACEBOOK_AUTH");
             if (!saves.TryGetValue(facebookId, out var save)) saves[facebookId] = save = new CloudSave();
             var data = new JObject();
-            if (save.ActiveDevice != playerId && save.Data.Count > 0)
+            if (save.Writer != playerId && save.Data.Count > 0)
             {
                 data["save_data"] = JsonConvert.SerializeObject(save.Data);
                 data["save_metadata"] = save.Metadata;
@@ -124,6 +130,7 @@ namespace Stubs.Servers
             if ((long)request["isPartial"] == 0) save.Data.Clear();
             foreach (var file in JsonConvert.DeserializeObject<Dictionary<string, string>>((string)request["data"])) save.Data[file.Key] = file.Value;
             save.Metadata = (string)request["metadata"];
+            save.Writer = playerId;
             return Ok(null);
         }
 
