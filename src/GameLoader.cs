@@ -55,6 +55,7 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new GameBackendService(), typeof(IGameBackendService));
 		locator.Register(new FacebookAdapter(), typeof(IFacebook));
 		locator.Register(new AssetBundleService(), typeof(IAssetBundleService));
+		locator.Register(new GameStatsService(), typeof(IGameStatsService));
 		putCRMContext();
 		locator.Register(new BrataRenCRMService(), typeof(ICRMService));
 		ICRMUserSegmentationService segmentation = locator.Register(new CRMUserSegmentationService(), typeof(ICRMUserSegmentationService));
@@ -66,9 +67,12 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game backend, Facebook, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game stats, game backend, Facebook, startup logging");
 
+		LanguageManager.Init();
 		GameData.Load();
+		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
+		Instantiate(Resources.Load<GameObject>("WorldMapHUD")).name = "WorldMapHUD";
 		Game game = gameObject.AddComponent<Game>();
 		startCloudSave(game.CloudSaveManager);
 		game.LoadHomeCamp();
@@ -80,7 +84,6 @@ public class GameLoader : MonoBehaviour
 			GGEventManager.LoadEvent();
 		}
 
-		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
 		segmentation.FetchUserSegments(() => InLevel_UIEventHandler.Instance.ModalHype.Show(segmentation.GetUserSegments()), () => log("User segments couldn't be fetched"));
 	}
 
