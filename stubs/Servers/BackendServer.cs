@@ -8,15 +8,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
 {
-    public class BackendServer : IDisposable
+    public class BackendServer : LoopbackServer
     {
         /// <summary>
         /// The cloud save of one Facebook user: file id to data, its metadata, the device linked last
@@ -38,45 +36,14 @@ namespace Stubs.Servers
         private readonly Dictionary<string, Dictionary<string, JObject>> files = new Dictionary<string, Dictionary<string, JObject>>();
         private readonly Dictionary<string, CloudSave> saves = new Dictionary<string, CloudSave>();
         private readonly Dictionary<string, string> facebookLinks = new Dictionary<string, string>();
-        private HttpListener listener;
-
-        public int Port { get; private set; }
-        public string Url { get { return "http://127.0.0.1:" + Port; } }
 
         /// <summary>Port 0 picks a free port. The server keeps its data across Stop and Start.</summary>
-        public BackendServer(int port = 0)
+        public BackendServer(int port = 0) : base(port)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Port = port;
             Events["syncDataWithFacebookAuth"] = SyncDataWithFacebookAuth;
             Events["isPlayerActive"] = IsPlayerActive;
             Events["uploadSaveData"] = UploadSaveData;
         }
-
-        /// <summary>Starts listening, unless it already does.</summary>
-        public void Start()
-        {
-            if (listener != null) return;
-            listener = new HttpListener();
-            listener.Prefixes.Add(Url + "/");
-            listener.Start();
-            var running = listener;
-            Task.Run(() => Serve(running));
-        }
-
-        public void Stop()
-        {
-            listener?.Close();
-            listener = null;
-        }
-
-        public void Dispose() { Stop(); }
 
         /// <summary>The sync file the player's game state holds on the server, as JSON; null when there is none.</summary>
         public string GetFile(string playerId, string fileId)
@@ -161,19 +128,17 @@ namespace Stubs.Servers
             }
         }
 
-        private async Task Serve(HttpListener running)
+        protected override byte[] ErrorBody(Exception error)
         {
-            while (true)
-            {
-                HttpListenerContext context;
-                try { context = await running.GetContextAsync(); }
-                catch (Exception) { return; }
-                try { Answer(context, 200, Handle(context)); }
-                catch (Exception e) { Answer(context, 400, new JObject { ["status"] = "error", ["code"] = "INVALID_REQUEST", ["message"] = e.Message }); }
-            }
+            return Encoding.UTF8.GetBytes(new JObject { ["status"] = "error", ["code"] = "INVALID_REQUEST", ["message"] = error.Message }.ToString(Formatting.None));
         }
 
-        private JObject Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
+        {
+            Answer(context, 200, Encoding.UTF8.GetBytes(Respond(context).ToString(Formatting.None)), "application/json");
+        }
+
+        private JObject Respond(HttpListenerContext context)
         {
             JObject request;
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) request = JObject.Parse(reader.ReadToEnd());
@@ -203,17 +168,6 @@ namespace Stubs.Servers
                         throw new InvalidDataException("No such path");
                 }
             }
-        }
-
-        private static void Answer(HttpListenerContext context, int code, JObject body)
-        {
-            byte[] bytes = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
-            context.Response.StatusCode = code;
-            context.Response.KeepAlive = false;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
         }
     }
 }

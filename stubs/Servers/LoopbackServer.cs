@@ -27,8 +27,10 @@ namespace Stubs.Servers
             Port = port;
         }
 
+        /// <summary>Starts listening, unless it already does.</summary>
         public void Start()
         {
+            if (listener != null) return;
             listener = new HttpListener();
             listener.Prefixes.Add(Url + "/");
             listener.Start();
