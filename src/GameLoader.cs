@@ -16,6 +16,7 @@ using BrataRen.Framework.Services.SocialNetwork.Facebook;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using UnityEngine;
 
 /// <summary>
@@ -71,6 +72,10 @@ public class GameLoader : MonoBehaviour
 
 		LanguageManager.Init();
 		GameData.Load();
+		InnerMetrics.Init(GGSaveLoad.LoadMetrics());
+		Billing.Initialize();
+		GGEggBankItemDropManager.Init();
+		log("Store: " + Billing.State + ", " + PremiumCurrencyPackDefinition.Definitions.Count + " packs");
 		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
 		Instantiate(Resources.Load<GameObject>("WorldMapHUD")).name = "WorldMapHUD";
 		Game game = gameObject.AddComponent<Game>();

@@ -17,6 +17,11 @@ public static class Track
 		send("purchase_gems_failed", new Dictionary<string, string> { { "reason", i_reason } });
 	}
 
+	public static void SettingChanged(string i_setting, bool i_on)
+	{
+		send("setting_changed", new Dictionary<string, string> { { "setting", i_setting }, { "on", i_on.ToString() } });
+	}
+
 	/// <summary>
 	/// Gems spent in a level on a reward package, named by its package.
 	/// </summary>

@@ -34,7 +34,7 @@ public class CampTests : GameTest
         try
         {
             Assert.True(Merge(three));
-            Assert.Equal("Dragon_Wonder_2", Assert.Single(spawned).Definition.PrefabName);
+            Assert.Equal("Dragon_Wonder_2", Assert.Single(spawned, o => !o.HasCategory(CategoryID.ProgressionDupeCase)).Definition.PrefabName);
             Assert.True(Merge(five));
             Assert.Equal(2, spawned.Count(o => o.Definition.PrefabName == "Dragon_Gold_1"));
         }

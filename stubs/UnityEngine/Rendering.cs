@@ -26,6 +26,11 @@ namespace UnityEngine
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
     }
 
+    public class SpriteRenderer : Renderer
+    {
+        public Color color = Color.white;
+    }
+
     public class ParticleSystem : Component
     {
         public struct EmissionModule
@@ -38,7 +43,7 @@ namespace UnityEngine
         bool emitting = true;
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public bool isPlaying { get; private set; }
-        public void Play(bool withChildren) { isPlaying = true; }
+        public void Play(bool withChildren = true) { isPlaying = true; }
         public void Stop() { isPlaying = false; }
     }
 }

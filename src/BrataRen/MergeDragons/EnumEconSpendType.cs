@@ -8,6 +8,8 @@ namespace BrataRen.MergeDragons
 		BUY_BUNDLE,
 		EVENT_FINAL_ITEM,
 		DOUBLE_REWARD,
-		CODE_RETURN
+		CODE_RETURN,
+		SPEEDUP,
+		DUPLICATE
 	}
 }
