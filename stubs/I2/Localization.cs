@@ -169,6 +169,12 @@ namespace I2.Loc
             public static string ProgressionDupe_TimerLabel { get { return Get("Script/ProgressionDupe_TimerLabel"); } }
             public static string Expired { get { return Get("Script/Expired"); } }
             public static string ContentsPerished { get { return Get("Script/ContentsPerished"); } }
+            public static string CloudSave_SaveFound_When { get { return Get("Script/CloudSave_SaveFound_When"); } }
+            public static string CloudSave_StarProgress { get { return Get("Script/CloudSave_StarProgress"); } }
+            public static string CloudSave_DragonPowerProgress { get { return Get("Script/CloudSave_DragonPowerProgress"); } }
+            public static string CurrentGame { get { return Get("Script/CurrentGame"); } }
+            public static string CloudSave { get { return Get("Script/CloudSave"); } }
+            public static string CloudSave_SaveFound_MostProgress { get { return Get("Script/CloudSave_SaveFound_MostProgress"); } }
             public static string MenuItem_BonusItem { get { return Get("Script/MenuItem_BonusItem"); } }
             public static string MenuItem_BonusItems { get { return Get("Script/MenuItem_BonusItems"); } }
             public static string Dialog_SelectAReward_Title { get { return Get("Script/Dialog_SelectAReward_Title"); } }
