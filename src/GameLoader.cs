@@ -54,16 +54,16 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new ZIDService(), typeof(IZIDService));
 		locator.Register(new ABTestService());
 		locator.Register(new BundleService());
-		locator.Register(new AssetBundleService(), typeof(IAssetBundleService));
-		locator.Register(new GameStatsService(), typeof(IGameStatsService));
-		putCRMContext();
-		locator.Register(new BrataRenCRMService(), typeof(ICRMService));
-		ICRMUserSegmentationService segmentation = locator.Register(new CRMUserSegmentationService(), typeof(ICRMUserSegmentationService));
 		locator.Register(new GameBackendService(), typeof(IGameBackendService));
 		locator.Register(new FacebookAdapter(), typeof(IFacebook));
 		var nakamaSession = new GGNakamaSessionApi(GGNakamaSessionApi.ServerProfile.FromContext());
 		locator.Register(new GGNakamaFriendService(nakamaSession), typeof(ISocialModuleFriendService));
 		locator.Register(new GGNakamaCloudService(nakamaSession), typeof(ICloudService));
+		locator.Register(new AssetBundleService(), typeof(IAssetBundleService));
+		locator.Register(new GameStatsService(), typeof(IGameStatsService));
+		putCRMContext();
+		locator.Register(new BrataRenCRMService(), typeof(ICRMService));
+		ICRMUserSegmentationService segmentation = locator.Register(new CRMUserSegmentationService(), typeof(ICRMUserSegmentationService));
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 

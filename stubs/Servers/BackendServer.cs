@@ -8,21 +8,22 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
 {
-    public class BackendServer : IDisposable
+    public class BackendServer : LoopbackServer
     {
-        /// <summary>The cloud save of one Facebook user: file id to data, its metadata, and the one device that may write it.</summary>
+        /// <summary>
+        /// The cloud save of one Facebook user: file id to data, its metadata, the device linked last
+        /// (the one that may write it) and the device that wrote it last.
+        /// </summary>
         public class CloudSave
         {
             public Dictionary<string, string> Data = new Dictionary<string, string>();
-            public string Metadata, ActiveDevice;
+            public string Metadata, ActiveDevice, Writer;
         }
 
         /// <summary>
@@ -35,44 +36,15 @@ namespace Stubs.Servers
         private readonly Dictionary<string, Dictionary<string, JObject>> files = new Dictionary<string, Dictionary<string, JObject>>();
         private readonly Dictionary<string, CloudSave> saves = new Dictionary<string, CloudSave>();
         private readonly Dictionary<string, string> facebookLinks = new Dictionary<string, string>();
-        private HttpListener listener;
-
-        public int Port { get; private set; }
-        public string Url { get { return "http://127.0.0.1:" + Port; } }
 
         /// <summary>Port 0 picks a free port. The server keeps its data across Stop and Start.</summary>
-        public BackendServer(int port = 0)
+        public BackendServer(int port = 0) : base(port)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Port = port;
             Events["syncDataWithFacebookAuth"] = SyncDataWithFacebookAuth;
             Events["isPlayerActive"] = IsPlayerActive;
             Events["uploadSaveData"] = UploadSaveData;
             Events["getPlayerCampData"] = GetPlayerCampData;
         }
-
-        public void Start()
-        {
-            listener = new HttpListener();
-            listener.Prefixes.Add(Url + "/");
-            listener.Start();
-            var running = listener;
-            Task.Run(() => Serve(running));
-        }
-
-        public void Stop()
-        {
-            listener?.Close();
-            listener = null;
-        }
-
-        public void Dispose() { Stop(); }
 
         /// <summary>The sync file the player's game state holds on the server, as JSON; null when there is none.</summary>
         public string GetFile(string playerId, string fileId)
@@ -83,7 +55,7 @@ namespace Stubs.Servers
         /// <summary>A copy of the Facebook user's cloud save; null when there is none.</summary>
         public CloudSave GetCloudSave(string facebookId)
         {
-            lock (gate) return saves.TryGetValue(facebookId, out var s) ? new CloudSave { Data = new Dictionary<string, string>(s.Data), Metadata = s.Metadata, ActiveDevice = s.ActiveDevice } : null;
+            lock (gate) return saves.TryGetValue(facebookId, out var s) ? new CloudSave { Data = new Dictionary<string, string>(s.Data), Metadata = s.Metadata, ActiveDevice = s.ActiveDevice, Writer = s.Writer } : null;
         }
 
         public static JObject Ok(JObject data) { return new JObject { ["status"] = "ok", ["type"] = "ok", ["data"] = data ?? new JObject() }; }
@@ -92,7 +64,8 @@ namespace Stubs.Servers
 
         /// <summary>
         /// Links the Facebook user's cloud save to the calling device, which becomes the one that may
-        /// write it. A save that another device wrote is sent back, for the player to choose.
+        /// write it (another device that held it is no longer active). A save that another device
+        /// wrote is sent back, for the player to choose.
         /// </summary>
         private JObject SyncDataWithFacebookAuth(string playerId, JObject request)
         {
@@ -100,7 +73,7 @@ namespace Stubs.Servers
             if (string.IsNullOrEmpty(facebookId) || string.IsNullOrEmpty((string)request["accessToken"])) return Error("ERROR_FACEBOOK_AUTH");
             if (!saves.TryGetValue(facebookId, out var save)) saves[facebookId] = save = new CloudSave();
             var data = new JObject();
-            if (save.ActiveDevice != playerId && save.Data.Count > 0)
+            if (save.Writer != playerId && save.Data.Count > 0)
             {
                 data["save_data"] = JsonConvert.SerializeObject(save.Data);
                 data["save_metadata"] = save.Metadata;
@@ -125,6 +98,7 @@ namespace Stubs.Servers
             if ((long)request["isPartial"] == 0) save.Data.Clear();
             foreach (var file in JsonConvert.DeserializeObject<Dictionary<string, string>>((string)request["data"])) save.Data[file.Key] = file.Value;
             save.Metadata = (string)request["metadata"];
+            save.Writer = playerId;
             return Ok(null);
         }
 
@@ -173,19 +147,17 @@ namespace Stubs.Servers
             }
         }
 
-        private async Task Serve(HttpListener running)
+        protected override byte[] ErrorBody(Exception error)
         {
-            while (true)
-            {
-                HttpListenerContext context;
-                try { context = await running.GetContextAsync(); }
-                catch (Exception) { return; }
-                try { Answer(context, 200, Handle(context)); }
-                catch (Exception e) { Answer(context, 400, new JObject { ["status"] = "error", ["code"] = "INVALID_REQUEST", ["message"] = e.Message }); }
-            }
+            return Encoding.UTF8.GetBytes(new JObject { ["status"] = "error", ["code"] = "INVALID_REQUEST", ["message"] = error.Message }.ToString(Formatting.None));
         }
 
-        private JObject Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
+        {
+            Answer(context, 200, Encoding.UTF8.GetBytes(Respond(context).ToString(Formatting.None)), "application/json");
+        }
+
+        private JObject Respond(HttpListenerContext context)
         {
             JObject request;
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) request = JObject.Parse(reader.ReadToEnd());
@@ -215,17 +187,6 @@ namespace Stubs.Servers
                         throw new InvalidDataException("No such path");
                 }
             }
-        }
-
-        private static void Answer(HttpListenerContext context, int code, JObject body)
-        {
-            byte[] bytes = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
-            context.Response.StatusCode = code;
-            context.Response.KeepAlive = false;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
         }
     }
 }
