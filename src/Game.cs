@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using BrataRen.Framework.Services.Saves;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
 using BrataRen.MergeDragons.Saving;
@@ -10,6 +11,8 @@ using UnityEngine;
 /// </summary>
 public class Game : MonoBehaviour
 {
+	public const string FRIEND_CAMP_LEVEL_ID = "Level_FriendCamp";
+
 	public static Game Instance { get; private set; }
 
 	public static GameStateID GameState { get; set; }
@@ -44,6 +47,11 @@ public class Game : MonoBehaviour
 	}
 
 	public Level CurrentLevel;
+
+	/// <summary>
+	/// The cloud save of the player's game; the start initializes it.
+	/// </summary>
+	public readonly GGCloudSaveManager CloudSaveManager = new GGCloudSaveManager();
 
 	/// <summary>
 	/// The level won for the first time most recently, until the world map has made use of it.
@@ -82,6 +90,14 @@ public class Game : MonoBehaviour
 	}
 
 	public static bool InAHomeArea
+	{
+		get { return InLevelOrHome && Instance.CurrentLevel.IsHomeLevel(); }
+	}
+
+	/// <summary>
+	/// In the player's own camp (a friend's camp being visited is not).
+	/// </summary>
+	public static bool InHomeCampArea
 	{
 		get { return InLevelOrHome && Instance.CurrentLevel.IsHomeLevel(); }
 	}
@@ -154,6 +170,22 @@ public class Game : MonoBehaviour
 			GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
 		}
 		DailyQuestManager.OnEnterCamp();
+	}
+
+	/// <summary>
+	/// Leaves for a friend's camp: the home camp is saved, and the friend's objects are laid out in a
+	/// level of their own, which is never saved.
+	/// </summary>
+	public void LoadFriendCamp(GGUserModel i_friend, GGFriendCamp i_camp)
+	{
+		Request_LoadWorldMap(false);
+		Board.Reset();
+		CurrentLevel = new Level { ID = FRIEND_CAMP_LEVEL_ID };
+		GameState = GameStateID.InLevel;
+		foreach (SaveData_DrawnObject obj in i_camp.Objects)
+		{
+			DrawnObject.LoadFromSave_Entity(obj);
+		}
 	}
 
 	void OnApplicationQuit()

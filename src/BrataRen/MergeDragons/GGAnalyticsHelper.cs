@@ -14,6 +14,11 @@ namespace BrataRen.MergeDragons
 			send("ui", new Dictionary<string, string> { { "screen", i_screen }, { "action", i_action } });
 		}
 
+		public static void SendProfileEvent(string i_campName)
+		{
+			send("profile", new Dictionary<string, string> { { "camp_name", i_campName } });
+		}
+
 		public static void SendFriendsEvent(string i_event, string i_servogramId, string i_tag)
 		{
 			send("friends", new Dictionary<string, string> { { "event", i_event }, { "servogram_id", i_servogramId }, { "tag", i_tag } });
@@ -150,6 +155,30 @@ namespace BrataRen.MergeDragons
 		public static void SendEggBankEconSpendEvent(int i_amount, CurrencyID i_currency)
 		{
 			send("econ_spend", new Dictionary<string, string> { { "currency", i_currency.ToString() }, { "type", "EGG_BANK" }, { "amount", i_amount.ToString() } });
+		}
+
+		/// <summary>
+		/// A cloud save step (i_action) taken on a screen; i_detail may be null.
+		/// </summary>
+		public static void SendCloudSaveEvent(string i_action, string i_screen, string i_detail)
+		{
+			send("cloud_save", new Dictionary<string, string> { { "action", i_action }, { "screen", i_screen }, { "detail", i_detail ?? string.Empty } });
+		}
+
+		/// <summary>
+		/// A save sync event, such as an error code or a refused progress loss.
+		/// </summary>
+		public static void SendSaveEvent(string i_event)
+		{
+			send("save", new Dictionary<string, string> { { "event", i_event ?? string.Empty } });
+		}
+
+		/// <summary>
+		/// Where the player is: the game's state.
+		/// </summary>
+		public static string GetCurrentScreenId()
+		{
+			return Game.GameState.ToString();
 		}
 
 		internal static void send(string i_eventName, Dictionary<string, string> i_parameters)

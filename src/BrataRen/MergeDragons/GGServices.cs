@@ -4,6 +4,7 @@ using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.Framework.Services.GameTimer;
+using BrataRen.Framework.Services.SocialNetwork.Facebook;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons.BrataRen.Framework.Wellezo;
@@ -40,9 +41,19 @@ namespace BrataRen.MergeDragons
 			return ServiceLocator.Instance.GetService<ISocialModuleFriendService>();
 		}
 
+		public static ICloudService GetCloudService()
+		{
+			return ServiceLocator.Instance.GetService<ICloudService>();
+		}
+
 		public static IGameBackendService GetGameBackendService()
 		{
 			return ServiceLocator.Instance.GetService<IGameBackendService>();
+		}
+
+		public static IFacebook GetFacebookAdapter()
+		{
+			return ServiceLocator.Instance.GetService<IFacebook>();
 		}
 
 		public static IZIDService GetZIDService()
