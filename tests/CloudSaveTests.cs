@@ -18,7 +18,7 @@ public class CloudSaveTests : GameTest
     static GGCloudSaveManager Cloud { get { return Game.Instance.CloudSaveManager; } }
 
     /// <summary>Starts the game on the device whose save folder is i_path, logged in to Facebook.</summary>
-    void StartDevice(string i_path, string i_version)
+    void StartDevice(string i_path, string i_version, bool i_online = true)
     {
         EngineLoop.Quit();
         Restart();
@@ -26,8 +26,21 @@ public class CloudSaveTests : GameTest
         Application.version = i_version;
         FacebookSdk.LogIn(facebookId, "token-" + Path.GetFileName(i_path));
         GameHost.Boot();
-        Assert.True(EngineLoop.RunUntil(() => Cloud.isReady, 100));
+        Assert.True(!i_online || EngineLoop.RunUntil(() => Cloud.isReady, 100));
     }
+
+    /// <summary>The first device turns the cloud save on; started again, it syncs.</summary>
+    string StartSyncing()
+    {
+        StartDevice(dataPath, version);
+        TapCloudButton();
+        Assert.True(EngineLoop.RunUntil(() => Cloud.isActive && !Cloud.isSyncing, 100));
+        StartDevice(dataPath, version);
+        Assert.True(GGSyncManager.IsEnabled);
+        return GGServices.GetUserService().GetUserID();
+    }
+
+    static List<string> ServerCamp(string i_user) { return Camp(GameHost.Backend.GetFile(i_user, "Level_Home") ?? "{}"); }
 
     static void TapCloudButton() { Singleton<HUD_Button_CloudSettings>.Instance.cloudButton.OnClick(); }
 
@@ -91,5 +104,124 @@ public class CloudSaveTests : GameTest
         TapCloudButton();
         Assert.False(Cloud.isActive);
         Assert.Equal("Cloud save: off", Singleton<HUD_Button_CloudSettings>.Instance.cloudLabel.text);
+    }
+
+    [Fact]
+    public void Mismatch_LoadingAMigratedSaveReadsItsBinaryWallet_AndOverridingMakesThisDeviceHoldTheSave_DeactivatingTheOther()
+    {
+        StartDevice(dataPath, version);
+        TapCloudButton();
+        Assert.True(EngineLoop.RunUntil(() => Cloud.isActive && !Cloud.isSyncing, 100));
+        var oldWallet = new SaveData_Wallet { m_premium = 777, m_stone = 12, m_cap_stone = 50, m_cap_energy = 30 };
+        var bytes = new MemoryStream();
+        using (var writer = new GGBinaryWriter(new BinaryWriter(bytes))) oldWallet.Write(writer);
+        AddEgg();
+        Assert.True(EngineLoop.RunUntil(() => !Cloud.HasPending() && !Cloud.isSyncing, 100));
+        bool? saved = null;
+        Cloud.Save(new Dictionary<string, string> { { "_wallet", Convert.ToBase64String(bytes.ToArray()) } }, true, ok => saved = ok);
+        Assert.True(EngineLoop.RunUntil(() => saved == true, 100));
+        var firstCamp = LocalCamp();
+
+        StartDevice(otherDevice, version);
+        GGCloudSaveMismatch mismatch = null;
+        Cloud.Activate(FacebookSdk.AccessToken, (result, found) => mismatch = found);
+        Assert.True(EngineLoop.RunUntil(() => mismatch != null, 100));
+        bool? loaded = null;
+        Cloud.ResolveMismatch(mismatch, GGCloudSaveMismatch.Action.LoadFromRemote, ok => loaded = ok);
+        Assert.True(EngineLoop.RunUntil(() => loaded == true && !Cloud.isSyncing, 100));
+        Assert.Equal(firstCamp, LocalCamp());
+        Assert.Equal(new[] { 777, 12, 50 }, new[] { Currencies.GetWallet().m_premium, Currencies.GetWallet().m_stone, Currencies.GetWallet().m_cap_stone });
+        Assert.Equal(777, new GGSyncObject(CloudFile("_wallet")).GetInt("premium"));
+
+        StartDevice(dataPath, version);
+        Assert.True(EngineLoop.RunUntil(() => !Cloud.isActive, 100));
+        AddEgg();
+        mismatch = null;
+        Cloud.Activate(FacebookSdk.AccessToken, (result, found) => mismatch = found);
+        Assert.True(EngineLoop.RunUntil(() => mismatch != null, 100));
+        Cloud.ResolveMismatch(mismatch, GGCloudSaveMismatch.Action.OverrideRemoteWithLocal, ok => loaded = ok);
+        Assert.True(EngineLoop.RunUntil(() => Cloud.isActive && !Cloud.isSyncing, 100));
+        Assert.Equal(2, Camp(CloudFile("Level_Home")).Count(p => p == "Egg_Fire"));
+
+        StartDevice(otherDevice, version);
+        Assert.True(EngineLoop.RunUntil(() => !Cloud.isActive, 100));
+    }
+
+    [Fact]
+    public void PendingIds_SurviveARestartWhileTheServerIsDown_AndGoUpWithTheNextSave()
+    {
+        StartDevice(dataPath, version);
+        TapCloudButton();
+        Assert.True(EngineLoop.RunUntil(() => Cloud.isActive && !Cloud.isSyncing && CloudFile("Level_Home") != null, 100));
+        GameHost.Backend.Stop();
+        AddEgg();
+        Assert.True(EngineLoop.RunUntil(() => !Cloud.isSyncing, 100));
+        Assert.True(Cloud.didLastSyncFail);
+
+        StartDevice(dataPath, version, false);
+        Assert.Equal(new[] { "Level_Home", "_ownedMonsters", "_wallet" }, Cloud.GetPending().OrderBy(id => id, StringComparer.Ordinal));
+        GameHost.Backend.Start();
+        StartDevice(dataPath, version);
+        Assert.True(Cloud.isActive);
+        AddEgg();
+        Assert.True(EngineLoop.RunUntil(() => !Cloud.HasPending() && Camp(CloudFile("Level_Home")).Count(p => p == "Egg_Fire") == 2, 100));
+    }
+
+    [Fact]
+    public void SaveSync_CampChangesBecomeCommandsThatTheSaveServerHolds_AndTheGameStateLoadsFromIt()
+    {
+        string user = StartSyncing();
+        AddEgg();
+        AddEgg();
+        Assert.True(EngineLoop.RunUntil(() => ServerCamp(user).Count(p => p == "Egg_Fire") == 2, 100));
+        Assert.Equal(LocalCamp(), ServerCamp(user));
+        Assert.True(SyncData_OwnedMonsters.HasData(new GGSyncObject(GameHost.Backend.GetFile(user, "_ownedMonsters"))));
+
+        StartDevice(dataPath, version);
+        Assert.Equal(LocalCamp(), Camp(GGSyncManager.Instance.GetGameState("Level_Home").WriteToJson()));
+    }
+
+    [Fact]
+    public void ProgressLossGuard_RefusesAnEmptyCampOverAFullOne_AndSyncStops()
+    {
+        string user = StartSyncing();
+        AddEgg();
+        Assert.True(EngineLoop.RunUntil(() => ServerCamp(user).Contains("Egg_Fire"), 100));
+        string error = null;
+        GGSyncManager.Instance.OnSyncErrorEvent += (code, message) => error = code;
+
+        GGSaveLoad.SavePlayerData(new SaveData_PlayerData());
+        Frames(3);
+        Assert.Equal("ACTION_FAILED", error);
+        Assert.False(GGSyncManager.Instance.IsConnected());
+        Assert.True(SyncData_Level.HasData(GGSyncManager.Instance.GetGameState("Level_Home")));
+        Assert.Contains("Egg_Fire", ServerCamp(user));
+    }
+
+    [Fact]
+    public void SaveSync_WithTheServerStopped_WarnsThenTimesOut_RecoversWhenItIsBack_AndGivesUpAFlushItCannotSend()
+    {
+        string user = StartSyncing();
+        var events = new List<string>();
+        float stopped = Time.time;
+        GGSyncManager.Instance.OnConnectionWarningEvent += show => events.Add("warning " + show + " " + (int)(Time.time - stopped));
+        GGSyncManager.Instance.OnConnectionErrorEvent += reason => events.Add(reason + " " + (int)(Time.time - stopped));
+        GameHost.Backend.Stop();
+        AddEgg();
+        Frames(30 * 15);
+        Assert.Equal(new[] { "warning True 8", "warning False 11", "CNX_TIMEOUT 14" }, events);
+        GameHost.Backend.Start();
+        Assert.True(EngineLoop.RunUntil(() => ServerCamp(user).Contains("Egg_Fire"), 100));
+        Assert.True(GGSyncManager.Instance.IsConnected());
+
+        GameHost.Backend.Stop();
+        StartDevice(dataPath, version, false);
+        events.Clear();
+        GGSyncManager.Instance.OnConnectionErrorEvent += reason => events.Add(reason);
+        bool? flushed = null;
+        GGSyncManager.Instance.ApplyActionToGameState(new GGSyncAction(SyncType.Synchronous, new SyncAction_ReplaceFile("_wallet", Currencies.GetWallet().Export())), ok => flushed = ok);
+        Frames(2);
+        Assert.False(flushed);
+        Assert.Equal(new[] { "CNX_GIVEUP" }, events);
     }
 }
