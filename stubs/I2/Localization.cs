@@ -76,6 +76,10 @@ namespace I2.Loc
             public static string Unblock_Question { get { return Get("Dialogs/Unblock_Question"); } }
             public static string Block_Desc2 { get { return Get("Dialogs/Block_Desc2"); } }
             public static string Unblock_Desc2 { get { return Get("Dialogs/Unblock_Desc2"); } }
+            public static string Friend_Gift_Orb_Label { get { return Get("Dialogs/Friend_Gift_Orb_Label"); } }
+            public static string Friend_Sent_Button { get { return Get("Dialogs/Friend_Sent_Button"); } }
+            public static string Friend_Social_Dragon_Desc { get { return Get("Dialogs/Friend_Social_Dragon_Desc"); } }
+            public static string Friend_Social_Dragon_Desc_Short_Daily { get { return Get("Dialogs/Friend_Social_Dragon_Desc_Short_Daily"); } }
         }
 
         public static class Script
@@ -136,6 +140,23 @@ namespace I2.Loc
             public static string Dialog_PurchaseFail_NoPurchaseMode_Body { get { return Get("Script/Dialog_PurchaseFail_NoPurchaseMode_Body"); } }
             public static string Dialog_BoughtGems_Title { get { return Get("Script/Dialog_BoughtGems_Title"); } }
             public static string Dialog_BoughtGems_Body { get { return Get("Script/Dialog_BoughtGems_Body"); } }
+            public static string CloudSave_SaveFound_When { get { return Get("Script/CloudSave_SaveFound_When"); } }
+            public static string CloudSave_StarProgress { get { return Get("Script/CloudSave_StarProgress"); } }
+            public static string CloudSave_DragonPowerProgress { get { return Get("Script/CloudSave_DragonPowerProgress"); } }
+            public static string CurrentGame { get { return Get("Script/CurrentGame"); } }
+            public static string CloudSave { get { return Get("Script/CloudSave"); } }
+            public static string CloudSave_SaveFound_MostProgress { get { return Get("Script/CloudSave_SaveFound_MostProgress"); } }
+            public static string Event_Camp_Side_Button_Before { get { return Get("Script/Event_Camp_Side_Button_Before"); } }
+            public static string Friend_Social_Dragon_Come_Back { get { return Get("Script/Friend_Social_Dragon_Come_Back"); } }
+            public static string Setting_Edit_Profile_Title { get { return Get("Script/Setting_Edit_Profile_Title"); } }
+            public static string Setting_Edit_Profile_Default_Name { get { return Get("Script/Setting_Edit_Profile_Default_Name"); } }
+            public static string String_Not_Valid { get { return Get("Script/String_Not_Valid"); } }
+            public static string Settings_Change_Confirmation { get { return Get("Script/Settings_Change_Confirmation"); } }
+            public static string Friend_Show { get { return Get("Script/Friend_Show"); } }
+            public static string Friend_Hide { get { return Get("Script/Friend_Hide"); } }
+            public static string Smart_Timed_Shop_Quantity_Left { get { return Get("Script/Smart_Timed_Shop_Quantity_Left"); } }
+            public static string Friend_Social_Dragon_Title { get { return Get("Script/Friend_Social_Dragon_Title"); } }
+            public static string Friend_Social_Dragon_Obtained { get { return Get("Script/Friend_Social_Dragon_Obtained"); } }
             public static string Chest_Room_Collect { get { return Get("Script/Chest_Room_Collect"); } }
             public static string Victory_Chest_Misc_5 { get { return Get("Script/Victory_Chest_Misc_5"); } }
             public static string Button_Disable { get { return Get("Script/Button_Disable"); } }
@@ -169,12 +190,6 @@ namespace I2.Loc
             public static string ProgressionDupe_TimerLabel { get { return Get("Script/ProgressionDupe_TimerLabel"); } }
             public static string Expired { get { return Get("Script/Expired"); } }
             public static string ContentsPerished { get { return Get("Script/ContentsPerished"); } }
-            public static string CloudSave_SaveFound_When { get { return Get("Script/CloudSave_SaveFound_When"); } }
-            public static string CloudSave_StarProgress { get { return Get("Script/CloudSave_StarProgress"); } }
-            public static string CloudSave_DragonPowerProgress { get { return Get("Script/CloudSave_DragonPowerProgress"); } }
-            public static string CurrentGame { get { return Get("Script/CurrentGame"); } }
-            public static string CloudSave { get { return Get("Script/CloudSave"); } }
-            public static string CloudSave_SaveFound_MostProgress { get { return Get("Script/CloudSave_SaveFound_MostProgress"); } }
             public static string MenuItem_BonusItem { get { return Get("Script/MenuItem_BonusItem"); } }
             public static string MenuItem_BonusItems { get { return Get("Script/MenuItem_BonusItems"); } }
             public static string Dialog_SelectAReward_Title { get { return Get("Script/Dialog_SelectAReward_Title"); } }
@@ -184,7 +199,6 @@ namespace I2.Loc
             public static string ObjectLevelLabel { get { return Get("Script/ObjectLevelLabel"); } }
             public static string Daily_Quest_Complete { get { return Get("Script/Daily_Quest_Complete"); } }
             public static string Daily_Quest__Giver_UI_YourHelp { get { return Get("Script/Daily_Quest__Giver_UI_YourHelp"); } }
-            public static string Event_Camp_Side_Button_Before { get { return Get("Script/Event_Camp_Side_Button_Before"); } }
             public static string Dialog_Rate_Success_Title { get { return Get("Script/Dialog_Rate_Success_Title"); } }
             public static string Dialog_Rate_Success_Body { get { return Get("Script/Dialog_Rate_Success_Body"); } }
         }
