@@ -107,7 +107,7 @@ public class CloudSaveTests : GameTest
     }
 
     [Fact]
-    public void Mismatch_LoadingAMigratedSaveReadsItsBinaryWallet_AndOverridingMakesThisDeviceHoldTheSave_DeactivatingTheOther()
+    public void Mismatch_LoadingAMigratedSaveReadsItsBinaryWallet_AndUploadingOverTheCloudSaveMakesThisDeviceHoldIt_DeactivatingTheOther()
     {
         StartDevice(dataPath, version);
         TapCloudButton();
@@ -136,11 +136,13 @@ public class CloudSaveTests : GameTest
         StartDevice(dataPath, version);
         Assert.True(EngineLoop.RunUntil(() => !Cloud.isActive, 100));
         AddEgg();
-        mismatch = null;
-        Cloud.Activate(FacebookSdk.AccessToken, (result, found) => mismatch = found);
-        Assert.True(EngineLoop.RunUntil(() => mismatch != null, 100));
-        Cloud.ResolveMismatch(mismatch, GGCloudSaveMismatch.Action.OverrideRemoteWithLocal, ok => loaded = ok);
-        Assert.True(EngineLoop.RunUntil(() => Cloud.isActive && !Cloud.isSyncing, 100));
+        TapCloudButton();
+        Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Modal_Dialog2Button") != null, 100));
+        Tap("Modal_Dialog2Button", "CancelButton");
+        Tap("Modal_CloudSaveUploadChoice", "UploadButton");
+        Frames(1);
+        Tap("Modal_Dialog2Button", "ConfirmButton");
+        Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Modal_Dialog1ButtonPlain") != null && Cloud.isActive && !Cloud.isSyncing, 200));
         Assert.Equal(2, Camp(CloudFile("Level_Home")).Count(p => p == "Egg_Fire"));
 
         StartDevice(otherDevice, version);
