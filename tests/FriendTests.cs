@@ -18,13 +18,15 @@ public class OtherPlayer
 {
     readonly IClient client = new Client("http", "127.0.0.1", GameHost.Nakama.Port, GameHost.Nakama.ServerKey);
     readonly ISession session;
-    public readonly string Id, Tag;
+    public readonly string Id, Tag, Name;
 
+    /// <summary>A new player with a camp profile; the name gets a suffix of its own.</summary>
     public OtherPlayer(string name)
     {
+        Name = name + " " + Guid.NewGuid().ToString("N").Substring(0, 4);
         session = Run(() => client.AuthenticateDeviceAsync(Guid.NewGuid().ToString("N")));
         Id = session.UserId;
-        Tag = (string)Rpc("create_profile", new { display_name = name, avatar_url = "Profile_picture_2" })["payload"]["tag"];
+        Tag = (string)Rpc("create_profile", new { display_name = Name, avatar_url = "Profile_picture_2" })["payload"]["tag"];
     }
 
     public JObject Rpc(string id, object payload)
@@ -72,13 +74,9 @@ public abstract class FriendTest : GameTest
     {
         var button = GameObject.Find("HUD").GetComponent<HubButton>();
         Assert.True(EngineLoop.RunUntil(() => button.FriendHubButton.activeSelf && !button.FriendHubDisabledIcon.activeSelf, 300));
-        Tap(button.FriendHubButton);
+        Press(button.FriendHubButton.transform);
         return GameObject.Find("FriendHub").GetComponent<Component_NGUI_FriendHub>();
     }
-
-    protected static void Tap(GameObject clickable) { clickable.GetComponent<UIButton>().OnClick(); }
-
-    protected static void Tap(Component row, string path) { Tap(row.transform.Find(path).gameObject); }
 
     protected static Component_NGUI_FriendScrollItem[] Rows(Transform list)
     {
@@ -125,17 +123,17 @@ public class FriendTests : FriendTest
         foreach (string refused in new[] { "   ", "d.a_mn", "www.camp.com" })
         {
             screen.CampNameInput.value = refused;
-            Tap(screen, "saveButton");
+            Press(screen, "saveButton");
             var dialog = GameObject.Find("Modal_Dialog1ButtonPlain").GetComponent<Component_NGUI_ModalDialog1ButtonPlain>();
             Assert.Equal("That name can't be used. Please choose another.", dialog.Body.text);
-            Tap(dialog.Button.gameObject);
+            Press(dialog.Button);
             Frames(1);
         }
         Assert.False(Friends.HasCampProfileBeenSet());
 
-        Tap(screen.ProfilePics[4].gameObject);
+        Press(screen.ProfilePics[4]);
         screen.CampNameInput.value = " Rex Camp ";
-        Tap(screen, "saveButton");
+        Press(screen, "saveButton");
         Assert.True(EngineLoop.RunUntil(() => Friends.HasCampProfileBeenSet(), 300));
         var account = GameHost.Nakama.Find(MyId);
         Assert.Equal(new[] { "Rex Camp", "Profile_picture_5" }, new[] { account.DisplayName, account.AvatarUrl });
@@ -145,5 +143,112 @@ public class FriendTests : FriendTest
         SetProfile("Rex Keep");
         Assert.Equal("Rex Keep", GameHost.Nakama.Find(MyId).DisplayName);
         Assert.Equal((string)account.Metadata["tag"], Friends.GetMyUserModel().Tag);
+    }
+}
+
+public class FriendHubTests : FriendTest
+{
+    [Fact]
+    public void Hub_ListsFriendsRequestsAndSuggestions_FindsByTag_AddsAndAnswersRequests()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        var ann = new OtherPlayer("Ann");
+        var zed = new OtherPlayer("Zed");
+        rex.AddFriend(MyId);
+        ann.AddFriend(MyId);
+
+        var hub = OpenHub();
+        Assert.Equal(Friends.GetMyUserModel().Tag, hub.TagLabel.text);
+        Assert.True(Row(hub.FriendList, "Me Camp").IsOwnProfile);
+        var request = Row(hub.InboxList, rex.Name);
+        Row(hub.InboxList, ann.Name);
+        Assert.Equal("2", hub.RequestCountPip.FriendMessagePipValueLabel.text);
+        Assert.True(hub.RequestCountPip.FriendMessagePipContainer.activeSelf);
+        Assert.True(EngineLoop.RunUntil(() => Rows(hub.SuggestionList).Length > 0, 300));
+        Assert.DoesNotContain(Rows(hub.SuggestionList), r => r.PlayerName.text == rex.Name);
+
+        hub.TagInput.value = zed.Tag;
+        Press(hub.FindButton);
+        var found = Row(hub.SuggestionList, zed.Name);
+        Press(found.AddButton.transform);
+        Assert.True(found.FriendAddedGraphic.activeSelf);
+        Assert.True(EngineLoop.RunUntil(() => zed.Notifications().Any(n => n.Code == -2 && n.SenderId == MyId), 300));
+
+        Press(request, "InboxFriendContainer/acceptButton");
+        Row(hub.FriendList, rex.Name);
+        Assert.Equal(0, GameHost.Nakama.Find(MyId).Edges[rex.Id]);
+        Assert.True(EngineLoop.RunUntil(() => rex.Notifications().Any(n => n.Code == -3), 300));
+
+        Press(Row(hub.InboxList, ann.Name), "InboxFriendContainer/blockButton");
+        Assert.True(EngineLoop.RunUntil(() => GameHost.Nakama.Find(MyId).Edges.TryGetValue(ann.Id, out var state) && state == 3, 300));
+        Assert.True(EngineLoop.RunUntil(() => Rows(hub.InboxList).Length == 0 && hub.RequestCountPip.FriendMessagePipValueLabel.text == "0", 300));
+    }
+}
+
+public class FriendGiftTests : FriendTest
+{
+    [Fact]
+    public void Gifts_TheFriendsGiftIsCollectedIntoTheCamp_AndAGiftSentReachesTheFriend()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        BefriendOnServer(rex);
+        Assert.Equal(0, (int)rex.Rpc("send_gift", new { user_id = MyId, gift_id = "Dragon_Friend_0" })["status_code"]);
+
+        var hub = OpenHub();
+        var gift = Row(hub.InboxList, rex.Name);
+        int before = DrawnObject.GuidMap.Count;
+        Press(gift, "InboxGiftContainer/collectButton");
+        Assert.True(EngineLoop.RunUntil(() => DrawnObject.GuidMap.Count == before + 1, 300));
+        var orb = DrawnObject.GuidMap.Values.Last();
+        Assert.Equal(new[] { "Dragon_Friend_0", "Gifts from friends" }, new[] { orb.Definition.PrefabName, orb.GetComponent<Component_ObjectLabel>().Text });
+        Assert.DoesNotContain(GameHost.Nakama.Find(MyId).Notifications, n => (int)n["code"] == 10);
+
+        var friend = Row(hub.FriendList, rex.Name);
+        Press(friend.GiftingButton);
+        Assert.True(EngineLoop.RunUntil(() => friend.GiftSentContainer.activeSelf, 300));
+        Assert.Equal("4", hub.GiftsLeftLabel.text);
+        Assert.Contains(rex.Notifications(), n => n.Code == 10 && n.SenderId == MyId);
+        Assert.Equal(new[] { rex.Id }, GameHost.Nakama.Find(MyId).GiftRecipients);
+    }
+}
+
+public class FriendBlockTests : FriendTest
+{
+    [Fact]
+    public void BlockDialogs_BlockAndUnblockAFriend_OnTheServer()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        BefriendOnServer(rex);
+
+        var hub = OpenHub();
+        Press(hub.EditButton);
+        Press(Row(hub.FriendList, rex.Name), "ShowHideFriendContainer/BlockButtonSprite");
+        var dialog = GameObject.Find("Modal_BlockUnBlock").GetComponent<Component_NGUI_ModalBlockUnBlock>();
+        Assert.Equal(new[] { "Block this player?", rex.Name }, new[] { dialog.question.text, dialog.profileNameLabel.text });
+        Press(dialog, "actionButton");
+        Assert.True(EngineLoop.RunUntil(() => GameHost.Nakama.Find(MyId).Edges[rex.Id] == 3, 300));
+        Assert.Null(GameObject.Find("Modal_BlockUnBlock"));
+
+        Frames(2);
+        var row = Row(hub.FriendList, rex.Name);
+        Assert.True(EngineLoop.RunUntil(() => row.BlockLabel.text == "Unblock", 300));
+        Press(row, "ShowHideFriendContainer/BlockButtonSprite");
+        dialog = GameObject.Find("Modal_BlockUnBlock").GetComponent<Component_NGUI_ModalBlockUnBlock>();
+        Assert.Equal("Unblock this player?", dialog.question.text);
+        Press(dialog, "actionButton");
+        Assert.True(EngineLoop.RunUntil(() => !GameHost.Nakama.Find(MyId).Edges.ContainsKey(rex.Id), 300));
+
+        bool blocked = false;
+        var hud = InLevel_UIEventHandler.Instance;
+        hud.ShowBlockUnblockUser(Friends.GetMyUserModel(), true, () => blocked = true);
+        Press(hud.BlockUnBlockPanel, "actionButton");
+        Assert.True(blocked);
+        Assert.False(hud.BlockUnBlockPanel.gameObject.activeSelf);
     }
 }

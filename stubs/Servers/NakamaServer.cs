@@ -9,16 +9,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.Servers
 {
-    public class NakamaServer : IDisposable
+    public class NakamaServer : LoopbackServer
     {
         public const int GIFT_LIMIT = 5, INVITE_LIMIT = 4, GIFT_CODE = 10, REQUEST_CODE = -2, ACCEPTED_CODE = -3;
         const int FRIEND = 0, SENT = 1, RECEIVED = 2, BLOCKED = 3;
@@ -40,39 +38,10 @@ namespace Stubs.Servers
         readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
         readonly byte[] secret = Guid.NewGuid().ToByteArray();
         long notificationCount;
-        HttpListener listener;
 
-        public int Port { get; private set; }
-
-        /// <summary>Port 0 picks a free port. The server keeps its data across Stop and Start.</summary>
-        public NakamaServer(int port = 0)
+        public NakamaServer(int port = 0) : base(port)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Port = port;
         }
-
-        public void Start()
-        {
-            listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
-            listener.Start();
-            var running = listener;
-            Task.Run(() => Serve(running));
-        }
-
-        public void Stop()
-        {
-            listener?.Close();
-            listener = null;
-        }
-
-        public void Dispose() { Stop(); }
 
         /// <summary>The account signed in from the device, if any.</summary>
         public Account FindByDevice(string deviceId)
@@ -87,25 +56,26 @@ namespace Stubs.Servers
 
         static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
 
-        async Task Serve(HttpListener running)
+        protected override void Handle(HttpListenerContext context)
         {
-            while (true)
+            string body;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
+            JToken answer;
+            try
             {
-                HttpListenerContext context;
-                try { context = await running.GetContextAsync(); }
-                catch (Exception) { return; }
-                try
-                {
-                    string body;
-                    using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
-                    JToken answer;
-                    lock (accounts) answer = Handle(context.Request, body);
-                    Answer(context, 200, answer ?? new JObject());
-                }
-                catch (ApiError e) { Answer(context, e.Http, new JObject { ["code"] = e.Code, ["message"] = e.Message, ["error"] = e.Message }); }
-                catch (Exception e) { Answer(context, 500, new JObject { ["code"] = 13, ["message"] = e.Message }); }
+                lock (accounts) answer = Handle(context.Request, body);
             }
+            catch (ApiError e)
+            {
+                Answer(context, e.Http, Json(new JObject { ["code"] = e.Code, ["message"] = e.Message }), "application/json");
+                return;
+            }
+            Answer(context, 200, Json(answer ?? new JObject()), "application/json");
         }
+
+        protected override byte[] ErrorBody(Exception error) { return Json(new JObject { ["code"] = 13, ["message"] = error.Message }); }
+
+        static byte[] Json(JToken body) { return Encoding.UTF8.GetBytes(body.ToString(Formatting.None)); }
 
         class ApiError : Exception
         {
@@ -394,16 +364,5 @@ namespace Stubs.Servers
 
         static string Base64Url(string text) { return Base64Url(Encoding.UTF8.GetBytes(text)); }
         static string Base64Url(byte[] bytes) { return Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_'); }
-
-        static void Answer(HttpListenerContext context, int code, JToken body)
-        {
-            byte[] bytes = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
-            context.Response.StatusCode = code;
-            context.Response.KeepAlive = false;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
-        }
     }
 }

@@ -6,7 +6,7 @@
 // a child object of its own, built the same way (a panel's child by the view that "views" names for
 // the field, with that view's components first, or else by the view named after its component type,
 // if there is one, with that view's components), unless the root holds a component of that type,
-// which the field then points at; a button that no field holds gets a child named after it, calling
+// which the field then points at (unless the view wires or moves the field's child); a button that no field holds gets a child named after it, calling
 // the root's component that has the handler; an array field gets the number of children that
 // "counts" gives it, a list field the number that "lists" gives it; "refs" points a field at the
 // object at that path from the prefab's root; "parents" moves a child under another's; "group" is
@@ -132,7 +132,8 @@ namespace UnityEngine
                             continue;
                         }
                         if (depth > 3 || !(f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract))) continue;
-                        if (f.FieldType != typeof(Transform) && typeof(Component).IsAssignableFrom(f.FieldType) && go.GetComponent(f.FieldType) != null)
+                        if (f.FieldType != typeof(Transform) && typeof(Component).IsAssignableFrom(f.FieldType) && go.GetComponent(f.FieldType) != null
+                            && !(view != null && (view.clicks.ContainsKey(f.Name) || view.parents.ContainsKey(f.Name))))
                         {
                             f.SetValue(comp, go.GetComponent(f.FieldType));
                             continue;

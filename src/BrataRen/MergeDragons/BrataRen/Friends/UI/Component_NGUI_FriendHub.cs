@@ -54,6 +54,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends.UI
 				SocialDragonProgress.UpdateUI();
 			}
 
+			// The inbox is asked for once the friend list is in, so the two share one fetch of the friends.
 			_service.GetFriendLists(friends =>
 			{
 				Clear(FriendList);
@@ -64,24 +65,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends.UI
 					row.Init(friend, OnSendGift, OnVisit, OnShowHide, OnBlockFriend, OnReport);
 					row.SetShowHideUIActive(_editing);
 				}
-			}, GGFriendUtils.ShowGenericError);
-
-			_service.GetRequestsList(requests =>
-			{
-				Clear(InboxList);
-				foreach (GGBaseRequestModel request in requests)
-				{
-					var gift = request as GGGiftRequestModel;
-					if (gift != null)
-					{
-						AddRow(InboxList).Init(gift.From, new GGGiftModel(gift.SenderID, gift.GiftID, gift.RequestKey), OnCollectGift, OnDeclineGift, OnReport);
-					}
-					else
-					{
-						AddRow(InboxList).Init(request.From, (GGFriendRequestModel)request, OnAcceptRequest, OnDeclineRequest, OnBlockRequest, OnReport);
-					}
-				}
-				RequestCountPip.UpdateUI();
+				_service.GetRequestsList(FillInbox, GGFriendUtils.ShowGenericError);
 			}, GGFriendUtils.ShowGenericError);
 
 			_service.GetFindFriendsList(SUGGESTION_COUNT, users =>
@@ -89,6 +73,24 @@ namespace BrataRen.MergeDragons.BrataRen.Friends.UI
 				Clear(SuggestionList);
 				users.ForEach(AddSuggestion);
 			}, GGFriendUtils.ShowGenericError);
+		}
+
+		private void FillInbox(List<GGBaseRequestModel> i_requests)
+		{
+			Clear(InboxList);
+			foreach (GGBaseRequestModel request in i_requests)
+			{
+				var gift = request as GGGiftRequestModel;
+				if (gift != null)
+				{
+					AddRow(InboxList).Init(gift.From, new GGGiftModel(gift.SenderID, gift.GiftID, gift.RequestKey), OnCollectGift, OnDeclineGift, OnReport);
+				}
+				else
+				{
+					AddRow(InboxList).Init(request.From, (GGFriendRequestModel)request, OnAcceptRequest, OnDeclineRequest, OnBlockRequest, OnReport);
+				}
+			}
+			RequestCountPip.UpdateUI();
 		}
 
 		public void OnFindClicked()
