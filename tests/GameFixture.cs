@@ -44,6 +44,7 @@ public abstract class GameTest : IDisposable
         ResetStatics(typeof(BrataRen.MergeDragons.Goals.GameActionHandler), "OnAction");
         ResetStatics(typeof(GGTimedEventOfferManager), "_timedEventOffer");
         ResetStatics(typeof(AssetMap), "_loadState", "_assetMap", "_assetDictionary");
+        ResetStatics(typeof(LevelDataManager), "levelData");
         ResetStatics(typeof(AssetBundleUtility), "_endpointUrl", "_bakedAssetMap", "_bakedAssetBundleNames");
         AssetBundle.UnloadAllAssetBundles(false);
     }
