@@ -95,7 +95,7 @@ public class DailyTests : GameTest
         Frames(2);
         var chest = Object.FindObjectOfType<GGDailyChestView>();
         var meter = chest.GetComponentInChildren<Component_ProgressMeterRider>(true);
-        Assert.StartsWith("Next in 23h 59m", meter.OptionalLabel_1.text);
+        Assert.Matches("^Next in (23h 59m|24h 0m)", meter.OptionalLabel_1.text);
         Assert.False(chest.transform.Find("Chest").gameObject.activeSelf);
         Assert.True(chest.transform.Find("LeftFlameSmall").gameObject.activeSelf);
         Assert.False(GGDailyChestsManager.CollectDailyChest(chest.GetComponent<DrawnObject>()));

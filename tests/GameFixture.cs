@@ -45,6 +45,7 @@ public abstract class GameTest : IDisposable
         ResetStatics(typeof(GGTimedEventOfferManager), "_timedEventOffer");
         ResetStatics(typeof(AssetMap), "_loadState", "_assetMap", "_assetDictionary");
         ResetStatics(typeof(LevelDataManager), "levelData");
+        ResetStatics(typeof(DrawnObject), "s_cheatDragonPower");
         ResetStatics(typeof(AssetBundleUtility), "_endpointUrl", "_bakedAssetMap", "_bakedAssetBundleNames");
         AssetBundle.UnloadAllAssetBundles(false);
     }
