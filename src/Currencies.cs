@@ -108,6 +108,25 @@ public static class Currencies
 		PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Title"), ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Body")), i_replace ? PopupAdditionMode.REPLACE : PopupAdditionMode.STACK);
 	}
 
+	private const int k_energyRefillCost = 10;
+
+	/// <summary>
+	/// Offers to fill the energy up to its cap for gems.
+	/// </summary>
+	public static void ShowRefillEnergyDialog()
+	{
+		GuiManager.ShowModal_2Button(ScriptLocalization.Get("Script/Dialog_RefillEnergy_Title"), string.Format(ScriptLocalization.Get("Script/Dialog_RefillEnergy_Body"), k_energyRefillCost), ScriptLocalization.Script.Button_Okay, ScriptLocalization.Script.Button_Cancel, () =>
+		{
+			if (!CanAfford(CurrencyID.Premium, k_energyRefillCost))
+			{
+				ShowNotEnoughPremiumCurrency();
+				return;
+			}
+			Charge(CurrencyID.Premium, k_energyRefillCost);
+			SetCurrencyAmount(CurrencyID.Energy, getCap(CurrencyID.Energy), true);
+		});
+	}
+
 	/// <summary>
 	/// Sets a balance, clamped to 0..cap.
 	/// </summary>
@@ -141,6 +160,33 @@ public static class Currencies
 		{
 			SetCurrencyAmount(i_id, i_cap, true);
 		}
+	}
+
+	/// <summary>
+	/// The balances and caps as the wallet's save keeps them.
+	/// </summary>
+	public static SaveData_Wallet GetWallet()
+	{
+		return new SaveData_Wallet
+		{
+			m_emblems = GetAmount(CurrencyID.Emblems), m_stone = GetAmount(CurrencyID.Stone), m_premium = GetAmount(CurrencyID.Premium), m_energy = GetAmount(CurrencyID.Energy),
+			m_cap_emblems = getCap(CurrencyID.Emblems), m_cap_stone = getCap(CurrencyID.Stone), m_cap_premium = getCap(CurrencyID.Premium), m_cap_energy = getCap(CurrencyID.Energy)
+		};
+	}
+
+	/// <summary>
+	/// Takes the balances and caps of a saved wallet.
+	/// </summary>
+	public static void SetWallet(SaveData_Wallet i_wallet)
+	{
+		int[] amounts = { i_wallet.m_emblems, i_wallet.m_stone, i_wallet.m_premium, i_wallet.m_energy };
+		int[] caps = { i_wallet.m_cap_emblems, i_wallet.m_cap_stone, i_wallet.m_cap_premium, i_wallet.m_cap_energy };
+		foreach (CurrencyID id in new[] { CurrencyID.Emblems, CurrencyID.Stone, CurrencyID.Premium, CurrencyID.Energy })
+		{
+			save(k_dbKeyCap + id, caps[(int)id]);
+			save(k_dbKeyAmount + id, amounts[(int)id]);
+		}
+		UpdateShopPips();
 	}
 
 	public static void UpdateShopPips()

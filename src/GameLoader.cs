@@ -9,10 +9,14 @@ using BrataRen.Framework.Services.CRMService.UserSegmentation;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.GameBackend;
+using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.Framework.Services.GameTimer;
+using BrataRen.Framework.Services.SocialNetwork.Facebook;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using UnityEngine;
 
 /// <summary>
@@ -49,6 +53,8 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new ZIDService(), typeof(IZIDService));
 		locator.Register(new ABTestService());
 		locator.Register(new BundleService());
+		locator.Register(new GameBackendService(), typeof(IGameBackendService));
+		locator.Register(new FacebookAdapter(), typeof(IFacebook));
 		locator.Register(new AssetBundleService(), typeof(IAssetBundleService));
 		locator.Register(new GameStatsService(), typeof(IGameStatsService));
 		putCRMContext();
@@ -62,13 +68,19 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game stats, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game stats, game backend, Facebook, startup logging");
 
 		LanguageManager.Init();
 		GameData.Load();
+		InnerMetrics.Init(GGSaveLoad.LoadMetrics());
+		Billing.Initialize();
+		GGEggBankItemDropManager.Init();
+		log("Store: " + Billing.State + ", " + PremiumCurrencyPackDefinition.Definitions.Count + " packs");
 		Instantiate(Resources.Load<GameObject>("HUD")).name = "HUD";
 		Instantiate(Resources.Load<GameObject>("WorldMapHUD")).name = "WorldMapHUD";
-		gameObject.AddComponent<Game>().LoadHomeCamp();
+		Game game = gameObject.AddComponent<Game>();
+		startCloudSave(game.CloudSaveManager);
+		game.LoadHomeCamp();
 		log("Home camp: " + DrawnObject.GuidMap.Count + " objects, dragon power " + DrawnObject.TotalDragonPower);
 
 		GGEventManager.Init();
@@ -105,6 +117,18 @@ public class GameLoader : MonoBehaviour
 		ServiceLocator.Shutdown();
 		PlayerPrefs.Save();
 		Instance = null;
+	}
+
+	/// <summary>
+	/// Signs in to the backend for the cloud save, and starts the sync manager against the save
+	/// server, syncing while the cloud save is on.
+	/// </summary>
+	private void startCloudSave(GGCloudSaveManager i_cloudSave)
+	{
+		i_cloudSave.Initialize(() => log("Cloud save: " + (i_cloudSave.isActive ? "on" : "off")));
+		GGSyncManager.SetEnabled(i_cloudSave.isActive);
+		string url = BrataRen.Framework.Context.Context.GetInstance().GetData(GameBackendService.CONTEXT, GameBackendService.KEY__URL) as string;
+		GGSyncManager.CreateInstance(new GGHttpSyncManager(url, this), this);
 	}
 
 	private void log(string i_message)

@@ -2,7 +2,10 @@ using System;
 using System.Linq;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.EggBank;
+using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
 using BrataRen.MergeDragons.Components;
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 
 /// <summary>
@@ -41,6 +44,62 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public void ShowCRMCodeRedeemPopup()
 	{
 		CRMCodeRedeemPopup.Show();
+	}
+
+	public Component_NGUI_ModalLiveEvent_EventOver EventOverPanel;
+	public Component_NGUI_Gacha GachaPanel;
+
+	/// <summary>
+	/// In the camp, shows what the live event asks to show once no popup is up: its entry screen as
+	/// the teaser before it starts and as the promo once it is live, and after it the offers of the
+	/// next tier (the up-sell popup, then the end-of-event panel as the second offer).
+	/// </summary>
+	void Update()
+	{
+		if (!Game.InAHomeArea || Component_NGUI_IsModal.AreAnyPopupsShowing())
+		{
+			return;
+		}
+		if (GGEventManager.IsEventLoaded() && (GGEventManager.ShouldShowEventTeaser() || GGEventManager.ShouldShowEventPromo()))
+		{
+			ShowEventEntry();
+		}
+		SaveData_Event endedEvent = GGEventManager.ShouldShowUpSellPopup();
+		if (endedEvent != null)
+		{
+			PopupManager.Show(new EventRewardPopupDefinition("ModalDialog_LiveEvent_Upsell", endedEvent));
+		}
+		else if ((endedEvent = GGEventManager.ShouldShowEventDoublePopup()) != null)
+		{
+			endedEvent.m_hasUserSeenDoubleOffer = true;
+			EventOverPanel.gameObject.SetActive(true);
+			EventOverPanel.InitEventEnd(endedEvent);
+		}
+	}
+
+	/// <summary>
+	/// The event button: the live event's entry screen.
+	/// </summary>
+	public void ShowEventEntry()
+	{
+		if (GGEventManager.GetCurrentEvent() != null)
+		{
+			PopupManager.Show("Modal_EventEntry");
+		}
+	}
+
+	/// <summary>
+	/// The gacha button: the live event's gacha.
+	/// </summary>
+	public void ShowGacha()
+	{
+		GGEventDefinition currentEvent = GGEventManager.GetCurrentEvent();
+		if (currentEvent != null)
+		{
+			GachaPanel.gameObject.SetActive(true);
+			GachaPanel.Init(currentEvent.GetEventResourceIconSpriteName(), GGGachaManager.GetGachaDefinition());
+			GachaPanel.Show();
+		}
 	}
 
 	/// <summary>
@@ -124,6 +183,60 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 			Destroy(i_old.gameObject);
 		}
 		return NGUITools.AddChild(gameObject, PrefabDB.GetPrefab(i_prefab)).GetComponent<T>();
+	}
+
+	public Component_NGUI_PremiumPurchaseButton PremiumPurchaseButton;
+	public Component_NGUI_ShopButton ShopButton;
+	public GameObject DailyPassHudButton;
+	public GGCinematicController GGCinematicController;
+	public Modal_EggBank ModalEggBank;
+	public Modal_DecisionEgg ModalDecisionEgg;
+	public Component_NGUI_DecisionEggOptions DecisionEggOptions;
+	public Modal_ProgressionDupeOffer ModalProgressionDupeOffer;
+	public Component_NGUI_ModalVictoryChestRoom VictoryChestRoom;
+	public Component_NGUI_ModalVictoryChest_PurchaseConfirmationItem VictoryChestPurchaseConfirmation;
+	public Component_NGUI_LevelLootWorldButton LevelLootWorldButton;
+
+	/// <summary>
+	/// Shows the bundle on offer while its timer runs.
+	/// </summary>
+	public void TimedBundleButtonPressed()
+	{
+		ModalTimedBundle.Show(GGServices.GetBundleService().GetOfferedBundle());
+	}
+
+	public void ShopButtonPressed()
+	{
+		Component_NGUI_PremiumCurrencyMenu.TriggerMenu(false, true);
+	}
+
+	public void EggBankButtonPressed()
+	{
+		ModalEggBank.Show();
+	}
+
+	public void NoPurchaseModeButtonPressed()
+	{
+		PopupManager.Show("ModalChildModeEntry", PopupAdditionMode.STACK);
+	}
+
+	/// <summary>
+	/// Offers the decision egg's three options; OK opens the egg as the one chosen.
+	/// </summary>
+	public void ShowDecisionEggSelection(GGEggBankItemDefinition egg)
+	{
+		GGDecisionEggManager.ProcessedEgg = egg;
+		ModalDecisionEgg.Show();
+	}
+
+	public void HideDecisionEggSelection()
+	{
+		ModalDecisionEgg.Hide();
+	}
+
+	public void ShowProgressionDupeOffer(DrawnObject glassCase, string itemInCase)
+	{
+		ModalProgressionDupeOffer.Show(glassCase, itemInCase);
 	}
 
 	public void CompletePremiumLandPurchase()

@@ -18,6 +18,18 @@ public class SaveData_DrawnObject
 	/// <summary>What a spawner on the object may still spawn; null for an object without one.</summary>
 	public int? spawnChargesLeft;
 	public SaveData_ObjectLabelComponent m_objectLabel;
+	/// <summary>True when the object holds loot of its own, kept in m_customLootData.</summary>
+	public bool m_exists_customLootBundle;
+	public SaveData_LootBundle m_customLootData;
+}
+
+/// <summary>
+/// The loot an object holds: objects with their own records, and prefabs by name.
+/// </summary>
+public class SaveData_LootBundle
+{
+	public List<SaveData_DrawnObject> m_instanceLoot = new List<SaveData_DrawnObject>();
+	public List<string> m_lootPrefabNames = new List<string>();
 }
 
 /// <summary>
@@ -32,6 +44,10 @@ public class SaveData_PlayerData
 	/// </summary>
 	public List<SaveData_Event> eventsData = new List<SaveData_Event>();
 	/// <summary>
+	/// The eggs in the egg bank, by prefab.
+	/// </summary>
+	public List<string> eggBankEggs = new List<string>();
+	/// <summary>
 	/// The daily quest; null in a save made before it existed.
 	/// </summary>
 	public SaveData_DailyQuest dailyQuest;
@@ -45,6 +61,7 @@ public class SaveData_PlayerData
 		{
 			campObjects = DrawnObject.GuidMap.Values.Where(o => !o.Dead).OrderBy(o => o.GUID).Select(DrawnObject.Create_SaveData).ToList(),
 			discovered = DiscoveryChain.Discovered.ToList(),
+			eggBankEggs = BrataRen.MergeDragons.BrataRen.Game.EggBank.GGEggBankManager.CollectedEggs.Select(e => e.Name).ToList(),
 			dailyQuest = Game.Instance != null && Game.Instance.DailyQuestManager != null ? Game.Instance.DailyQuestManager.Quest.GetSaveDataObject() : null
 		};
 		GGEventManager.OnSave(data);

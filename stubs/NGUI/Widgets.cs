@@ -52,7 +52,11 @@ public class UIRect : MonoBehaviour
 public class UISprite : UIWidget
 {
     public string spriteName;
+    public UIAtlas atlas;
 }
+
+/// <summary>A sprite sheet; its sprites are not drawn here.</summary>
+public class UIAtlas : MonoBehaviour { }
 
 public class UITexture : UIWidget
 {
@@ -229,9 +233,23 @@ public class UIScrollView : UIWidget
     public void ResetPosition() { }
 }
 
-/// <summary>NGUI's input camera; its main camera is the scene's first camera, made on demand.</summary>
+/// <summary>
+/// NGUI's input camera; its main camera is the scene's first camera, made on demand. Tap is a touch
+/// on the screen, as a user gives it: the object under it (a widget or a camp object; null: none)
+/// takes the click, and during the next frame the touch is down over it.
+/// </summary>
 public class UICamera : MonoBehaviour
 {
+    public static GameObject hoveredObject { get; private set; }
+    internal static int touchFrame = -1;
+
+    public static void Tap(GameObject touched)
+    {
+        hoveredObject = touched;
+        touchFrame = Time.frameCount;
+        if (touched != null) touched.SendMessage("OnClick");
+    }
+
     public static Camera mainCamera
     {
         get { return UnityEngine.Object.FindObjectOfType<Camera>() ?? new GameObject("UICamera").AddComponent<Camera>(); }

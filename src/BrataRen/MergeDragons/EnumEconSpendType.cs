@@ -6,7 +6,10 @@ namespace BrataRen.MergeDragons
 	public enum EnumEconSpendType
 	{
 		BUY_BUNDLE,
+		EVENT_FINAL_ITEM,
 		DOUBLE_REWARD,
-		CODE_RETURN
+		CODE_RETURN,
+		SPEEDUP,
+		DUPLICATE
 	}
 }
