@@ -48,6 +48,7 @@ public abstract class GameTest : IDisposable
         ResetStatics(typeof(AssetMap), "_loadState", "_assetMap", "_assetDictionary");
         ResetStatics(typeof(LevelDataManager), "levelData");
         ResetStatics(typeof(DrawnObject), "s_cheatDragonPower");
+        ((System.Collections.IDictionary)typeof(BrataRen.MergeDragons.DragonBook.DragonBook).GetField("MERGE_INFO_CACHE", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         ResetStatics(typeof(AssetBundleUtility), "_endpointUrl", "_bakedAssetMap", "_bakedAssetBundleNames");
         AssetBundle.UnloadAllAssetBundles(false);
         MergeDragonsAppConfig.CHILD_MODE_ON = PlayerPrefs.GetInt("child_mode_on", 0) == 1;
