@@ -16,6 +16,7 @@ using BrataRen.Framework.Services.SocialNetwork.Facebook;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Friends;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using UnityEngine;
 
@@ -55,6 +56,9 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new BundleService());
 		locator.Register(new GameBackendService(), typeof(IGameBackendService));
 		locator.Register(new FacebookAdapter(), typeof(IFacebook));
+		var nakamaSession = new GGNakamaSessionApi(GGNakamaSessionApi.ServerProfile.FromContext());
+		locator.Register(new GGNakamaFriendService(nakamaSession), typeof(ISocialModuleFriendService));
+		locator.Register(new GGNakamaCloudService(nakamaSession), typeof(ICloudService));
 		locator.Register(new AssetBundleService(), typeof(IAssetBundleService));
 		locator.Register(new GameStatsService(), typeof(IGameStatsService));
 		putCRMContext();
@@ -68,7 +72,7 @@ public class GameLoader : MonoBehaviour
 		startupLogging.DisplayAppVersion(GGApp.AppVersion);
 		Debug.Log("User id: " + userId);
 		Debug.Log("App version: " + GGApp.AppVersion);
-		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game stats, game backend, Facebook, startup logging");
+		log("Services started: persistency, user, analytics, timers, moderation, player id, A/B tests, bundles, asset bundles, game stats, game backend, Facebook, friends, cloud, startup logging");
 
 		LanguageManager.Init();
 		GameData.Load();
