@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BrataRen.MergeDragons;
@@ -91,6 +92,12 @@ public abstract class FriendTest : GameTest
     }
 
     protected static JObject Metadata(string userId) { return GameHost.Nakama.Find(userId).Metadata; }
+
+    public override void Dispose()
+    {
+        Stubs.Sdk.FacebookSdk.LogOut();
+        base.Dispose();
+    }
 }
 
 public class FriendTests : FriendTest
@@ -250,5 +257,68 @@ public class FriendBlockTests : FriendTest
         Press(hud.BlockUnBlockPanel, "actionButton");
         Assert.True(blocked);
         Assert.False(hud.BlockUnBlockPanel.gameObject.activeSelf);
+    }
+}
+
+public class FriendCampTests : FriendTest
+{
+    static string Compressed(object file) { return GGSaveLoad.Compress(JsonConvert.SerializeObject(file)); }
+
+    [Fact]
+    public void Visit_LoadsTheCampTheFriendUploaded_AndSavesTheHomeCampFirst()
+    {
+        SignIn();
+        GGServices.GetDB().SetBool(MDConsts.UPLOAD_CAMP_TO_NAKAMA, true);
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        BefriendOnServer(rex);
+        var camp = new[] { new SaveData_DrawnObject { guid = 7, prefab = "Dragon_Gold_1", x = 4, y = 4 }, new SaveData_DrawnObject { guid = 8, prefab = "Egg_Fire", x = 5, y = 4 } };
+        rex.Rpc("save_upload", new { data = new Dictionary<string, string> {
+            { "Level_Home", Compressed(new SaveData_PlayerData { campObjects = camp.ToList() }) },
+            { "_ownedMonsters", Compressed(new { monsters = camp.Take(1) }) } } });
+        int homeObjects = DrawnObject.GuidMap.Count;
+
+        var hub = OpenHub();
+        Press(Row(hub.FriendList, rex.Name), "GiftVisitFriendContainer/visitButton");
+        Assert.True(EngineLoop.RunUntil(() => Game.Instance.CurrentLevel?.ID == Game.FRIEND_CAMP_LEVEL_ID, 300));
+        Assert.Equal(new[] { "Dragon_Gold_1", "Egg_Fire" }, DrawnObject.GuidMap.Values.Select(o => o.Definition.PrefabName).OrderBy(p => p));
+        Assert.False(Game.InHomeCampArea);
+        Frames(1);
+        Assert.Null(GameObject.Find("FriendHub"));
+        Assert.Equal(homeObjects, GGSaveLoad.LoadPlayerData().campObjects.Count);
+    }
+
+    [Fact]
+    public void Upload_SendsTheCampAndDragons_ClearingTheDirtyFlagOnlyOnSuccess()
+    {
+        Stubs.Sdk.FacebookSdk.LogIn("fb-" + Guid.NewGuid().ToString("N"), "token-" + Guid.NewGuid().ToString("N"));
+        SignIn();
+        GGServices.GetDB().SetBool(MDConsts.UPLOAD_CAMP_TO_NAKAMA, true);
+        SetProfile("Me Camp");
+        Assert.True(EngineLoop.RunUntil(() => Game.Instance.CloudSaveManager.isReady, 300));
+        Singleton<BrataRen.MergeDragons.UI.HUD_Button_CloudSettings>.Instance.cloudButton.OnClick();
+        Assert.True(EngineLoop.RunUntil(() => Game.Instance.CloudSaveManager.isActive && !Game.Instance.CloudSaveManager.isSyncing, 300));
+        EngineLoop.Quit();
+        Restart();
+        SignIn();
+        Assert.True(GGSyncManager.IsEnabled);
+        var uploading = typeof(BrataRen.MergeDragons.BrataRen.Friends.GGNakamaCloudSave).GetField("_isUploading", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        GameHost.Nakama.Stop();
+        GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+        Assert.True((bool)uploading.GetValue(null));
+        Assert.True(EngineLoop.RunUntil(() => !(bool)uploading.GetValue(null), 3000));
+        Assert.True(BrataRen.MergeDragons.BrataRen.Friends.GGNakamaCloudSave.IsDirty());
+
+        GameHost.Nakama.Start();
+        GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+        Assert.True(EngineLoop.RunUntil(() => !BrataRen.MergeDragons.BrataRen.Friends.GGNakamaCloudSave.IsDirty(), 300));
+        var saves = GameHost.Nakama.Find(MyId).Saves;
+        Assert.Equal(new[] { "_ownedMonsters", "Level_Home" }, saves.Keys.OrderBy(k => k));
+
+        var download = GGServices.GetCloudService().Download("Level_Home", "_ownedMonsters");
+        Assert.True(EngineLoop.RunUntil(() => download.IsCompleted, 300));
+        Assert.Equal(saves, download.Result);
+        var home = GGCloudSaveManager.SplitMigratedData(download.Result).dataSyncObject["Level_Home"];
+        Assert.Equal(DrawnObject.GuidMap.Count, JsonConvert.DeserializeObject<SaveData_PlayerData>(home.WriteToJson()).campObjects.Count);
     }
 }

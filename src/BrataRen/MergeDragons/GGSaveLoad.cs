@@ -29,10 +29,12 @@ namespace BrataRen.MergeDragons
 		public static void SavePlayerData(SaveData_PlayerData data)
 		{
 			write(PLAYER_DATA_FILE, data);
-			// Once the game has quit its services are gone, and only the file is written.
+			// Once the game has quit its services are gone, and only the file is written. The camp
+			// also goes up for visiting friends.
 			if (GGServices.GetDB() != null)
 			{
 				syncFiles(GetSyncFiles(data));
+				BrataRen.Friends.GGNakamaCloudSave.UploadCampAndDragons();
 			}
 		}
 
