@@ -123,6 +123,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	/// </summary>
 	private Component_ToWinPanel m_toWinPanel;
 
+	/// <summary>
+	/// The score shows 0 until the level's points roll it up (GuiManager).
+	/// </summary>
+	void Awake()
+	{
+		ScoreLabel_PointsAmount.text = "0";
+	}
+
 	public void Event_LevelRewardsDoneClicked()
 	{
 		if (m_levelRewards.TryCompleteRewardChoice())
