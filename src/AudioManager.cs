@@ -7,6 +7,7 @@ using UnityEngine;
 public class AudioManager : Singleton<AudioManager>
 {
 	public AudioClip SFX_DialogClosed;
+	public AudioClip SFX_OpenSpecialMenu;
 	public AudioClip SFX_Friend_ShowHideFriend;
 	public AudioClip SFX_Friend_TextEntryCharacter;
 	public AudioClip SFX_Friend_Profile_SelectPortrait;

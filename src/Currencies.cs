@@ -105,7 +105,9 @@ public static class Currencies
 	/// </summary>
 	public static void ShowNotEnoughPremiumCurrency(bool i_replace = false, bool i_fromOffer = false)
 	{
-		PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Title"), ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Body")), i_replace ? PopupAdditionMode.REPLACE : PopupAdditionMode.STACK);
+		// The offer screen hid itself for the shop; it comes back once the dialog closes.
+		Action backToOffer = () => (Game.InWorld ? Singleton<WorldMap_UIEventHandler>.Instance.ModalCRMOffer : Singleton<InLevel_UIEventHandler>.Instance.ModalCRMOffer).CloseShopClicked();
+		PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Title"), ScriptLocalization.Get("Script/Dialog_NotEnoughGems_Body"), onConfirm: i_fromOffer ? backToOffer : null), i_replace ? PopupAdditionMode.REPLACE : PopupAdditionMode.STACK);
 	}
 
 	private const int k_energyRefillCost = 10;

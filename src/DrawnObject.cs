@@ -771,6 +771,7 @@ public class DrawnObject : MonoBehaviour
 
 		int results = pieces.Count >= 5 ? 2 : 1;
 		int x = X, y = Y;
+		int dragonPower = TotalDragonPower;
 		foreach (DrawnObject piece in pieces)
 		{
 			OnMergeStart?.Invoke(piece);
@@ -788,6 +789,7 @@ public class DrawnObject : MonoBehaviour
 			}
 		}
 		GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		GGEventManager.OnDragonPowerChanged(dragonPower, TotalDragonPower);
 		return true;
 	}
 

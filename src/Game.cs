@@ -210,6 +210,7 @@ public class Game : MonoBehaviour
 		data.TimesWon++;
 		VictoryChestManager.AwardChest(VictoryChestManager.k_chestPrefab);
 		GGSaveLoad.SaveLevelStats(data.GetSaveDataObject(), CurrentLevel.ID);
+		GGCRMOfferHelper.RequestLevelCompletedOffer(CurrentLevel.ID);
 		if (data.GetChallengeV2Data() != null)
 		{
 			InLevel_UIEventHandler.Instance.ShowChallengeVictory(data.GetChallengeV2Data().Reward);

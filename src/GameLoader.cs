@@ -16,6 +16,7 @@ using BrataRen.Framework.Services.SocialNetwork.Facebook;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Framework.Wellezo;
 using BrataRen.MergeDragons.BrataRen.Friends;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using UnityEngine;
@@ -64,6 +65,7 @@ public class GameLoader : MonoBehaviour
 		putCRMContext();
 		locator.Register(new BrataRenCRMService(), typeof(ICRMService));
 		ICRMUserSegmentationService segmentation = locator.Register(new CRMUserSegmentationService(), typeof(ICRMUserSegmentationService));
+		locator.Register(WellezoCRMServiceForOffer.Instance, typeof(ICRMServiceForOffer));
 		startupLogging = locator.Register(new GGStartupLogging(), typeof(IStartupLogging));
 		locator.StartServices();
 
@@ -94,6 +96,7 @@ public class GameLoader : MonoBehaviour
 		}
 
 		segmentation.FetchUserSegments(() => InLevel_UIEventHandler.Instance.ModalHype.Show(segmentation.GetUserSegments()), () => log("User segments couldn't be fetched"));
+		CRMOfferManager.Instance.UpdateLoginCounter();
 	}
 
 	/// <summary>

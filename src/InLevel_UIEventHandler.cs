@@ -37,6 +37,9 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public GameObject PremiumLandOffer3;
 
 	public Modal_CRMOffer ModalCRMOffer;
+	public Component_NGUI_CRMOfferButton CRMOfferButton;
+	public GameObject CRMOffer_Menu;
+	public Component_NGUI_UberShop UberShop;
 	public Modal_Hype ModalHype;
 	public Modal_CRMCodeRedeemPopup CRMCodeRedeemPopup;
 	public UIButton CRMCodeRedeemButton;

@@ -256,7 +256,7 @@ public class Modal_CRMOffer : MonoBehaviour
         // Rewards are granted first, then the offer is expired, so it is not shown again.
         BrataRen.MergeDragons.CRMOfferManager.Instance.OnPurchaseCRMOffer(offer);
         BrataRen.MergeDragons.GGServices.GetCRMOfferService().ExpireOffer(offer.Id);
-        BrataRen.MergeDragons.GGServices.GetCRMOfferService().OnOfferPurchased(activeCRMOffer.Id);
+        BrataRen.MergeDragons.GGServices.GetCRMOfferService().OnOfferPurchased(offer.Id);
 
     }
 

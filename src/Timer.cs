@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using I2.Loc;
 
 /// <summary>
@@ -46,6 +47,14 @@ public class Timer
 		return time.TotalHours >= 1 ? string.Format(ScriptLocalization.Script.Time_Hour_Unit, (int)time.TotalHours)
 			: time.TotalMinutes >= 1 ? string.Format(ScriptLocalization.Script.Time_Minute_Unit, time.Minutes)
 			: string.Format(ScriptLocalization.Script.Time_Second_Unit, time.Seconds);
+	}
+
+	/// <summary>
+	/// At most i_units units, the largest first: "1h 2m" for 1 h 2 min 3 s with 2.
+	/// </summary>
+	public static string GetDisplayString(float i_seconds, bool i_short, int i_units)
+	{
+		return string.Join(" ", GetDisplayString(i_seconds, i_short).Split(' ').Take(i_units));
 	}
 
 	public static string GetDisplayString(float i_seconds)

@@ -11,6 +11,7 @@ public class WorldMap_UIEventHandler : Singleton<WorldMap_UIEventHandler>
 	public Component_NGUI_LevelInfoPanel LevelInfoPanelScript;
 	public Modal_TimedBundle ModalTimedBundle;
 	public Modal_CRMOffer ModalCRMOffer;
+	public GameObject CRMOffer_Menu;
 	public GameObject DailyPassHudButton;
 
 	/// <summary>

@@ -51,6 +51,9 @@ public abstract class GameTest : IDisposable
         ((System.Collections.IDictionary)typeof(BrataRen.MergeDragons.DragonBook.DragonBook).GetField("MERGE_INFO_CACHE", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         ResetStatics(typeof(AssetBundleUtility), "_endpointUrl", "_bakedAssetMap", "_bakedAssetBundleNames");
         AssetBundle.UnloadAllAssetBundles(false);
+        ResetStatics(typeof(BrataRen.MergeDragons.BrataRen.Framework.Wellezo.WellezoCRMServiceForOffer), "_instance");
+        ResetStatics(typeof(Component_NGUI_CRMOfferMenu), "s_menu", "s_menuTransitionScript", "s_grid");
+        Component_NGUI_CRMOfferMenu.SceneChangeCleanup();
         MergeDragonsAppConfig.CHILD_MODE_ON = PlayerPrefs.GetInt("child_mode_on", 0) == 1;
         UnityEngine.Purchasing.UnityPurchasing.TestCompletesPurchases = false;
         GGEggBankManager.CollectedEggs.Clear();

@@ -28,6 +28,9 @@ namespace Stubs.Servers
         /// <summary>The body of every assignments request received, in order.</summary>
         public readonly List<JObject> Requests = new List<JObject>();
 
+        /// <summary>The Authorization header of each of those requests, in the same order.</summary>
+        public readonly List<string> Authorizations = new List<string>();
+
         public EosServer(int port = 0) : base(port) { }
 
         /// <summary>
@@ -83,7 +86,7 @@ namespace Stubs.Servers
             }
             JObject request;
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) request = JObject.Parse(reader.ReadToEnd());
-            lock (Requests) Requests.Add(request);
+            lock (Requests) { Requests.Add(request); Authorizations.Add(context.Request.Headers["Authorization"]); }
             var attributes = request["attributes"] as JObject ?? new JObject();
             var data = new JArray();
             foreach (var assignment in request["assignments"] ?? new JArray())

@@ -60,11 +60,13 @@ namespace UnityEngine
         {
             if (destroyed) return;
             CallDisable();
-            if (awoken) Call("OnDestroy");
+            CallDestroy();
             StopAllCoroutines();
             invocations.Clear();
             base.DestroyNow();
         }
+        bool destroyCalled;
+        internal void CallDestroy() { if (awoken && !destroyCalled) { destroyCalled = true; Call("OnDestroy"); } }
         internal void Call(string method) { EngineLoop.Call(this, method); }
         internal void CallByName(string method, object arg) { EngineLoop.Call(this, method, arg); }
 

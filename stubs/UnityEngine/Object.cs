@@ -240,6 +240,8 @@ namespace UnityEngine
             // Every behaviour is disabled before any leaves, so OnDisable still finds its siblings.
             foreach (var mb in components.OfType<MonoBehaviour>().ToArray()) mb.OnBecameInactive();
             foreach (var child in transform.children.ToArray()) child.gameObject.DestroyNow();
+            // Every behaviour hears OnDestroy before any leaves, so OnDestroy still finds its siblings.
+            foreach (var mb in components.OfType<MonoBehaviour>().ToArray()) mb.CallDestroy();
             foreach (var comp in components.ToArray()) comp.DestroyNow();
             transform.Detach();
             destroyed = true;

@@ -25,6 +25,14 @@ namespace BrataRen.MergeDragons
         }
 
         /// <summary>
+        /// Sends the ID of the level just won.
+        /// </summary>
+        public static void RequestLevelCompletedOffer(string i_levelId)
+        {
+            requestOffer(WellezoCRMConstants.LevelCompletedEvent, i_levelId);
+        }
+
+        /// <summary>
         /// Sends the count of consecutive login days.
         /// </summary>
         public static void RequestLoyaltyOffer(string i_loginCount)

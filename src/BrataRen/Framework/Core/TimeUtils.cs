@@ -13,6 +13,14 @@ namespace BrataRen.Framework.Core
         }
 
         /// <summary>
+        /// Milliseconds since the Unix epoch at that time.
+        /// </summary>
+        public static long ToUnixTime(this DateTime i_date)
+        {
+            return new DateTimeOffset(i_date).ToUnixTimeMilliseconds();
+        }
+
+        /// <summary>
         /// The UTC time that many seconds after the Unix epoch.
         /// </summary>
         public static DateTime FromEpochSeconds(long i_seconds)

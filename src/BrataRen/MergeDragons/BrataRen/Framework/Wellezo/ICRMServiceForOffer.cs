@@ -31,6 +31,16 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo
         bool ShowOffer();
 
         /// <summary>
+        /// Starts an offer that the server made, unless it runs already or isn't valid.
+        /// </summary>
+        void MakeNewOffer(MDCRMOffer i_offer);
+
+        /// <summary>
+        /// Opens the offer's popup in the current scene.
+        /// </summary>
+        void ShowPopup(MDCRMOffer i_offer, bool i_isFirstTime, bool i_fromShop);
+
+        /// <summary>
         /// Hands the offer's image to the callback once it has been fetched.
         /// </summary>
         void GetOfferImage(MDCRMOffer i_offer, System.Action<Texture2D> i_onLoaded);

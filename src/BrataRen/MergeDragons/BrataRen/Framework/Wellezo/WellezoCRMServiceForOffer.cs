@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using BrataRen.Framework.Core;
+using BrataRen.Framework.Core.EventSystem;
+using BrataRen.Framework.Services.GameTimer;
 using BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos;
 using BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos.Request;
 using BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos.Response;
@@ -26,6 +28,12 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo
         private static WellezoCRMServiceForOffer _instance;
 
         private WellezoEosService _eosService;
+
+        private readonly List<MDCRMOffer> _offers = new List<MDCRMOffer>();
+        private readonly Queue<MDCRMOffer> _offersToShow = new Queue<MDCRMOffer>();
+        private readonly HashSet<string> _purchasedOfferIds = new HashSet<string>();
+        private MDCRMOffer _pendingPurchaseOffer;
+        private CRMImageDownloader _imageDownloader;
 
         //========================================
         //  Methods
@@ -215,6 +223,111 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo
         {
             Debug.Log("<color=#aa0000ff>EOS error</color>");
             Debug.Log(i_rawResponse);
+        }
+
+        /// <summary>
+        /// A new offer counts down on a timer from now: every frame it tells crm_offer_event_update
+        /// (offer_id, timer: the seconds left), and at zero it expires. The HUD's offer button
+        /// shows it and it waits to show as a popup. An offer already running or bought is not
+        /// made again.
+        /// </summary>
+        public void MakeNewOffer(MDCRMOffer i_offer)
+        {
+            if (_offers.Exists(o => o.Id == i_offer.Id) || _purchasedOfferIds.Contains(i_offer.Id) || !CRMOfferManager.Instance.IsValidOffer(i_offer))
+            {
+                return;
+            }
+            TimerServiceManager timers = GGServices.GetTimerService();
+            i_offer.StartDate = timers.UtcNow();
+            i_offer.TimerId = "crm_offer_" + i_offer.Id;
+            i_offer.RemainingTime = i_offer.Duration.TotalSeconds;
+            i_offer.LocalizedPrice = PremiumCurrencyPackDefinition.DefinitionMap[i_offer.BundleId].LocalizedCost;
+            _offers.Add(i_offer);
+            timers.AddTimer(new TimerData(i_offer.TimerId, i_offer.StartDate, i_offer.RemainingTime));
+            timers.AddListener(i_offer.TimerId, (i_timerId, i_duration, i_remaining, i_status) =>
+            {
+                i_offer.RemainingTime = i_remaining;
+                EventDispatcher.DispatchEvent("crm_offer_event_update", new Dictionary<string, object> { { "offer_id", i_offer.Id }, { "timer", i_remaining } });
+                if (i_status == EnumTimerStatus.EXPIRED)
+                {
+                    ExpireOffer(i_offer.Id);
+                }
+            });
+            Singleton<InLevel_UIEventHandler>.Instance.CRMOfferButton.Show(i_offer);
+            _offersToShow.Enqueue(i_offer);
+            ShowOffer();
+        }
+
+        public List<MDCRMOffer> GetOffers()
+        {
+            return _offers;
+        }
+
+        public MDCRMOffer GetPendingPurchaseOffer()
+        {
+            return _pendingPurchaseOffer;
+        }
+
+        public void SetPendingPurchaseOffer(MDCRMOffer i_offer)
+        {
+            _pendingPurchaseOffer = i_offer;
+        }
+
+        /// <summary>
+        /// The offer leaves the running offers and tells crm_offer_event_expire (offer_id); the
+        /// offer button moves on to another running offer.
+        /// </summary>
+        public void ExpireOffer(string i_offerId)
+        {
+            MDCRMOffer offer = _offers.Find(o => o.Id == i_offerId);
+            if (offer == null)
+            {
+                return;
+            }
+            _offers.Remove(offer);
+            GGServices.GetTimerService().RemoveTimer(offer.TimerId);
+            EventDispatcher.DispatchEvent("crm_offer_event_expire", new Dictionary<string, object> { { "offer_id", offer.Id } });
+            if (_offers.Count > 0)
+            {
+                Singleton<InLevel_UIEventHandler>.Instance.CRMOfferButton.Show(_offers[0]);
+            }
+        }
+
+        public void OnOfferPurchased(string i_offerId)
+        {
+            _purchasedOfferIds.Add(i_offerId);
+        }
+
+        /// <summary>
+        /// Shows the first offer that waits to be shown, when the offer manager allows its type now.
+        /// </summary>
+        public bool ShowOffer()
+        {
+            while (_offersToShow.Count > 0 && !_offers.Contains(_offersToShow.Peek()))
+            {
+                _offersToShow.Dequeue();
+            }
+            if (_offersToShow.Count == 0 || !CRMOfferManager.Instance.CanShowPopup(_offersToShow.Peek().OfferType))
+            {
+                return false;
+            }
+            ShowPopup(_offersToShow.Dequeue(), true, false);
+            return true;
+        }
+
+        public void ShowPopup(MDCRMOffer i_offer, bool i_isFirstTime, bool i_fromShop)
+        {
+            Modal_CRMOffer popup = global::Game.InWorld ? Singleton<WorldMap_UIEventHandler>.Instance.ModalCRMOffer : Singleton<InLevel_UIEventHandler>.Instance.ModalCRMOffer;
+            popup.Show(i_offer, i_isFirstTime, i_fromShop);
+        }
+
+        public void GetOfferImage(MDCRMOffer i_offer, Action<Texture2D> i_onLoaded)
+        {
+            if (_imageDownloader == null)
+            {
+                _imageDownloader = new CRMImageDownloader(GGServices.GetDB());
+            }
+            _imageDownloader.GetImage(i_offer.ImageLink, i_onLoaded);
         }
 
         /// <summary>

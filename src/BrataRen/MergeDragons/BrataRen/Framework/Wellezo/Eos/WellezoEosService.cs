@@ -133,14 +133,18 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
             return success;
         }
 
+        /// <summary>
+        /// The context's EOS address (ctx/eos, url) when set, else the production server.
+        /// </summary>
         private string getAPIEndpoint()
         {
-            return "https://api.wellezo.com/optimize/v3/{0}";
+            string url = global::BrataRen.Framework.Context.Context.GetInstance().GetData(CONTEXT_NAME, KEY__URL) as string;
+            return url != null ? url + "{0}" : API.PRODUCTION_API_URL;
         }        
 
         private string getGetAssignmentsURL()
         {
-            return string.Format(getAPIEndpoint(), "assignments");
+            return string.Format(getAPIEndpoint(), API.ASSIGMENT_METHODS);
         }
 
         /// <summary>

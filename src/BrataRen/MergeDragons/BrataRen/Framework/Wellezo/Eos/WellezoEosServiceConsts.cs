@@ -2,6 +2,13 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
 {
     public static class WellezoEosServiceConsts
     {
+        /// <summary>
+        /// The context that points the service at an EOS server: ctx/eos, key url (the address
+        /// that the method name follows).
+        /// </summary>
+        public const string CONTEXT_NAME = "ctx/eos";
+        public const string KEY__URL = "url";
+
         internal static class API
         {
             /// <summary>
