@@ -37,6 +37,9 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public GameObject PremiumLandOffer3;
 
 	public Modal_CRMOffer ModalCRMOffer;
+	public Component_NGUI_CRMOfferButton CRMOfferButton;
+	public GameObject CRMOffer_Menu;
+	public Component_NGUI_UberShop UberShop;
 	public Modal_Hype ModalHype;
 	public Modal_CRMCodeRedeemPopup CRMCodeRedeemPopup;
 	public UIButton CRMCodeRedeemButton;
@@ -122,6 +125,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	/// The current level's goal, made anew for each level.
 	/// </summary>
 	private Component_ToWinPanel m_toWinPanel;
+
+	/// <summary>
+	/// The score shows 0 until the level's points roll it up (GuiManager).
+	/// </summary>
+	void Awake()
+	{
+		ScoreLabel_PointsAmount.text = "0";
+	}
 
 	public void Event_LevelRewardsDoneClicked()
 	{
