@@ -116,6 +116,8 @@ public class CRMOfferTests : GameTest
         GameHost.Execute("Win");
         Assert.True(EngineLoop.RunUntil(() => offers.GetOffers().Count == 1, 150));
         Assert.False(Shown(popup));
+        Frames(1);
+        Assert.Matches("^[23][0-9]s$", hud.CRMOfferButton.m_remainingTime.text);
         Press(hud.CRMOfferButton);
         Press(hud.CRMOffer_Menu.GetComponentInChildren<Component_NGUI_CRMShopMenuScrollItem>().m_button);
         Assert.Equal("One-time offer", popup.transform.Find("remainingTimeLabel").GetComponent<UILabel>().text);
