@@ -38,10 +38,10 @@ public class GGLeaderboardView : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
-		switch (GGEventManager.Instance.GetCompetitionDefinition().GetCompetitionState())
+		switch (GGEventManager.GetCompetitionDefinition().GetCompetitionState())
 		{
 			case GGCompetitionDefinition.CompetitionState.Live:
-				timer.text = GGEventDefinition.FormatTimeSpan(GGEventManager.Instance.GetCompetitionDefinition().GetTimeUntilEventEnds());
+				timer.text = GGEventDefinition.FormatTimeSpan(GGEventManager.GetCompetitionDefinition().GetTimeUntilEventEnds());
 				break;
 			case GGCompetitionDefinition.CompetitionState.Finished:
 				timer.text = I2.Loc.ScriptLocalization.Script.Competition_Dec_2017_Leadeboard_Final_Results;

@@ -53,8 +53,8 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new ZIDService(), typeof(IZIDService));
 		locator.Register(new ABTestService());
 		locator.Register(new BundleService());
-		locator.Register(new GameBackendService(), typeof(IGameBackendService));
 		locator.Register(new FacebookAdapter(), typeof(IFacebook));
+		locator.Register(new GameBackendService(), typeof(IGameBackendService));
 		locator.Register(new AssetBundleService(), typeof(IAssetBundleService));
 		locator.Register(new GameStatsService(), typeof(IGameStatsService));
 		putCRMContext();

@@ -5,6 +5,7 @@ using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
 using BrataRen.MergeDragons.Components;
+using BrataRen.MergeDragons.Components.GGCompetition;
 using BrataRen.MergeDragons.UI;
 using UnityEngine;
 
@@ -50,12 +51,27 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public Component_NGUI_Gacha GachaPanel;
 
 	/// <summary>
+	/// The competition event button: shown while the live event is a competition, it opens the
+	/// competition's window.
+	/// </summary>
+	public CompetitionEventButton CompetitionEventButton;
+
+	public void ShowCompetition()
+	{
+		if (GGCompetitionLeaderboardModal.IsCompetitionLoaded())
+		{
+			PopupManager.Show(GGCompetitionLeaderboardModal.POPUP_NAME);
+		}
+	}
+
+	/// <summary>
 	/// In the camp, shows what the live event asks to show once no popup is up: its entry screen as
 	/// the teaser before it starts and as the promo once it is live, and after it the offers of the
 	/// next tier (the up-sell popup, then the end-of-event panel as the second offer).
 	/// </summary>
 	void Update()
 	{
+		CompetitionEventButton.gameObject.SetActive(GGCompetitionLeaderboardModal.IsCompetitionLoaded());
 		if (!Game.InAHomeArea || Component_NGUI_IsModal.AreAnyPopupsShowing())
 		{
 			return;

@@ -14,6 +14,10 @@ public class SaveData_Event
 	public bool m_hasEventStartedBeenShown;
 	public bool m_hasUserSeenEventUpSellPopup;
 	public bool m_hasUserSeenDoubleOffer;
+	/// <summary>
+	/// Whether the competition's end has given the player the reward of their rank.
+	/// </summary>
+	public bool m_hasCompetitionRewardBeenGiven;
 	public string[] m_rewardIds;
 	public int[] m_rewardProgressThresholds;
 	public string m_eventAtlasName;

@@ -4,6 +4,7 @@
 // with an error.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json;
@@ -53,11 +54,17 @@ namespace GameSparks.Core
 
         public string JSON { get { return json.ToString(Formatting.None); } }
 
+        public bool ContainsKey(string key) { return json.ContainsKey(key); }
+
         public string GetString(string key) { return (string)json[key]; }
 
         public bool? GetBoolean(string key) { return (bool?)json[key]; }
 
         public long? GetLong(string key) { return (long?)json[key]; }
+
+        public int? GetInt(string key) { return (int?)json[key]; }
+
+        public List<GSData> GetGSDataList(string key) { return json[key] is JArray list ? list.OfType<JObject>().Select(o => new GSData(o)).ToList() : null; }
 
         public GSData GetGSData(string key) { return json[key] is JObject o ? new GSData(o) : null; }
     }
@@ -111,6 +118,8 @@ namespace GameSparks.Api.Responses
     {
         public string UserId { get { return (string)answer["userId"]; } }
 
+        public string DisplayName { get { return (string)answer["displayName"]; } }
+
         internal override void OnAnswer()
         {
             if (!HasErrors) GS.PlayerId = UserId;
@@ -141,5 +150,24 @@ namespace GameSparks.Api.Requests
         public DeviceAuthenticationRequest() : base("DeviceAuthenticationRequest") { }
 
         public DeviceAuthenticationRequest SetDeviceId(string deviceId) { request["deviceId"] = deviceId; return this; }
+    }
+
+    /// <summary>
+    /// Signs in with the Facebook user of the access token: the server answers with the player that
+    /// the Facebook user belongs to, as the options ask (switch to it, or link it to this player).
+    /// </summary>
+    public class FacebookConnectRequest : GSTypedRequest<FacebookConnectRequest, AuthenticationResponse>
+    {
+        public FacebookConnectRequest() : base("FacebookConnectRequest") { }
+
+        public FacebookConnectRequest SetAccessToken(string accessToken) { request["accessToken"] = accessToken; return this; }
+
+        public FacebookConnectRequest SetDoNotLinkToCurrentPlayer(bool value) { request["doNotLinkToCurrentPlayer"] = value; return this; }
+
+        public FacebookConnectRequest SetErrorOnSwitch(bool value) { request["errorOnSwitch"] = value; return this; }
+
+        public FacebookConnectRequest SetSwitchIfPossible(bool value) { request["switchIfPossible"] = value; return this; }
+
+        public FacebookConnectRequest SetSyncDisplayName(bool value) { request["syncDisplayName"] = value; return this; }
     }
 }

@@ -187,6 +187,12 @@ namespace I2.Loc
             public static string Event_Camp_Side_Button_Before { get { return Get("Script/Event_Camp_Side_Button_Before"); } }
             public static string Dialog_Rate_Success_Title { get { return Get("Script/Dialog_Rate_Success_Title"); } }
             public static string Dialog_Rate_Success_Body { get { return Get("Script/Dialog_Rate_Success_Body"); } }
+            public static string Competition_Dec_2017_Leadeboard_Final_Results { get { return Get("Script/Competition_Dec_2017_Leadeboard_Final_Results"); } }
+            public static string Competition_Dec_2017_Tier_Diamond { get { return Get("Script/Competition_Dec_2017_Tier_Diamond"); } }
+            public static string Competition_Dec_2017_Tier_Platinum { get { return Get("Script/Competition_Dec_2017_Tier_Platinum"); } }
+            public static string Competition_Dec_2017_Tier_Gold { get { return Get("Script/Competition_Dec_2017_Tier_Gold"); } }
+            public static string Competition_Dec_2017_Tier_Silver { get { return Get("Script/Competition_Dec_2017_Tier_Silver"); } }
+            public static string Competition_Dec_2017_Tier_Bronze { get { return Get("Script/Competition_Dec_2017_Tier_Bronze"); } }
         }
     }
 }

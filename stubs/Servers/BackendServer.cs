@@ -1,8 +1,11 @@
-// Stand-in for the game's backend on 127.0.0.1: the GameSparks server (device sign-in and the
-// scripts that log-event requests run by event key, at /gs) and the save server that the game's
-// sync manager sends its file commands to (/sync) and loads its game state from (/load). Not the
-// real servers: it keeps in memory what it is sent and answers from that; Facebook tokens are not
-// checked (the request names the Facebook user).
+// Stand-in for the game's backend on 127.0.0.1: the GameSparks server (device and Facebook sign-in
+// and the scripts that log-event requests run by event key, at /gs) and the save server that the
+// game's sync manager sends its file commands to (/sync) and loads its game state from (/load). Not
+// the real servers: it keeps in memory what it is sent (the cloud saves, the players' scores, names
+// and profiles, the Facebook links) and answers from that. The cloud save's Facebook token is not
+// checked (the request names the Facebook user); a Facebook sign-in finds its user among those a
+// test puts here (PutFacebookUser), as Facebook would, and always switches the session to that
+// user's own player. Every leaderboard ranks the players' last posted scores, over one period.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +39,18 @@ namespace Stubs.Servers
         private readonly Dictionary<string, Dictionary<string, JObject>> files = new Dictionary<string, Dictionary<string, JObject>>();
         private readonly Dictionary<string, CloudSave> saves = new Dictionary<string, CloudSave>();
         private readonly Dictionary<string, string> facebookLinks = new Dictionary<string, string>();
+        private readonly Dictionary<string, FacebookUser> facebookUsers = new Dictionary<string, FacebookUser>();
+        private readonly Dictionary<string, string> facebookPlayers = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> facebookAccounts = new Dictionary<string, string>();
+        private readonly Dictionary<string, JObject> profiles = new Dictionary<string, JObject>();
+        private readonly Dictionary<string, JObject> scores = new Dictionary<string, JObject>();
+
+        /// <summary>A Facebook user: id, name and the ids of their Facebook friends.</summary>
+        public class FacebookUser
+        {
+            public string Id, Name;
+            public string[] Friends;
+        }
 
         /// <summary>Port 0 picks a free port. The server keeps its data across Stop and Start.</summary>
         public BackendServer(int port = 0) : base(port)
@@ -43,6 +58,12 @@ namespace Stubs.Servers
             Events["syncDataWithFacebookAuth"] = SyncDataWithFacebookAuth;
             Events["isPlayerActive"] = IsPlayerActive;
             Events["uploadSaveData"] = UploadSaveData;
+            Events["setScoreFromClient"] = SetScore;
+            Events["getLeaderboard"] = GetLeaderboard;
+            Events["setDisplayName"] = SetDisplayName;
+            Events["getData"] = GetData;
+            Events["connectWithFacebook"] = ConnectWithFacebook;
+            Events["getGameFriends"] = GetGameFriends;
         }
 
         /// <summary>The sync file the player's game state holds on the server, as JSON; null when there is none.</summary>
@@ -60,6 +81,96 @@ namespace Stubs.Servers
         public static JObject Ok(JObject data) { return new JObject { ["status"] = "ok", ["type"] = "ok", ["data"] = data ?? new JObject() }; }
 
         public static JObject Error(string type) { return new JObject { ["status"] = "error", ["type"] = type }; }
+
+        /// <summary>A script's error: the request fails with it as its errors.</summary>
+        public static JObject ScriptError(string key, string value) { return new JObject { ["error"] = new JObject { [key] = value } }; }
+
+        /// <summary>Facebook's user of that access token (what a Facebook sign-in sends).</summary>
+        public void PutFacebookUser(string accessToken, string id, string name, params string[] friends)
+        {
+            lock (gate) facebookUsers[accessToken] = new FacebookUser { Id = id, Name = name, Friends = friends };
+        }
+
+        /// <summary>The profile of the game's user (its display name, ids and segments), made at first use.</summary>
+        private JObject Profile(string servogramUserID)
+        {
+            if (!profiles.TryGetValue(servogramUserID, out var profile))
+                profiles[servogramUserID] = profile = new JObject { ["displayName"] = null, ["idMappings"] = new JObject { ["servogramUserID"] = servogramUserID }, ["segments"] = new JObject() };
+            return profile;
+        }
+
+        /// <summary>A Facebook user as a friend: their game user, name and Facebook id.</summary>
+        private JObject Friend(string facebookId)
+        {
+            return new JObject { ["id"] = facebookAccounts[facebookId], ["displayName"] = facebookUsers.Values.First(u => u.Id == facebookId).Name, ["socialUserID"] = facebookId, ["socialConnectionType"] = "facebook" };
+        }
+
+        /// <summary>The game users among the Facebook friends of the user that the game user connected.</summary>
+        private string[] GameFriends(string servogramUserID)
+        {
+            var me = facebookUsers.Values.FirstOrDefault(u => facebookAccounts.TryGetValue(u.Id, out var account) && account == servogramUserID);
+            return me == null ? new string[0] : me.Friends.Where(facebookAccounts.ContainsKey).ToArray();
+        }
+
+        /// <summary>The game user's score, with its status, name and custom data; the last one posted counts.</summary>
+        private JObject SetScore(string playerId, JObject request)
+        {
+            scores[(string)request["servogramUserID"]] = new JObject { ["score"] = request["score"], ["statusID"] = request["statusID"], ["displayName"] = request["displayName"], ["data"] = request["data"] };
+            return Ok(null);
+        }
+
+        /// <summary>
+        /// The scores by rank, highest first: all of them, those of the caller's game friends and the
+        /// caller (isSocial), or the caller's and the two above and below it (isAroundMeLeaderboard).
+        /// </summary>
+        private JObject GetLeaderboard(string playerId, JObject request)
+        {
+            string me = (string)request["servogramUserID"];
+            bool social = (long)request["isSocial"] == 1;
+            var friends = GameFriends(me).ToDictionary(f => facebookAccounts[f]);
+            var ranked = scores.Where(s => !social || s.Key == me || friends.ContainsKey(s.Key)).OrderByDescending(s => (long)s.Value["score"]).ToList();
+            int mine = ranked.FindIndex(s => s.Key == me);
+            var entries = ranked.Select((s, i) =>
+            {
+                var entry = new JObject { ["rank"] = i + 1, ["score"] = s.Value["score"], ["statusID"] = s.Value["statusID"].ToString(), ["displayName"] = s.Value["displayName"], ["isCurrentUser"] = s.Key == me };
+                if (friends.TryGetValue(s.Key, out var facebookId)) entry["socialUserData"] = Friend(facebookId);
+                return entry;
+            }).Where((e, i) => (long)request["isAroundMeLeaderboard"] == 0 || Math.Abs(i - mine) <= 2);
+            return new JObject { ["status"] = "ok", ["type"] = "ok", ["data"] = new JArray(entries) };
+        }
+
+        /// <summary>Sets the game user's display name; a unique one is refused while another user has it.</summary>
+        private JObject SetDisplayName(string playerId, JObject request)
+        {
+            string me = (string)request["servogramUserID"], name = (string)request["displayName"];
+            if ((long)request["shouldBeUnique"] == 1 && profiles.Any(p => p.Key != me && string.Equals((string)p.Value["displayName"], name, StringComparison.OrdinalIgnoreCase)))
+                return ScriptError("displayName", "TAKEN");
+            Profile(me)["displayName"] = name;
+            return Ok(null);
+        }
+
+        private JObject GetData(string playerId, JObject request)
+        {
+            return Ok(new JObject { ["playerData"] = Profile((string)request["servogramUserID"]) });
+        }
+
+        /// <summary>Links the Facebook user of the token to the game user, who is known by it from then on.</summary>
+        private JObject ConnectWithFacebook(string playerId, JObject request)
+        {
+            if (!facebookUsers.TryGetValue((string)request["facebookUserAccessToken"], out var user)) return ScriptError("facebookUserAccessToken", "NOTAUTHORIZED");
+            string me = (string)request["servogramUserID"];
+            facebookAccounts[user.Id] = me;
+            Profile(me)["idMappings"]["facebookUserID"] = user.Id;
+            return Ok(new JObject { ["socialUserData"] = new JObject { ["socialConnectionType"] = "facebook", ["socialUserID"] = user.Id } });
+        }
+
+        /// <summary>The game users among the Facebook friends of the signed-in Facebook player.</summary>
+        private JObject GetGameFriends(string playerId, JObject request)
+        {
+            string facebookId = facebookPlayers.FirstOrDefault(p => p.Value == playerId).Key;
+            if (facebookId == null || !facebookAccounts.TryGetValue(facebookId, out var me)) return ScriptError("facebook", "NOT_CONNECTED");
+            return Ok(new JObject { ["friends"] = new JArray(GameFriends(me).Select(Friend)) });
+        }
 
         /// <summary>
         /// Links the Facebook user's cloud save to the calling device, which becomes the one that may
@@ -153,10 +264,18 @@ namespace Stubs.Servers
                             if (string.IsNullOrEmpty(deviceId)) return new JObject { ["error"] = new JObject { ["deviceId"] = "REQUIRED" } };
                             return new JObject { ["@class"] = ".AuthenticationResponse", ["userId"] = deviceId, ["newPlayer"] = files.TryAdd(deviceId, new Dictionary<string, JObject>()) };
                         }
+                        if ((string)request["@class"] == ".FacebookConnectRequest")
+                        {
+                            if (!facebookUsers.TryGetValue((string)request["accessToken"] ?? string.Empty, out var user)) return new JObject { ["error"] = new JObject { ["accessToken"] = "NOTAUTHORIZED" } };
+                            if (!facebookPlayers.TryGetValue(user.Id, out var player)) facebookPlayers[user.Id] = player = Guid.NewGuid().ToString("N");
+                            return new JObject { ["@class"] = ".AuthenticationResponse", ["userId"] = player, ["displayName"] = user.Name };
+                        }
                         string playerId = (string)request["playerId"], eventKey = (string)request["eventKey"];
                         if (playerId == null) return new JObject { ["error"] = new JObject { ["authentication"] = "NOTAUTHORIZED" } };
                         if (eventKey == null || !Events.TryGetValue(eventKey, out var script)) return new JObject { ["error"] = new JObject { ["eventKey"] = "INVALID" } };
-                        return new JObject { ["@class"] = ".LogEventResponse", ["scriptData"] = new JObject { ["result"] = script(playerId, request) } };
+                        var result = script(playerId, request);
+                        if (result["error"] != null) return new JObject { ["error"] = result["error"] };
+                        return new JObject { ["@class"] = ".LogEventResponse", ["scriptData"] = new JObject { ["result"] = result } };
                     case "/sync":
                     case "/load":
                         string userId = (string)request["userId"];

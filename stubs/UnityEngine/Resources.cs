@@ -83,7 +83,8 @@ namespace UnityEngine
                 {
                     foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.GetValue(comp) != null) continue;
+                        // A list the prefab fills replaces the one the field starts with, as the engine's does.
+                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || (f.GetValue(comp) != null && !(view != null && view.lists.ContainsKey(f.Name)))) continue;
                         if (view != null && view.prefabs.TryGetValue(f.Name, out var prefabName))
                         {
                             var prefab = (GameObject)Load(prefabName);

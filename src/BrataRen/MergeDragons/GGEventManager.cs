@@ -9,6 +9,7 @@ using BrataRen.Framework.Services.CRMService.WellezoEOS;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.LiveEvent;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.EventsKind2;
 using BrataRen.MergeDragons.DragonBook;
 using BrataRen.MergeDragons.Goals;
 using Newtonsoft.Json;
@@ -38,6 +39,7 @@ namespace BrataRen.MergeDragons
         private static EventFetchStatus eventFetchStatus = EventFetchStatus.NotInitialized;
         private static List<SaveData_Event> userEventData = new List<SaveData_Event>();
         private static GGEventDefinition eventDefinition;
+        private static GGCompetitionDefinition competitionDefinition;
         private static readonly List<DrawnObject> _requiresHighlight = new List<DrawnObject>();
         private static CRMImageDownloader imageDownloader;
         private static GGEventApi eventApi;
@@ -93,6 +95,7 @@ namespace BrataRen.MergeDragons
             var customEventData = JsonUtility.FromJson<GGEventCustomData>(i_liveEventRO.CustomData);
             
             eventDefinition = new GGEventDefinition(i_liveEventRO);
+            competitionDefinition = new GGCompetitionDefinition(i_liveEventRO);
 
             GGTimedEventOfferManager.LoadTimedOffer(eventDefinition);
             
@@ -403,6 +406,15 @@ namespace BrataRen.MergeDragons
         public static GGEventDefinition GetCurrentEvent()
         {
             return eventDefinition;
+        }
+
+        /// <summary>
+        /// The current live event as a competition: its leaderboard, its rewards by rank and its
+        /// state; null until an event is loaded.
+        /// </summary>
+        public static GGCompetitionDefinition GetCompetitionDefinition()
+        {
+            return competitionDefinition;
         }
 
         public static bool IsEventLoaded()

@@ -2,7 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.Framework.Services.GameBackend.Common;
+using BrataRen.Framework.Services.GameBackend.Leaderboard;
 using BrataRen.Framework.Services.GameBackend.Persistency;
+using BrataRen.Framework.Services.GameBackend.PlayerProfile;
+using BrataRen.Framework.Services.GameBackend.Social;
 using GameSparks.Core;
 using UnityEngine;
 
@@ -23,6 +26,9 @@ namespace BrataRen.Framework.Services.GameBackend
             new AuthenticationGBSModule(),
             new PersistencyGBSModule(),
             new CommonGBSModule(),
+            new LeaderboardGBSModule(),
+            new PlayerProfileGBSModule(),
+            new SocialGBSModule(),
         };
 
         public GameBackendService() : base("GameBackendService")

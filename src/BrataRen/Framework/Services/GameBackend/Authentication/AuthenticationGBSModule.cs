@@ -14,6 +14,12 @@ namespace BrataRen.Framework.Services.GameBackend.Authentication
         public bool IsAuthenticated { get { return GS.Authenticated; } }
 
         /// <summary>
+        /// The player that this device signed in as; a sign-in with Facebook may switch the session
+        /// to another.
+        /// </summary>
+        public string DeviceAuthPlayerID { get; private set; }
+
+        /// <summary>
         /// Signs in as the player that this game's user id belongs to.
         /// </summary>
         public void Authenticate(Action i_onSuccess, Action<GameBackendServiceException> i_onError)
@@ -28,6 +34,7 @@ namespace BrataRen.Framework.Services.GameBackend.Authentication
                     }
                     else
                     {
+                        DeviceAuthPlayerID = response.UserId;
                         i_onSuccess?.Invoke();
                     }
                 });

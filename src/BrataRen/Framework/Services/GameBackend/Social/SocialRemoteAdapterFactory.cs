@@ -20,7 +20,7 @@ namespace BrataRen.Framework.Services.GameBackend.Social
 						GameBackendService.Log ("Facebook services required for Social integrations. Please initialize Facebook first.");
 						return null;
 					}
-                    new GameSparksFacebookRemoteAdapter(ServiceLocator.Instance.GetService<BrataRen.Framework.Services.SocialNetwork.Facebook.IFacebook>());
+                    return new GameSparksFacebookRemoteAdapter(ServiceLocator.Instance.GetService<BrataRen.Framework.Services.SocialNetwork.Facebook.IFacebook>());
                 }
 
 				GameBackendService.LogMock("[SocialRemoteAdapterFactory] Using the mock adapter for the Facebook social adapter.");

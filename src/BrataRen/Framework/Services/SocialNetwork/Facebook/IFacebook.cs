@@ -1,3 +1,4 @@
+using System;
 using Stubs.Sdk;
 
 namespace BrataRen.Framework.Services.SocialNetwork.Facebook
@@ -15,6 +16,11 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
         string GetCurrentAccessToken();
 
         FacebookUser GetMe();
+
+        /// <summary>
+        /// The address of the logged-in user's profile picture.
+        /// </summary>
+        Uri fbPicture { get; }
     }
 
     public class FacebookUser
@@ -40,6 +46,11 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
         public FacebookUser GetMe()
         {
             return new FacebookUser { Id = FacebookSdk.UserId };
+        }
+
+        public Uri fbPicture
+        {
+            get { return new Uri("https://graph.facebook.com/" + FacebookSdk.UserId + "/picture"); }
         }
     }
 }

@@ -9,7 +9,7 @@ namespace BrataRen.MergeDragons.BrataRen.Game.EventsKind2
 
         public static LeaderboardReward[] GetLeaderboardRewards()
         {
-            GGCompetitionDefinition competitionDefinition = GGEventManager.Instance.GetCompetitionDefinition();
+            GGCompetitionDefinition competitionDefinition = GGEventManager.GetCompetitionDefinition();
 
             return competitionDefinition.GetEventData().leaderboard_rewards;
         }
@@ -41,7 +41,7 @@ namespace BrataRen.MergeDragons.BrataRen.Game.EventsKind2
         /// </summary>
         public static string GenerateLevelItem()
         {
-            GGCompetitionDefinition competitionDefinition = GGEventManager.Instance.GetCompetitionDefinition();
+            GGCompetitionDefinition competitionDefinition = GGEventManager.GetCompetitionDefinition();
 
             List<GeneratorItem> generatorItems = new List<GeneratorItem>();
             float totalWeight = 0.0f;

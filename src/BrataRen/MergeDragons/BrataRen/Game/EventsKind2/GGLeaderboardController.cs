@@ -1,3 +1,5 @@
+using System;
+using BrataRen.Framework.Services.GameBackend.Leaderboard;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons.BrataRen.Game.EventsKind2
@@ -12,6 +14,16 @@ namespace BrataRen.MergeDragons.BrataRen.Game.EventsKind2
         void Awake()
         {
             Debug.LogError("Competition events are deprecated!");
+        }
+
+        /// <summary>
+        /// Reads the leaderboard through the game backend's leaderboard module; a failure is logged
+        /// and the callback is not called.
+        /// </summary>
+        public void GetLeaderboardScores(string leaderboardKey, Action<ILeaderboardRemoteAdapter> onSuccess)
+        {
+            GGServices.GetGameBackendService().GetModule<LeaderboardGBSModule>().GetLeaderboard(leaderboardKey, onSuccess,
+                error => Debug.LogWarning("Could not read the leaderboard " + leaderboardKey + ": " + error.Message));
         }
     }
 

@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Linq;
+using BrataRen.Framework.Services.GameBackend.Leaderboard;
+using BrataRen.Framework.Services.GameBackend.LiveEvent;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.EventsKind2;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+public class CompetitionTests : GameTest
+{
+    /// <summary>The example live event (a competition on the leaderboard "winter_cup"), live from an hour ago for a day.</summary>
+    static void PutCompetition()
+    {
+        var data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "LiveEvent", "winter.json")));
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        data["StartDateTimestamp"] = now - 3600;
+        data["EndDateTimestamp"] = now + 86400;
+        data.Remove("ExternalResources");
+        GameHost.PutLiveEvent("winter", data.ToString());
+    }
+
+    static Transform Window { get { return GameObject.Find("GGCompetitionLeaderboardModal")?.transform; } }
+    static string Label(Transform parent, string path) { return parent.Find(path).GetComponent<UILabel>().text; }
+    static void Tap(Transform parent, string path) { parent.Find(path).GetComponent<UIButton>().OnClick(); }
+    static Transform EventButton { get { return InLevel_UIEventHandler.Instance.CompetitionEventButton.transform; } }
+
+    [Fact]
+    public void Competition_RanksTwoPlayersScores_ListsThemWithTheTierRewards_AndAfterTheEndGivesTheRewardOfTheRankOnce()
+    {
+        PutCompetition();
+        GameHost.Boot();
+        Assert.True(EngineLoop.RunUntil(() => GGEventManager.IsEventLoaded() && GGServices.GetGameBackendService().IsAuthenticated, 300));
+        Frames(1);
+        Assert.True(EventButton.gameObject.activeSelf);
+        bool posted = false;
+        GGServices.GetGameBackendService().GetModule<LeaderboardGBSModule>().GetLeaderboard("winter_cup", board => board.SetScore(800, 0, "Aria", () => posted = true, e => { }), e => { });
+        GameBackendModuleTests.OtherClient("setScoreFromClient", ("servogramUserID", Guid.NewGuid().ToString("N")), ("score", 900), ("statusID", 0), ("displayName", "Cai"), ("data", "{}"));
+        Assert.True(EngineLoop.RunUntil(() => posted, 300));
+
+        Tap(EventButton.parent, "CompetitionEventButton");
+        var view = Window.Find("LeaderboardView");
+        Assert.True(EngineLoop.RunUntil(() => Label(view, "items0/labelName") == "Cai", 300));
+        Assert.Equal(("900", "Aria", "800"), (Label(view, "items0/labelScore"), Label(view, "items1/labelName"), Label(view, "items1/labelScore")));
+        Assert.True(view.Find("items1/bgPlayer").gameObject.activeSelf);
+        Assert.Equal(("x3", "x2", false), (Label(view, "diamondReward/multiplier"), Label(view, "platinumReward/multiplier"), view.Find("goldReward").gameObject.activeSelf));
+        Assert.False(Window.Find("CompetitionOver").gameObject.activeSelf);
+        Tap(Window, "CloseButton");
+        Frames(1);
+        Assert.Null(Window);
+
+        GGServices.GetTimerService().RemoteLocalTimeDelta = 2 * 86400;
+        Tap(EventButton.parent, "CompetitionEventButton");
+        var over = Window.Find("CompetitionOver");
+        Assert.True(EngineLoop.RunUntil(() => over.gameObject.activeSelf, 300));
+        Assert.Equal("Final results", Label(Window.Find("LeaderboardView"), "timer"));
+        Assert.Equal(("Platinum", "X2"), (Label(over, "RewardItem/HeaderLabel"), Label(over, "RewardItem/itemCountText")));
+        Assert.Equal(new[] { "Egg_Fire", "Egg_Fire" }, SaveLoad.Load_GetBringHomeItems().m_drawnObjectsData.Select(o => o.prefab));
+        Tap(over, "OkButton");
+        Frames(1);
+        Assert.Null(Window);
+        Assert.True(GGEventManager.GetEventSaveDataForCurrentEvent().m_hasCompetitionRewardBeenGiven);
+
+        Tap(EventButton.parent, "CompetitionEventButton");
+        Frames(30);
+        Assert.False(Window.Find("CompetitionOver").gameObject.activeSelf);
+        Assert.Equal(2, SaveLoad.Load_GetBringHomeItems().m_drawnObjectsData.Count);
+    }
+
+    [Fact]
+    public void RankToReward_TheFirstTierWhoseBoundIsAboveThePosition_NoneBeyondTheLast()
+    {
+        var rewards = new[] { new LeaderboardReward { object_id = "Egg_Gold", ranking_required = 1 }, new LeaderboardReward { object_id = "Egg_Fire", ranking_required = 5 } };
+        Assert.Equal("Egg_Gold", GGCompetitionDefinitionUtils.GetRewardFromRank(rewards, 0).object_id);
+        Assert.Equal(new[] { "Egg_Fire", "Egg_Fire" }, new[] { 1, 4 }.Select(p => GGCompetitionDefinitionUtils.GetRewardFromRank(rewards, p).object_id));
+        Assert.Null(GGCompetitionDefinitionUtils.GetRewardFromRank(rewards, 5));
+    }
+
+    [Fact]
+    public void CompetitionState_FollowsTheServerClock_NotTheDevicesClock()
+    {
+        GameHost.Boot();
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        var competition = new GGCompetitionDefinition(new LiveEventRO { StartDateTimestamp = now + 3600, EndDateTimestamp = now + 7200, CustomData = "{\"leaderboard_key\": \"winter_cup\"}" });
+        var timers = GGServices.GetTimerService();
+        Assert.Equal(GGCompetitionDefinition.CompetitionState.Countdown, competition.GetCompetitionState());
+        timers.RemoteLocalTimeDelta = 3600;
+        Assert.Equal(GGCompetitionDefinition.CompetitionState.Live, competition.GetCompetitionState());
+        timers.RemoteLocalTimeDelta = 7200;
+        Assert.Equal(GGCompetitionDefinition.CompetitionState.Finished, competition.GetCompetitionState());
+    }
+}
