@@ -3,7 +3,7 @@
 // slide stays linear. Not the plugin.
 using UnityEngine;
 
-public enum LeanTweenType { notUsed, linear, easeInQuad, easeOutQuad, easeInOutQuad }
+public enum LeanTweenType { notUsed, linear, easeInQuad, easeOutQuad, easeInOutQuad, easeOutBack }
 
 public class LTDescr
 {

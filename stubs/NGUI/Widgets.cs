@@ -52,6 +52,7 @@ public class UIRect : MonoBehaviour
 public class UISprite : UIWidget
 {
     public string spriteName;
+    public float fillAmount = 1f;
     public UIAtlas atlas;
 }
 
@@ -60,7 +61,7 @@ public class UIAtlas : MonoBehaviour { }
 
 public class UITexture : UIWidget
 {
-    public Texture2D mainTexture;
+    public Texture mainTexture;
 }
 
 public class UIPanel : UIRect
@@ -122,6 +123,7 @@ public class UIButton : UIButtonColor
     public List<EventDelegate> onClick = new List<EventDelegate>();
     public MonoBehaviour clickTarget;
     public string clickMethod;
+    public string normalSprite;
 
     public bool isEnabled
     {
@@ -193,6 +195,7 @@ public class UIInput : UIWidget
     }
 
     public string defaultText = string.Empty;
+    public int characterLimit;
 
     public void UpdateLabel() { if (label != null) label.text = _value; }
 }

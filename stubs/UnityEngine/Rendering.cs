@@ -29,6 +29,8 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Color color = Color.white;
+        public Sprite sprite;
+        public int sortingOrder;
     }
 
     public class ParticleSystem : Component

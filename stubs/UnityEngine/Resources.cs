@@ -11,7 +11,7 @@
 // "counts" gives it, a list field the number that "lists" gives it; "refs" points a field at the
 // object at that path from the prefab's root; "parents" moves a child under another's; "group" is
 // the toggle group of the root's UIToggle. A field marked NonSerialized is left alone, as the
-// engine leaves it. A text file there (.txt, .json) loads as a TextAsset. Missing art stays blank.
+// engine leaves it. A text file there (.txt, .json) loads as a TextAsset, an image (.png, a placeholder) as a texture. Missing art stays blank.
 // Not the engine's.
 using System;
 using System.Collections.Generic;
@@ -53,7 +53,7 @@ namespace UnityEngine
             if (views == null) views = JsonConvert.DeserializeObject<Dictionary<string, View>>(File.ReadAllText(ViewsPath));
             var name = Path.GetFileName(path);
             if (loaded.TryGetValue(name, out var prefab)) return prefab;
-            if (!views.TryGetValue(name, out var view)) return LoadText(path);
+            if (!views.TryGetValue(name, out var view)) return LoadText(path) ?? LoadImage(name);
             prefab = GameObject.CreateAsset(name);
             loaded[name] = prefab;
             foreach (var typeName in view.components) prefab.AddComponent(FindType(typeName));
@@ -73,6 +73,16 @@ namespace UnityEngine
         {
             var file = new[] { ".txt", ".json" }.Select(e => Path.Combine(Path.GetDirectoryName(ViewsPath), path + e)).FirstOrDefault(File.Exists);
             return file == null ? null : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
+        }
+
+        /// <summary>A placeholder image beside the view data (name.png) as a texture; null when there is none.</summary>
+        static Texture2D LoadImage(string name)
+        {
+            var file = Path.Combine(Path.GetDirectoryName(ViewsPath), name + ".png");
+            if (!File.Exists(file)) return null;
+            var texture = new Texture2D(0, 0);
+            texture.LoadImage(File.ReadAllBytes(file));
+            return texture;
         }
 
         static void Fill(GameObject go, View view, int depth)
@@ -111,11 +121,13 @@ namespace UnityEngine
                         if (f.FieldType.IsArray && view != null && view.counts.TryGetValue(f.Name, out var count))
                         {
                             var items = Array.CreateInstance(f.FieldType.GetElementType(), count);
+                            views.TryGetValue(f.FieldType.GetElementType().Name, out var itemView);
                             for (int i = 0; i < count; i++)
                             {
                                 var item = new GameObject(f.Name + i);
                                 item.transform.SetParent(go.transform, false);
                                 items.SetValue(item.AddComponent(f.FieldType.GetElementType()), i);
+                                Fill(item, itemView, depth + 1);
                             }
                             f.SetValue(comp, items);
                             continue;

@@ -29,6 +29,7 @@ namespace BrataRen.Framework.Services.GameBackend
             new LeaderboardGBSModule(),
             new PlayerProfileGBSModule(),
             new SocialGBSModule(),
+            new Social.MDSocialGBSModule(),
         };
 
         public GameBackendService() : base("GameBackendService")
