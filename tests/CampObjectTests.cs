@@ -47,6 +47,14 @@ public class CampObjectTests : GameTest
         Frames(2);
         Assert.Empty(DrawnObject.GuidMap.Values.SelectMany(o => o.GetComponentsInChildren<CriticalMassRemoval>()));
 
+        GameHost.Execute("SpawnObjectType Rock_1");
+        GameHost.Execute("SpawnObjectType Coin_Storage_1");
+        GameHost.Execute("TimeScale 100");
+        Frames(100);
+        GameHost.Execute("TimeScale 1");
+        Assert.Equal(150, Currencies.CurrencyCaps[CurrencyID.Emblems]);
+        Assert.NotNull(Spawned("Rock_1").transform.Find("ParticlesToRemove"));
+
         var dragon = Monster.Monsters.First();
         dragon.SetLabel("Sparky");
         var label = dragon.GetComponent<Component_ObjectLabel>();
@@ -57,6 +65,8 @@ public class CampObjectTests : GameTest
         GameHost.Boot();
         Assert.Equal("Sparky", Monster.Monsters.Single(m => m.GUID == dragon.GUID).GetComponent<Component_ObjectLabel>().Text);
         Assert.Equal(0, Spawned("Life_Tree_1").m_spawnChargesLeft);
+        Frames(1);
+        Assert.Null(Spawned("Rock_1").transform.Find("ParticlesToRemove"));
 
         GameHost.Execute("SetEnergy 50");
         Game.Instance.Request_LoadWorldMap(false);

@@ -124,6 +124,10 @@ public class RewardTests : GameTest
         Assert.Equal(5, Gems);
         Assert.Equal(new[] { "Dragon_Fire_1", "Dragon_Fire_1" }, BroughtHome());
         Assert.True(victory.DoubledDrawnObjectIcon.gameObject.activeSelf);
+        var stars = victory.GetComponentInChildren<ParticleSystem>();
+        Assert.False(stars.emission.enabled);
+        Frames(3);
+        Assert.True(stars.emission.enabled && stars.isPlaying);
         Frames(80);
         Assert.True(Game.InWorld);
 
