@@ -49,7 +49,7 @@ public class DailyTests : GameTest
         Assert.True(modal.collectRewardButton.gameObject.activeSelf);
         int reward = quests.GetRewardItemCount();
         Press(modal, "collectRewardButton");
-        Assert.InRange(DrawnObject.GuidMap.Count - (before - 1), reward, reward + 1);
+        Assert.InRange(DrawnObject.GuidMap.Count - (before - 1), reward, reward + 2);
         Assert.Equal(1, quests.Quest.numOfQuestsCompleted);
         Assert.Null(quests.Quest.activeQuestInfo);
         Assert.False(modal.transition.gameObject.activeSelf);
@@ -107,7 +107,7 @@ public class DailyTests : GameTest
         Assert.Equal("Chest_Daily_Small", GGDailyChestsManager.GetNextChest().ChestId);
         int before = DrawnObject.GuidMap.Count;
         Assert.True(GGDailyChestsManager.CollectDailyChest(chest.GetComponent<DrawnObject>()));
-        Assert.Equal(before + 2, DrawnObject.GuidMap.Count);
+        Assert.Equal(before + 2 + DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == "JeweledEggNormal"), DrawnObject.GuidMap.Count);
         Assert.Contains(DrawnObject.GuidMap.Values, o => o.Definition.PrefabName == "Life_Orb_1_Root");
         Assert.Equal(1, GGDailyChestsManager.GetTotalChestsCollected());
         Assert.Equal("Chest_Daily_Medium", GGDailyChestsManager.GetNextChest().ChestId);

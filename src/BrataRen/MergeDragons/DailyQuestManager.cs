@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons
@@ -144,8 +145,8 @@ namespace BrataRen.MergeDragons
 		}
 
 		/// <summary>
-		/// Grants a completed quest's reward in the camp, and the bonus by its chance; the next quest
-		/// comes when the day is over.
+		/// Grants a completed quest's reward in the camp, the bonus by its chance and the egg bank's
+		/// eggs that the quest giver (Kala) drops; the next quest comes when the day is over.
 		/// </summary>
 		public void CompleteQuest()
 		{
@@ -157,6 +158,10 @@ namespace BrataRen.MergeDragons
 			if (Globals.Chance(Active.bonusChance / 100f))
 			{
 				DropInCamp(Active.bonusItemId, Active.bonusItemCount);
+			}
+			foreach (string egg in GGEggBankItemDropManager.TrySpawnEggBankItems(GGEggBankItemDropEvent.Kala))
+			{
+				DropInCamp(egg, 1);
 			}
 			Quest.numOfQuestsCompleted++;
 			Quest.previousQuestId = Active.questId;

@@ -1,5 +1,6 @@
 using System;
-using UnityEngine;
+using System.Linq;
+using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 
 namespace BrataRen.MergeDragons
 {
@@ -72,8 +73,9 @@ namespace BrataRen.MergeDragons
 		}
 
 		/// <summary>
-		/// Collects an unlocked chest: its contents drop on the free cells nearest the chest's
-		/// object, and the wait for the next one starts. False while the chest is locked.
+		/// Collects an unlocked chest: its contents, with the egg bank's eggs that a daily chest
+		/// drops, land on the free cells nearest the chest's object, and the wait for the next one
+		/// starts. False while the chest is locked.
 		/// </summary>
 		public static bool CollectDailyChest(DrawnObject i_chest)
 		{
@@ -81,7 +83,7 @@ namespace BrataRen.MergeDragons
 			{
 				return false;
 			}
-			foreach (string loot in Globals.TryGetLoot(GetNextChest().ChestId).GetAllLoots())
+			foreach (string loot in Globals.TryGetLoot(GetNextChest().ChestId).GetAllLoots().Concat(GGEggBankItemDropManager.TrySpawnEggBankItems(GGEggBankItemDropEvent.DailyChest)))
 			{
 				DrawnObject.CreateAtPointAndSwoopToFreeCell(loot, i_chest.Position2D);
 			}
