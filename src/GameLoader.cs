@@ -55,8 +55,8 @@ public class GameLoader : MonoBehaviour
 		locator.Register(new ZIDService(), typeof(IZIDService));
 		locator.Register(new ABTestService());
 		locator.Register(new BundleService());
-		locator.Register(new GameBackendService(), typeof(IGameBackendService));
 		locator.Register(new FacebookAdapter(), typeof(IFacebook));
+		locator.Register(new GameBackendService(), typeof(IGameBackendService));
 		var nakamaSession = new GGNakamaSessionApi(GGNakamaSessionApi.ServerProfile.FromContext());
 		locator.Register(new GGNakamaFriendService(nakamaSession), typeof(ISocialModuleFriendService));
 		locator.Register(new GGNakamaCloudService(nakamaSession), typeof(ICloudService));
