@@ -34,7 +34,10 @@ namespace BrataRen.MergeDragons
 			if (GGServices.GetDB() != null)
 			{
 				syncFiles(GetSyncFiles(data));
-				BrataRen.Friends.GGNakamaCloudSave.UploadCampAndDragons();
+				if (MergeDragonsAppConfig.UPLOAD_CAMP_TO_NAKAMA_ENABLED)
+				{
+					BrataRen.Friends.GGNakamaCloudSave.UploadCampAndDragons();
+				}
 			}
 		}
 
