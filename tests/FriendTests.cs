@@ -25,6 +25,7 @@ public class OtherPlayer
     public OtherPlayer(string name)
     {
         Name = name + " " + Guid.NewGuid().ToString("N").Substring(0, 4);
+        GameHost.Nakama.Start();
         session = Run(() => client.AuthenticateDeviceAsync(Guid.NewGuid().ToString("N")));
         Id = session.UserId;
         Tag = (string)Rpc("create_profile", new { display_name = Name, avatar_url = "Profile_picture_2" })["payload"]["tag"];
@@ -36,6 +37,8 @@ public class OtherPlayer
     }
 
     public void AddFriend(string userId) { Run(async () => { await client.AddFriendsAsync(session, new[] { userId }); return 0; }); }
+
+    public void LinkFacebook(string token) { Run(async () => { await client.LinkFacebookAsync(session, token); return 0; }); }
 
     public IApiNotification[] Notifications() { return Run(() => client.ListNotificationsAsync(session, 100)).Notifications.ToArray(); }
 
@@ -320,5 +323,200 @@ public class FriendCampTests : FriendTest
         Assert.Equal(saves, download.Result);
         var home = GGCloudSaveManager.SplitMigratedData(download.Result).dataSyncObject["Level_Home"];
         Assert.Equal(DrawnObject.GuidMap.Count, JsonConvert.DeserializeObject<SaveData_PlayerData>(home.WriteToJson()).campObjects.Count);
+    }
+}
+
+public class FriendSocialTests : FriendTest
+{
+    [Fact]
+    public void SocialInvites_AreCounted_AndTheFourthClaimsTheFriendDragon()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var hub = OpenHub();
+        var account = GameHost.Nakama.Find(MyId);
+        for (int i = 1; i <= 3; i++)
+        {
+            int sent = i;
+            Press(hub.InviteButton);
+            Assert.True(EngineLoop.RunUntil(() => account.InvitesSent == sent && Friends.GetMyUserModel().InvitesSent == sent, 300));
+        }
+        Assert.Equal(0.75f, hub.SocialDragonProgress.ProgressFill.fillAmount);
+
+        Press(hub.InviteButton);
+        Assert.True(EngineLoop.RunUntil(() => account.RewardsClaimed == 1 && Friends.GetMyUserModel().RewardsClaimed == 1, 300));
+        Assert.Equal(0, account.InvitesSent);
+        Assert.Contains(DrawnObject.GuidMap.Values, o => o.Definition.PrefabName == "Dragon_Friend_0");
+        Assert.Equal(new[] { "8 left", "0" }, new[] { hub.SocialDragonProgress.DragonsLeft.text, hub.SocialDragonProgress.ProgressFill.fillAmount.ToString() });
+        Frames(31);
+        Assert.StartsWith("Come back in", hub.SocialDragonProgress.ProgressLabel.text);
+    }
+
+    [Fact]
+    public void Facebook_ALinkTakenByAnotherAccountIsHijacked_RelinkedForANewUser_AndASecondDeviceJoinsByTag()
+    {
+        var rex = new OtherPlayer("Rex");
+        string facebookId = "fb-" + Guid.NewGuid().ToString("N");
+        Stubs.Sdk.FacebookSdk.LogIn(facebookId, "token-" + facebookId);
+        rex.LinkFacebook(Stubs.Sdk.FacebookSdk.AccessToken);
+        SignIn();
+        Assert.Null(GameHost.Nakama.Find(MyId).FacebookId);
+
+        bool? done = null;
+        Friends.HijackFacebookLink(ok => done = ok);
+        Assert.True(EngineLoop.RunUntil(() => done != null, 300) && done.Value);
+        Assert.Equal(facebookId, GameHost.Nakama.Find(MyId).FacebookId);
+        Assert.Null(GameHost.Nakama.Find(rex.Id).FacebookId);
+
+        Stubs.Sdk.FacebookSdk.LogIn("fb-new-" + facebookId, "token-new-" + facebookId);
+        var service = (BrataRen.MergeDragons.BrataRen.Friends.GGNakamaFriendService)Friends;
+        done = null;
+        service.LinkFacebook(ok => done = ok);
+        Assert.True(EngineLoop.RunUntil(() => done != null, 300) && done.Value);
+        Assert.Equal("fb-new-" + facebookId, GameHost.Nakama.Find(MyId).FacebookId);
+
+        done = null;
+        service.SetAsSecondaryDevice(rex.Tag, ok => done = ok);
+        Assert.True(EngineLoop.RunUntil(() => done != null, 300) && done.Value);
+        Assert.True(EngineLoop.RunUntil(() => Friends.IsAuthenticated() && MyId == rex.Id, 300));
+        Assert.Contains(SystemInfo.deviceUniqueIdentifier, GameHost.Nakama.Find(rex.Id).Devices);
+    }
+
+    [Fact]
+    public void HubButton_HiddenWithoutAProfile_OfflineWhileBanned_HiddenWhenTheFriendsSignInFails()
+    {
+        SignIn();
+        var button = GameObject.Find("HUD").GetComponent<HubButton>();
+        Frames(40);
+        Assert.False(button.FriendHubButton.activeSelf);
+        SetProfile("Me Camp");
+        Assert.True(EngineLoop.RunUntil(() => button.FriendHubButton.activeSelf && !button.FriendHubDisabledIcon.activeSelf, 300));
+        Assert.False(button.FriendsHubBannedIcon.activeSelf);
+
+        string userId = GGServices.GetUserService().GetUserID();
+        GameHost.Moderation.SetUserState(userId, "BANNED", "ban-" + userId, BrataRen.Framework.Core.TimeUtils.GetEpochTimestamp() + 7200, "other");
+        EngineLoop.Quit();
+        Restart();
+        SignIn();
+        button = GameObject.Find("HUD").GetComponent<HubButton>();
+        Assert.True(EngineLoop.RunUntil(() => button.FriendHubButton.activeSelf && button.FriendHubDisabledIcon.activeSelf, 300));
+        Assert.False(button.FriendsHubBannedIcon.activeSelf);
+        Press(button.FriendHubButton.transform);
+        Assert.Null(GameObject.Find("FriendHub"));
+
+        GameHost.Nakama.Stop();
+        try
+        {
+            EngineLoop.Quit();
+            Restart();
+            GameHost.Boot();
+            button = GameObject.Find("HUD").GetComponent<HubButton>();
+            Assert.False(EngineLoop.RunUntil(() => button.FriendHubButton.activeSelf, 60));
+        }
+        finally
+        {
+            GameHost.Nakama.Start();
+        }
+    }
+}
+
+public class FriendRuleTests : FriendTest
+{
+    static T Wait<T>(Action<Action<T>> call) where T : class
+    {
+        T result = null;
+        call(r => result = r);
+        Assert.True(EngineLoop.RunUntil(() => result != null, 300));
+        return result;
+    }
+
+    static List<GGBaseRequestModel> Requests()
+    {
+        return Wait<List<GGBaseRequestModel>>(done => Friends.GetRequestsList(done, () => { }));
+    }
+
+    static void PollAgain() { GGServices.GetTimerService().RemoteLocalTimeDelta += 61; }
+
+    [Fact]
+    public void Requests_RejectRemovesBothSides_BlockBlocks_AcceptedElsewhereTurnsPendingIntoAFriend_AnUnknownAnswerDoesNothing()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var ann = new OtherPlayer("Ann");
+        var bob = new OtherPlayer("Bob");
+        var zed = new OtherPlayer("Zed");
+        ann.AddFriend(MyId);
+        bob.AddFriend(MyId);
+        var requests = Requests().Cast<GGFriendRequestModel>().ToList();
+        Assert.Equal(2, Friends.GetRequestCount());
+
+        var fromAnn = requests.Single(r => r.From.Id == ann.Id);
+        bool answered = false;
+        Friends.RespondFriendRequest(fromAnn, 2, key => answered = true, () => answered = true);
+        Assert.False(EngineLoop.RunUntil(() => answered, 20));
+        Assert.Equal(2, Friends.GetRequestCount());
+
+        Wait<string>(done => Friends.RespondFriendRequest(fromAnn, 1, key => done(""), () => { }));
+        Assert.False(GameHost.Nakama.Find(MyId).Edges.ContainsKey(ann.Id));
+        Assert.False(GameHost.Nakama.Find(ann.Id).Edges.ContainsKey(MyId));
+        Wait<string>(done => Friends.RespondFriendRequest(requests.Single(r => r.From.Id == bob.Id), 3, key => done(""), () => { }));
+        Assert.Equal(3, GameHost.Nakama.Find(MyId).Edges[bob.Id]);
+        Assert.Equal(0, Friends.GetRequestCount());
+        Assert.Empty(GameHost.Nakama.Find(MyId).Notifications.Where(n => (int)n["code"] == -2));
+
+        Wait<string>(done => Friends.InviteFriend(new GGUserModel { Id = zed.Id }, "test", r => done(""), () => { }));
+        Assert.True(Friends.HasInviteBeenSent(new GGUserModel { Id = zed.Id }));
+        zed.AddFriend(MyId);
+        PollAgain();
+        Requests();
+        var friends = Wait<List<GGUserModel.Friend>>(done => Friends.GetFriendLists(done, () => { }));
+        Assert.Contains(friends, f => f.Id == zed.Id);
+        Assert.False(Friends.HasInviteBeenSent(new GGUserModel { Id = zed.Id }));
+    }
+
+    [Fact]
+    public void Gifts_FiveAPeriod_OneEachFriend_TheLimitComesBackWhenThePeriodEnds()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var friends = Enumerable.Range(0, 6).Select(i => new OtherPlayer("Friend")).ToList();
+        friends.ForEach(BefriendOnServer);
+        for (int i = 0; i < 5; i++)
+        {
+            var to = new GGUserModel { Id = friends[i].Id };
+            Wait<string>(done => Friends.SendGiftToUser(to, new GGGiftModel(to.Id, "Grass_1", null), () => done(""), code => { }));
+            Assert.True(Friends.HasUserBeenSentGift(to));
+        }
+        Assert.Equal(0, Friends.GetNumberOfGiftsLeftToSend());
+        var last = new GGUserModel { Id = friends[5].Id };
+        Assert.Equal("2", Wait<string>(done => Friends.SendGiftToUser(last, new GGGiftModel(last.Id, "Grass_1", null), () => { }, code => done(code.ToString()))));
+        Assert.Equal("3", Wait<string>(done => Friends.SendGiftToUser(new GGUserModel { Id = friends[0].Id }, new GGGiftModel(friends[0].Id, "Grass_1", null), () => { }, code => done(code.ToString()))));
+
+        GameHost.Nakama.Find(MyId).GiftReset = DateTimeOffset.UtcNow.AddMinutes(-1).ToUnixTimeMilliseconds();
+        EngineLoop.Quit();
+        Restart();
+        SignIn();
+        Assert.Equal(5, Friends.GetNumberOfGiftsLeftToSend());
+        Assert.False(Friends.HasUserBeenSentGift(new GGUserModel { Id = friends[0].Id }));
+        Wait<string>(done => Friends.SendGiftToUser(last, new GGGiftModel(last.Id, "Grass_1", null), () => done(""), code => { }));
+        Assert.Equal(4, Friends.GetNumberOfGiftsLeftToSend());
+    }
+
+    [Fact]
+    public void FriendList_IsServedFromItsCacheForTenMinutes_ThenFetchedAgain()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        BefriendOnServer(rex);
+        Assert.Single(Wait<List<GGUserModel.Friend>>(done => Friends.GetFriendLists(done, () => { })));
+
+        var ann = new OtherPlayer("Ann");
+        ann.AddFriend(MyId);
+        GameHost.Nakama.Find(MyId).Edges[ann.Id] = GameHost.Nakama.Find(ann.Id).Edges[MyId] = 0;
+        GGServices.GetTimerService().RemoteLocalTimeDelta += 9 * 60;
+        Assert.Single(Wait<List<GGUserModel.Friend>>(done => Friends.GetFriendLists(done, () => { })));
+        GGServices.GetTimerService().RemoteLocalTimeDelta += 2 * 60;
+        Assert.Equal(2, Wait<List<GGUserModel.Friend>>(done => Friends.GetFriendLists(done, () => { })).Count);
     }
 }

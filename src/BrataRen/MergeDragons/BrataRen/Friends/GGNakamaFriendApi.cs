@@ -328,8 +328,8 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
             try
             {
                 // Returns null on failure, so callers must tell that apart from an empty friends
-                // list.
-                var friends = await _sessionApi.client.ListFriendsAsync(_sessionApi.session);
+                // list. Every state, and the server's largest page (the client asks for one by default).
+                var friends = await _sessionApi.client.ListFriendsAsync(_sessionApi.session, null, 1000);
                 return friends.Friends.ToArray();
             }
             catch (Exception e)
