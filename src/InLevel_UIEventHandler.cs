@@ -5,6 +5,7 @@ using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
 using BrataRen.MergeDragons.Components;
+using BrataRen.MergeDragons.Components.GGCompetition;
 using BrataRen.MergeDragons.UI;
 using UnityEngine;
 
@@ -37,6 +38,9 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public GameObject PremiumLandOffer3;
 
 	public Modal_CRMOffer ModalCRMOffer;
+	public Component_NGUI_CRMOfferButton CRMOfferButton;
+	public GameObject CRMOffer_Menu;
+	public Component_NGUI_UberShop UberShop;
 	public Modal_Hype ModalHype;
 	public Modal_CRMCodeRedeemPopup CRMCodeRedeemPopup;
 	public UIButton CRMCodeRedeemButton;
@@ -50,12 +54,27 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public Component_NGUI_Gacha GachaPanel;
 
 	/// <summary>
+	/// The competition event button: shown while the live event is a competition, it opens the
+	/// competition's window.
+	/// </summary>
+	public CompetitionEventButton CompetitionEventButton;
+
+	public void ShowCompetition()
+	{
+		if (GGCompetitionLeaderboardModal.IsCompetitionLoaded())
+		{
+			PopupManager.Show(GGCompetitionLeaderboardModal.POPUP_NAME);
+		}
+	}
+
+	/// <summary>
 	/// In the camp, shows what the live event asks to show once no popup is up: its entry screen as
 	/// the teaser before it starts and as the promo once it is live, and after it the offers of the
 	/// next tier (the up-sell popup, then the end-of-event panel as the second offer).
 	/// </summary>
 	void Update()
 	{
+		CompetitionEventButton.gameObject.SetActive(GGCompetitionLeaderboardModal.IsCompetitionLoaded());
 		if (!Game.InAHomeArea || Component_NGUI_IsModal.AreAnyPopupsShowing())
 		{
 			return;
@@ -122,6 +141,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	/// The current level's goal, made anew for each level.
 	/// </summary>
 	private Component_ToWinPanel m_toWinPanel;
+
+	/// <summary>
+	/// The score shows 0 until the level's points roll it up (GuiManager).
+	/// </summary>
+	void Awake()
+	{
+		ScoreLabel_PointsAmount.text = "0";
+	}
 
 	public void Event_LevelRewardsDoneClicked()
 	{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BrataRen.MergeDragons;
@@ -18,13 +19,16 @@ public class OtherPlayer
 {
     readonly IClient client = new Client("http", "127.0.0.1", GameHost.Nakama.Port, GameHost.Nakama.ServerKey);
     readonly ISession session;
-    public readonly string Id, Tag;
+    public readonly string Id, Tag, Name;
 
+    /// <summary>A new player with a camp profile; the name gets a suffix of its own.</summary>
     public OtherPlayer(string name)
     {
+        Name = name + " " + Guid.NewGuid().ToString("N").Substring(0, 4);
+        GameHost.Nakama.Start();
         session = Run(() => client.AuthenticateDeviceAsync(Guid.NewGuid().ToString("N")));
         Id = session.UserId;
-        Tag = (string)Rpc("create_profile", new { display_name = name, avatar_url = "Profile_picture_2" })["payload"]["tag"];
+        Tag = (string)Rpc("create_profile", new { display_name = Name, avatar_url = "Profile_picture_2" })["payload"]["tag"];
     }
 
     public JObject Rpc(string id, object payload)
@@ -33,6 +37,8 @@ public class OtherPlayer
     }
 
     public void AddFriend(string userId) { Run(async () => { await client.AddFriendsAsync(session, new[] { userId }); return 0; }); }
+
+    public void LinkFacebook(string token) { Run(async () => { await client.LinkFacebookAsync(session, token); return 0; }); }
 
     public IApiNotification[] Notifications() { return Run(() => client.ListNotificationsAsync(session, 100)).Notifications.ToArray(); }
 
@@ -72,13 +78,9 @@ public abstract class FriendTest : GameTest
     {
         var button = GameObject.Find("HUD").GetComponent<HubButton>();
         Assert.True(EngineLoop.RunUntil(() => button.FriendHubButton.activeSelf && !button.FriendHubDisabledIcon.activeSelf, 300));
-        Tap(button.FriendHubButton);
+        Press(button.FriendHubButton.transform);
         return GameObject.Find("FriendHub").GetComponent<Component_NGUI_FriendHub>();
     }
-
-    protected static void Tap(GameObject clickable) { clickable.GetComponent<UIButton>().OnClick(); }
-
-    protected static void Tap(Component row, string path) { Tap(row.transform.Find(path).gameObject); }
 
     protected static Component_NGUI_FriendScrollItem[] Rows(Transform list)
     {
@@ -93,6 +95,12 @@ public abstract class FriendTest : GameTest
     }
 
     protected static JObject Metadata(string userId) { return GameHost.Nakama.Find(userId).Metadata; }
+
+    public override void Dispose()
+    {
+        Stubs.Sdk.FacebookSdk.LogOut();
+        base.Dispose();
+    }
 }
 
 public class FriendTests : FriendTest
@@ -125,17 +133,17 @@ public class FriendTests : FriendTest
         foreach (string refused in new[] { "   ", "d.a_mn", "www.camp.com" })
         {
             screen.CampNameInput.value = refused;
-            Tap(screen, "saveButton");
+            Press(screen, "saveButton");
             var dialog = GameObject.Find("Modal_Dialog1ButtonPlain").GetComponent<Component_NGUI_ModalDialog1ButtonPlain>();
             Assert.Equal("That name can't be used. Please choose another.", dialog.Body.text);
-            Tap(dialog.Button.gameObject);
+            Press(dialog.Button);
             Frames(1);
         }
         Assert.False(Friends.HasCampProfileBeenSet());
 
-        Tap(screen.ProfilePics[4].gameObject);
+        Press(screen.ProfilePics[4]);
         screen.CampNameInput.value = " Rex Camp ";
-        Tap(screen, "saveButton");
+        Press(screen, "saveButton");
         Assert.True(EngineLoop.RunUntil(() => Friends.HasCampProfileBeenSet(), 300));
         var account = GameHost.Nakama.Find(MyId);
         Assert.Equal(new[] { "Rex Camp", "Profile_picture_5" }, new[] { account.DisplayName, account.AvatarUrl });
@@ -145,5 +153,370 @@ public class FriendTests : FriendTest
         SetProfile("Rex Keep");
         Assert.Equal("Rex Keep", GameHost.Nakama.Find(MyId).DisplayName);
         Assert.Equal((string)account.Metadata["tag"], Friends.GetMyUserModel().Tag);
+    }
+}
+
+public class FriendHubTests : FriendTest
+{
+    [Fact]
+    public void Hub_ListsFriendsRequestsAndSuggestions_FindsByTag_AddsAndAnswersRequests()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        var ann = new OtherPlayer("Ann");
+        var zed = new OtherPlayer("Zed");
+        rex.AddFriend(MyId);
+        ann.AddFriend(MyId);
+
+        var hub = OpenHub();
+        Assert.Equal(Friends.GetMyUserModel().Tag, hub.TagLabel.text);
+        Assert.True(Row(hub.FriendList, "Me Camp").IsOwnProfile);
+        var request = Row(hub.InboxList, rex.Name);
+        Row(hub.InboxList, ann.Name);
+        Assert.Equal("2", hub.RequestCountPip.FriendMessagePipValueLabel.text);
+        Assert.True(hub.RequestCountPip.FriendMessagePipContainer.activeSelf);
+        Assert.True(EngineLoop.RunUntil(() => Rows(hub.SuggestionList).Length > 0, 300));
+        Assert.DoesNotContain(Rows(hub.SuggestionList), r => r.PlayerName.text == rex.Name);
+
+        hub.TagInput.value = zed.Tag;
+        Press(hub.FindButton);
+        var found = Row(hub.SuggestionList, zed.Name);
+        Press(found.AddButton.transform);
+        Assert.True(found.FriendAddedGraphic.activeSelf);
+        Assert.True(EngineLoop.RunUntil(() => zed.Notifications().Any(n => n.Code == -2 && n.SenderId == MyId), 300));
+
+        Press(request, "InboxFriendContainer/acceptButton");
+        Row(hub.FriendList, rex.Name);
+        Assert.Equal(0, GameHost.Nakama.Find(MyId).Edges[rex.Id]);
+        Assert.True(EngineLoop.RunUntil(() => rex.Notifications().Any(n => n.Code == -3), 300));
+
+        Press(Row(hub.InboxList, ann.Name), "InboxFriendContainer/blockButton");
+        Assert.True(EngineLoop.RunUntil(() => GameHost.Nakama.Find(MyId).Edges.TryGetValue(ann.Id, out var state) && state == 3, 300));
+        Assert.True(EngineLoop.RunUntil(() => Rows(hub.InboxList).Length == 0 && hub.RequestCountPip.FriendMessagePipValueLabel.text == "0", 300));
+    }
+}
+
+public class FriendGiftTests : FriendTest
+{
+    [Fact]
+    public void Gifts_TheFriendsGiftIsCollectedIntoTheCamp_AndAGiftSentReachesTheFriend()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        BefriendOnServer(rex);
+        Assert.Equal(0, (int)rex.Rpc("send_gift", new { user_id = MyId, gift_id = "Dragon_Friend_0" })["status_code"]);
+
+        var hub = OpenHub();
+        var gift = Row(hub.InboxList, rex.Name);
+        int before = DrawnObject.GuidMap.Count;
+        Press(gift, "InboxGiftContainer/collectButton");
+        Assert.True(EngineLoop.RunUntil(() => DrawnObject.GuidMap.Count == before + 1, 300));
+        var orb = DrawnObject.GuidMap.Values.Last();
+        Assert.Equal(new[] { "Dragon_Friend_0", "Gifts from friends" }, new[] { orb.Definition.PrefabName, orb.GetComponent<Component_ObjectLabel>().Text });
+        Assert.DoesNotContain(GameHost.Nakama.Find(MyId).Notifications, n => (int)n["code"] == 10);
+
+        var friend = Row(hub.FriendList, rex.Name);
+        Press(friend.GiftingButton);
+        Assert.True(EngineLoop.RunUntil(() => friend.GiftSentContainer.activeSelf, 300));
+        Assert.Equal("4", hub.GiftsLeftLabel.text);
+        Assert.Contains(rex.Notifications(), n => n.Code == 10 && n.SenderId == MyId);
+        Assert.Equal(new[] { rex.Id }, GameHost.Nakama.Find(MyId).GiftRecipients);
+    }
+}
+
+public class FriendBlockTests : FriendTest
+{
+    [Fact]
+    public void BlockDialogs_BlockAndUnblockAFriend_OnTheServer()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        BefriendOnServer(rex);
+
+        var hub = OpenHub();
+        Press(hub.EditButton);
+        Press(Row(hub.FriendList, rex.Name), "ShowHideFriendContainer/BlockButtonSprite");
+        var dialog = GameObject.Find("Modal_BlockUnBlock").GetComponent<Component_NGUI_ModalBlockUnBlock>();
+        Assert.Equal(new[] { "Block this player?", rex.Name }, new[] { dialog.question.text, dialog.profileNameLabel.text });
+        Press(dialog, "actionButton");
+        Assert.True(EngineLoop.RunUntil(() => GameHost.Nakama.Find(MyId).Edges[rex.Id] == 3, 300));
+        Assert.Null(GameObject.Find("Modal_BlockUnBlock"));
+
+        Frames(2);
+        var row = Row(hub.FriendList, rex.Name);
+        Assert.True(EngineLoop.RunUntil(() => row.BlockLabel.text == "Unblock", 300));
+        Press(row, "ShowHideFriendContainer/BlockButtonSprite");
+        dialog = GameObject.Find("Modal_BlockUnBlock").GetComponent<Component_NGUI_ModalBlockUnBlock>();
+        Assert.Equal("Unblock this player?", dialog.question.text);
+        Press(dialog, "actionButton");
+        Assert.True(EngineLoop.RunUntil(() => !GameHost.Nakama.Find(MyId).Edges.ContainsKey(rex.Id), 300));
+
+        bool blocked = false;
+        var hud = InLevel_UIEventHandler.Instance;
+        hud.ShowBlockUnblockUser(Friends.GetMyUserModel(), true, () => blocked = true);
+        Press(hud.BlockUnBlockPanel, "actionButton");
+        Assert.True(blocked);
+        Assert.False(hud.BlockUnBlockPanel.gameObject.activeSelf);
+    }
+}
+
+public class FriendCampTests : FriendTest
+{
+    static string Compressed(object file) { return GGSaveLoad.Compress(JsonConvert.SerializeObject(file)); }
+
+    [Fact]
+    public void Visit_LoadsTheCampTheFriendUploaded_AndSavesTheHomeCampFirst()
+    {
+        SignIn();
+        GGServices.GetDB().SetBool(MDConsts.UPLOAD_CAMP_TO_NAKAMA, true);
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        BefriendOnServer(rex);
+        var camp = new[] { new SaveData_DrawnObject { guid = 7, prefab = "Dragon_Gold_1", x = 4, y = 4 }, new SaveData_DrawnObject { guid = 8, prefab = "Egg_Fire", x = 5, y = 4 } };
+        rex.Rpc("save_upload", new { data = new Dictionary<string, string> {
+            { "Level_Home", Compressed(new SaveData_PlayerData { campObjects = camp.ToList() }) },
+            { "_ownedMonsters", Compressed(new { monsters = camp.Take(1) }) } } });
+        int homeObjects = DrawnObject.GuidMap.Count;
+
+        var hub = OpenHub();
+        Press(Row(hub.FriendList, rex.Name), "GiftVisitFriendContainer/visitButton");
+        Assert.True(EngineLoop.RunUntil(() => Game.Instance.CurrentLevel?.ID == Game.FRIEND_CAMP_LEVEL_ID, 300));
+        Assert.Equal(new[] { "Dragon_Gold_1", "Egg_Fire" }, DrawnObject.GuidMap.Values.Select(o => o.Definition.PrefabName).OrderBy(p => p));
+        Assert.False(Game.InHomeCampArea);
+        Frames(1);
+        Assert.Null(GameObject.Find("FriendHub"));
+        Assert.Equal(homeObjects, GGSaveLoad.LoadPlayerData().campObjects.Count);
+    }
+
+    [Fact]
+    public void Upload_SendsTheCampAndDragons_ClearingTheDirtyFlagOnlyOnSuccess()
+    {
+        Stubs.Sdk.FacebookSdk.LogIn("fb-" + Guid.NewGuid().ToString("N"), "token-" + Guid.NewGuid().ToString("N"));
+        SignIn();
+        GGServices.GetDB().SetBool(MDConsts.UPLOAD_CAMP_TO_NAKAMA, true);
+        SetProfile("Me Camp");
+        Assert.True(EngineLoop.RunUntil(() => Game.Instance.CloudSaveManager.isReady, 300));
+        Singleton<BrataRen.MergeDragons.UI.HUD_Button_CloudSettings>.Instance.cloudButton.OnClick();
+        Assert.True(EngineLoop.RunUntil(() => Game.Instance.CloudSaveManager.isActive && !Game.Instance.CloudSaveManager.isSyncing, 300));
+        EngineLoop.Quit();
+        Restart();
+        SignIn();
+        Assert.True(GGSyncManager.IsEnabled);
+        var uploading = typeof(BrataRen.MergeDragons.BrataRen.Friends.GGNakamaCloudSave).GetField("_isUploading", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        GameHost.Nakama.Stop();
+        GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+        Assert.True((bool)uploading.GetValue(null));
+        Assert.True(EngineLoop.RunUntil(() => !(bool)uploading.GetValue(null), 3000));
+        Assert.True(BrataRen.MergeDragons.BrataRen.Friends.GGNakamaCloudSave.IsDirty());
+
+        GameHost.Nakama.Start();
+        GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+        Assert.True(EngineLoop.RunUntil(() => !BrataRen.MergeDragons.BrataRen.Friends.GGNakamaCloudSave.IsDirty(), 300));
+        var saves = GameHost.Nakama.Find(MyId).Saves;
+        Assert.Equal(new[] { "_ownedMonsters", "Level_Home" }, saves.Keys.OrderBy(k => k));
+
+        var download = GGServices.GetCloudService().Download("Level_Home", "_ownedMonsters");
+        Assert.True(EngineLoop.RunUntil(() => download.IsCompleted, 300));
+        Assert.Equal(saves, download.Result);
+        var home = GGCloudSaveManager.SplitMigratedData(download.Result).dataSyncObject["Level_Home"];
+        Assert.Equal(DrawnObject.GuidMap.Count, JsonConvert.DeserializeObject<SaveData_PlayerData>(home.WriteToJson()).campObjects.Count);
+    }
+}
+
+public class FriendSocialTests : FriendTest
+{
+    [Fact]
+    public void SocialInvites_AreCounted_AndTheFourthClaimsTheFriendDragon()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var hub = OpenHub();
+        var account = GameHost.Nakama.Find(MyId);
+        for (int i = 1; i <= 3; i++)
+        {
+            int sent = i;
+            Press(hub.InviteButton);
+            Assert.True(EngineLoop.RunUntil(() => account.InvitesSent == sent && Friends.GetMyUserModel().InvitesSent == sent, 300));
+        }
+        Assert.Equal(0.75f, hub.SocialDragonProgress.ProgressFill.fillAmount);
+
+        Press(hub.InviteButton);
+        Assert.True(EngineLoop.RunUntil(() => account.RewardsClaimed == 1 && Friends.GetMyUserModel().RewardsClaimed == 1, 300));
+        Assert.Equal(0, account.InvitesSent);
+        Assert.Contains(DrawnObject.GuidMap.Values, o => o.Definition.PrefabName == "Dragon_Friend_0");
+        Assert.Equal(new[] { "8 left", "0" }, new[] { hub.SocialDragonProgress.DragonsLeft.text, hub.SocialDragonProgress.ProgressFill.fillAmount.ToString() });
+        Frames(31);
+        Assert.StartsWith("Come back in", hub.SocialDragonProgress.ProgressLabel.text);
+    }
+
+    [Fact]
+    public void Facebook_ALinkTakenByAnotherAccountIsHijacked_RelinkedForANewUser_AndASecondDeviceJoinsByTag()
+    {
+        var rex = new OtherPlayer("Rex");
+        string facebookId = "fb-" + Guid.NewGuid().ToString("N");
+        Stubs.Sdk.FacebookSdk.LogIn(facebookId, "token-" + facebookId);
+        rex.LinkFacebook(Stubs.Sdk.FacebookSdk.AccessToken);
+        SignIn();
+        Assert.Null(GameHost.Nakama.Find(MyId).FacebookId);
+
+        bool? done = null;
+        Friends.HijackFacebookLink(ok => done = ok);
+        Assert.True(EngineLoop.RunUntil(() => done != null, 300) && done.Value);
+        Assert.Equal(facebookId, GameHost.Nakama.Find(MyId).FacebookId);
+        Assert.Null(GameHost.Nakama.Find(rex.Id).FacebookId);
+
+        Stubs.Sdk.FacebookSdk.LogIn("fb-new-" + facebookId, "token-new-" + facebookId);
+        var service = (BrataRen.MergeDragons.BrataRen.Friends.GGNakamaFriendService)Friends;
+        done = null;
+        service.LinkFacebook(ok => done = ok);
+        Assert.True(EngineLoop.RunUntil(() => done != null, 300) && done.Value);
+        Assert.Equal("fb-new-" + facebookId, GameHost.Nakama.Find(MyId).FacebookId);
+
+        done = null;
+        service.SetAsSecondaryDevice(rex.Tag, ok => done = ok);
+        Assert.True(EngineLoop.RunUntil(() => done != null, 300) && done.Value);
+        Assert.True(EngineLoop.RunUntil(() => Friends.IsAuthenticated() && MyId == rex.Id, 300));
+        Assert.Contains(SystemInfo.deviceUniqueIdentifier, GameHost.Nakama.Find(rex.Id).Devices);
+    }
+
+    [Fact]
+    public void HubButton_HiddenWithoutAProfile_OfflineWhileBanned_HiddenWhenTheFriendsSignInFails()
+    {
+        SignIn();
+        var button = GameObject.Find("HUD").GetComponent<HubButton>();
+        Frames(40);
+        Assert.False(button.FriendHubButton.activeSelf);
+        SetProfile("Me Camp");
+        Assert.True(EngineLoop.RunUntil(() => button.FriendHubButton.activeSelf && !button.FriendHubDisabledIcon.activeSelf, 300));
+        Assert.False(button.FriendsHubBannedIcon.activeSelf);
+
+        string userId = GGServices.GetUserService().GetUserID();
+        GameHost.Moderation.SetUserState(userId, "BANNED", "ban-" + userId, BrataRen.Framework.Core.TimeUtils.GetEpochTimestamp() + 7200, "other");
+        EngineLoop.Quit();
+        Restart();
+        SignIn();
+        button = GameObject.Find("HUD").GetComponent<HubButton>();
+        Assert.True(EngineLoop.RunUntil(() => button.FriendHubButton.activeSelf && button.FriendHubDisabledIcon.activeSelf, 300));
+        Assert.False(button.FriendsHubBannedIcon.activeSelf);
+        Press(button.FriendHubButton.transform);
+        Assert.Null(GameObject.Find("FriendHub"));
+
+        GameHost.Nakama.Stop();
+        try
+        {
+            EngineLoop.Quit();
+            Restart();
+            GameHost.Boot();
+            button = GameObject.Find("HUD").GetComponent<HubButton>();
+            Assert.False(EngineLoop.RunUntil(() => button.FriendHubButton.activeSelf, 60));
+        }
+        finally
+        {
+            GameHost.Nakama.Start();
+        }
+    }
+}
+
+public class FriendRuleTests : FriendTest
+{
+    static T Wait<T>(Action<Action<T>> call) where T : class
+    {
+        T result = null;
+        call(r => result = r);
+        Assert.True(EngineLoop.RunUntil(() => result != null, 300));
+        return result;
+    }
+
+    static List<GGBaseRequestModel> Requests()
+    {
+        return Wait<List<GGBaseRequestModel>>(done => Friends.GetRequestsList(done, () => { }));
+    }
+
+    static void PollAgain() { GGServices.GetTimerService().RemoteLocalTimeDelta += 61; }
+
+    [Fact]
+    public void Requests_RejectRemovesBothSides_BlockBlocks_AcceptedElsewhereTurnsPendingIntoAFriend_AnUnknownAnswerDoesNothing()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var ann = new OtherPlayer("Ann");
+        var bob = new OtherPlayer("Bob");
+        var zed = new OtherPlayer("Zed");
+        ann.AddFriend(MyId);
+        bob.AddFriend(MyId);
+        var requests = Requests().Cast<GGFriendRequestModel>().ToList();
+        Assert.Equal(2, Friends.GetRequestCount());
+
+        var fromAnn = requests.Single(r => r.From.Id == ann.Id);
+        bool answered = false;
+        Friends.RespondFriendRequest(fromAnn, 2, key => answered = true, () => answered = true);
+        Assert.False(EngineLoop.RunUntil(() => answered, 20));
+        Assert.Equal(2, Friends.GetRequestCount());
+
+        Wait<string>(done => Friends.RespondFriendRequest(fromAnn, 1, key => done(""), () => { }));
+        Assert.False(GameHost.Nakama.Find(MyId).Edges.ContainsKey(ann.Id));
+        Assert.False(GameHost.Nakama.Find(ann.Id).Edges.ContainsKey(MyId));
+        Wait<string>(done => Friends.RespondFriendRequest(requests.Single(r => r.From.Id == bob.Id), 3, key => done(""), () => { }));
+        Assert.Equal(3, GameHost.Nakama.Find(MyId).Edges[bob.Id]);
+        Assert.Equal(0, Friends.GetRequestCount());
+        Assert.Empty(GameHost.Nakama.Find(MyId).Notifications.Where(n => (int)n["code"] == -2));
+
+        Wait<string>(done => Friends.InviteFriend(new GGUserModel { Id = zed.Id }, "test", r => done(""), () => { }));
+        Assert.True(Friends.HasInviteBeenSent(new GGUserModel { Id = zed.Id }));
+        zed.AddFriend(MyId);
+        PollAgain();
+        Requests();
+        var friends = Wait<List<GGUserModel.Friend>>(done => Friends.GetFriendLists(done, () => { }));
+        Assert.Contains(friends, f => f.Id == zed.Id);
+        Assert.False(Friends.HasInviteBeenSent(new GGUserModel { Id = zed.Id }));
+    }
+
+    [Fact]
+    public void Gifts_FiveAPeriod_OneEachFriend_TheLimitComesBackWhenThePeriodEnds()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var friends = Enumerable.Range(0, 6).Select(i => new OtherPlayer("Friend")).ToList();
+        friends.ForEach(BefriendOnServer);
+        for (int i = 0; i < 5; i++)
+        {
+            var to = new GGUserModel { Id = friends[i].Id };
+            Wait<string>(done => Friends.SendGiftToUser(to, new GGGiftModel(to.Id, "Grass_1", null), () => done(""), code => { }));
+            Assert.True(Friends.HasUserBeenSentGift(to));
+        }
+        Assert.Equal(0, Friends.GetNumberOfGiftsLeftToSend());
+        var last = new GGUserModel { Id = friends[5].Id };
+        Assert.Equal("2", Wait<string>(done => Friends.SendGiftToUser(last, new GGGiftModel(last.Id, "Grass_1", null), () => { }, code => done(code.ToString()))));
+        Assert.Equal("3", Wait<string>(done => Friends.SendGiftToUser(new GGUserModel { Id = friends[0].Id }, new GGGiftModel(friends[0].Id, "Grass_1", null), () => { }, code => done(code.ToString()))));
+
+        GameHost.Nakama.Find(MyId).GiftReset = DateTimeOffset.UtcNow.AddMinutes(-1).ToUnixTimeMilliseconds();
+        EngineLoop.Quit();
+        Restart();
+        SignIn();
+        Assert.Equal(5, Friends.GetNumberOfGiftsLeftToSend());
+        Assert.False(Friends.HasUserBeenSentGift(new GGUserModel { Id = friends[0].Id }));
+        Wait<string>(done => Friends.SendGiftToUser(last, new GGGiftModel(last.Id, "Grass_1", null), () => done(""), code => { }));
+        Assert.Equal(4, Friends.GetNumberOfGiftsLeftToSend());
+    }
+
+    [Fact]
+    public void FriendList_IsServedFromItsCacheForTenMinutes_ThenFetchedAgain()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        BefriendOnServer(rex);
+        Assert.Single(Wait<List<GGUserModel.Friend>>(done => Friends.GetFriendLists(done, () => { })));
+
+        var ann = new OtherPlayer("Ann");
+        ann.AddFriend(MyId);
+        GameHost.Nakama.Find(MyId).Edges[ann.Id] = GameHost.Nakama.Find(ann.Id).Edges[MyId] = 0;
+        GGServices.GetTimerService().RemoteLocalTimeDelta += 9 * 60;
+        Assert.Single(Wait<List<GGUserModel.Friend>>(done => Friends.GetFriendLists(done, () => { })));
+        GGServices.GetTimerService().RemoteLocalTimeDelta += 2 * 60;
+        Assert.Equal(2, Wait<List<GGUserModel.Friend>>(done => Friends.GetFriendLists(done, () => { })).Count);
     }
 }
