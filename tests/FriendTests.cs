@@ -292,6 +292,26 @@ public class FriendCampTests : FriendTest
     }
 
     [Fact]
+    public void Visit_WithoutNakamaUploads_LoadsTheCampThatTheFriendsGameStateHoldsOnTheBackend()
+    {
+        SignIn();
+        SetProfile("Me Camp");
+        var rex = new OtherPlayer("Rex");
+        BefriendOnServer(rex);
+        string servogramId = "srv-" + rex.Id;
+        rex.Rpc("set_servogram_id", new { servogram_id = servogramId });
+        var file = JsonConvert.SerializeObject(new SaveData_PlayerData { campObjects = { new SaveData_DrawnObject { guid = 9, prefab = "Egg_Gold", x = 3, y = 3 } } });
+        var command = new JObject { ["ActionID"] = "save", ["data"] = new JArray(new JObject { ["key"] = "Level_Home", ["value"] = file }, new JObject { ["key"] = "_ownedMonsters", ["value"] = "{\"monsters\":[]}" }) };
+        using (var http = new System.Net.Http.HttpClient())
+            Assert.True(http.PostAsync(GameHost.Backend.Url + "/sync", new System.Net.Http.StringContent(new JObject { ["userId"] = servogramId, ["command"] = command }.ToString())).Result.IsSuccessStatusCode);
+
+        var hub = OpenHub();
+        Press(Row(hub.FriendList, rex.Name), "GiftVisitFriendContainer/visitButton");
+        Assert.True(EngineLoop.RunUntil(() => Game.Instance.CurrentLevel?.ID == Game.FRIEND_CAMP_LEVEL_ID, 300));
+        Assert.Equal(new[] { "Egg_Gold" }, DrawnObject.GuidMap.Values.Select(o => o.Definition.PrefabName));
+    }
+
+    [Fact]
     public void Upload_SendsTheCampAndDragons_ClearingTheDirtyFlagOnlyOnSuccess()
     {
         Stubs.Sdk.FacebookSdk.LogIn("fb-" + Guid.NewGuid().ToString("N"), "token-" + Guid.NewGuid().ToString("N"));

@@ -216,7 +216,7 @@ namespace Stubs.Servers
         /// <summary>Another player's camp and dragons files from their game state, each gzipped JSON in Base64.</summary>
         private JObject GetPlayerCampData(string playerId, JObject request)
         {
-            if (!files.TryGetValue((string)request["playerId"] ?? string.Empty, out var held) || !held.ContainsKey("Level_Home")) return Error("ERROR_NO_CAMP");
+            if (!files.TryGetValue((string)request["friendPlayerId"] ?? string.Empty, out var held) || !held.ContainsKey("Level_Home")) return Error("ERROR_NO_CAMP");
             return Ok(new JObject { ["home"] = Gzip(held["Level_Home"]), ["monsters"] = held.TryGetValue("_ownedMonsters", out var m) ? Gzip(m) : null });
         }
 

@@ -12,7 +12,7 @@ namespace BrataRen.Framework.Services.GameBackend.Social
 		{
 			Send(new LogEventRequest()
 					.SetEventKey("getPlayerCampData")
-					.SetEventAttribute("playerId", i_request.PlayerId),
+					.SetEventAttribute("friendPlayerId", i_request.PlayerId),
 				data => i_request.OnSuccess?.Invoke(new GetPlayerCampDataResponse { PlayerHomeSaveData = data.GetString("home"), PlayerMonstersSaveData = data.GetString("monsters") }),
 				i_request.OnError);
 		}
