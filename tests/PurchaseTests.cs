@@ -132,6 +132,22 @@ public class PurchaseTests : PurchaseTest
         Assert.Equal(29, DailyPass.DaysLeft);
     }
 
+    /// <summary>The gate's code, read back from the words it shows.</summary>
+    static string Code(Modal_NoPurchaseModeToggle gate)
+    {
+        var words = "zero one two three four five six seven eight nine".Split(' ').ToList();
+        return string.Concat(gate.m_codeLabel.text.Split(' ').Select(words.IndexOf));
+    }
+
+    static Modal_NoPurchaseModeToggle OpenGate()
+    {
+        Press(InLevel_UIEventHandler.Instance, "NoPurchaseModeButton");
+        Press(Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry"), "ToggleButton");
+        Frames(1);
+        Assert.Null(Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry"));
+        return Top<Modal_NoPurchaseModeToggle>("ModalChildModeToggle");
+    }
+
     [Fact]
     public void NoPurchaseMode_ParentalGateTurnsItOnAndOff_AndPurchasesAreRefusedWhileOn()
     {
@@ -139,21 +155,15 @@ public class PurchaseTests : PurchaseTest
         Frames(2);
         var hud = InLevel_UIEventHandler.Instance;
         Press(hud, "NoPurchaseModeButton");
-        var entry = Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry");
-        Assert.Equal("No-purchase mode is - Off -", entry.m_currentSettingLabel.text);
-        Press(entry, "ToggleButton");
-        Frames(1);
-        Assert.Null(Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry"));
+        Assert.Equal("No-purchase mode is - Off -", Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry").m_currentSettingLabel.text);
 
-        var gate = Top<Modal_NoPurchaseModeToggle>("ModalChildModeToggle");
-        string code = string.Concat(gate.m_codeLabel.text.Split(' ').Select(w => "zero one two three four five six seven eight nine".Split(' ').ToList().IndexOf(w)));
-        gate.m_input.value = code == "0000" ? "1111" : "0000";
+        var gate = OpenGate();
+        gate.m_input.value = Code(gate) == "0000" ? "1111" : "0000";
         Press(gate, "EnterButton");
         Assert.False(Game.NoPurchaseModeOn);
         Assert.Equal("That number is not right. Try this one:", gate.m_bodyLabel.text);
 
-        code = string.Concat(gate.m_codeLabel.text.Split(' ').Select(w => "zero one two three four five six seven eight nine".Split(' ').ToList().IndexOf(w)));
-        gate.m_input.value = string.Join(" ", code.ToCharArray());
+        gate.m_input.value = string.Join(" ", Code(gate).ToCharArray());
         Press(gate, "EnterButton");
         Assert.True(Game.NoPurchaseModeOn);
         Assert.Equal("No-purchase mode on", TopDialog());
@@ -170,5 +180,10 @@ public class PurchaseTests : PurchaseTest
         Assert.True(Game.NoPurchaseModeOn);
         Press(InLevel_UIEventHandler.Instance, "NoPurchaseModeButton");
         Assert.Equal("Disable", Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry").m_toggleButtonText.text);
+        gate = OpenGate();
+        gate.m_input.value = Code(gate);
+        Press(gate, "EnterButton");
+        Assert.False(Game.NoPurchaseModeOn);
+        Assert.False(InLevel_UIEventHandler.Instance.PremiumPurchaseButton.m_purchaseLockIcon.activeSelf);
     }
 }
