@@ -136,13 +136,16 @@ public class PurchaseTests : PurchaseTest
     static string Code(Modal_NoPurchaseModeToggle gate)
     {
         var words = "zero one two three four five six seven eight nine".Split(' ').ToList();
-        return string.Concat(gate.m_codeLabel.text.Split(' ').Select(words.IndexOf));
+        return string.Concat(gate.m_codeLabel.text.Split(' ').Select(w => words.IndexOf(w)));
     }
 
-    static Modal_NoPurchaseModeToggle OpenGate()
+    static Modal_NoPurchaseModeToggle OpenGate(string setting, string toggle)
     {
         Press(InLevel_UIEventHandler.Instance, "NoPurchaseModeButton");
-        Press(Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry"), "ToggleButton");
+        var entry = Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry");
+        Assert.Equal("No-purchase mode is - " + setting + " -", entry.m_currentSettingLabel.text);
+        Assert.Equal(toggle, entry.m_toggleButtonText.text);
+        Press(entry, "ToggleButton");
         Frames(1);
         Assert.Null(Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry"));
         return Top<Modal_NoPurchaseModeToggle>("ModalChildModeToggle");
@@ -154,10 +157,7 @@ public class PurchaseTests : PurchaseTest
         GameHost.Boot();
         Frames(2);
         var hud = InLevel_UIEventHandler.Instance;
-        Press(hud, "NoPurchaseModeButton");
-        Assert.Equal("No-purchase mode is - Off -", Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry").m_currentSettingLabel.text);
-
-        var gate = OpenGate();
+        var gate = OpenGate("Off", "Enable");
         gate.m_input.value = Code(gate) == "0000" ? "1111" : "0000";
         Press(gate, "EnterButton");
         Assert.False(Game.NoPurchaseModeOn);
@@ -178,9 +178,7 @@ public class PurchaseTests : PurchaseTest
         GameHost.Boot();
         Frames(2);
         Assert.True(Game.NoPurchaseModeOn);
-        Press(InLevel_UIEventHandler.Instance, "NoPurchaseModeButton");
-        Assert.Equal("Disable", Top<Modal_NoPurchaseModeEntry>("ModalChildModeEntry").m_toggleButtonText.text);
-        gate = OpenGate();
+        gate = OpenGate("On", "Disable");
         gate.m_input.value = Code(gate);
         Press(gate, "EnterButton");
         Assert.False(Game.NoPurchaseModeOn);
