@@ -85,6 +85,10 @@ public class CRMOfferTests : GameTest
         var rows = hud.CRMOffer_Menu.GetComponentsInChildren<Component_NGUI_CRMShopMenuScrollItem>();
         Assert.Equal("Offer dp-1", Assert.Single(rows).m_productName.text);
         Assert.Equal("40", rows[0].m_cost.text);
+        Press(hud.CRMOffer_Menu.transform, "CloseButton");
+        Assert.False(hud.CRMOffer_Menu.activeSelf);
+        Press(hud.CRMOfferButton);
+        rows = hud.CRMOffer_Menu.GetComponentsInChildren<Component_NGUI_CRMShopMenuScrollItem>();
         Press(rows[0].m_button);
         Assert.True(Shown(popup));
         Assert.False(hud.CRMOffer_Menu.activeSelf);

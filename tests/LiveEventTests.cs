@@ -38,7 +38,6 @@ public class LiveEventTests : GameTest
 
     static T Screen<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
     static string Label(Component screen, string name) { return screen.transform.Find(name).GetComponent<UILabel>().text; }
-    static void Press(Component screen, string button) { screen.transform.Find(button).GetComponent<UIButton>().OnClick(); }
     static int Count(string prefab) { return DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == prefab && !o.Dead); }
     static void Merge(string prefab, int count)
     {
@@ -185,6 +184,9 @@ public class LiveEventTests : GameTest
         Frames(1);
         Assert.Equal(("Winter Festival Gacha", "0", "15", "10-20"), (gacha.TitlePopup.text, gacha.costLabel_Small.text, gacha.costLabel_Medium.text, gacha.resourceRewardCountLabel_Large.text));
         Assert.Equal("event_token", gacha.resourceIcons[0].spriteName);
+        Press(gacha, "CloseButton");
+        Assert.False(gacha.gameObject.activeSelf);
+        Press(hud, "GachaButton");
         int eggs = Count("Egg_Fire") + Count("Egg_Gold");
 
         Press(gacha, "costLabel_Small");
