@@ -179,6 +179,16 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 		BrataRen.MergeDragons.UI.PopupManager.Show("Modal_LanguageSelector");
 	}
 
+	/// <summary>
+	/// The HUD's dragon book button opens the book.
+	/// </summary>
+	public UIButton DragonBookButton;
+
+	public void Event_DragonBookButtonClicked()
+	{
+		BrataRen.MergeDragons.UI.PopupManager.Show("ModalDragonBook_v2");
+	}
+
 	public void ShowLevelRewards()
 	{
 		m_levelRewards = replace(m_levelRewards, "LevelRewards");

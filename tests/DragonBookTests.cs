@@ -10,7 +10,7 @@ public class DragonBookTests : GameTest
 {
     static DragonBookView OpenBook()
     {
-        PopupManager.Show(ModalDialogDefinition.Create("ModalDragonBook_v2"));
+        Press(InLevel_UIEventHandler.Instance, "DragonBookButton");
         Frames(1);
         return GameObject.Find("ModalDragonBook_v2").GetComponent<DragonBookView>();
     }
