@@ -189,6 +189,15 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 		BrataRen.MergeDragons.UI.PopupManager.Show("ModalDragonBook_v2");
 	}
 
+	/// <summary>
+	/// The HUD's camp profile button opens the camp profile, where a player without one sets it
+	/// before the friends button shows.
+	/// </summary>
+	public void Event_CampProfileButtonClicked()
+	{
+		PopupManager.Show(ModalDialogDefinition.Create("ModalEditCamp").SetExternalTapClose(false), PopupAdditionMode.STACK);
+	}
+
 	public void ShowLevelRewards()
 	{
 		m_levelRewards = replace(m_levelRewards, "LevelRewards");

@@ -59,6 +59,9 @@ public class AssetBundleTests : GameTest
             "{'name':'level_event','crc':0,'bytes':10,'assets':['Level_Event'],'deps':['event_shared']}]}");
         File.WriteAllText(Path.Combine(folder, "5", "event_shared"), "Dragon_Event_1");
         GameHost.Assets.Folder = Path.Combine(dataPath, "cdn");
+        GameHost.Assets.Start();
+        // The game gives the map's version one second; the process's first request, slow to set up, goes first.
+        using (var http = new System.Net.Http.HttpClient()) http.GetAsync(GameHost.Assets.Url).Wait();
         try
         {
             var bundles = Boot();

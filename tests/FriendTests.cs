@@ -94,6 +94,14 @@ public abstract class FriendTest : GameTest
         return row;
     }
 
+    /// <summary>Taps a button once it shows: a row's gift and visit buttons show a frame after the row is built.</summary>
+    protected static void PressShown(Component view, string button = null)
+    {
+        var target = button == null ? view.transform : view.transform.Find(button);
+        Assert.True(EngineLoop.RunUntil(() => target.gameObject.activeInHierarchy, 300));
+        Press(view, button);
+    }
+
     protected static JObject Metadata(string userId) { return GameHost.Nakama.Find(userId).Metadata; }
 
     public override void Dispose()
@@ -127,7 +135,7 @@ public class FriendTests : FriendTest
     public void EditCampProfile_RefusesEmptyAndProfaneNames_SetsAGoodOne_AndSendsTheStats()
     {
         SignIn();
-        PopupManager.Show(ModalDialogDefinition.Create("ModalEditCamp"));
+        Press(InLevel_UIEventHandler.Instance, "CampProfileButton");
         var screen = GameObject.Find("ModalEditCamp").GetComponent<Component_NGUI_EditCampProfile>();
         Assert.False(screen.CloseButton.activeSelf);
         foreach (string refused in new[] { "   ", "d.a_mn", "www.camp.com" })
@@ -218,7 +226,7 @@ public class FriendGiftTests : FriendTest
         Assert.DoesNotContain(GameHost.Nakama.Find(MyId).Notifications, n => (int)n["code"] == 10);
 
         var friend = Row(hub.FriendList, rex.Name);
-        Press(friend.GiftingButton);
+        PressShown(friend.GiftingButton);
         Assert.True(EngineLoop.RunUntil(() => friend.GiftSentContainer.activeSelf, 300));
         Assert.Equal("4", hub.GiftsLeftLabel.text);
         Assert.Contains(rex.Notifications(), n => n.Code == 10 && n.SenderId == MyId);
@@ -282,7 +290,7 @@ public class FriendCampTests : FriendTest
         int homeObjects = DrawnObject.GuidMap.Count;
 
         var hub = OpenHub();
-        Press(Row(hub.FriendList, rex.Name), "GiftVisitFriendContainer/visitButton");
+        PressShown(Row(hub.FriendList, rex.Name), "GiftVisitFriendContainer/visitButton");
         Assert.True(EngineLoop.RunUntil(() => Game.Instance.CurrentLevel?.ID == Game.FRIEND_CAMP_LEVEL_ID, 300));
         Assert.Equal(new[] { "Dragon_Gold_1", "Egg_Fire" }, DrawnObject.GuidMap.Values.Select(o => o.Definition.PrefabName).OrderBy(p => p));
         Assert.False(Game.InHomeCampArea);
@@ -306,7 +314,7 @@ public class FriendCampTests : FriendTest
             Assert.True(http.PostAsync(GameHost.Backend.Url + "/sync", new System.Net.Http.StringContent(new JObject { ["userId"] = servogramId, ["command"] = command }.ToString())).Result.IsSuccessStatusCode);
 
         var hub = OpenHub();
-        Press(Row(hub.FriendList, rex.Name), "GiftVisitFriendContainer/visitButton");
+        PressShown(Row(hub.FriendList, rex.Name), "GiftVisitFriendContainer/visitButton");
         Assert.True(EngineLoop.RunUntil(() => Game.Instance.CurrentLevel?.ID == Game.FRIEND_CAMP_LEVEL_ID, 300));
         Assert.Equal(new[] { "Egg_Gold" }, DrawnObject.GuidMap.Values.Select(o => o.Definition.PrefabName));
     }
@@ -326,13 +334,20 @@ public class FriendCampTests : FriendTest
         SignIn();
         Assert.True(GGSyncManager.IsEnabled);
         var uploading = typeof(BrataRen.MergeDragons.BrataRen.Friends.GGNakamaCloudSave).GetField("_isUploading", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-        GameHost.Nakama.Stop();
-        GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
-        Assert.True((bool)uploading.GetValue(null));
+        // An upload that the saves before the restart started may still be on its way.
         Assert.True(EngineLoop.RunUntil(() => !(bool)uploading.GetValue(null), 3000));
-        Assert.True(BrataRen.MergeDragons.BrataRen.Friends.GGNakamaCloudSave.IsDirty());
-
-        GameHost.Nakama.Start();
+        GameHost.Nakama.Stop();
+        try
+        {
+            GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+            Assert.True((bool)uploading.GetValue(null));
+            Assert.True(EngineLoop.RunUntil(() => !(bool)uploading.GetValue(null), 3000));
+            Assert.True(BrataRen.MergeDragons.BrataRen.Friends.GGNakamaCloudSave.IsDirty());
+        }
+        finally
+        {
+            GameHost.Nakama.Start();
+        }
         GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
         Assert.True(EngineLoop.RunUntil(() => !BrataRen.MergeDragons.BrataRen.Friends.GGNakamaCloudSave.IsDirty(), 300));
         var saves = GameHost.Nakama.Find(MyId).Saves;

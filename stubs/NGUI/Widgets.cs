@@ -135,6 +135,7 @@ public class UIButton : UIButtonColor
     public void OnClick()
     {
         if (!isEnabled || !gameObject.activeInHierarchy) return;
+        EngineLoop.Begin();
         EventDelegate.Execute(onClick);
         if (clickTarget != null) clickTarget.SendMessage(clickMethod);
     }
@@ -166,6 +167,7 @@ public class UIToggle : UIWidget
     public void OnClick()
     {
         if (!gameObject.activeInHierarchy) return;
+        EngineLoop.Begin();
         Set(true);
         if (clickTarget != null) clickTarget.SendMessage(clickMethod);
     }
@@ -248,6 +250,7 @@ public class UICamera : MonoBehaviour
 
     public static void Tap(GameObject touched)
     {
+        EngineLoop.Begin();
         hoveredObject = touched;
         touchFrame = Time.frameCount;
         if (touched != null) touched.SendMessage("OnClick");

@@ -237,7 +237,11 @@ namespace UnityEngine
         static LoopContext context = new LoopContext();
         static int mainThread;
 
-        /// <summary>Makes the calling thread the engine's main thread: async continuations come back to it.</summary>
+        /// <summary>
+        /// Makes the calling thread the engine's main thread: async continuations come back to it.
+        /// Each frame and each input begins with it, so the main thread runs under the loop's context
+        /// whatever context its caller set, as in the engine.
+        /// </summary>
         public static void Begin()
         {
             mainThread = Thread.CurrentThread.ManagedThreadId;
@@ -269,6 +273,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of deltaTime seconds.</summary>
         public static void Tick(float deltaTime)
         {
+            Begin();
             Time.Advance(deltaTime);
             DrainPosted();
             foreach (var mb in Live())
