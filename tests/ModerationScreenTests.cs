@@ -97,6 +97,12 @@ public class ModerationScreenTests : GameTest
     public void WarningAndBanDialogs_ShowReasonAndCountdown_AndTellTheServerThePlayerWasInformed()
     {
         GameHost.Boot();
+        // The friends button, which opens a warning, shows once the player has a camp profile.
+        var friends = GGServices.GetFriendService();
+        Assert.True(EngineLoop.RunUntil(() => friends.IsAuthenticated(), 300));
+        bool named = false;
+        friends.SetProfileInfo("Me Camp", "Profile_picture_1", () => named = true, () => { });
+        Assert.True(EngineLoop.RunUntil(() => named, 300));
         string userId = GGServices.GetUserService().GetUserID();
         long inTwoHours = TimeUtils.GetEpochTimestamp() + 2 * 3600 - 30;
         GameHost.Moderation.SetUserState(userId, "BANNED", "ban-" + userId, inTwoHours, "inappropriate_name");
@@ -119,7 +125,7 @@ public class ModerationScreenTests : GameTest
         GameHost.Boot();
         velvinex = GGServices.GetVelvinexService();
         Assert.True(EngineLoop.RunUntil(() => velvinex.GetUserState().IsWarned(), 150));
-        PopupManager.Show(new ModalReportReceivedDefinition(velvinex.GetUserState()));
+        Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Modal_ReportReceived") != null, 150));
         var warning = Screen<Component_NGUI_ModalReportReceived>("Modal_ReportReceived");
         Assert.Equal("Other", warning.reportReasonLabel.text);
         Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.GetUserState(userId).IsInformed && velvinex.GetUserState().IsInformed(), 150));

@@ -84,6 +84,12 @@ namespace BrataRen.MergeDragons.BrataRen.Friends.UI
 					continue;
 
 				UserStateData userState = GGServices.GetVelvinexService().GetUserState();
+				// A warning the player has not been told of opens its notice, which tells the server;
+				// while that is under way the state reads as CLEAR, so the notice opens once.
+				if (userState.IsWarned() && !userState.IsInformed())
+				{
+					PopupManager.Show(new ModalReportReceivedDefinition(userState), PopupAdditionMode.STACK);
+				}
 				bool isVelvinexStateBanned = userState.IsBanned() || userState.IsBannedPermanently();
 
 				// A timed ban whose expiry has passed on server time counts as lifted; a ban with
