@@ -122,19 +122,16 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	}
 
 	/// <summary>
-	/// The level-end screens, made anew for each level won, with the buttons that finish the reward
-	/// choice and leave the level.
+	/// The level-end screens, made anew for each level won; the HUD's buttons LevelRewardsDoneButton
+	/// and LevelRewardsContinueButton finish the reward choice and leave the level.
 	/// </summary>
 	private Component_NGUI_LevelRewards m_levelRewards;
-	public UIButton LevelRewardsDoneButton;
-	public UIButton LevelRewardsContinueButton;
 	private Component_NGUI_ChallengeVictory m_challengeVictory;
 
 	/// <summary>
 	/// The daily quest's progress in the camp, and its popup, opened by tapping the progress.
 	/// </summary>
 	public Component_NGUI_DailyQuest_Progress DailyQuestProgress;
-	public UIButton DailyQuestButton;
 	public Modal_DailyQuest DailyQuestPanel;
 
 	/// <summary>
@@ -172,8 +169,6 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	/// <summary>
 	/// The settings' language button opens the language selector.
 	/// </summary>
-	public UIButton LanguageButton;
-
 	public void Event_LanguageButtonClicked()
 	{
 		BrataRen.MergeDragons.UI.PopupManager.Show("Modal_LanguageSelector");
@@ -182,8 +177,6 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	/// <summary>
 	/// The HUD's dragon book button opens the book.
 	/// </summary>
-	public UIButton DragonBookButton;
-
 	public void Event_DragonBookButtonClicked()
 	{
 		BrataRen.MergeDragons.UI.PopupManager.Show("ModalDragonBook_v2");
