@@ -270,8 +270,7 @@ namespace Stubs.Servers
 
         private JObject Respond(HttpListenerContext context)
         {
-            JObject request;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) request = JObject.Parse(reader.ReadToEnd());
+            JObject request = JObject.Parse(Body(context));
             lock (gate)
             {
                 switch (context.Request.Url.AbsolutePath)

@@ -6,7 +6,6 @@
 // experiment with no such variant gets the error PLATFORM_NOT_FOUND.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -84,8 +83,7 @@ namespace Stubs.Servers
                 Answer(context, 404, Encoding.UTF8.GetBytes(new JObject { ["errorCode"] = 404, ["errorMessage"] = "NOT_FOUND" }.ToString()));
                 return;
             }
-            JObject request;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) request = JObject.Parse(reader.ReadToEnd());
+            JObject request = JObject.Parse(Body(context));
             lock (Requests) { Requests.Add(request); Authorizations.Add(context.Request.Headers["Authorization"]); }
             var attributes = request["attributes"] as JObject ?? new JObject();
             var data = new JArray();

@@ -1,8 +1,10 @@
 // The common part of the server stand-ins: an HTTP listener on 127.0.0.1 that hands each request to
 // the server's Handle; a request that throws is answered 400 with the server's error body.
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 
 namespace Stubs.Servers
@@ -60,6 +62,12 @@ namespace Stubs.Servers
                 try { Handle(context); }
                 catch (Exception e) { Answer(context, 400, ErrorBody(e)); }
             }
+        }
+
+        /// <summary>The request's body, as text.</summary>
+        protected static string Body(HttpListenerContext context)
+        {
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) return reader.ReadToEnd();
         }
 
         protected static void Answer(HttpListenerContext context, int code, byte[] bytes, string contentType = null)

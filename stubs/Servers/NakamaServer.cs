@@ -6,7 +6,6 @@
 // only the logged-in user's token is good.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
@@ -58,8 +57,7 @@ namespace Stubs.Servers
 
         protected override void Handle(HttpListenerContext context)
         {
-            string body;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
+            string body = Body(context);
             JToken answer;
             try
             {

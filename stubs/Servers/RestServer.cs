@@ -2,7 +2,6 @@
 // body to the server's Handle; answers are JSON objects stamped with the server's time, as the
 // game's REST responses carry it. Not a real server.
 using System;
-using System.IO;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -18,8 +17,7 @@ namespace Stubs.Servers
 
         protected override void Handle(HttpListenerContext context)
         {
-            JObject request;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) request = JObject.Parse(reader.ReadToEnd());
+            JObject request = JObject.Parse(Body(context));
             Handle(context, context.Request.Url.AbsolutePath, request);
         }
 
