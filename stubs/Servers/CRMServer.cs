@@ -56,11 +56,6 @@ namespace Stubs.Servers
             lock (codes) segments[userId] = userSegments.ToList();
         }
 
-        public void SetAttribute(string userId, string key, object value)
-        {
-            lock (codes) Find(attributes, userId)[key] = JToken.FromObject(value);
-        }
-
         private static T Find<T>(Dictionary<string, T> held, string userId) where T : new()
         {
             T value;
