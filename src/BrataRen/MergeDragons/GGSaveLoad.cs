@@ -86,12 +86,7 @@ namespace BrataRen.MergeDragons
 					Game.Instance.LoadHomeCamp();
 				}
 			}
-			var action = new GGSyncAction(SyncType.Synchronous);
-			foreach (KeyValuePair<string, GGSyncObject> syncFile in i_files)
-			{
-				action.Add(new SyncAction_ReplaceFile(syncFile.Key, syncFile.Value));
-			}
-			if (i_files.Count == 0 || !GGSyncManager.Instance.ApplyActionToGameState(action, i_callback))
+			if (i_files.Count == 0 || !GGSyncManager.Instance.ApplyActionToGameState(replaceFiles(SyncType.Synchronous, i_files), i_callback))
 			{
 				i_callback?.Invoke(false);
 			}
@@ -159,18 +154,26 @@ namespace BrataRen.MergeDragons
 		{
 			if (GGSyncManager.IsEnabled && GGSyncManager.Instance != null)
 			{
-				var action = new GGSyncAction(SyncType.Asynchronous);
-				foreach (KeyValuePair<string, GGSyncObject> file in i_files)
-				{
-					action.Add(new SyncAction_ReplaceFile(file.Key, file.Value));
-				}
-				GGSyncManager.Instance.ApplyActionToGameState(action);
+				GGSyncManager.Instance.ApplyActionToGameState(replaceFiles(SyncType.Asynchronous, i_files));
 			}
 			if (Game.Instance != null)
 			{
 				Game.Instance.CloudSaveManager.SetPending(i_files.Keys);
 				cloudSave(i_files, Game.Instance.CloudSaveManager.GetPending().ToList(), true, null);
 			}
+		}
+
+		/// <summary>
+		/// One sync action that replaces each of the files.
+		/// </summary>
+		private static GGSyncAction replaceFiles(SyncType i_syncType, Dictionary<string, GGSyncObject> i_files)
+		{
+			var action = new GGSyncAction(i_syncType);
+			foreach (KeyValuePair<string, GGSyncObject> file in i_files)
+			{
+				action.Add(new SyncAction_ReplaceFile(file.Key, file.Value));
+			}
+			return action;
 		}
 
 		/// <summary>
