@@ -12,8 +12,6 @@ public class AssetBundleTests : GameTest
 
     public AssetBundleTests() { Debug.Logged += log.Add; }
 
-    static int Count(string prefab) { return DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == prefab); }
-
     static AssetBundleService Boot()
     {
         Restart();

@@ -37,11 +37,6 @@ public class CRMOfferTests : GameTest
         lock (eos.Requests) return eos.Requests.ToList();
     }
 
-    static int Balance(CurrencyID i_id)
-    {
-        return GGServices.GetDB().GetInt("md__currency_" + i_id);
-    }
-
     // Three eggs merge into a dragon: the camp's dragon power grows.
     static void MergeEggs()
     {

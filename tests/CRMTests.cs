@@ -37,11 +37,6 @@ public class CRMTests : GameTest
         Frames(1);
     }
 
-    static int Balance(CurrencyID i_id)
-    {
-        return GGServices.GetDB().GetInt("md__currency_" + i_id);
-    }
-
     // Opens the redeem popup from the HUD, types the code and taps OK; returns the status text.
     static string Redeem(string i_code)
     {

@@ -44,7 +44,7 @@ public class CloudSaveTests : GameTest
 
     static void TapCloudButton() { Singleton<HUD_Button_CloudSettings>.Instance.cloudButton.OnClick(); }
 
-    static void Tap(string i_popup, string i_button) { GameObject.Find(i_popup).transform.Find(i_button).GetComponent<UIButton>().OnClick(); }
+    static void Tap(string i_popup, string i_button) { Press(GameObject.Find(i_popup).transform, i_button); }
 
     static List<string> LocalCamp() { return DrawnObject.GuidMap.Values.Where(o => !o.Dead).Select(o => o.Definition.PrefabName).OrderBy(p => p).ToList(); }
 

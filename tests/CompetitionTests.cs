@@ -23,8 +23,6 @@ public class CompetitionTests : GameTest
     }
 
     static Transform Window { get { return GameObject.Find("GGCompetitionLeaderboardModal")?.transform; } }
-    static string Label(Transform parent, string path) { return parent.Find(path).GetComponent<UILabel>().text; }
-    static void Tap(Transform parent, string path) { parent.Find(path).GetComponent<UIButton>().OnClick(); }
     static Transform EventButton { get { return InLevel_UIEventHandler.Instance.CompetitionEventButton.transform; } }
 
     [Fact]
@@ -40,30 +38,30 @@ public class CompetitionTests : GameTest
         GameBackendModuleTests.OtherClient("setScoreFromClient", ("servogramUserID", Guid.NewGuid().ToString("N")), ("score", 900), ("statusID", 0), ("displayName", "Cai"), ("data", "{}"));
         Assert.True(EngineLoop.RunUntil(() => posted, 300));
 
-        Tap(EventButton.parent, "CompetitionEventButton");
+        Press(EventButton.parent, "CompetitionEventButton");
         var view = Window.Find("LeaderboardView");
         Assert.True(EngineLoop.RunUntil(() => Label(view, "items0/labelName") == "Cai", 300));
         Assert.Equal(("900", "Aria", "800"), (Label(view, "items0/labelScore"), Label(view, "items1/labelName"), Label(view, "items1/labelScore")));
         Assert.True(view.Find("items1/bgPlayer").gameObject.activeSelf);
         Assert.Equal(("x3", "x2", false), (Label(view, "diamondReward/multiplier"), Label(view, "platinumReward/multiplier"), view.Find("goldReward").gameObject.activeSelf));
         Assert.False(Window.Find("CompetitionOver").gameObject.activeSelf);
-        Tap(Window, "CloseButton");
+        Press(Window, "CloseButton");
         Frames(1);
         Assert.Null(Window);
 
         GGServices.GetTimerService().RemoteLocalTimeDelta = 2 * 86400;
-        Tap(EventButton.parent, "CompetitionEventButton");
+        Press(EventButton.parent, "CompetitionEventButton");
         var over = Window.Find("CompetitionOver");
         Assert.True(EngineLoop.RunUntil(() => over.gameObject.activeSelf, 300));
         Assert.Equal("Final results", Label(Window.Find("LeaderboardView"), "timer"));
         Assert.Equal(("Platinum", "X2"), (Label(over, "RewardItem/HeaderLabel"), Label(over, "RewardItem/itemCountText")));
         Assert.Equal(new[] { "Egg_Fire", "Egg_Fire" }, SaveLoad.Load_GetBringHomeItems().m_drawnObjectsData.Select(o => o.prefab));
-        Tap(over, "OkButton");
+        Press(over, "OkButton");
         Frames(1);
         Assert.Null(Window);
         Assert.True(GGEventManager.GetEventSaveDataForCurrentEvent().m_hasCompetitionRewardBeenGiven);
 
-        Tap(EventButton.parent, "CompetitionEventButton");
+        Press(EventButton.parent, "CompetitionEventButton");
         Frames(30);
         Assert.False(Window.Find("CompetitionOver").gameObject.activeSelf);
         Assert.Equal(2, SaveLoad.Load_GetBringHomeItems().m_drawnObjectsData.Count);

@@ -7,8 +7,6 @@ using Xunit;
 
 public class ConsoleTests : GameTest
 {
-    static int Count(string prefab) { return DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == prefab); }
-
     static void Run(string line) { GameHost.Execute(line); }
 
     static void Confirm() { Press(GameObject.Find("Modal_Dialog2Button").GetComponent<Component_NGUI_ModalDialog2Button>(), "ConfirmButton"); }

@@ -15,20 +15,11 @@ public class DragonBookTests : GameTest
         return GameObject.Find("ModalDragonBook_v2").GetComponent<DragonBookView>();
     }
 
-    static string Label(Component view, string name)
-    {
-        return view.transform.Find(name).GetComponent<UILabel>().text;
-    }
-
     static Component_NGUI_ModalDialog2Button Question()
     {
         return GameObject.Find("Modal_Dialog2Button").GetComponent<Component_NGUI_ModalDialog2Button>();
     }
 
-    static int Count(string prefab)
-    {
-        return DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == prefab);
-    }
 
     [Fact]
     public void DragonBook_ShowsTheCamp_GivesInfo_MergesThreeFromTheBook_AndTheConsoleBackButtonClosesIt()

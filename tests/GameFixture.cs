@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using BrataRen.Framework.Core;
 using BrataRen.Framework.Services;
@@ -79,6 +80,29 @@ public abstract class GameTest : IDisposable
     protected static void Press(Component view, string button = null)
     {
         (button == null ? view.transform : view.transform.Find(button)).GetComponent<UIButton>().OnClick();
+    }
+
+    /// <summary>A screen open by that name, or null.</summary>
+    protected static T Screen<T>(string name) where T : Component
+    {
+        var go = GameObject.Find(name);
+        return go == null ? null : go.GetComponent<T>();
+    }
+
+    protected static string Label(Component view, string name)
+    {
+        return view.transform.Find(name).GetComponent<UILabel>().text;
+    }
+
+    /// <summary>The saved balance of the currency.</summary>
+    protected static int Balance(CurrencyID i_id)
+    {
+        return GGServices.GetDB().GetInt("md__currency_" + i_id);
+    }
+
+    protected static int Count(string prefab)
+    {
+        return DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == prefab);
     }
 
     protected static void Frames(int count)

@@ -36,16 +36,13 @@ public class LiveEventTests : GameTest
         return GameHost.Eos.Requests.Where(r => (string)r["zid"] == zid).Select(r => (string)r["assignments"][0]["experiment"]).ToArray();
     }
 
-    static T Screen<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
-    static string Label(Component screen, string name) { return screen.transform.Find(name).GetComponent<UILabel>().text; }
-    static int Count(string prefab) { return DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == prefab && !o.Dead); }
+    new static int Count(string prefab) { return DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == prefab && !o.Dead); }
     static void Merge(string prefab, int count)
     {
         var pieces = Enumerable.Range(0, count).Select(i => DrawnObject.Create(MatchObjectDefinition.Definitions[prefab], 6, 6)).ToList();
         pieces[0].MatchPartners = pieces.Skip(1).ToList();
         Assert.True(pieces[0].TryActivateMatch());
     }
-    static int Amount(CurrencyID currency = CurrencyID.Premium) { return GGServices.GetDB().GetInt("md__currency_" + currency); }
 
     [Fact]
     public void Start_FetchesTheEventInTwoSteps_SavesItsRecord_DownloadsItsImages_AndLoadsItsBundles()
@@ -131,7 +128,7 @@ public class LiveEventTests : GameTest
         GameHost.Execute("SetEnergy 25");
         Press(Screen<Modal_EventEntry>("Modal_EventEntry"), "ButtonLabel");
         Assert.Equal("Level_Event", Game.Instance.CurrentLevel.ID);
-        Assert.Equal(15, Amount(CurrencyID.Energy));
+        Assert.Equal(15, Balance(CurrencyID.Energy));
         Assert.True(GGEventManager.HasEventBeenStarted("Level_Event"));
     }
 
@@ -153,12 +150,12 @@ public class LiveEventTests : GameTest
         Assert.Equal("5/15", upsell.progressLabel.text);
         Press(upsell, "ButtonDescription");
         Assert.Equal("Not Enough Gems", Screen<Component_NGUI_ModalDialog1ButtonPlain>("Modal_Dialog1ButtonPlain").Header.text);
-        Assert.Equal((1, 50), (Amount(), GGEventManager.GetCurrentEventCurrency()));
+        Assert.Equal((1, 50), (Balance(CurrencyID.Premium), GGEventManager.GetCurrentEventCurrency()));
         Screen<Component_NGUI_ModalDialog1ButtonPlain>("Modal_Dialog1ButtonPlain").MainButtonPressed();
 
         GameHost.Execute("SetPremium 5");
         Press(upsell, "ButtonDescription");
-        Assert.Equal((3, 61, fireWhelps + 1), (Amount(), GGEventManager.GetCurrentEventCurrency(), Count("Dragon_Fire_1")));
+        Assert.Equal((3, 61, fireWhelps + 1), (Balance(CurrencyID.Premium), GGEventManager.GetCurrentEventCurrency(), Count("Dragon_Fire_1")));
         Screen<Component_NGUI_ModalDialog1ButtonPlain>("Modal_Dialog1ButtonPlain").MainButtonPressed();
         Frames(2);
         Assert.Null(GameObject.Find("ModalDialog_LiveEvent_Upsell"));
@@ -167,7 +164,7 @@ public class LiveEventTests : GameTest
         Assert.True(eventOver.gameObject.activeSelf);
         Assert.Equal("3", eventOver.ButtonDescription.text);
         Press(eventOver, "ButtonDescription");
-        Assert.Equal((0, 81, 1), (Amount(), GGEventManager.GetCurrentEventCurrency(), Count("Dragon_Event_1")));
+        Assert.Equal((0, 81, 1), (Balance(CurrencyID.Premium), GGEventManager.GetCurrentEventCurrency(), Count("Dragon_Event_1")));
         Screen<Component_NGUI_ModalDialog1ButtonPlain>("Modal_Dialog1ButtonPlain").MainButtonPressed();
         Assert.False(eventOver.gameObject.activeSelf);
         Assert.Equal(81, BrataRen.MergeDragons.GGSaveLoad.LoadPlayerData().eventsData.Single().m_eventProgress);
@@ -203,7 +200,7 @@ public class LiveEventTests : GameTest
         Assert.NotNull(GameObject.Find("Modal_Dialog1ButtonPlain"));
         GameHost.Execute("SetPremium 20");
         Press(gacha, "costLabel_Medium");
-        Assert.Equal(5, Amount());
+        Assert.Equal(5, Balance(CurrencyID.Premium));
         Assert.False(gacha.gameObject.activeSelf);
     }
 

@@ -10,11 +10,6 @@ public class ModerationScreenTests : GameTest
 {
     readonly GGUserModel friend = new GGUserModel { Name = "Rex", ServogramId = "srv-" + System.Guid.NewGuid().ToString("N") };
 
-    static T Screen<T>(string name) where T : Component
-    {
-        var go = GameObject.Find(name);
-        return go == null ? null : go.GetComponent<T>();
-    }
 
     [Fact]
     public void ReportDialog_SendsTheReportWithTheChosenReasonAndDetail_ThenShowsReportSent()

@@ -6,7 +6,7 @@ using Xunit;
 
 public class RewardTests : GameTest
 {
-    static int Gems { get { return GGServices.GetDB().GetInt("md__currency_Premium"); } }
+    static int Gems { get { return Balance(CurrencyID.Premium); } }
 
     static List<string> BroughtHome()
     {

@@ -101,8 +101,8 @@ public class SettingsTests : GameTest
         var screen = Object.FindObjectOfType<ApplyScreenSize>().GetComponent<UIWidget>();
         Frames(1);
         Assert.Equal(new[] { 720, 1280 }, new[] { screen.width, screen.height });
-        Screen.width = 1920;
-        Screen.height = 1080;
+        UnityEngine.Screen.width = 1920;
+        UnityEngine.Screen.height = 1080;
         try
         {
             Frames(31);
@@ -110,8 +110,8 @@ public class SettingsTests : GameTest
         }
         finally
         {
-            Screen.width = 1080;
-            Screen.height = 1920;
+            UnityEngine.Screen.width = 1080;
+            UnityEngine.Screen.height = 1920;
         }
         Assert.NotNull(UIPanelManager.Instance.HUDPanel);
     }
