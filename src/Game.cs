@@ -222,8 +222,9 @@ public class Game : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaves the level for the world map, saving the camp when leaving it; i_reload enters the map
-	/// again when already there, so that it shows changed level data.
+	/// Leaves the level for the world map, saving the camp when leaving it, and shows the highest
+	/// unlocked level in the map's level panel; i_reload enters the map again when already there, so
+	/// that it shows changed level data.
 	/// </summary>
 	public void Request_LoadWorldMap(bool i_reload)
 	{
@@ -242,6 +243,7 @@ public class Game : MonoBehaviour
 			CurrentLevel = null;
 		}
 		GameState = GameStateID.WorldMap;
+		WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.Show(WorldMapManager.Instance.GetHighestUnlockedLevel().m_levelID);
 	}
 
 	/// <summary>

@@ -161,6 +161,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 		Game.Instance.CurrentLevel.BringHomeMenuDone();
 	}
 
+	/// <summary>
+	/// The HUD's world map button leaves for the map.
+	/// </summary>
+	public void Event_WorldMapButtonClicked()
+	{
+		Game.Instance.Request_LoadWorldMap(false);
+	}
+
 	public void ShowDailyQuest()
 	{
 		DailyQuestPanel.Show();

@@ -2,7 +2,7 @@ using BrataRen.MergeDragons.Components;
 using UnityEngine;
 
 /// <summary>
-/// The world map's HUD: the level panel, its dialogs and the debug labels.
+/// The world map's HUD: the level panel, the button home, its dialogs and the debug labels.
 /// </summary>
 public class WorldMap_UIEventHandler : Singleton<WorldMap_UIEventHandler>
 {
@@ -27,6 +27,22 @@ public class WorldMap_UIEventHandler : Singleton<WorldMap_UIEventHandler>
 	public void HideRateButton()
 	{
 		RateButton.SetActive(false);
+	}
+
+	/// <summary>
+	/// The level panel shows on the map only; entering the map shows it (Game.Request_LoadWorldMap).
+	/// </summary>
+	void Update()
+	{
+		if (!Game.InWorld)
+		{
+			LevelInfoPanelScript.gameObject.SetActive(false);
+		}
+	}
+
+	public void Event_HomeButtonClicked()
+	{
+		Game.Instance.Request_LoadHome(false);
 	}
 
 	public void UnlockAllLevelsButtonClicked()

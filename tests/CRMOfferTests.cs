@@ -111,7 +111,8 @@ public class CRMOfferTests : GameTest
         Assert.Empty(offers.GetOffers());
 
         // A won level asks with its ID; closing the one-time offer asks first, and its time runs out.
-        WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_1", false, null, null);
+        GameHost.Execute("SetEnergy 50");
+        PlayNextLevel();
         GameHost.Execute("Win");
         Assert.True(EngineLoop.RunUntil(() => offers.GetOffers().Count == 1, 150));
         Assert.False(Shown(popup));

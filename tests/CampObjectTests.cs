@@ -69,13 +69,12 @@ public class CampObjectTests : GameTest
         Assert.Null(Spawned("Rock_1").transform.Find("ParticlesToRemove"));
 
         GameHost.Execute("SetEnergy 50");
-        Game.Instance.Request_LoadWorldMap(false);
-        WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_1", true, null, null);
+        PlayNextLevel();
         var goal = Object.FindObjectOfType<Component_ToWinPanel>();
         Assert.Equal("1", goal.m_label_count.text);
         Assert.Equal("Wonder Dragon", goal.m_label_objectName.text);
-        Game.Instance.Request_LoadWorldMap(false);
-        WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_2", true, null, null);
+        GameHost.Execute("WinNextLevel");
+        PlayNextLevel();
         Frames(1);
         Assert.Equal("Wonder Elder", Object.FindObjectOfType<Component_ToWinPanel>().m_label_objectName.text);
     }

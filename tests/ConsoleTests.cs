@@ -156,7 +156,8 @@ public class ConsoleTests : GameTest
         Run("ToggleLevelUnlocks");
         Assert.True(WorldMapManager.Instance.m_allLevelsUnlocked);
 
-        WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_2", true, null, null);
+        PlayNextLevel();
+        Assert.Equal("Level_2", Game.Instance.CurrentLevel.ID);
         Run("SpawnNextEnemy");
         Run("ForceAnEnemy");
         Run("NextOnslaught");

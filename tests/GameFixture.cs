@@ -110,6 +110,13 @@ public abstract class GameTest : IDisposable
         for (int i = 0; i < count; i++) EngineLoop.Tick(GameHost.FrameSeconds);
     }
 
+    /// <summary>The HUD's world map button, then the map's play button: the highest unlocked level, for its energy.</summary>
+    protected static void PlayNextLevel()
+    {
+        Press(InLevel_UIEventHandler.Instance, "WorldMapButton");
+        Press(WorldMap_UIEventHandler.Instance.LevelInfoPanelScript, "PlayButton");
+    }
+
     public virtual void Dispose()
     {
         EngineLoop.Quit();

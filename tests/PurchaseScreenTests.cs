@@ -189,12 +189,14 @@ public class PurchaseScreenTests : PurchaseTest
     {
         GameHost.Boot();
         Frames(2);
+        GameHost.Execute("SetEnergy 50");
         for (int i = 0; i < 2; i++)
         {
-            Assert.True(WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_1", false, null, null));
+            PlayNextLevel();
             GameHost.Execute("Win");
         }
-        Game.Instance.LoadHomeCamp();
+        Press(InLevel_UIEventHandler.Instance, "WorldMapButton");
+        Press(WorldMap_UIEventHandler.Instance, "HomeButton");
         var hud = InLevel_UIEventHandler.Instance;
         var room = hud.VictoryChestRoom;
         var panel = hud.VictoryChestPurchaseConfirmation;

@@ -22,18 +22,25 @@ public class RewardTests : GameTest
         return dialog.Header.text;
     }
 
+    /// <summary>The level the map's panel shows, played from the camp or the map.</summary>
     static void EnterLevel(string levelID)
     {
         GameHost.Execute("SetEnergy 50");
-        Game.Instance.Request_LoadWorldMap(false);
-        Assert.True(WorldMapManager.TryEnterLevelAndChargeProperEnergyCost(levelID, true, null, null));
+        PlayNextLevel();
+        Assert.Equal(levelID, Game.Instance.CurrentLevel.ID);
     }
 
     [Fact]
     public void WinningALevel_OffersThePackages_ChargesGemsForTheChosenOne_AndSavesAndListsWhatGoesHome()
     {
         GameHost.Boot();
+        GameHost.Execute("SetEnergy 4");
+        PlayNextLevel();
+        var panel = WorldMap_UIEventHandler.Instance.LevelInfoPanelScript;
+        Assert.Equal("Level_1 5", Label(panel, "m_levelName") + " " + Label(panel, "m_energyCost"));
+        Assert.True(Game.InWorld);
         EnterLevel("Level_1");
+        Assert.Equal(45, Balance(CurrencyID.Energy));
         GameHost.Execute("SpawnObjectType Dragon_Wonder_2 2");
         GameHost.Execute("SpawnObjectType Dragon_Wonder_3");
         GameHost.Execute("SpawnObjectType Dragon_Nature_2");
@@ -77,6 +84,7 @@ public class RewardTests : GameTest
     public void Packages_DrawEachMadeObjectOnce_FromTheTiersTheyAllow_AndPricesAddUpTier()
     {
         GameHost.Boot();
+        GameHost.Execute("WinNextLevel");
         EnterLevel("Level_2");
         GameHost.Execute("SpawnObjectType Dragon_Wonder_2 3");
         GameHost.Execute("SpawnObjectType Dragon_Wonder_3 2");
@@ -105,6 +113,7 @@ public class RewardTests : GameTest
     public void WinningAChallenge_ShowsItsReward_OkKeepsOne_AndGemsDoubleIt()
     {
         GameHost.Boot();
+        for (int i = 0; i < 3; i++) GameHost.Execute("WinNextLevel");
         EnterLevel("Level_Challenge_1");
         Frames(30);
         GameHost.Execute("Win");
