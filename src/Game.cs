@@ -136,7 +136,8 @@ public class Game : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Brings back the saved home camp, or lays out the starting camp on a first start.
+	/// Brings back the saved home camp, or lays out the starting camp on a first start, and places
+	/// the rewards waiting to be brought home in it.
 	/// </summary>
 	public void LoadHomeCamp()
 	{
@@ -169,6 +170,7 @@ public class Game : MonoBehaviour
 			}
 			GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
 		}
+		SaveLoad.BringHomeRewards();
 		DailyQuestManager.OnEnterCamp();
 	}
 

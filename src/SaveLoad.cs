@@ -6,7 +6,8 @@ using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
-/// Rewards won away from home wait in the DB until they are brought home; and wiping every save.
+/// Rewards won away from home wait in the DB until entering the home camp brings them home; and
+/// wiping every save.
 /// </summary>
 public static class SaveLoad
 {
@@ -49,6 +50,22 @@ public static class SaveLoad
 	{
 		List<SaveData_DrawnObject> rewards = getBringHomeRewards();
 		return rewards.Count == 0 ? null : new SaveData_BringHome { m_drawnObjectsData = rewards };
+	}
+
+	/// <summary>
+	/// Places the rewards waiting to be brought home in the camp and saves it; a reward the full camp
+	/// has no cell for keeps waiting.
+	/// </summary>
+	public static void BringHomeRewards()
+	{
+		List<SaveData_DrawnObject> rewards = getBringHomeRewards();
+		if (rewards.Count == 0)
+		{
+			return;
+		}
+		rewards.RemoveAll(reward => DrawnObject.LoadFromSave_Entity(reward) != null);
+		GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+		GGServices.GetDB().SetString(k_dbKeyBringHome, JsonConvert.SerializeObject(rewards), true);
 	}
 
 	/// <summary>

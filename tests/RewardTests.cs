@@ -22,6 +22,11 @@ public class RewardTests : GameTest
         return dialog.Header.text;
     }
 
+    static List<string> Camp()
+    {
+        return DrawnObject.GuidMap.Values.Select(o => o.Definition.PrefabName).OrderBy(p => p).ToList();
+    }
+
     /// <summary>The level the map's panel shows, played from the camp or the map.</summary>
     static void EnterLevel(string levelID)
     {
@@ -147,5 +152,29 @@ public class RewardTests : GameTest
         Frames(20);
         Assert.True(Game.InWorld);
         Assert.Equal(3, BroughtHome().Count);
+    }
+
+    [Fact]
+    public void RewardsWonInALevel_AreInTheCampWhenTheMapLeadsHome_AndStayThereAfterARestart()
+    {
+        GameHost.Boot();
+        var camp = Camp();
+        EnterLevel("Level_1");
+        GameHost.Execute("SpawnObjectType Dragon_Nature_2");
+        GameHost.Execute("Win");
+        Press(Singleton<Component_NGUI_LevelRewards>.Instance, "RewardFree");
+        Press(InLevel_UIEventHandler.Instance, "LevelRewardsDoneButton");
+        Press(InLevel_UIEventHandler.Instance, "LevelRewardsContinueButton");
+        var withRewards = camp.Concat(BroughtHome()).OrderBy(p => p).ToList();
+        Assert.NotEqual(camp, withRewards);
+
+        Press(WorldMap_UIEventHandler.Instance, "HomeButton");
+        Assert.True(Game.InHomeCampArea);
+        Assert.Equal(withRewards, Camp());
+        Assert.Empty(BroughtHome());
+        EngineLoop.Quit();
+        Restart();
+        GameHost.Boot();
+        Assert.Equal(withRewards, Camp());
     }
 }
