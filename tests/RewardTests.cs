@@ -71,6 +71,17 @@ public class RewardTests : GameTest
 
         Press(hud, "LevelRewardsContinueButton");
         Assert.True(Game.InWorld);
+
+        EnterLevel("Level_2");
+        GameHost.Execute("SpawnObjectType Dragon_Wonder_2");
+        GameHost.Execute("Win");
+        Frames(1);
+        rewards = Singleton<Component_NGUI_LevelRewards>.Instance;
+        GameHost.Execute("SetPremium 1000");
+        Press(rewards, "RewardExalted");
+        Press(hud, "LevelRewardsDoneButton");
+        rows = rewards.RewardsReviewList_Grid.GetComponentsInChildren<Component_NGUI_RewardScrollItem>();
+        Assert.Equal(new[] { "Wonder Dragon" }, rows.Select(r => r.m_itemName.text).Where(n => MatchObjectDefinition.Definitions.Values.First(d => d.Name == n).TakeHomeTier > 0));
     }
 
     [Fact]

@@ -24,6 +24,9 @@ public class SettingsTests : GameTest
         Assert.Null(GameObject.Find("Modal_LanguageSelector"));
         Assert.Equal("D'accord", ScriptLocalization.Script.Button_Okay);
         Assert.Equal("Dreamflowers", ScriptLocalization.Get("Chain/Dreamflower"));
+        Press(InLevel_UIEventHandler.Instance, "LanguageButton");
+        items = Object.FindObjectOfType<Modal_LanguageSelector>().m_grid.GetComponentsInChildren<LanguageSelectorItem>();
+        Assert.Equal(new[] { "English", "Français" }, items.Select(i => i.label_languageName.text));
 
         EngineLoop.Quit();
         Restart();

@@ -267,11 +267,17 @@ namespace UnityEngine
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
         public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
 
+        // The copy gets the serialized fields' values; every field the engine does not serialize
+        // (private without SerializeField, NonSerialized, readonly) starts as a new instance's does.
         internal virtual Component CloneFor(GameObject owner)
         {
             var c = (Component)MemberwiseClone();
             c.go = owner;
             c.destroyed = false;
+            var fresh = GetType().Assembly == typeof(Component).Assembly ? null : Activator.CreateInstance(GetType(), true);
+            for (var type = GetType(); fresh != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.IsInitOnly) f.SetValue(c, f.GetValue(fresh));
             return c;
         }
 
