@@ -51,9 +51,13 @@ public class DailyTests : GameTest
         Press(modal, "collectRewardButton");
         Assert.InRange(DrawnObject.GuidMap.Count - (before - 1), reward, reward + 2);
         Assert.Equal(1, quests.Quest.numOfQuestsCompleted);
+        Frames(2);
         Assert.Null(quests.Quest.activeQuestInfo);
         Assert.False(modal.transition.gameObject.activeSelf);
         Assert.False(hud.DailyQuestProgress.gameObject.activeSelf);
+        quests.Quest.lastRefreshTime = System.DateTime.UtcNow.AddHours(-25);
+        Frames(1);
+        Assert.True(hud.DailyQuestProgress.gameObject.activeSelf);
     }
 
     [Fact]

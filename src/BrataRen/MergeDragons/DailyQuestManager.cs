@@ -43,7 +43,7 @@ namespace BrataRen.MergeDragons
 		}
 
 		/// <summary>
-		/// The camp was entered: the feature turns on, and a quest is rolled when none is running.
+		/// The camp was entered: the feature turns on, and a quest is rolled when the day is over.
 		/// </summary>
 		public void OnEnterCamp()
 		{
@@ -62,7 +62,7 @@ namespace BrataRen.MergeDragons
 			{
 				return;
 			}
-			if (Active == null || DateTime.UtcNow >= QuestEndTime)
+			if (DateTime.UtcNow >= QuestEndTime)
 			{
 				RollQuest();
 			}
