@@ -29,6 +29,14 @@ public class GGDailyChestView : MonoBehaviour
         progressMeterRider = meter.ProgressBar.GetComponent<Component_ProgressMeterRider>();
     }
 
+    /// <summary>
+    /// A tap on the chest collects it once it is unlocked.
+    /// </summary>
+    private void OnClick()
+    {
+        BrataRen.MergeDragons.GGDailyChestsManager.CollectDailyChest(GetComponentInChildren<DrawnObject>());
+    }
+
     private void Update()
     {
         Chest.SetActive(BrataRen.MergeDragons.GGDailyChestsManager.IsDailyChestUnlocked());

@@ -102,15 +102,16 @@ public class DailyTests : GameTest
         Assert.Matches("^Next in (23h 59m|24h 0m)", meter.OptionalLabel_1.text);
         Assert.False(chest.transform.Find("Chest").gameObject.activeSelf);
         Assert.True(chest.transform.Find("LeftFlameSmall").gameObject.activeSelf);
-        Assert.False(GGDailyChestsManager.CollectDailyChest(chest.GetComponent<DrawnObject>()));
+        int before = DrawnObject.GuidMap.Count;
+        UICamera.Tap(chest.gameObject);
+        Assert.Equal(before, DrawnObject.GuidMap.Count);
 
         GameHost.Execute("SpawnNextDailyChest");
         Frames(1);
         Assert.Equal("Collect (#1)", meter.OptionalLabel_1.text);
         Assert.True(chest.transform.Find("Chest").gameObject.activeSelf);
         Assert.Equal("Chest_Daily_Small", GGDailyChestsManager.GetNextChest().ChestId);
-        int before = DrawnObject.GuidMap.Count;
-        Assert.True(GGDailyChestsManager.CollectDailyChest(chest.GetComponent<DrawnObject>()));
+        UICamera.Tap(chest.gameObject);
         Assert.Equal(before + 2 + DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == "JeweledEggNormal"), DrawnObject.GuidMap.Count);
         Assert.Contains(DrawnObject.GuidMap.Values, o => o.Definition.PrefabName == "Life_Orb_1_Root");
         Assert.Equal(1, GGDailyChestsManager.GetTotalChestsCollected());
