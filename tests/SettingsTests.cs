@@ -54,6 +54,7 @@ public class SettingsTests : GameTest
         Frames(1);
         var dialog = Object.FindObjectOfType<Component_NGUI_ModalRateApp>();
         Assert.Equal("+55", dialog.m_rewardAmountLabel.text);
+        Assert.Equal("Dragon_Crimson_1_Root", dialog.m_dragonIcon.GetComponentInChildren<DrawnObject>().Definition.PrefabName);
         Assert.Same(UIPanelManager.Instance.ModalPanel.transform, dialog.m_screenBackdrop.leftAnchor.target);
         Press(dialog, "RemindMeButton");
         Assert.Null(GameObject.Find("Modal_RateApp"));
