@@ -24,6 +24,9 @@ public class SettingsTests : GameTest
         Assert.Null(GameObject.Find("Modal_LanguageSelector"));
         Assert.Equal("D'accord", ScriptLocalization.Script.Button_Okay);
         Assert.Equal("Dreamflowers", ScriptLocalization.Get("Chain/Dreamflower"));
+        Press(InLevel_UIEventHandler.Instance, "LanguageButton");
+        items = Object.FindObjectOfType<Modal_LanguageSelector>().m_grid.GetComponentsInChildren<LanguageSelectorItem>();
+        Assert.Equal(new[] { "English", "Français" }, items.Select(i => i.label_languageName.text));
 
         EngineLoop.Quit();
         Restart();
@@ -51,6 +54,7 @@ public class SettingsTests : GameTest
         Frames(1);
         var dialog = Object.FindObjectOfType<Component_NGUI_ModalRateApp>();
         Assert.Equal("+55", dialog.m_rewardAmountLabel.text);
+        Assert.Equal("Dragon_Crimson_1_Root", dialog.m_dragonIcon.GetComponentInChildren<DrawnObject>().Definition.PrefabName);
         Assert.Same(UIPanelManager.Instance.ModalPanel.transform, dialog.m_screenBackdrop.leftAnchor.target);
         Press(dialog, "RemindMeButton");
         Assert.Null(GameObject.Find("Modal_RateApp"));
