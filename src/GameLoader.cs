@@ -127,12 +127,16 @@ public class GameLoader : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Signs in to the backend for the cloud save, and starts the sync manager against the save
-	/// server, syncing while the cloud save is on.
+	/// Signs in to the backend for the cloud save, then uploads what is pending, and starts the sync
+	/// manager against the save server, syncing while the cloud save is on.
 	/// </summary>
 	private void startCloudSave(GGCloudSaveManager i_cloudSave)
 	{
-		i_cloudSave.Initialize(() => log("Cloud save: " + (i_cloudSave.isActive ? "on" : "off")));
+		i_cloudSave.Initialize(() =>
+		{
+			log("Cloud save: " + (i_cloudSave.isActive ? "on" : "off"));
+			GGSaveLoad.CloudSavePending();
+		});
 		GGSyncManager.SetEnabled(i_cloudSave.isActive);
 		string url = BrataRen.Framework.Context.Context.GetInstance().GetData(GameBackendService.CONTEXT, GameBackendService.KEY__URL) as string;
 		GGSyncManager.CreateInstance(new GGHttpSyncManager(url, this), this);

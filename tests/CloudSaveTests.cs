@@ -44,6 +44,8 @@ public class CloudSaveTests : GameTest
 
     static void TapCloudButton() { Singleton<HUD_Button_CloudSettings>.Instance.cloudButton.OnClick(); }
 
+    static string CloudLabel { get { return Singleton<HUD_Button_CloudSettings>.Instance.cloudLabel.text; } }
+
     static void Tap(string i_popup, string i_button) { Press(GameObject.Find(i_popup).transform, i_button); }
 
     static List<string> LocalCamp() { return DrawnObject.GuidMap.Values.Where(o => !o.Dead).Select(o => o.Definition.PrefabName).OrderBy(p => p).ToList(); }
@@ -67,7 +69,7 @@ public class CloudSaveTests : GameTest
     }
 
     [Fact]
-    public void CloudSave_LinksAndUploadsTheCamp_ASecondDeviceChoosesBetweenTheSaves_AndTheButtonTurnsItOff()
+    public void CloudSave_LinksAndUploadsTheCamp_ASecondDeviceChoosesBetweenTheSaves_KeepingItsOwnLeavesTheFirstActive_LoadingTakesTheSave()
     {
         StartDevice(dataPath, "2.0.0");
         TapCloudButton();
@@ -93,17 +95,26 @@ public class CloudSaveTests : GameTest
         Assert.Equal(ownCamp, LocalCamp());
         Assert.Equal(firstCamp, Camp(CloudFile("Level_Home")));
 
+        StartDevice(dataPath, "2.0.0");
+        Assert.True(EngineLoop.RunUntil(() => CloudLabel == "Cloud save: on", 100));
+        AddEgg();
+        Assert.True(EngineLoop.RunUntil(() => Camp(CloudFile("Level_Home")).Count(p => p == "Egg_Fire") == 2 && !Cloud.isSyncing && Cloud.isActive, 100));
+        firstCamp = LocalCamp();
+
         StartDevice(otherDevice, "2.0.0");
         TapCloudButton();
         Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Modal_Dialog2Button") != null, 100));
         Tap("Modal_Dialog2Button", "ConfirmButton");
-        Assert.True(EngineLoop.RunUntil(() => Cloud.isActive, 100));
+        Assert.True(EngineLoop.RunUntil(() => Cloud.isActive && !Cloud.isSyncing, 100));
         Assert.Equal(firstCamp, LocalCamp());
         Assert.Equal(firstCamp, Camp(File.ReadAllText(Path.Combine(otherDevice, "playerdata.json"))));
 
         TapCloudButton();
         Assert.False(Cloud.isActive);
-        Assert.Equal("Cloud save: off", Singleton<HUD_Button_CloudSettings>.Instance.cloudLabel.text);
+        Assert.Equal("Cloud save: off", CloudLabel);
+
+        StartDevice(dataPath, "2.0.0");
+        Assert.True(EngineLoop.RunUntil(() => !Cloud.isActive && CloudLabel == "Cloud save: off", 100));
     }
 
     [Fact]
@@ -150,7 +161,7 @@ public class CloudSaveTests : GameTest
     }
 
     [Fact]
-    public void PendingIds_SurviveARestartWhileTheServerIsDown_AndGoUpWithTheNextSave()
+    public void PendingIds_SurviveARestartWhileTheServerIsDown_AndGoUpOnceTheNextStartSignsIn()
     {
         StartDevice(dataPath, version);
         TapCloudButton();
@@ -164,9 +175,7 @@ public class CloudSaveTests : GameTest
         Assert.Equal(new[] { "Level_Home", "_ownedMonsters", "_wallet" }, Cloud.GetPending().OrderBy(id => id, StringComparer.Ordinal));
         GameHost.Backend.Start();
         StartDevice(dataPath, version);
-        Assert.True(Cloud.isActive);
-        AddEgg();
-        Assert.True(EngineLoop.RunUntil(() => !Cloud.HasPending() && Camp(CloudFile("Level_Home")).Count(p => p == "Egg_Fire") == 2, 100));
+        Assert.True(EngineLoop.RunUntil(() => !Cloud.HasPending() && Camp(CloudFile("Level_Home")).Contains("Egg_Fire") && CloudLabel == "Cloud save: on", 100));
     }
 
     [Fact]

@@ -20,8 +20,8 @@ namespace Stubs.Servers
     public class BackendServer : LoopbackServer
     {
         /// <summary>
-        /// The cloud save of one Facebook user: file id to data, its metadata, the device linked last
-        /// (the one that may write it) and the device that wrote it last.
+        /// The cloud save of one Facebook user: file id to data, its metadata, the device that holds it
+        /// and the device that wrote it last.
         /// </summary>
         public class CloudSave
         {
@@ -174,9 +174,9 @@ namespace Stubs.Servers
         }
 
         /// <summary>
-        /// Links the Facebook user's cloud save to the calling device, which becomes the one that may
-        /// write it (another device that held it is no longer active). A save that another device
-        /// wrote is sent back, for the player to choose.
+        /// Links the Facebook user's cloud save to the calling device. A save that another device wrote
+        /// is sent back, for the player to choose; the device that holds the save keeps it until a
+        /// linked device uploads (having loaded the save, or over it).
         /// </summary>
         private JObject SyncDataWithFacebookAuth(string playerId, JObject request)
         {
@@ -189,23 +189,26 @@ namespace Stubs.Servers
                 data["save_data"] = JsonConvert.SerializeObject(save.Data);
                 data["save_metadata"] = save.Metadata;
             }
-            save.ActiveDevice = playerId;
             facebookLinks[playerId] = facebookId;
             return Ok(data);
         }
 
         private JObject IsPlayerActive(string playerId, JObject request)
         {
-            bool linked = facebookLinks.TryGetValue(playerId, out var facebookId);
-            bool active = linked && saves[facebookId].ActiveDevice == playerId;
-            return Ok(new JObject { ["isActive"] = active, ["reason"] = active ? string.Empty : linked ? "Another device uses this save" : "No save is linked" });
+            bool active = facebookLinks.ContainsKey(playerId);
+            return Ok(new JObject { ["isActive"] = active, ["reason"] = active ? string.Empty : "Another device uses this save, or none is linked" });
         }
 
-        /// <summary>Stores the files sent: all of the save, or with isPartial only those it names.</summary>
+        /// <summary>
+        /// Stores the files sent: all of the save, or with isPartial only those it names. The linked
+        /// device that uploads holds the save; one that held it before is no longer linked.
+        /// </summary>
         private JObject UploadSaveData(string playerId, JObject request)
         {
-            if (!facebookLinks.TryGetValue(playerId, out var facebookId) || saves[facebookId].ActiveDevice != playerId) return Error("ERROR_DEVICE_DEACTIVATED");
+            if (!facebookLinks.TryGetValue(playerId, out var facebookId)) return Error("ERROR_DEVICE_DEACTIVATED");
             var save = saves[facebookId];
+            if (save.ActiveDevice != null && save.ActiveDevice != playerId) facebookLinks.Remove(save.ActiveDevice);
+            save.ActiveDevice = playerId;
             if ((long)request["isPartial"] == 0) save.Data.Clear();
             foreach (var file in JsonConvert.DeserializeObject<Dictionary<string, string>>((string)request["data"])) save.Data[file.Key] = file.Value;
             save.Metadata = (string)request["metadata"];

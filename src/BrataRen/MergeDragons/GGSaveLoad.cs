@@ -64,6 +64,17 @@ namespace BrataRen.MergeDragons
 		}
 
 		/// <summary>
+		/// Uploads the sync files still pending, as this device's save holds them.
+		/// </summary>
+		public static void CloudSavePending()
+		{
+			if (Game.Instance.CloudSaveManager.HasPending())
+			{
+				cloudSave(GetSyncFiles(LoadPlayerData() ?? new SaveData_PlayerData()), Game.Instance.CloudSaveManager.GetPending().ToList(), true, null);
+			}
+		}
+
+		/// <summary>
 		/// Makes the sync files this device's save: the wallet and the camp (shown again if it is
 		/// loaded) are written here, and all of them replace the sync manager's files, flushed to the
 		/// server at once.

@@ -12,7 +12,10 @@ namespace BrataRen.MergeDragons.UI
 		public UIButton cloudButton;
 		public UILabel cloudLabel;
 
-		void Start()
+		/// <summary>
+		/// The label follows the cloud save, which the start's sign-in may turn off or upload.
+		/// </summary>
+		void Update()
 		{
 			RefreshVisualState();
 		}
@@ -70,6 +73,11 @@ namespace BrataRen.MergeDragons.UI
 					if (!loaded)
 					{
 						GuiManager.ShowModal_1Button("Cloud save", "The game in the cloud could not be loaded.");
+					}
+					else
+					{
+						// The upload tells the backend that this device holds the save now.
+						GGSaveLoad.CloudSaveAll(null);
 					}
 					RefreshVisualState();
 				}),
