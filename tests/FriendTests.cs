@@ -167,7 +167,7 @@ public class FriendTests : FriendTest
 public class FriendHubTests : FriendTest
 {
     [Fact]
-    public void Hub_ListsFriendsRequestsAndSuggestions_FindsByTag_AddsAndAnswersRequests()
+    public void Hub_ListsFriendsRequestsAndSuggestions_FindsByTag_AddsAndAnswersRequests_TheOwnRowOpensTheCampProfile()
     {
         SignIn();
         SetProfile("Me Camp");
@@ -202,6 +202,9 @@ public class FriendHubTests : FriendTest
         Press(Row(hub.InboxList, ann.Name), "InboxFriendContainer/blockButton");
         Assert.True(EngineLoop.RunUntil(() => GameHost.Nakama.Find(MyId).Edges.TryGetValue(ann.Id, out var state) && state == 3, 300));
         Assert.True(EngineLoop.RunUntil(() => Rows(hub.InboxList).Length == 0 && hub.RequestCountPip.FriendMessagePipValueLabel.text == "0", 300));
+
+        PressShown(Row(hub.FriendList, "Me Camp"), "PlayerProfileContainer");
+        Assert.NotNull(Screen<Component_NGUI_EditCampProfile>("ModalEditCamp"));
     }
 }
 
@@ -423,7 +426,7 @@ public class FriendSocialTests : FriendTest
         SignIn();
         var button = GameObject.Find("HUD").GetComponent<HubButton>();
         Frames(40);
-        Assert.False(button.FriendHubButton.activeSelf);
+        Assert.DoesNotContain(new[] { button.FriendHubButton, button.FriendsHubBannedIcon, button.FriendHubDisabledIcon, button.FriendNoGiftCooldownPipContainer }, icon => icon.activeSelf);
         SetProfile("Me Camp");
         Assert.True(EngineLoop.RunUntil(() => button.FriendHubButton.activeSelf && !button.FriendHubDisabledIcon.activeSelf, 300));
         Assert.False(button.FriendsHubBannedIcon.activeSelf);

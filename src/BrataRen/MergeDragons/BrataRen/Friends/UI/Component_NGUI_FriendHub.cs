@@ -58,7 +58,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends.UI
 			_service.GetFriendLists(friends =>
 			{
 				Clear(FriendList);
-				AddRow(FriendList).Init(_service.GetMyUserModel());
+				AddRow(FriendList).Init(_service.GetMyUserModel(), OnSendGift, OnVisit, OnShowHide, OnBlockFriend, OnReport);
 				foreach (GGUserModel.Friend friend in friends)
 				{
 					Component_NGUI_FriendScrollItem row = AddRow(FriendList);
