@@ -246,6 +246,11 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
 	public void ShopButtonPressed()
 	{
+		if (!Game.CanMakePurchase())
+		{
+			PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(I2.Loc.ScriptLocalization.Script.Dialog_PurchaseFail_NoPurchaseMode_Title, I2.Loc.ScriptLocalization.Script.Dialog_PurchaseFail_NoPurchaseMode_Body), PopupAdditionMode.STACK);
+			return;
+		}
 		Component_NGUI_PremiumCurrencyMenu.TriggerMenu(false, true);
 	}
 

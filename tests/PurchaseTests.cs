@@ -169,9 +169,13 @@ public class PurchaseTests : PurchaseTest
         Assert.Equal("No-purchase mode on", TopDialog());
         Assert.True(hud.PremiumPurchaseButton.m_purchaseLockIcon.activeSelf);
 
-        Press(hud.PremiumPurchaseButton, "m_button");
-        Assert.Equal("Purchases Off", TopDialog());
-        Assert.Null(Top<Component_NGUI_PremiumCurrencyMenu>(Component_NGUI_PremiumCurrencyMenu.PopupName));
+        foreach (var button in new Component[] { hud.PremiumPurchaseButton.transform.Find("m_button"), hud.ShopButton.transform })
+        {
+            Press(Top<Component_NGUI_ModalDialog1ButtonPlain>("Modal_Dialog1ButtonPlain"), "Button");
+            Press(button);
+            Assert.Equal("Purchases Off", TopDialog());
+            Assert.Null(Top<Component_NGUI_PremiumCurrencyMenu>(Component_NGUI_PremiumCurrencyMenu.PopupName));
+        }
 
         EngineLoop.Quit();
         Restart();
