@@ -158,7 +158,6 @@ public class PurchaseTests : PurchaseTest
         Frames(2);
         var hud = InLevel_UIEventHandler.Instance;
         var gate = OpenGate("Off", "Enable");
-        gate.m_input.value = Code(gate) == "0000" ? "1111" : "0000";
         Press(gate, "EnterButton");
         Assert.False(Game.NoPurchaseModeOn);
         Assert.Equal("That number is not right. Try this one:", gate.m_bodyLabel.text);

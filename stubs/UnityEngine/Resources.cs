@@ -8,8 +8,8 @@
 // if there is one, with that view's components), unless the root holds a component of that type,
 // which the field then points at (unless the view wires or moves the field's child); a button that no field holds gets a child named after it, calling
 // the root's component that has the handler; an array field gets the number of children that
-// "counts" gives it, a list field the number that "lists" gives it; "refs" points a field at the
-// object at that path from the prefab's root; "parents" moves a child under another's; "group" is
+// "counts" gives it, a list field the number that "lists" gives it; "refs" points a field (a widget's
+// own too, such as an input's label) at the object at that path from the prefab's root; "parents" moves a child under another's; "group" is
 // the toggle group of the root's UIToggle. A field marked NonSerialized is left alone, as the
 // engine leaves it. A text file there (.txt, .json) loads as a TextAsset, an image (.png, a placeholder) as a texture. Missing art stays blank.
 // Not the engine's.
@@ -89,10 +89,12 @@ namespace UnityEngine
         {
             foreach (var comp in go.GetComponents<MonoBehaviour>())
             {
-                for (var type = comp.GetType(); type != null && type.Assembly != typeof(Resources).Assembly; type = type.BaseType)
+                for (var type = comp.GetType(); type != null && type != typeof(Object); type = type.BaseType)
                 {
                     foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
+                        // A stand-in widget's own fields are left alone but for a ref, such as an input's label.
+                        if (type.Assembly == typeof(Resources).Assembly && !(view != null && view.refs.ContainsKey(f.Name))) continue;
                         // A list the prefab fills replaces the one the field starts with, as the engine's does.
                         if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || (f.GetValue(comp) != null && !(view != null && view.lists.ContainsKey(f.Name)))) continue;
                         if (view != null && view.prefabs.TryGetValue(f.Name, out var prefabName))
