@@ -33,12 +33,10 @@ public class PurchaseScreenTests : PurchaseTest
     }
 
     [Fact]
-    public void TimedBundle_ShowsItsItemsAndCountdown_RefusesTooFewGems_AndAwardsTheContents()
+    public void TimedBundle_FromTheSheet_ShowsItsItemsAndCountdown_RefusesTooFewGems_AndAwardsTheContentsOnce()
     {
         GameHost.Boot();
         Frames(2);
-        var items = new[] { "Dragon_Wonder_1", "Dragon_Wonder_1", "Egg_Nature" }.Select(i => new BundleItem(i, BundleItemType.Item)).ToList();
-        GGServices.GetBundleService().OfferBundle(new BundleData("baby_dragon_pack_2", null, null, BundleType.TimedBundle, new BundleConfig { PurchaseType = BundlePurchaseType.GEM, GemCost = 300 }, new BundleEnableConfig(), items), 3600);
         var hud = InLevel_UIEventHandler.Instance;
         var bundle = hud.ModalTimedBundle;
 
@@ -46,7 +44,7 @@ public class PurchaseScreenTests : PurchaseTest
         Frames(1);
         Assert.True(bundle.transitioner.gameObject.activeSelf);
         Assert.Equal(new[] { "Wonder Whelp x2", "Nature Egg", "" }, bundle.names.Select(l => l.text));
-        Assert.Contains("59", bundle.timerLabelCustom.text);
+        Assert.Contains("23h 59m", bundle.timerLabelCustom.text);
         Assert.Equal("200", bundle.buttonLabelCustom.text);
 
         SetGems(150);
@@ -59,8 +57,15 @@ public class PurchaseScreenTests : PurchaseTest
         Press(hud, "TimedBundleButton");
         Press(bundle, "buttonLabelCustom");
         Assert.Equal(50, Gems());
-        Assert.Equal(items.Select(i => i.BundleItemID), Assert.Single(Camp("Chest_Baby_Dragons")).CustomLootBundle.PrefabLoot);
-        Assert.Null(GGServices.GetBundleService().GetOfferedBundle());
+        Assert.Equal(new[] { "Dragon_Wonder_1", "Dragon_Wonder_1", "Egg_Nature" }, Assert.Single(Camp("Chest_Baby_Dragons")).CustomLootBundle.PrefabLoot);
+
+        EngineLoop.Quit();
+        Restart();
+        GameHost.Boot();
+        Frames(2);
+        Press(InLevel_UIEventHandler.Instance, "TimedBundleButton");
+        Frames(1);
+        Assert.False(InLevel_UIEventHandler.Instance.ModalTimedBundle.transitioner.gameObject.activeSelf);
     }
 
     [Fact]

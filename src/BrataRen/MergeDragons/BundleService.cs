@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrataRen.Framework.Services;
+using BrataRen.MergeDragons.Core;
 
 namespace BrataRen.MergeDragons
 {
@@ -9,7 +11,28 @@ namespace BrataRen.MergeDragons
 	/// </summary>
 	public class BundleService : IService
 	{
+		public const string FILE_BUNDLES = "_Data_TimedBundles";
+
 		private readonly Dictionary<string, BundleData> offers = new Dictionary<string, BundleData>();
+
+		/// <summary>
+		/// Reads the bundle sheet; a bundle whose timer has never run is offered now, a bought or
+		/// expired one is not again.
+		/// </summary>
+		public void Start()
+		{
+			foreach (ExcelRow row in new ExcelTextDatabase(FILE_BUNDLES).Rows)
+			{
+				var config = new BundleConfig { PurchaseType = (BundlePurchaseType)Enum.Parse(typeof(BundlePurchaseType), (string)row["Purchase Type"]), GemCost = (int)row["Gem Cost"] };
+				var items = ((string)row["Items"]).Split(',').Select(i => new BundleItem(i.Trim(), BundleItemType.Item)).ToList();
+				var bundle = new BundleData((string)row["ID"], null, null, BundleType.TimedBundle, config, new BundleEnableConfig(), items);
+				offers[bundle.ID] = bundle;
+				if (GGServices.GetTimerService().GetTimer(bundle.ID) == null)
+				{
+					OfferBundle(bundle, (int)row["Offer Seconds"]);
+				}
+			}
+		}
 
 		/// <summary>
 		/// Offers the bundle for that many seconds: its timer starts.
