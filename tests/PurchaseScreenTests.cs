@@ -238,24 +238,20 @@ public class PurchaseScreenTests : PurchaseTest
     }
 
     [Fact]
-    public void DirectUpgrade_ConfirmsChargesAndUpgrades_AndATapOutsideClosesThePurchaseConfirmation()
+    public void DirectUpgrade_TheStartingCampsNatureWhelpShowsItsTag_ConfirmsChargesAndUpgrades_AndATapOutsideClosesThePurchaseConfirmation()
     {
         GameHost.Boot();
         Frames(2);
-        var whelp = DrawnObject.Create(MatchObjectDefinition.Definitions["Dragon_Wonder_1"], 6, 6);
-        var offer = whelp.gameObject.AddComponent<DirectUpgradeObject>();
-        offer.UpgradeCost = 20;
-        offer.BonusItem = "Egg_Wonder";
-        Frames(2);
-        var tag = Object.FindObjectOfType<Component_NGUI_DirectUpgrade>();
+        var whelp = Assert.Single(Camp("Dragon_Nature_1"));
+        var tag = Assert.Single(Object.FindObjectsOfType<Component_NGUI_DirectUpgrade>());
         Assert.Equal("20", tag.UpgradeCost.text);
         Assert.Equal(whelp.transform.position + Vector3.up, tag.transform.position);
 
         SetGems(10);
         Press(tag);
         var confirm = Top<Component_NGUI_ModalUpgradeConfirm>("Modal_UpgradeConfirm(Clone)") ?? Object.FindObjectsOfType<Component_NGUI_ModalUpgradeConfirm>().Last(c => c.gameObject.activeSelf);
-        Assert.Equal("Wonder Whelp\n(Level 1)", confirm.FromDescription.text);
-        Assert.Equal("Wonder Dragon\n(Level 2)", confirm.ToDescription.text);
+        Assert.Equal("Nature Whelp\n(Level 1)", confirm.FromDescription.text);
+        Assert.Equal("Nature Dragon\n(Level 2)", confirm.ToDescription.text);
         Assert.Equal(Color.red, confirm.UpgradeCostLabel.color);
         Press(confirm, "ConfirmButton");
         Assert.Equal("Not Enough Gems", TopDialog());
@@ -267,7 +263,7 @@ public class PurchaseScreenTests : PurchaseTest
         Press(confirm, "ConfirmButton");
         Assert.Equal(10, Gems());
         Assert.False(whelp.Verify());
-        Assert.Single(Camp("Dragon_Wonder_2"));
+        Assert.Single(Camp("Dragon_Nature_2"));
         Frames(2);
         Assert.Null(Object.FindObjectOfType<Component_NGUI_DirectUpgrade>());
 

@@ -9,7 +9,8 @@
 // which the field then points at (unless the view wires or moves the field's child); a button that no field holds gets a child named after it, calling
 // the root's component that has the handler; an array field gets the number of children that
 // "counts" gives it, a list field the number that "lists" gives it; "refs" points a field (a widget's
-// own too, such as an input's label) at the object at that path from the prefab's root; "parents" moves a child under another's; "group" is
+// own too, such as an input's label) at the object at that path from the prefab's root; "values" sets a
+// plain field (a number, a text) as the prefab saved it; "parents" moves a child under another's; "group" is
 // the toggle group of the root's UIToggle. A field marked NonSerialized is left alone, as the
 // engine leaves it. A text file there (.txt, .json) loads as a TextAsset, an image (.png, a placeholder) as a texture. Missing art stays blank.
 // Not the engine's.
@@ -37,6 +38,7 @@ namespace UnityEngine
             public Dictionary<string, int> lists = new Dictionary<string, int>();
             public Dictionary<string, string> views = new Dictionary<string, string>();
             public Dictionary<string, string> refs = new Dictionary<string, string>();
+            public Dictionary<string, object> values = new Dictionary<string, object>();
         }
 
         static Dictionary<string, View> views;
@@ -95,6 +97,11 @@ namespace UnityEngine
                     {
                         // A stand-in widget's own fields are left alone but for a ref, such as an input's label.
                         if (type.Assembly == typeof(Resources).Assembly && !(view != null && view.refs.ContainsKey(f.Name))) continue;
+                        if (view != null && view.values.TryGetValue(f.Name, out var fieldValue))
+                        {
+                            f.SetValue(comp, Convert.ChangeType(fieldValue, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                            continue;
+                        }
                         // A list the prefab fills replaces the one the field starts with, as the engine's does.
                         if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || (f.GetValue(comp) != null && !(view != null && view.lists.ContainsKey(f.Name)))) continue;
                         if (view != null && view.prefabs.TryGetValue(f.Name, out var prefabName))
