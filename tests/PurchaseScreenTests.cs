@@ -190,7 +190,7 @@ public class PurchaseScreenTests : PurchaseTest
     }
 
     [Fact]
-    public void VictoryChests_AreWonByVictories_ALockedOneIsSpedUpWithGems_AndAReadyOneCollected()
+    public void VictoryChests_AreWonByVictories_TheRoomCountsDown_ALockedOneIsSpedUpWithGems_AndAReadyOneCollected()
     {
         GameHost.Boot();
         Frames(2);
@@ -208,6 +208,8 @@ public class PurchaseScreenTests : PurchaseTest
         Assert.True(room.gameObject.activeSelf);
         Assert.Equal(new[] { "Victory Chest", "Victory Chest", "", "" }, room.chestItems.Select(c => c.labelName.text));
         Assert.Equal(new[] { "59m 59s", "1h 0m 0s" }, room.chestItems.Take(2).Select(c => c.labelState.text));
+        PassTime(600);
+        Assert.StartsWith("49m", room.chestItems[0].labelState.text);
 
         Press(room.chestItems[1]);
         Assert.False(room.gameObject.activeSelf);
@@ -226,8 +228,9 @@ public class PurchaseScreenTests : PurchaseTest
         Assert.False(VictoryChestManager.chestsInventory[1].IsNotEmpty());
         Assert.Single(Camp("VictoryChest"));
 
-        PassTime(3600);
         Press(hud.LevelLootWorldButton);
+        PassTime(3600);
+        Assert.Equal("Ready!", room.chestItems[0].labelState.text);
         Press(room.chestItems[0]);
         Assert.Equal("Ready!", panel.labelProgress.text);
         Assert.True(panel.buttonCollect.gameObject.activeSelf);

@@ -27,6 +27,18 @@ namespace BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory
 			}
 		}
 
+		/// <summary>
+		/// While the room is open, an unlocking chest's time runs on in the row until it is ready.
+		/// </summary>
+		private void Update()
+		{
+			VictoryChestVO chest = VictoryChestManager.chestsInventory[chestIndex];
+			if (chest.IsUnlocking())
+			{
+				labelState.text = chest.IsReady() ? I2.Loc.ScriptLocalization.Script.Victory_Chest_Misc_5 : chest.GetFormattedTimeRemaining();
+			}
+		}
+
 		public void OnTapped()
 		{
 			if (!VictoryChestManager.chestsInventory[chestIndex].IsNotEmpty())
