@@ -33,12 +33,10 @@ public class PurchaseScreenTests : PurchaseTest
     }
 
     [Fact]
-    public void TimedBundle_ShowsItsItemsAndCountdown_RefusesTooFewGems_AndAwardsTheContents()
+    public void TimedBundle_FromTheSheet_ShowsItsItemsAndCountdown_RefusesTooFewGems_AndAwardsTheContentsOnce()
     {
         GameHost.Boot();
         Frames(2);
-        var items = new[] { "Dragon_Wonder_1", "Dragon_Wonder_1", "Egg_Nature" }.Select(i => new BundleItem(i, BundleItemType.Item)).ToList();
-        GGServices.GetBundleService().OfferBundle(new BundleData("baby_dragon_pack_2", null, null, BundleType.TimedBundle, new BundleConfig { PurchaseType = BundlePurchaseType.GEM, GemCost = 300 }, new BundleEnableConfig(), items), 3600);
         var hud = InLevel_UIEventHandler.Instance;
         var bundle = hud.ModalTimedBundle;
 
@@ -46,7 +44,7 @@ public class PurchaseScreenTests : PurchaseTest
         Frames(1);
         Assert.True(bundle.transitioner.gameObject.activeSelf);
         Assert.Equal(new[] { "Wonder Whelp x2", "Nature Egg", "" }, bundle.names.Select(l => l.text));
-        Assert.Contains("59", bundle.timerLabelCustom.text);
+        Assert.Contains("23h 59m", bundle.timerLabelCustom.text);
         Assert.Equal("200", bundle.buttonLabelCustom.text);
 
         SetGems(150);
@@ -59,8 +57,15 @@ public class PurchaseScreenTests : PurchaseTest
         Press(hud, "TimedBundleButton");
         Press(bundle, "buttonLabelCustom");
         Assert.Equal(50, Gems());
-        Assert.Equal(items.Select(i => i.BundleItemID), Assert.Single(Camp("Chest_Baby_Dragons")).CustomLootBundle.PrefabLoot);
-        Assert.Null(GGServices.GetBundleService().GetOfferedBundle());
+        Assert.Equal(new[] { "Dragon_Wonder_1", "Dragon_Wonder_1", "Egg_Nature" }, Assert.Single(Camp("Chest_Baby_Dragons")).CustomLootBundle.PrefabLoot);
+
+        EngineLoop.Quit();
+        Restart();
+        GameHost.Boot();
+        Frames(2);
+        Press(InLevel_UIEventHandler.Instance, "TimedBundleButton");
+        Frames(1);
+        Assert.False(InLevel_UIEventHandler.Instance.ModalTimedBundle.transitioner.gameObject.activeSelf);
     }
 
     [Fact]
@@ -185,7 +190,7 @@ public class PurchaseScreenTests : PurchaseTest
     }
 
     [Fact]
-    public void VictoryChests_AreWonByVictories_ALockedOneIsSpedUpWithGems_AndAReadyOneCollected()
+    public void VictoryChests_AreWonByVictories_TheRoomCountsDown_ALockedOneIsSpedUpWithGems_AndAReadyOneCollected()
     {
         GameHost.Boot();
         Frames(2);
@@ -205,6 +210,8 @@ public class PurchaseScreenTests : PurchaseTest
         Assert.True(room.gameObject.activeSelf);
         Assert.Equal(new[] { "Victory Chest", "Victory Chest", "", "" }, room.chestItems.Select(c => c.labelName.text));
         Assert.Equal(new[] { "59m 59s", "1h 0m 0s" }, room.chestItems.Take(2).Select(c => c.labelState.text));
+        PassTime(600);
+        Assert.StartsWith("49m", room.chestItems[0].labelState.text);
 
         Press(room.chestItems[1]);
         Assert.False(room.gameObject.activeSelf);
@@ -223,8 +230,9 @@ public class PurchaseScreenTests : PurchaseTest
         Assert.False(VictoryChestManager.chestsInventory[1].IsNotEmpty());
         Assert.Single(Camp("VictoryChest"));
 
-        PassTime(3600);
         Press(hud.LevelLootWorldButton);
+        PassTime(3600);
+        Assert.Equal("Ready!", room.chestItems[0].labelState.text);
         Press(room.chestItems[0]);
         Assert.Equal("Ready!", panel.labelProgress.text);
         Assert.True(panel.buttonCollect.gameObject.activeSelf);
@@ -235,24 +243,20 @@ public class PurchaseScreenTests : PurchaseTest
     }
 
     [Fact]
-    public void DirectUpgrade_ConfirmsChargesAndUpgrades_AndATapOutsideClosesThePurchaseConfirmation()
+    public void DirectUpgrade_TheStartingCampsNatureWhelpShowsItsTag_ConfirmsChargesAndUpgrades_AndATapOutsideClosesThePurchaseConfirmation()
     {
         GameHost.Boot();
         Frames(2);
-        var whelp = DrawnObject.Create(MatchObjectDefinition.Definitions["Dragon_Wonder_1"], 6, 6);
-        var offer = whelp.gameObject.AddComponent<DirectUpgradeObject>();
-        offer.UpgradeCost = 20;
-        offer.BonusItem = "Egg_Wonder";
-        Frames(2);
-        var tag = Object.FindObjectOfType<Component_NGUI_DirectUpgrade>();
+        var whelp = Assert.Single(Camp("Dragon_Nature_1"));
+        var tag = Assert.Single(Object.FindObjectsOfType<Component_NGUI_DirectUpgrade>());
         Assert.Equal("20", tag.UpgradeCost.text);
         Assert.Equal(whelp.transform.position + Vector3.up, tag.transform.position);
 
         SetGems(10);
         Press(tag);
         var confirm = Top<Component_NGUI_ModalUpgradeConfirm>("Modal_UpgradeConfirm(Clone)") ?? Object.FindObjectsOfType<Component_NGUI_ModalUpgradeConfirm>().Last(c => c.gameObject.activeSelf);
-        Assert.Equal("Wonder Whelp\n(Level 1)", confirm.FromDescription.text);
-        Assert.Equal("Wonder Dragon\n(Level 2)", confirm.ToDescription.text);
+        Assert.Equal("Nature Whelp\n(Level 1)", confirm.FromDescription.text);
+        Assert.Equal("Nature Dragon\n(Level 2)", confirm.ToDescription.text);
         Assert.Equal(Color.red, confirm.UpgradeCostLabel.color);
         Press(confirm, "ConfirmButton");
         Assert.Equal("Not Enough Gems", TopDialog());
@@ -264,7 +268,7 @@ public class PurchaseScreenTests : PurchaseTest
         Press(confirm, "ConfirmButton");
         Assert.Equal(10, Gems());
         Assert.False(whelp.Verify());
-        Assert.Single(Camp("Dragon_Wonder_2"));
+        Assert.Single(Camp("Dragon_Nature_2"));
         Frames(2);
         Assert.Null(Object.FindObjectOfType<Component_NGUI_DirectUpgrade>());
 

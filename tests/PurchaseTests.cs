@@ -158,7 +158,6 @@ public class PurchaseTests : PurchaseTest
         Frames(2);
         var hud = InLevel_UIEventHandler.Instance;
         var gate = OpenGate("Off", "Enable");
-        gate.m_input.value = Code(gate) == "0000" ? "1111" : "0000";
         Press(gate, "EnterButton");
         Assert.False(Game.NoPurchaseModeOn);
         Assert.Equal("That number is not right. Try this one:", gate.m_bodyLabel.text);
@@ -169,9 +168,13 @@ public class PurchaseTests : PurchaseTest
         Assert.Equal("No-purchase mode on", TopDialog());
         Assert.True(hud.PremiumPurchaseButton.m_purchaseLockIcon.activeSelf);
 
-        Press(hud.PremiumPurchaseButton, "m_button");
-        Assert.Equal("Purchases Off", TopDialog());
-        Assert.Null(Top<Component_NGUI_PremiumCurrencyMenu>(Component_NGUI_PremiumCurrencyMenu.PopupName));
+        foreach (var button in new Component[] { hud.PremiumPurchaseButton.transform.Find("m_button"), hud.ShopButton.transform })
+        {
+            Press(Top<Component_NGUI_ModalDialog1ButtonPlain>("Modal_Dialog1ButtonPlain"), "Button");
+            Press(button);
+            Assert.Equal("Purchases Off", TopDialog());
+            Assert.Null(Top<Component_NGUI_PremiumCurrencyMenu>(Component_NGUI_PremiumCurrencyMenu.PopupName));
+        }
 
         EngineLoop.Quit();
         Restart();
