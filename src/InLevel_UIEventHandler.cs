@@ -54,6 +54,11 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	public Component_NGUI_Gacha GachaPanel;
 
 	/// <summary>
+	/// The live event's bar, shown while the player is in the event's level and filled on entering it.
+	/// </summary>
+	public Component_NGUI_EventBar EventBar;
+
+	/// <summary>
 	/// The competition event button: shown while the live event is a competition, it opens the
 	/// competition's window.
 	/// </summary>
@@ -75,6 +80,15 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 	void Update()
 	{
 		CompetitionEventButton.gameObject.SetActive(GGCompetitionLeaderboardModal.IsCompetitionLoaded());
+		bool inEventLevel = Game.InLevelOrHome && Game.Instance.CurrentLevel.ID == GGEventManager.GetCurrentEvent()?.GetLevelId();
+		if (inEventLevel != EventBar.gameObject.activeSelf)
+		{
+			EventBar.gameObject.SetActive(inEventLevel);
+			if (inEventLevel)
+			{
+				GGEventManager.RefreshEventUI();
+			}
+		}
 		if (!Game.InAHomeArea || Component_NGUI_IsModal.AreAnyPopupsShowing())
 		{
 			return;

@@ -78,21 +78,27 @@ public class LiveEventTests : GameTest
     }
 
     [Fact]
-    public void Playing_TheEventLevel_EarnsPointsByTheMultipliers_CrossingATierGivesItsReward_AndProgressSurvivesARestart()
+    public void Playing_TheEventLevel_EarnsPointsByTheMultipliers_ShownByTheEventBar_CrossingATierGivesItsReward_AndProgressSurvivesARestart()
     {
         PutEvent();
         Boot(GGEventManager.IsEventLoaded);
         Merge("Dragon_Wonder_1", 3);
         Frames(40);
         Assert.Equal(0, GGEventManager.GetCurrentEventCurrency());
+        var bar = InLevel_UIEventHandler.Instance.EventBar;
+        Assert.False(bar.gameObject.activeSelf);
 
         Assert.True(WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_Event", false, null, null));
+        Frames(1);
+        Assert.Equal(("Egg_Fire", "0/10"), (Label(bar, "m_rewardLabel"), Label(bar, "m_currentProgressLabel")));
         Merge("Dragon_Wonder_1", 3);
         Frames(40);
         Assert.Equal(6, GGEventManager.GetCurrentEventCurrency());
+        Assert.Equal("6/10", Label(bar, "m_currentProgressLabel"));
         Merge("Egg_Fire", 3);
         Frames(40);
         Assert.Equal(15, GGEventManager.GetCurrentEventCurrency());
+        Assert.Equal(("Egg_Gold", "5/10", "1"), (Label(bar, "m_rewardLabel"), Label(bar, "m_currentProgressLabel"), Label(bar, "m_overallProgressLabel")));
         Assert.Contains("Egg_Fire", GGServices.GetDB().GetString("md__bringhomerewards"));
 
         Boot(GGEventManager.IsEventLoaded);
