@@ -146,6 +146,7 @@ public class Game : MonoBehaviour
 		LevelDataManager.LevelData.TryGetValue(Level.HOME_LEVEL_ID, out levelData);
 		CurrentLevel = new Level { ID = Level.HOME_LEVEL_ID, Data = levelData };
 		GameState = GameStateID.InLevel;
+		InLevel_UIEventHandler.Instance.UpdateTimedEventOfferButton(levelData.IsAHomeArea, levelData.IsEventLevel);
 		SaveData_PlayerData data = GGSaveLoad.LoadPlayerData();
 		if (DailyQuestManager == null)
 		{

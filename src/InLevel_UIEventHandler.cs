@@ -324,6 +324,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 		TimedEventOfferButton.SetActive((i_isHomeArea || i_isEventLevel) && GGTimedEventOfferManager.GetCurrentOffer() != null);
 	}
 
+	/// <summary>
+	/// The timed event offer's button buys the offer in the store.
+	/// </summary>
+	public void TimedEventOfferButtonPressed()
+	{
+		Billing.Instance.TryMakePurchase(PremiumCurrencyPackDefinition.Definitions.Find(pack => pack.IsEventOffer));
+	}
+
 	public void ShowFriendHubPanel()
 	{
 		FriendHubPanel.SetActive(true);

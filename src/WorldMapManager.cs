@@ -66,6 +66,7 @@ public class WorldMapManager : Singleton<WorldMapManager>
 			BrataRen.MergeDragons.GGEventManager.AddLevelToStartedList(i_levelID);
 		}
 		Game.GameState = GameStateID.InLevel;
+		InLevel_UIEventHandler.Instance.UpdateTimedEventOfferButton(data.IsAHomeArea, data.IsEventLevel);
 		GGChallengeLevelController.Instance.Begin();
 		if (data.HasWinCondition)
 		{

@@ -65,6 +65,7 @@ public class LiveEventTests : GameTest
         Boot(GGEventManager.IsEventLoadedWithError);
         Assert.Null(GGEventManager.GetCurrentEvent());
         Assert.Null(GameObject.Find("Modal_EventEntry"));
+        Assert.False(InLevel_UIEventHandler.Instance.TimedEventOfferButton.activeSelf);
 
         PutEvent();
         GameHost.Eos.Stop();
@@ -211,20 +212,28 @@ public class LiveEventTests : GameTest
     }
 
     [Fact]
-    public void TimedEventOffer_BoughtWithTheStoresTestSwitch_CreditsTheEventCurrency_AndDropsTheRewardsInAnOrb()
+    public void TimedEventOfferButton_ShowsWithTheOfferInTheCampOrTheEventLevel_AndBuysItInTheStore_CreditingTheEventCurrency_AndDroppingTheRewardsInAnOrb()
     {
         PutEvent();
         Boot(GGEventManager.IsEventLoaded);
-        GameHost.Execute("TestPurchase event_offer");
+        var hud = InLevel_UIEventHandler.Instance;
+        Assert.True(hud.TimedEventOfferButton.activeSelf);
+        Press(hud, "TimedEventOfferButton");
+        Assert.Equal("Purchase Incomplete", Screen<Component_NGUI_ModalDialog1ButtonPlain>("Modal_Dialog1ButtonPlain").Header.text);
         Assert.Equal(0, GGEventManager.GetCurrentEventCurrency());
 
         UnityEngine.Purchasing.UnityPurchasing.TestCompletesPurchases = true;
         BrataRen.Framework.Context.Context.GetInstance().PutData("mdsettingsctx", "sttg/iapvpolicy", 0, true);
-        GameHost.Execute("TestPurchase event_offer");
+        Press(hud, "TimedEventOfferButton");
         Assert.Equal(30, GGEventManager.GetCurrentEventCurrency());
         var orb = DrawnObject.GuidMap.Values.Select(o => o.GetComponent<LootOrb>()).Single(o => o != null);
         Assert.Equal("Egg_Fire", orb.GetComponent<DrawnObject>().Definition.PrefabName);
         Assert.Equal(new[] { "Egg_Gold", "Chest_Baby_Dragons", "Currency_Gem", "Dragon_Event_1" }, orb.Treasures);
+
+        WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_1", false, null, null);
+        Assert.False(hud.TimedEventOfferButton.activeSelf);
+        WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_Event", false, null, null);
+        Assert.True(hud.TimedEventOfferButton.activeSelf);
     }
 
     [Fact]

@@ -44,6 +44,7 @@ namespace BrataRen.MergeDragons
 
             Crashlytics.Log(string.Format("[TimedEventOffer] Loaded new timed event offer for event: {0}",
                 eventDefinition.GetEventName()));
+            Singleton<InLevel_UIEventHandler>.Instance.UpdateTimedEventOfferButton(Game.InAHomeArea, Game.InAnEventArea);
         }
 
         public static GGTimedEventOffer GetCurrentOffer()
