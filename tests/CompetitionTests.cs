@@ -11,10 +11,14 @@ using Xunit;
 
 public class CompetitionTests : GameTest
 {
-    /// <summary>The example live event (a competition on the leaderboard "winter_cup"), live from an hour ago for a day.</summary>
+    /// <summary>
+    /// The example live event (a competition on the leaderboard "winter_cup"), live from an hour ago for a day;
+    /// a merge earns a thousand times its points, above the scores that other tests leave on the backend stand-in.
+    /// </summary>
     static void PutCompetition()
     {
         var data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "LiveEvent", "winter.json")));
+        data["CustomData"] = ((string)data["CustomData"]).Replace("{\"CurrencyMultiplier\": 1}", "{\"CurrencyMultiplier\": 1000}");
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         data["StartDateTimestamp"] = now - 3600;
         data["EndDateTimestamp"] = now + 86400;
@@ -25,23 +29,34 @@ public class CompetitionTests : GameTest
     static Transform Window { get { return GameObject.Find("GGCompetitionLeaderboardModal")?.transform; } }
     static Transform EventButton { get { return InLevel_UIEventHandler.Instance.CompetitionEventButton.transform; } }
 
+    /// <summary>The player's score on the competition's leaderboard, read through the leaderboard module.</summary>
+    static int? MyScore()
+    {
+        int? score = null;
+        bool answered = false;
+        GGServices.GetGameBackendService().GetModule<LeaderboardGBSModule>().GetLeaderboard("winter_cup", board => { score = board.Rankings.Find(r => r.ItIsMe)?.Score; answered = true; }, e => answered = true);
+        Assert.True(EngineLoop.RunUntil(() => answered, 300));
+        return score;
+    }
+
     [Fact]
-    public void Competition_RanksTwoPlayersScores_ListsThemWithTheTierRewards_AndAfterTheEndGivesTheRewardOfTheRankOnce()
+    public void Competition_ThePlayersEarnedPointsAreRankedWithOthersScores_ListedWithTheTierRewards_AndAfterTheEndWinTheRewardOfTheirPlaceOnce()
     {
         PutCompetition();
         GameHost.Boot();
         Assert.True(EngineLoop.RunUntil(() => GGEventManager.IsEventLoaded() && GGServices.GetGameBackendService().IsAuthenticated, 300));
         Frames(1);
         Assert.True(EventButton.gameObject.activeSelf);
-        bool posted = false;
-        GGServices.GetGameBackendService().GetModule<LeaderboardGBSModule>().GetLeaderboard("winter_cup", board => board.SetScore(800, 0, "Aria", () => posted = true, e => { }), e => { });
-        GameBackendModuleTests.OtherClient("setScoreFromClient", ("servogramUserID", Guid.NewGuid().ToString("N")), ("score", 900), ("statusID", 0), ("displayName", "Cai"), ("data", "{}"));
-        Assert.True(EngineLoop.RunUntil(() => posted, 300));
+        GameBackendModuleTests.OtherClient("setScoreFromClient", ("servogramUserID", Guid.NewGuid().ToString("N")), ("score", 9000), ("statusID", 0), ("displayName", "Cai"), ("data", "{}"));
+        Assert.True(WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_Event", false, null, null));
+        LiveEventTests.Merge("Dragon_Wonder_1", 3);
+        Frames(40);
+        Assert.True(EngineLoop.RunUntil(() => MyScore() == 2000, 100));
 
         Press(EventButton.parent, "CompetitionEventButton");
         var view = Window.Find("LeaderboardView");
         Assert.True(EngineLoop.RunUntil(() => Label(view, "items0/labelName") == "Cai", 300));
-        Assert.Equal(("900", "Aria", "800"), (Label(view, "items0/labelScore"), Label(view, "items1/labelName"), Label(view, "items1/labelScore")));
+        Assert.Equal(("9000", "2000"), (Label(view, "items0/labelScore"), Label(view, "items1/labelScore")));
         Assert.True(view.Find("items1/bgPlayer").gameObject.activeSelf);
         Assert.Equal(("x3", "x2", false), (Label(view, "diamondReward/multiplier"), Label(view, "platinumReward/multiplier"), view.Find("goldReward").gameObject.activeSelf));
         Assert.False(Window.Find("CompetitionOver").gameObject.activeSelf);
@@ -50,12 +65,13 @@ public class CompetitionTests : GameTest
         Assert.Null(Window);
 
         GGServices.GetTimerService().RemoteLocalTimeDelta = 2 * 86400;
+        int waiting = SaveLoad.Load_GetBringHomeItems().m_drawnObjectsData.Count;
         Press(EventButton.parent, "CompetitionEventButton");
         var over = Window.Find("CompetitionOver");
         Assert.True(EngineLoop.RunUntil(() => over.gameObject.activeSelf, 300));
         Assert.Equal("Final results", Label(Window.Find("LeaderboardView"), "timer"));
         Assert.Equal(("Platinum", "X2"), (Label(over, "RewardItem/HeaderLabel"), Label(over, "RewardItem/itemCountText")));
-        Assert.Equal(new[] { "Egg_Fire", "Egg_Fire" }, SaveLoad.Load_GetBringHomeItems().m_drawnObjectsData.Select(o => o.prefab));
+        Assert.Equal(new[] { "Egg_Fire", "Egg_Fire" }, SaveLoad.Load_GetBringHomeItems().m_drawnObjectsData.Skip(waiting).Select(o => o.prefab));
         Press(over, "OkButton");
         Frames(1);
         Assert.Null(Window);
@@ -64,7 +80,7 @@ public class CompetitionTests : GameTest
         Press(EventButton.parent, "CompetitionEventButton");
         Frames(30);
         Assert.False(Window.Find("CompetitionOver").gameObject.activeSelf);
-        Assert.Equal(2, SaveLoad.Load_GetBringHomeItems().m_drawnObjectsData.Count);
+        Assert.Equal(waiting + 2, SaveLoad.Load_GetBringHomeItems().m_drawnObjectsData.Count);
     }
 
     [Fact]

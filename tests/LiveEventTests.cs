@@ -37,7 +37,7 @@ public class LiveEventTests : GameTest
     }
 
     new static int Count(string prefab) { return DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == prefab && !o.Dead); }
-    static void Merge(string prefab, int count)
+    internal static void Merge(string prefab, int count)
     {
         var pieces = Enumerable.Range(0, count).Select(i => DrawnObject.Create(MatchObjectDefinition.Definitions[prefab], 6, 6)).ToList();
         pieces[0].MatchPartners = pieces.Skip(1).ToList();

@@ -720,6 +720,11 @@ namespace BrataRen.MergeDragons
             
             //save event progress
             GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
+            // A competition's points are the player's score on its leaderboard while it runs.
+            if (Components.GGCompetition.GGCompetitionLeaderboardModal.IsCompetitionLoaded() && competitionDefinition.GetCompetitionState() == GGCompetitionDefinition.CompetitionState.Live)
+            {
+                GGLeaderboardController.SetPlayerScore(competitionDefinition.GetEventData().leaderboard_key, eventSaveData.m_eventProgress);
+            }
 
             var nextEventProgress = eventDefinition.GetEventProgress(eventSaveData.m_eventProgress);
             if (Game.Instance.CurrentLevel?.ID == eventDefinition.GetLevelId() && Component_NGUI_EventBar.Exists)

@@ -1,4 +1,5 @@
 using System;
+using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.Leaderboard;
 using UnityEngine;
 
@@ -24,6 +25,17 @@ namespace BrataRen.MergeDragons.BrataRen.Game.EventsKind2
         {
             GGServices.GetGameBackendService().GetModule<LeaderboardGBSModule>().GetLeaderboard(leaderboardKey, onSuccess,
                 error => Debug.LogWarning("Could not read the leaderboard " + leaderboardKey + ": " + error.Message));
+        }
+
+        /// <summary>
+        /// Posts the player's score to the leaderboard through the game backend's leaderboard module;
+        /// a failure is logged.
+        /// </summary>
+        public static void SetPlayerScore(string leaderboardKey, int score)
+        {
+            Action<GameBackendServiceException> onError = error => Debug.LogWarning("Could not post the score to the leaderboard " + leaderboardKey + ": " + error.Message);
+            GGServices.GetGameBackendService().GetModule<LeaderboardGBSModule>().GetLeaderboard(leaderboardKey,
+                leaderboard => leaderboard.SetScore(score, 0, PlayerName, () => { }, onError), onError);
         }
     }
 
