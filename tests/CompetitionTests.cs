@@ -5,6 +5,7 @@ using BrataRen.Framework.Services.GameBackend.Leaderboard;
 using BrataRen.Framework.Services.GameBackend.LiveEvent;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.EventsKind2;
+using BrataRen.MergeDragons.Components.GGCompetition;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -57,7 +58,7 @@ public class CompetitionTests : GameTest
         var view = Window.Find("LeaderboardView");
         Assert.True(EngineLoop.RunUntil(() => Label(view, "items0/labelName") == "Cai", 300));
         Assert.Equal(("9000", "2000"), (Label(view, "items0/labelScore"), Label(view, "items1/labelScore")));
-        Assert.True(view.Find("items1/bgPlayer").gameObject.activeSelf);
+        Assert.Equal(new[] { "items1" }, view.GetComponentsInChildren<GGCompetitionLeaderboardItem_View>().Where(i => i.bgPlayer.activeSelf).Select(i => i.name));
         Assert.Equal(("x3", "x2", false), (Label(view, "diamondReward/multiplier"), Label(view, "platinumReward/multiplier"), view.Find("goldReward").gameObject.activeSelf));
         Assert.False(Window.Find("CompetitionOver").gameObject.activeSelf);
         Press(Window, "CloseButton");
