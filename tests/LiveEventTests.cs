@@ -37,7 +37,7 @@ public class LiveEventTests : GameTest
     }
 
     new static int Count(string prefab) { return DrawnObject.GuidMap.Values.Count(o => o.Definition.PrefabName == prefab && !o.Dead); }
-    static void Merge(string prefab, int count)
+    internal static void Merge(string prefab, int count)
     {
         var pieces = Enumerable.Range(0, count).Select(i => DrawnObject.Create(MatchObjectDefinition.Definitions[prefab], 6, 6)).ToList();
         pieces[0].MatchPartners = pieces.Skip(1).ToList();
@@ -65,6 +65,7 @@ public class LiveEventTests : GameTest
         Boot(GGEventManager.IsEventLoadedWithError);
         Assert.Null(GGEventManager.GetCurrentEvent());
         Assert.Null(GameObject.Find("Modal_EventEntry"));
+        Assert.False(InLevel_UIEventHandler.Instance.TimedEventOfferButton.activeSelf);
 
         PutEvent();
         GameHost.Eos.Stop();
@@ -78,21 +79,27 @@ public class LiveEventTests : GameTest
     }
 
     [Fact]
-    public void Playing_TheEventLevel_EarnsPointsByTheMultipliers_CrossingATierGivesItsReward_AndProgressSurvivesARestart()
+    public void Playing_TheEventLevel_EarnsPointsByTheMultipliers_ShownByTheEventBar_CrossingATierGivesItsReward_AndProgressSurvivesARestart()
     {
         PutEvent();
         Boot(GGEventManager.IsEventLoaded);
         Merge("Dragon_Wonder_1", 3);
         Frames(40);
         Assert.Equal(0, GGEventManager.GetCurrentEventCurrency());
+        var bar = InLevel_UIEventHandler.Instance.EventBar;
+        Assert.False(bar.gameObject.activeSelf);
 
         Assert.True(WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_Event", false, null, null));
+        Frames(1);
+        Assert.Equal(("Egg_Fire", "0/10"), (Label(bar, "m_rewardLabel"), Label(bar, "m_currentProgressLabel")));
         Merge("Dragon_Wonder_1", 3);
         Frames(40);
         Assert.Equal(6, GGEventManager.GetCurrentEventCurrency());
+        Assert.Equal("6/10", Label(bar, "m_currentProgressLabel"));
         Merge("Egg_Fire", 3);
         Frames(40);
         Assert.Equal(15, GGEventManager.GetCurrentEventCurrency());
+        Assert.Equal(("Egg_Gold", "5/10", "1"), (Label(bar, "m_rewardLabel"), Label(bar, "m_currentProgressLabel"), Label(bar, "m_overallProgressLabel")));
         Assert.Contains("Egg_Fire", GGServices.GetDB().GetString("md__bringhomerewards"));
 
         Boot(GGEventManager.IsEventLoaded);
@@ -205,20 +212,28 @@ public class LiveEventTests : GameTest
     }
 
     [Fact]
-    public void TimedEventOffer_BoughtWithTheStoresTestSwitch_CreditsTheEventCurrency_AndDropsTheRewardsInAnOrb()
+    public void TimedEventOfferButton_ShowsWithTheOfferInTheCampOrTheEventLevel_AndBuysItInTheStore_CreditingTheEventCurrency_AndDroppingTheRewardsInAnOrb()
     {
         PutEvent();
         Boot(GGEventManager.IsEventLoaded);
-        GameHost.Execute("TestPurchase event_offer");
+        var hud = InLevel_UIEventHandler.Instance;
+        Assert.True(hud.TimedEventOfferButton.activeSelf);
+        Press(hud, "TimedEventOfferButton");
+        Assert.Equal("Purchase Incomplete", Screen<Component_NGUI_ModalDialog1ButtonPlain>("Modal_Dialog1ButtonPlain").Header.text);
         Assert.Equal(0, GGEventManager.GetCurrentEventCurrency());
 
         UnityEngine.Purchasing.UnityPurchasing.TestCompletesPurchases = true;
         BrataRen.Framework.Context.Context.GetInstance().PutData("mdsettingsctx", "sttg/iapvpolicy", 0, true);
-        GameHost.Execute("TestPurchase event_offer");
+        Press(hud, "TimedEventOfferButton");
         Assert.Equal(30, GGEventManager.GetCurrentEventCurrency());
         var orb = DrawnObject.GuidMap.Values.Select(o => o.GetComponent<LootOrb>()).Single(o => o != null);
         Assert.Equal("Egg_Fire", orb.GetComponent<DrawnObject>().Definition.PrefabName);
         Assert.Equal(new[] { "Egg_Gold", "Chest_Baby_Dragons", "Currency_Gem", "Dragon_Event_1" }, orb.Treasures);
+
+        WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_1", false, null, null);
+        Assert.False(hud.TimedEventOfferButton.activeSelf);
+        WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_Event", false, null, null);
+        Assert.True(hud.TimedEventOfferButton.activeSelf);
     }
 
     [Fact]
