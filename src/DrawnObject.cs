@@ -221,7 +221,7 @@ public class DrawnObject : MonoBehaviour
 
 	/// <summary>
 	/// A tap on the object in the camp runs its definition's tap behaviour: a custom call of the
-	/// progression dupe controller, with the object.
+	/// progression dupe controller, with the object. An object without one opens what it holds.
 	/// </summary>
 	void OnClick()
 	{
@@ -229,6 +229,37 @@ public class DrawnObject : MonoBehaviour
 		{
 			Singleton<GGProgressionDupeController>.Instance.SendMessage(Definition.TapBehavior, this);
 		}
+		else if (!IsIcon && Verify() && !Locked)
+		{
+			openLoot();
+		}
+	}
+
+	/// <summary>
+	/// Drops an orb's treasures and the loot bundle on the free cells nearest the object (a record
+	/// keeps its own loot); what finds no free cell stays inside. An orb stays, any other object that
+	/// held loot is used up once it is empty. The camp is saved.
+	/// </summary>
+	private void openLoot()
+	{
+		LootOrb orb = GetComponent<LootOrb>();
+		if (!CustomLootBundle.HasLoot && (orb == null || orb.Treasures.Count == 0))
+		{
+			return;
+		}
+		orb?.Treasures.RemoveAll(prefab => CreateAtPointAndSwoopToFreeCell(prefab, Position2D) != null);
+		CustomLootBundle.PrefabLoot.RemoveAll(prefab => CreateAtPointAndSwoopToFreeCell(prefab, Position2D) != null);
+		CustomLootBundle.InstanceLoot.RemoveAll(record =>
+		{
+			record.x = X;
+			record.y = Y;
+			return LoadFromSave_Entity(record) != null;
+		});
+		if (orb == null && !CustomLootBundle.HasLoot)
+		{
+			DestroyDrawnObject();
+		}
+		GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
 	}
 
 	/// <summary>
@@ -344,7 +375,8 @@ public class DrawnObject : MonoBehaviour
 			m_exists_customLootBundle = obj.CustomLootBundle.HasLoot,
 			m_customLootData = obj.CustomLootBundle.HasLoot ? obj.CustomLootBundle.GetSaveDataObject() : null,
 			spawnChargesLeft = obj.Definition.SpawnDefinition != null ? obj.m_spawnChargesLeft : (int?)null,
-			m_objectLabel = obj.GetComponent<Component_ObjectLabel>() != null ? obj.GetComponent<Component_ObjectLabel>().GetSaveDataObject() : null
+			m_objectLabel = obj.GetComponent<Component_ObjectLabel>() != null ? obj.GetComponent<Component_ObjectLabel>().GetSaveDataObject() : null,
+			orbTreasures = obj.GetComponent<LootOrb>() != null ? new List<string>(obj.GetComponent<LootOrb>().Treasures) : null
 		};
 	}
 
@@ -392,6 +424,10 @@ public class DrawnObject : MonoBehaviour
 		if (data.m_exists_customLootBundle)
 		{
 			obj.CustomLootBundle = LootBundle.FromSaveData(data.m_customLootData);
+		}
+		if (data.orbTreasures != null)
+		{
+			obj.gameObject.AddComponent<LootOrb>().Treasures.AddRange(data.orbTreasures);
 		}
 		return obj;
 	}

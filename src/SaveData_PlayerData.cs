@@ -21,6 +21,8 @@ public class SaveData_DrawnObject
 	/// <summary>True when the object holds loot of its own, kept in m_customLootData.</summary>
 	public bool m_exists_customLootBundle;
 	public SaveData_LootBundle m_customLootData;
+	/// <summary>An orb's treasures; null for an object that is no orb.</summary>
+	public List<string> orbTreasures;
 }
 
 /// <summary>

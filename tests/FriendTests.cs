@@ -218,14 +218,22 @@ public class FriendGiftTests : FriendTest
         var rex = new OtherPlayer("Rex");
         BefriendOnServer(rex);
         Assert.Equal(0, (int)rex.Rpc("send_gift", new { user_id = MyId, gift_id = "Dragon_Friend_0" })["status_code"]);
+        var zed = new OtherPlayer("Zed");
+        BefriendOnServer(zed);
+        zed.Rpc("send_gift", new { user_id = MyId, gift_id = "Grass_1" });
 
         var hub = OpenHub();
-        var gift = Row(hub.InboxList, rex.Name);
         int before = DrawnObject.GuidMap.Count;
-        Press(gift, "InboxGiftContainer/collectButton");
+        Press(Row(hub.InboxList, rex.Name), "InboxGiftContainer/collectButton");
         Assert.True(EngineLoop.RunUntil(() => DrawnObject.GuidMap.Count == before + 1, 300));
         var orb = DrawnObject.GuidMap.Values.Last();
         Assert.Equal(new[] { "Dragon_Friend_0", "Gifts from friends" }, new[] { orb.Definition.PrefabName, orb.GetComponent<Component_ObjectLabel>().Text });
+        Press(Row(hub.InboxList, zed.Name), "InboxGiftContainer/collectButton");
+        Assert.True(EngineLoop.RunUntil(() => DrawnObject.GuidMap.Count == before + 2, 300));
+        Assert.Equal("Grass_1", DrawnObject.GuidMap.Values.Last().Definition.PrefabName);
+        UICamera.Tap(orb.gameObject);
+        Assert.Equal(before + 2, DrawnObject.GuidMap.Count);
+        Assert.True(orb.Verify());
         Assert.DoesNotContain(GameHost.Nakama.Find(MyId).Notifications, n => (int)n["code"] == 10);
 
         var friend = Row(hub.FriendList, rex.Name);

@@ -234,6 +234,16 @@ public class LiveEventTests : GameTest
         Assert.False(hud.TimedEventOfferButton.activeSelf);
         WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_Event", false, null, null);
         Assert.True(hud.TimedEventOfferButton.activeSelf);
+
+        EngineLoop.Quit();
+        Boot(GGEventManager.IsEventLoaded);
+        orb = DrawnObject.GuidMap.Values.Select(o => o.GetComponent<LootOrb>()).Single(o => o != null);
+        Assert.Equal(4, orb.Treasures.Count);
+        int eventDragons = Count("Dragon_Event_1"), objects = DrawnObject.GuidMap.Count;
+        UICamera.Tap(orb.gameObject);
+        Assert.Equal((eventDragons + 1, objects + 4), (Count("Dragon_Event_1"), DrawnObject.GuidMap.Count));
+        Assert.Empty(orb.Treasures);
+        Assert.True(orb.GetComponent<DrawnObject>().Verify());
     }
 
     [Fact]

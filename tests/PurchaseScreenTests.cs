@@ -66,6 +66,11 @@ public class PurchaseScreenTests : PurchaseTest
         Press(InLevel_UIEventHandler.Instance, "TimedBundleButton");
         Frames(1);
         Assert.False(InLevel_UIEventHandler.Instance.ModalTimedBundle.transitioner.gameObject.activeSelf);
+
+        int whelps = Count("Dragon_Wonder_1"), eggs = Count("Egg_Nature");
+        UICamera.Tap(Assert.Single(Camp("Chest_Baby_Dragons")).gameObject);
+        Assert.Equal((whelps + 2, eggs + 1), (Count("Dragon_Wonder_1"), Count("Egg_Nature")));
+        Assert.Empty(Camp("Chest_Baby_Dragons"));
     }
 
     [Fact]
@@ -171,8 +176,18 @@ public class PurchaseScreenTests : PurchaseTest
         Assert.Equal(0, GGEggBankManager.GetCollectedEggsCount());
         var loot = Assert.Single(Camp("EggBank")).CustomLootBundle.InstanceLoot;
         Assert.Equal(chosen.Append("EggBankMystery"), loot.Select(l => l.prefab));
-        Assert.NotEmpty(loot.Last().m_customLootData.m_lootPrefabNames);
+        var mysteryLoot = loot.Last().m_customLootData.m_lootPrefabNames;
+        Assert.NotEmpty(mysteryLoot);
         Assert.False(bank.gameObject.activeSelf);
+
+        int objects = DrawnObject.GuidMap.Count;
+        UICamera.Tap(Camp("EggBank").Single().gameObject);
+        Assert.Equal(objects + chosen.Count, DrawnObject.GuidMap.Count);
+        Assert.Empty(Camp("EggBank"));
+        int mysteryPrefabs = Count(mysteryLoot[0]);
+        UICamera.Tap(Assert.Single(Camp("EggBankMystery")).gameObject);
+        Assert.Equal(mysteryPrefabs + mysteryLoot.Count, Count(mysteryLoot[0]));
+        Assert.Empty(Camp("EggBankMystery"));
     }
 
     [Fact]
