@@ -14,7 +14,8 @@ public class CompetitionTests : GameTest
 {
     /// <summary>
     /// The example live event (a competition on the leaderboard "winter_cup"), live from an hour ago for a day;
-    /// a merge earns a thousand times its points, above the scores that other tests leave on the backend stand-in.
+    /// a merge earns a thousand times its points, above the scores that other tests leave on the backend stand-in,
+    /// for tiers a hundred times higher.
     /// </summary>
     static void PutCompetition()
     {
@@ -24,6 +25,7 @@ public class CompetitionTests : GameTest
         data["StartDateTimestamp"] = now - 3600;
         data["EndDateTimestamp"] = now + 86400;
         data.Remove("ExternalResources");
+        foreach (var tier in data["RewardData"]["Tiers"]) tier["Tier"] = (int)tier["Tier"] * 100;
         GameHost.PutLiveEvent("winter", data.ToString());
     }
 
@@ -52,12 +54,13 @@ public class CompetitionTests : GameTest
         Assert.True(WorldMapManager.TryEnterLevelAndChargeProperEnergyCost("Level_Event", false, null, null));
         LiveEventTests.Merge("Dragon_Wonder_1", 3);
         Frames(40);
-        Assert.True(EngineLoop.RunUntil(() => MyScore() == 2000, 100));
+        Assert.True(EngineLoop.RunUntil(() => MyScore() == 6000, 100));
+        Assert.Equal(GGEventManager.GetCurrentEventCurrency(), MyScore());
 
         Press(EventButton.parent, "CompetitionEventButton");
         var view = Window.Find("LeaderboardView");
         Assert.True(EngineLoop.RunUntil(() => Label(view, "items0/labelName") == "Cai", 300));
-        Assert.Equal(("9000", "2000"), (Label(view, "items0/labelScore"), Label(view, "items1/labelScore")));
+        Assert.Equal(("9000", "6000"), (Label(view, "items0/labelScore"), Label(view, "items1/labelScore")));
         Assert.Equal(new[] { "items1" }, view.GetComponentsInChildren<GGCompetitionLeaderboardItem_View>().Where(i => i.bgPlayer.activeSelf).Select(i => i.name));
         Assert.Equal(("x3", "x2", false), (Label(view, "diamondReward/multiplier"), Label(view, "platinumReward/multiplier"), view.Find("goldReward").gameObject.activeSelf));
         Assert.False(Window.Find("CompetitionOver").gameObject.activeSelf);

@@ -5,7 +5,7 @@
 // and profiles, the Facebook links) and answers from that. The cloud save's Facebook token is not
 // checked (the request names the Facebook user); a Facebook sign-in finds its user among those a
 // test puts here (PutFacebookUser), as Facebook would, and always switches the session to that
-// user's own player. Every leaderboard ranks the players' last posted scores, over one period.
+// user's own player. Every leaderboard ranks the players' highest posted scores, over one period.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -113,9 +113,13 @@ namespace Stubs.Servers
             return me == null ? new string[0] : me.Friends.Where(facebookAccounts.ContainsKey).ToArray();
         }
 
-        /// <summary>The game user's score, with its status, name and custom data; the last one posted counts.</summary>
+        /// <summary>The game user's score, with its status, name and custom data; the highest one posted counts.</summary>
         private JObject SetScore(string playerId, JObject request)
         {
+            if (scores.TryGetValue((string)request["servogramUserID"], out var best) && (long)best["score"] > (long)request["score"])
+            {
+                return Ok(null);
+            }
             scores[(string)request["servogramUserID"]] = new JObject { ["score"] = request["score"], ["statusID"] = request["statusID"], ["displayName"] = request["displayName"], ["data"] = request["data"] };
             return Ok(null);
         }
