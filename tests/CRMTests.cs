@@ -61,7 +61,11 @@ public class CRMTests : GameTest
         string stonesBack = server.AddCode("merge_dragons_stone_return", 3);
         int gemsBefore = Balance(CurrencyID.Premium);
 
+        var lines = new List<string>();
+        Debug.Logged += lines.Add;
         Assert.Equal("Success!", Redeem(gems));
+        Debug.Logged -= lines.Add;
+        Assert.Contains(lines, l => l.Contains("event econ_earn {source=crm_code, currency=Premium, amount=50,"));
         Assert.Equal(gemsBefore + 50, Balance(CurrencyID.Premium));
         Assert.Equal("Something went wrong", Redeem(gems));
         Assert.Equal(gemsBefore + 50, Balance(CurrencyID.Premium));
@@ -99,12 +103,13 @@ public class CRMTests : GameTest
     {
         server.AddGift(userId, "merge_dragons_gem", 25);
         server.AddGift(userId, "merge_dragons_coin", 7);
+        server.AddGift(userId, "merge_dragons_unknown", 3);
         int gems = Balance(CurrencyID.Premium), emblems = Balance(CurrencyID.Emblems);
 
         Boot();
         Assert.True(EngineLoop.RunUntil(() => Balance(CurrencyID.Emblems) == emblems + 7, 150));
         Assert.Equal(gems + 25, Balance(CurrencyID.Premium));
-        Assert.Equal(new[] { "You received 25 gems, 0 emblems and 0 stones.", "You received 25 gems, 7 emblems and 0 stones." },
+        Assert.Equal(new[] { "You received 0 gems, 7 emblems and 0 stones.", "You received 25 gems, 0 emblems and 0 stones." },
             Object.FindObjectsOfType<Component_NGUI_ModalDialog1ButtonPlain>().Select(d => d.Body.text).OrderBy(t => t));
         Assert.All(server.GetGifts(userId), g => Assert.Equal("REDEEMED", g.Status));
 

@@ -27,8 +27,7 @@ namespace BrataRen.MergeDragons
 
 		/// <summary>
 		/// Credits premium gems for a matching code, saves, and returns true on any match. Unlike
-		/// emblems and stones, nothing is placed in the camp. Analytics receives Amount minus the
-		/// credited total.
+		/// emblems and stones, nothing is placed in the camp. Analytics receives the credited total.
 		/// </summary>
 		public bool CompleteRedeem(RedeemedCodeData i_redeemedCodeData)
 		{
@@ -37,7 +36,7 @@ namespace BrataRen.MergeDragons
 				int totalAdded = Currencies.Credit(CurrencyID.Premium, i_redeemedCodeData.Amount, EnumEconEarnType.CRM_CODE_REDEEM);
 				
 				GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
-				GGAnalyticsHelper.SendCRMCodeRedeemEconEarnEvent(CurrencyID.Premium, i_redeemedCodeData.Amount - totalAdded, i_redeemedCodeData.Code);
+				GGAnalyticsHelper.SendCRMCodeRedeemEconEarnEvent(CurrencyID.Premium, totalAdded, i_redeemedCodeData.Code);
 
 				return true;
 			}

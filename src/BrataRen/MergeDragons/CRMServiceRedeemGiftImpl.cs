@@ -20,9 +20,8 @@ namespace BrataRen.MergeDragons
 		}
 
 		/// <summary>
-		/// A null or empty list returns false. The result reflects only the last recognised gift.
-		/// The award popup is shown after every successful gift, using the totals as they stand at
-		/// that point.
+		/// A null or empty list returns false. The result reflects only the last waiting gift.
+		/// The award popup is shown after every successful gift, with that gift's amounts only.
 		/// </summary>
 		public bool CompleteRedeem(List<RedeemGiftData> i_redeemedGifts)
 		{
@@ -43,6 +42,10 @@ namespace BrataRen.MergeDragons
 					{
 						if (i_redeemedGifts[i].Status == "WAITING")
 						{
+							success = false;
+							totalGems = totalEmblems = totalStones = 0;
+							gemPack30DayPurchased = false;
+
 							switch (i_redeemedGifts[i].Product)
 							{
 								case "merge_dragons_gem":
@@ -85,8 +88,6 @@ namespace BrataRen.MergeDragons
 								case "merge_dragons_gempack30day":
 									success = true;
 									redeemGemPack30Day(i_redeemedGifts[i]);
-									// Once set, the flag stays true for every later popup in the
-									// same batch.
 									gemPack30DayPurchased = true;
 									break;
 
@@ -117,9 +118,8 @@ namespace BrataRen.MergeDragons
 				int totalAdded = Currencies.Credit(CurrencyID.Premium, i_giftData.Amount, EnumEconEarnType.CRM_CODE_REDEEM);
 
 				GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
-				// Analytics receives Amount minus the credited total, and the gift ID is sent in
-				// place of a code.
-				GGAnalyticsHelper.SendCRMGiftRedeemEconEarnEvent(CurrencyID.Premium, i_giftData.Amount - totalAdded, i_giftData.ID);
+				// Analytics receives the credited total, and the gift ID is sent in place of a code.
+				GGAnalyticsHelper.SendCRMGiftRedeemEconEarnEvent(CurrencyID.Premium, totalAdded, i_giftData.ID);
 
 				return true;
 			}
