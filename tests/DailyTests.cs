@@ -69,6 +69,7 @@ public class DailyTests : GameTest
         {
             quests.RollQuest();
             Assert.NotEqual("Quest_Gold_Whelps", quests.Quest.activeQuestInfo.questId);
+            Assert.Contains(quests.Quest.activeQuestInfo.bonusItemId, new[] { "Egg_Gold", "Egg_Fire" });
         }
         quests.Quest.previousQuestId = "Quest_Wonder_Whelps";
         for (int i = 0; i < 10; i++)
@@ -90,6 +91,19 @@ public class DailyTests : GameTest
         Frames(1);
         Assert.Equal(0, quests.GetCollectedItemCount());
         Assert.True(System.DateTime.UtcNow - quests.Quest.lastRefreshTime < System.TimeSpan.FromMinutes(1));
+    }
+
+    [Fact]
+    public void DailyQuest_OfAPlayerWithoutTheFeature_StaysOffAfterARestart()
+    {
+        GameHost.Boot();
+        Game.Instance.DailyQuestManager.Quest.hasFeature = false;
+        Game.Instance.DailyQuestManager.OnEnterCamp();
+        EngineLoop.Quit();
+        Restart();
+        GameHost.Boot();
+        Assert.False(Game.Instance.DailyQuestManager.Quest.hasFeature);
+        Assert.False(Game.Instance.DailyQuestManager.Quest.isEnabled);
     }
 
     [Fact]

@@ -36,9 +36,7 @@ namespace BrataRen.MergeDragons
 
         public DailyQuest(SaveData_DailyQuest saveData)
         {
-            // Only players who already had save data reach this constructor, so the feature is
-            // assumed present rather than read from saveData.hasFeature.
-            this.hasFeature = true;
+            this.hasFeature = saveData.hasFeature;
             
             this.numOfTimesPlayerEnteredCamp = saveData.numOfTimesPlayerEnteredCamp;
             this.numOfQuestsCompleted = saveData.numOfQuestsCompleted;

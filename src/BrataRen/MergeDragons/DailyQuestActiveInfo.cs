@@ -41,9 +41,7 @@ namespace BrataRen.MergeDragons
             // Sheet value is a fraction, stored here as a percentage (0.25 becomes 25). The save
             // constructor copies it unchanged, so it must not be scaled again on load.
             bonusChance = data.bonusChance * 100f;
-            // Picked from the same table as the main reward, so bonusLootTable from the data row
-            // is not used here.
-            bonusItemId = GetRandomLootItem(data.rewardLootTable);
+            bonusItemId = GetRandomLootItem(data.bonusLootTable);
             bonusItemCount = data.bonusItemCount;
         }
 
