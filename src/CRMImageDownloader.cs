@@ -285,7 +285,6 @@ public class CRMImageDownloader
         downloadAttempts[imageName]++;
         
         WWW www = new WWW(url);
-        yield return www;
 
         float timeoutTimer = 0f;
         bool isTimeoutError = false;
@@ -328,7 +327,7 @@ public class CRMImageDownloader
             onComplete?.Invoke(texture);
         }
 
-        www = null;
+        www.Dispose();
     }
     #endregion
 }

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using BrataRen.Framework.Services.CRMService.WellezoEOS;
 using BrataRen.MergeDragons;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -11,14 +15,15 @@ public class LiveEventTests : GameTest
 {
     static readonly string SampleEvent = Path.Combine(AppContext.BaseDirectory, "LiveEvent", "winter.json");
 
-    /// <summary>The example event on the EOS stand-in, starting and ending that many seconds from now; no images.</summary>
-    static void PutEvent(long startsIn = -3600, long endsIn = 86400)
+    /// <summary>The example event on the EOS stand-in, starting and ending that many seconds from now; no images unless a change adds them.</summary>
+    static void PutEvent(long startsIn = -3600, long endsIn = 86400, Action<JObject> change = null)
     {
         var data = JObject.Parse(File.ReadAllText(SampleEvent));
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         data["StartDateTimestamp"] = now + startsIn;
         data["EndDateTimestamp"] = now + endsIn;
         data.Remove("ExternalResources");
+        change?.Invoke(data);
         GameHost.PutLiveEvent("winter", data.ToString());
     }
 
@@ -295,6 +300,63 @@ public class LiveEventTests : GameTest
         Assert.Equal(new[] { "Currency_Gem", "Dragon_Fire_1", "Dragon_Event_1" }, GGEventManager.RecieveEventCurrency(50).Select(d => d.PrefabName));
         Assert.Empty(GGEventManager.RecieveEventCurrency(10));
         Assert.Equal(85, GGEventManager.GetCurrentEventCurrency());
+    }
+
+    [Fact]
+    public void EventPoints_ReachingTheLastThresholdExactly_GiveTheLastReward_AndTheTimeLeftCountsWholeDays()
+    {
+        PutEvent();
+        Boot(GGEventManager.IsEventLoaded);
+        Assert.Equal("Dragon_Event_1", GGEventManager.RecieveEventCurrency(80).Last().PrefabName);
+        Assert.Empty(GGEventManager.RecieveEventCurrency(5));
+        Assert.Equal("48h 30m", GGEventDefinition.FormatTimeSpanWithUnits(new TimeSpan(2, 0, 30, 0)));
+    }
+
+    [Fact]
+    public void AnEventThatReturnsWithANewEndAndTiers_UpdatesItsSavedRecord()
+    {
+        PutEvent();
+        Boot(GGEventManager.IsEventLoaded);
+        PutEvent(endsIn: 7200, change: data => data["RewardData"]["Tiers"][5]["Tier"] = 90);
+        Boot(GGEventManager.IsEventLoaded);
+        var record = Assert.Single(BrataRen.MergeDragons.GGSaveLoad.LoadPlayerData().eventsData);
+        Assert.Equal(90, record.m_rewardProgressThresholds.Last());
+    }
+
+    [Fact]
+    public void AnEventRequest_LeavesTheCallersAttributesAsTheyWere_SoTheyServeASecondRequest()
+    {
+        PutEvent();
+        Boot(GGEventManager.IsEventLoaded);
+        var api = new GGEventApi(new WellezoEOSAdapter("EOS_APP_ID", "3", 15f), GGServices.GetZIDService(), "md_main_event");
+        var attributes = new Dictionary<string, object> { { "request.client.appversion", "1.0.0" } };
+        for (int i = 0; i < 2; i++)
+        {
+            string answer = null;
+            api.RequestEvent(attributes, data => answer = data);
+            Assert.True(EngineLoop.RunUntil(() => answer != null, 300));
+            Assert.Single(attributes);
+        }
+    }
+
+    [Fact]
+    public void AnImageDownloadThatStalls_TimesOutAndIsTriedAgain()
+    {
+        var stalling = new TcpListener(IPAddress.Loopback, 0);
+        stalling.Start();
+        try
+        {
+            string url = "http://127.0.0.1:" + ((IPEndPoint)stalling.LocalEndpoint).Port + "/teaser.png";
+            PutEvent(change: data => data["ExternalResources"] = new JObject { ["teaser"] = url });
+            Boot(GGEventManager.IsEventLoaded);
+            Assert.True(SpinWait.SpinUntil(stalling.Pending, 5000));
+            using (stalling.AcceptTcpClient())
+            {
+                for (int i = 0; i < 25; i++) EngineLoop.Tick(1f);
+                Assert.True(SpinWait.SpinUntil(stalling.Pending, 5000));
+            }
+        }
+        finally { stalling.Stop(); }
     }
 
     public override void Dispose()

@@ -230,10 +230,9 @@ namespace BrataRen.MergeDragons
             dataRequestId = GenerateRequestId(key);
 
 
-            // When the caller passed attributes, the same dictionary gets the event key added, so
-            // it changes the caller's object; Add throws if the key is already present.
-            var attrs = attributes ?? new Dictionary<string, object>();
-            attrs.Add("request.custom.eventkey", key);
+            // The event key goes into a copy, so the caller's attributes stay as they were.
+            var attrs = attributes != null ? new Dictionary<string, object>(attributes) : new Dictionary<string, object>();
+            attrs["request.custom.eventkey"] = key;
 
             var requestEosAssignments = new EOSGetAssignmetsRequest
             {

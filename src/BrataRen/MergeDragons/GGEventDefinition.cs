@@ -275,10 +275,10 @@ namespace BrataRen.MergeDragons
                     var level = tier.level;
                     var pointsInCurrentTier = tier.scoreThreshold - prevTier.scoreThreshold;
                     int progressInCurrentTier = eventCurrency - prevTier.scoreThreshold;
-                    // This is only reachable on the last tier. Currency 50 with the thresholds
-                    // above gives level 3, equal to GetMaxLevel(), with progress clamped to 20,
-                    // meaning every tier is done.
-                    if (progressInCurrentTier > pointsInCurrentTier)
+                    // This is only reachable on the last tier. Currency 45 or more with the
+                    // thresholds above gives level 3, equal to GetMaxLevel(), with progress clamped
+                    // to 20, meaning every tier is done.
+                    if (progressInCurrentTier >= pointsInCurrentTier)
                     {
                         level++;
                         progressInCurrentTier = pointsInCurrentTier;
@@ -367,7 +367,7 @@ namespace BrataRen.MergeDragons
                 return string.Format(I2.Loc.ScriptLocalization.Script.Time_Second_Unit, 0);
             }
 
-            if (timeSpan.Hours > 0)
+            if (timeSpan.Hours > 0 || timeSpan.Days > 0)
             {
                 // Days are folded into the hour count. Example: 2 days 3 h reads as 51 h.
                 int totalHours = timeSpan.Hours + (timeSpan.Days * 24);

@@ -190,6 +190,8 @@ namespace BrataRen.MergeDragons
                 
                 evData.m_eventName = i_eventDefinition.GetEventName();
                 evData.m_timeOfEventEnd = i_liveEventRO.EndDateTimestamp;
+                evData.m_rewardIds = rewardIds;
+                evData.m_rewardProgressThresholds = rewardThresholds;
                 evData.m_eventAtlasName = i_customEventData.event_atlas_name;
                 evData.m_eventIconName = i_customEventData.event_icon_sprite_name;
                 
