@@ -107,11 +107,10 @@ public class Component_Spawner : MonoBehaviour
         // resets.
         for (int i = 0; i < numObjectsToSpawn; ++i)
         {
-            //Spawn one object
-            somethingSpawned = SpawnSomething();
-
-            //If the last spawn didn't work, either nothing can spawn or there's no room: stop the cycle.
-            if (!somethingSpawned) break;
+            //Spawn one object. If it didn't work, either nothing can spawn or there's no room: stop
+            //the cycle; what spawned before it still counts.
+            if (!SpawnSomething()) break;
+            somethingSpawned = true;
         }
 
         // One charge is spent per pulse, however many objects it spawned.

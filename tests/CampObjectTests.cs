@@ -78,4 +78,26 @@ public class CampObjectTests : GameTest
         Frames(1);
         Assert.Equal("Wonder Elder", Object.FindObjectOfType<Component_ToWinPanel>().m_label_objectName.text);
     }
+
+    [Fact]
+    public void Spawner_APulseThatFindsRoomForOnlyItsFirstObject_StillUsesACharge()
+    {
+        GameHost.Boot();
+        GameHost.Execute("SpawnObjectType Life_Tree_1");
+        var tree = Spawned("Life_Tree_1");
+        var spawnDef = tree.GetComponent<Component_Spawner>().m_spawnDef;
+        // Every cell but the one nearest the tree is taken, and each pulse asks for two objects.
+        Vector2 room;
+        Assert.True(Board.Instance.TryFindFreeCell(tree.X, tree.Y, out room));
+        for (int x = 0; x < Board.WIDTH; x++)
+            for (int y = 0; y < Board.HEIGHT; y++)
+                if (Board.Instance.IsFree(x, y) && (x != room.x || y != room.y)) Board.Instance.Occupy(x, y, tree);
+        var perPulse = spawnDef.SpawnCountPerPulse;
+        spawnDef.SpawnCountPerPulse = new RangeI(2, 2);
+        try { Frames(400); }
+        finally { spawnDef.SpawnCountPerPulse = perPulse; }
+
+        Assert.Equal(1, Count("Life_Orb_1_Root", "Magic_Coin_1_Root"));
+        Assert.Equal(2, tree.m_spawnChargesLeft);
+    }
 }
