@@ -24,7 +24,7 @@ public class GuiManager : Singleton<GuiManager>
     private static bool s_currentlyTickingBonusPoints = false;
 	
 	/// <summary>
-	/// 1/720 per axis, used to scale camera pixel output back to UI root units.
+	/// 1/720 per axis, the UI root's scale: one UI root unit (gui pixel) is 1/720 of a world unit.
 	/// </summary>
 	public static Vector3 k_NGUI_UIRootScale = new Vector3( 0.001388889f, 0.001388889f, 1f );
 	
@@ -230,9 +230,9 @@ public class GuiManager : Singleton<GuiManager>
             adjustAmount *= direction;
             
             quantityInLabelValue += adjustAmount;
-            // Formats with the current culture; on devices whose group separator differs from the
-            // invariant comma, the next parse can fail.
-            numberLabel.text = string.Format("{0:n0}", quantityInLabelValue);
+            // Formats with the invariant culture, as the label is parsed above, whatever the
+            // device's group separator.
+            numberLabel.text = string.Format(CultureInfo.InvariantCulture, "{0:n0}", quantityInLabelValue);
             return true;
         }
     }
@@ -432,10 +432,11 @@ public class GuiManager : Singleton<GuiManager>
 
     public static float GuiPixelsToScreenPixels( int guiPixels )
     {
-        // The gui camera, unity -> screen, scaled to the ui root node
-        Vector3 resPoint = UICamera.WorldToScreenPoint( new Vector3( guiPixels, 0, 0 ) );
-        // Scales the pixel result by the UI root factor, e.g. 720 screen pixels becomes 1.
-        float screenPixels = resPoint.x * k_NGUI_UIRootScale.x;
+        // Scaled by the ui root node to world units, then the gui camera, world -> screen
+        Vector3 resPoint = UICamera.WorldToScreenPoint( new Vector3( guiPixels * k_NGUI_UIRootScale.x, 0, 0 ) );
+        // Less where the world origin lands on screen, so the camera's offset drops out and only
+        // the length is left.
+        float screenPixels = resPoint.x - UICamera.WorldToScreenPoint( Vector3.zero ).x;
         return screenPixels;
     }
 

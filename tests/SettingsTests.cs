@@ -121,6 +121,21 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
+    public void GuiManager_RollsTheScorePastAThousand_OnADeviceWhoseGroupSeparatorIsNotAComma()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            GameHost.Boot();
+            Game.Instance.CurrentLevel.Points = 2000;
+            Frames(300);
+            Assert.Equal("2,000", InLevel_UIEventHandler.Instance.ScoreLabel_PointsAmount.text);
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
+    [Fact]
     public void SmallScreens_CloudLockShowsItsPictures_GiftsAreDrawnByWeight_AndGameStatsAreCountedAndWatched()
     {
         GameHost.Boot();
