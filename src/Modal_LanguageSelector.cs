@@ -97,8 +97,10 @@ public class Modal_LanguageSelector : MonoBehaviour, IModalDialog
 	public void Event_SaveAndExit()
 	{
 		// Passes the shown name of the language rather than its code; m_currentSelection stays
-		// null if no item matched the current language.
-		LanguageManager.PlayerSelectedNewLanguage(m_currentSelection.label_languageName.text);
+		// null if no item matched the current language and none was tapped, and then the active
+		// language is kept.
+		if (m_currentSelection != null)
+			LanguageManager.PlayerSelectedNewLanguage(m_currentSelection.label_languageName.text);
 		m_transitioner.Hide();
 	}
 

@@ -45,6 +45,21 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
+    public void LanguageSelector_SavedWithNoItemChosen_WhileTheActiveLanguageIsNotListed_ClosesAndKeepsIt()
+    {
+        GameHost.Boot();
+        LocalizationManager.CurrentLanguage = "Deutsch";
+        try
+        {
+            Press(InLevel_UIEventHandler.Instance, "LanguageButton");
+            Press(Object.FindObjectOfType<Modal_LanguageSelector>(), "SaveButton");
+            Assert.Null(GameObject.Find("Modal_LanguageSelector"));
+            Assert.Equal("Deutsch", LocalizationManager.CurrentLanguage);
+        }
+        finally { LocalizationManager.CurrentLanguage = "English"; }
+    }
+
+    [Fact]
     public void RateDialog_RemindLaterKeepsTheButton_NoHidesIt_YesRates_AndTheAnswerIsRemembered()
     {
         GameHost.Boot();
