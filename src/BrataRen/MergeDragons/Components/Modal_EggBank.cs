@@ -53,7 +53,7 @@ namespace BrataRen.MergeDragons.Components
             if (Kala == null)
             {
                 const string prefabName = "Kala_Idle";
-                DrawnObject.CreateIcon_ForNGUI(prefabName, KalaAnimatedIcon, true, true, RenderQueueModifierID.FRONT,
+                Kala = DrawnObject.CreateIcon_ForNGUI(prefabName, KalaAnimatedIcon, true, true, RenderQueueModifierID.FRONT,
                     true, SortOrderTransferTypeID.RemapTo1AsMinimum);
             }
 
