@@ -31,8 +31,7 @@ public class Component_NGUI_BlockOrReportAction : MonoBehaviour
     {
         Singleton<InLevel_UIEventHandler>.Instance.ShowBlockUnblockUser(_friend, true, () =>
             {
-                // The block flag is set before the server call and is not undone if the call
-                // fails.
+                // The block flag is set before the server call and undone if the call fails.
                 _friend.IsBlocked = true;
                 GGServices.GetFriendService().BlockPlayer(_friend,
                 () =>
@@ -40,7 +39,7 @@ public class Component_NGUI_BlockOrReportAction : MonoBehaviour
                     string blockFriendEvent = "block_friend";
                     GGAnalyticsHelper.SendFriendsEvent(blockFriendEvent, _friend.ServogramId, _friend.Tag);
                 },
-                ShowGenericError);
+                () => { _friend.IsBlocked = false; ShowGenericError(); });
             }
         );
 

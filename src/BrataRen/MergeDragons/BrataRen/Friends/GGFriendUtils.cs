@@ -56,7 +56,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 			return () =>
 			{
 				// The friend is marked blocked locally before the service call, and that flag is
-				// not reverted if the call fails.
+				// reverted if the call fails.
 				var friend = userModel as GGUserModel.Friend;
 				if (friend != null)
 				{
@@ -66,7 +66,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 				{
 					var eventKey = "block_friend";
 					GGAnalyticsHelper.SendFriendsEvent(eventKey, userModel.ServogramId, userModel.Tag);
-				}, ShowGenericError);
+				}, () => { if (friend != null) friend.IsBlocked = false; ShowGenericError(); });
 			};
 		}
 
