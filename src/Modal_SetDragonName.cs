@@ -127,7 +127,8 @@ public class Modal_SetDragonName : MonoBehaviour, IModalDialog
 			Transitioner.Hide();
             ProfanityCheck.ShowNameNotAllowedModal(enteredText);
 
-			return;
+			// The dialog is gone, so the callback is told that no name was set, as on close.
+			enteredText = null;
 		}
 		else
 		{
@@ -142,7 +143,7 @@ public class Modal_SetDragonName : MonoBehaviour, IModalDialog
 			Transitioner.Hide();
 		}
 
-        // On a rejected name the method returns before this point, so the callback never sees it.
+        // A rejected name reaches this point as null, so the callback never sees it.
         if (_callback == null)
             return;
 

@@ -117,7 +117,7 @@ public class CampTests : GameTest
         PopupManager.Show(new SetDragonNamePopupDefinition(false, dragon, names.Add));
         Press(GameObject.Find("ModalSetDragonName").transform, "closeButton");
         Assert.Equal("\"Sparky\"", dragon.FirstName);
-        Assert.Equal(new[] { "\"Sparky\"", null }, names);
+        Assert.Equal(new[] { "\"Sparky\"", null, null }, names);
     }
 
     [Fact]
