@@ -60,7 +60,7 @@ public class Component_NGUI_ModalReport : MonoBehaviour, IModalDialog
         ToggleReportButton();
     }
 
-    public void OnReportUserClicked()
+    public async void OnReportUserClicked()
     {
         // This guard only checks for empty text. Whitespace-only detail is blocked by the button
         // state instead.
@@ -70,18 +70,6 @@ public class Component_NGUI_ModalReport : MonoBehaviour, IModalDialog
             return;
         }
 
-        // The confirmation is shown before submitting, so it appears even if submitting throws.
-        // Any exception is swallowed.
-        PopupManager.Show("Modal_ReportOkay", PopupAdditionMode.STACK);
-
-        try
-        {
-            // The reason id is passed as both of the first two arguments.
-            ReportReason reason = new ReportReason(selectedReason, selectedReason, reportReasonDetail);
-            GGServices.GetVelvinexService().SubmitReport(friend.ServogramId, reason, I2.Loc.LocalizationManager.CurrentLanguage);
-        }
-        catch (Exception) { /* ignored */ }
-
         var transition = GetComponent<Component_NGUI_UITransition>();
         transition.Hide();
 
@@ -90,6 +78,22 @@ public class Component_NGUI_ModalReport : MonoBehaviour, IModalDialog
         PopupManager.RemoveFromQueue("Modal_Report");
         PopupManager.RemoveFromQueue("Modal_BlockOrReport");
         AudioManager.PlayDialogClosedSound();
+
+        bool sent = false;
+        try
+        {
+            // The reason id is passed as both of the first two arguments.
+            ReportReason reason = new ReportReason(selectedReason, selectedReason, reportReasonDetail);
+            sent = await GGServices.GetVelvinexService().SubmitReport(friend.ServogramId, reason, I2.Loc.LocalizationManager.CurrentLanguage);
+        }
+        catch (Exception) { /* a failed submit shows the error below */ }
+
+        // The confirmation is shown only once the server has taken the report; a report that fails
+        // or is refused shows the error instead.
+        if (sent)
+            PopupManager.Show("Modal_ReportOkay", PopupAdditionMode.STACK);
+        else
+            GuiManager.ShowModal_1Button(string.Empty, I2.Loc.ScriptLocalization.Script.Friend_Generic_Error, I2.Loc.ScriptLocalization.Script.Button_Okay, true);
     }
 
     public void OnExitClicked()

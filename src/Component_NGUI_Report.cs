@@ -51,23 +51,27 @@ public class Component_NGUI_Report : MonoBehaviour
         detailInput.UpdateLabel();
     }
 
-    public void OnReportUserClicked()
+    public async void OnReportUserClicked()
     {
-        // The confirmation is shown before the submit, and submit errors are ignored, so it
-        // appears even when the report fails.
-        Singleton<InLevel_UIEventHandler>.Instance.ShowReportUserOkay();
+        // The form closes at once; the confirmation shows once the server has taken the report,
+        // and a report that fails or is refused shows the error instead.
+        gameObject.SetActive(false);
+        AudioManager.PlayDialogClosedSound();
 
+        bool sent = false;
         try 
         {
             // The detail holds the last text typed and is not cleared by Init, so it can carry
             // over to the next report.
             ReportReason reason = new ReportReason(selectedReason, selectedReason,  reportReasonDetail);
-            GGServices.GetVelvinexService().SubmitReport(friend.ServogramId, reason, I2.Loc.LocalizationManager.CurrentLanguage);
+            sent = await GGServices.GetVelvinexService().SubmitReport(friend.ServogramId, reason, I2.Loc.LocalizationManager.CurrentLanguage);
         }
         catch(Exception){ }
 
-        gameObject.SetActive(false);
-        AudioManager.PlayDialogClosedSound();
+        if (sent)
+            Singleton<InLevel_UIEventHandler>.Instance.ShowReportUserOkay();
+        else
+            GuiManager.ShowModal_1Button(string.Empty, I2.Loc.ScriptLocalization.Script.Friend_Generic_Error, I2.Loc.ScriptLocalization.Script.Button_Okay, true);
     }
 
     public void OnExitClicked()

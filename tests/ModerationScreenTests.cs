@@ -41,8 +41,8 @@ public class ModerationScreenTests : GameTest
         var sent = GameHost.Moderation.Reports.Last(r => r.ReportedUserId == friend.ServogramId);
         Assert.Equal(new[] { "other", "rude name", "English" }, new[] { sent.ReasonId, sent.ReasonText, sent.Language });
         Assert.Null(Screen<Component_NGUI_ModalReport>("Modal_Report"));
+        Assert.True(EngineLoop.RunUntil(() => Screen<Component_NGUI_ModalReportOkay>("Modal_ReportOkay") != null, 150));
         var okay = Screen<Component_NGUI_ModalReportOkay>("Modal_ReportOkay");
-        Assert.NotNull(okay);
         Assert.True(EngineLoop.RunUntil(() => !GGServices.GetVelvinexService().CanReport(friend.ServogramId), 10));
 
         Press(okay, "exitButton");
@@ -82,7 +82,7 @@ public class ModerationScreenTests : GameTest
         Press(hud.ReportPanel, "reportButton");
 
         Assert.True(EngineLoop.RunUntil(() => GameHost.Moderation.Reports.Any(r => r.ReportedUserId == friend.ServogramId && r.ReasonText == "spam"), 150));
-        Assert.True(hud.ReportOkayPanel.gameObject.activeSelf);
+        Assert.True(EngineLoop.RunUntil(() => hud.ReportOkayPanel.gameObject.activeSelf, 150));
         Assert.False(hud.ReportPanel.gameObject.activeSelf);
         Press(hud.ReportOkayPanel, "exitButton");
         Assert.False(hud.ReportOkayPanel.gameObject.activeSelf);
