@@ -45,6 +45,21 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
+    public void LanguageSelector_SavedWithNoItemChosen_WhileTheActiveLanguageIsNotListed_ClosesAndKeepsIt()
+    {
+        GameHost.Boot();
+        LocalizationManager.CurrentLanguage = "Deutsch";
+        try
+        {
+            Press(InLevel_UIEventHandler.Instance, "LanguageButton");
+            Press(Object.FindObjectOfType<Modal_LanguageSelector>(), "SaveButton");
+            Assert.Null(GameObject.Find("Modal_LanguageSelector"));
+            Assert.Equal("Deutsch", LocalizationManager.CurrentLanguage);
+        }
+        finally { LocalizationManager.CurrentLanguage = "English"; }
+    }
+
+    [Fact]
     public void RateDialog_RemindLaterKeepsTheButton_NoHidesIt_YesRates_AndTheAnswerIsRemembered()
     {
         GameHost.Boot();
@@ -118,6 +133,21 @@ public class SettingsTests : GameTest
             UnityEngine.Screen.height = 1920;
         }
         Assert.NotNull(UIPanelManager.Instance.HUDPanel);
+    }
+
+    [Fact]
+    public void GuiManager_RollsTheScorePastAThousand_OnADeviceWhoseGroupSeparatorIsNotAComma()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            GameHost.Boot();
+            Game.Instance.CurrentLevel.Points = 2000;
+            Frames(300);
+            Assert.Equal("2,000", InLevel_UIEventHandler.Instance.ScoreLabel_PointsAmount.text);
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
