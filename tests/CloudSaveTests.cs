@@ -210,6 +210,21 @@ public class CloudSaveTests : GameTest
     }
 
     [Fact]
+    public void SaveSync_ASynchronousFlushWhileAnUpdateAwaitsItsReply_LeavesThatUpdateToItsOwnReply()
+    {
+        string user = StartSyncing();
+        GameHost.Backend.Stop();
+        AddEgg();
+        Frames(30);
+        GameHost.Backend.Start();
+        GGSyncManager.Instance.QueryAllData();
+        bool? flushed = null;
+        GGSyncManager.Instance.ApplyActionToGameState(new GGSyncAction(SyncType.Synchronous, new SyncAction_ReplaceFile("_wallet", Currencies.GetWallet().Export())), ok => flushed = ok);
+        Assert.True(flushed);
+        Assert.True(EngineLoop.RunUntil(() => ServerCamp(user).Contains("Egg_Fire"), 30 * 15));
+    }
+
+    [Fact]
     public void SaveSync_WithTheServerStopped_WarnsThenTimesOut_RecoversWhenItIsBack_AndGivesUpAFlushItCannotSend()
     {
         string user = StartSyncing();

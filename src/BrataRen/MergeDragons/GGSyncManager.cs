@@ -90,11 +90,16 @@ namespace BrataRen.MergeDragons
         }
 
         /// <summary>
-        /// Replaces any earlier instance and starts it right away. The coroutine host must be an
-        /// active MonoBehaviour, since UpdateTask and synchronous flushes run on it.
+        /// Replaces any earlier instance, stopping its update task, and starts the new one right
+        /// away. The coroutine host must be an active MonoBehaviour, since UpdateTask and
+        /// synchronous flushes run on it.
         /// </summary>
         public static void CreateInstance (GGSyncManager instance, MonoBehaviour coroutineBehaviour)
         {
+            if (_instance != null && _instance._coroutineBehaviour != null && _instance._updateTask != null)
+            {
+                _instance._coroutineBehaviour.StopCoroutine(_instance._updateTask);
+            }
             _instance = instance;
             _instance.Start (coroutineBehaviour);
         }
@@ -494,6 +499,9 @@ namespace BrataRen.MergeDragons
                 listServerActions.Add(sequenceServerAction);
             }
 
+            // Each update reads the reply to its own request, so a synchronous flush and the update
+            // task's send in flight at the same time do not take each other's results.
+            ReturnCode returnCode = ReturnCode.WaitingForResponse;
             for (int index = 0; index < listServerActions.Count; index++)
             {
                 ISyncCommand serverAction = listServerActions[index];
@@ -501,29 +509,33 @@ namespace BrataRen.MergeDragons
                 float pushTime = Time.time;
                 bool isTimeoutWarning = false;
 
-                _returnCode = ReturnCode.WaitingForResponse;
+                returnCode = ReturnCode.WaitingForResponse;
                 _returnResponse = string.Empty;
 
                 ExecuteSyncCommand(
                     serverAction,
                     (ResponseStatus response, ErrorStatus error) =>
                     {
-                        _returnCode = response.returnCode;
+                        returnCode = response.returnCode;
                         _returnResponse = response.response;
-                        if (_returnCode != ReturnCode.Success)
+                        if (returnCode != ReturnCode.Success)
                         {
                             _errorStatus = error;
                         }
                     });
 
-                // No wait loop runs here, so this check sees the result only if ExecuteSyncCommand
-                // fires its callback before returning. Otherwise _returnCode is still
-                // WaitingForResponse, and any code other than Success stops the update task.
+                // The reply is waited for, up to the error limit, so one that comes after
+                // ExecuteSyncCommand returns is still read. A reply still missing then, or any
+                // code other than Success, stops the update task.
                 if (syncType == SyncType.Synchronous)
                 {
                     // For synchronous saves, there is no timeout option
                     // since this is the fall-back method for most calls.
-                    if (_returnCode != ReturnCode.Success)
+                    while (returnCode == ReturnCode.WaitingForResponse && Time.time <= pushTime + CONNECTION_TIMEOUT_ERROR)
+                    {
+                        yield return null;
+                    }
+                    if (returnCode != ReturnCode.Success)
                     {
                         _updateStatus = UpdateStatus.Error;
                         break;
@@ -535,7 +547,7 @@ namespace BrataRen.MergeDragons
                     // especially if the connection is lost.
                     // Wait until warning time until show blocking message to lock user until reconnect.
 
-                    while (_returnCode == ReturnCode.WaitingForResponse)
+                    while (returnCode == ReturnCode.WaitingForResponse)
                     {
                         if (!isTimeoutWarning)
                         {
@@ -556,7 +568,7 @@ namespace BrataRen.MergeDragons
                         {
                             if (Time.time > pushTime + CONNECTION_TIMEOUT_ERROR)
                             {
-                                _returnCode = ReturnCode.TIMEOUT;
+                                returnCode = ReturnCode.TIMEOUT;
                                 _errorStatus.code = "TIMEOUT";
                                 _errorStatus.message = string.Format("Timed out waiting for response to action: {0}", serverAction.ActionID);
                                 break;
@@ -571,7 +583,7 @@ namespace BrataRen.MergeDragons
                     }
                 }
 
-                if (_returnCode == ReturnCode.TIMEOUT)
+                if (returnCode == ReturnCode.TIMEOUT)
                 {
                     _isConnected = false;
                     _disconnectionTime = Time.time;
@@ -609,18 +621,20 @@ namespace BrataRen.MergeDragons
                     --index;
                     Debug.LogWarning("[GGSyncManager] Trying to sync last action again...");
                 }
-                else if (_returnCode != ReturnCode.Success)
+                else if (returnCode != ReturnCode.Success)
                 {
                     _updateStatus = UpdateStatus.Error;
                     break;
                 }
             }
 
+            // The last finished update's code is what UpdateTask reports when it shuts down.
+            _returnCode = returnCode;
             if (flushRequest != null)
             {
                 // Reports success only when the last command's return code is Success. A break on
                 // error reports false.
-                flushRequest(_returnCode == ReturnCode.Success);
+                flushRequest(returnCode == ReturnCode.Success);
             }
         }
 
