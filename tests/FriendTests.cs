@@ -399,9 +399,10 @@ public class FriendSocialTests : FriendTest
     }
 
     [Fact]
-    public void Facebook_ALinkTakenByAnotherAccountIsHijacked_RelinkedForANewUser_AndASecondDeviceJoinsByTag()
+    public void Facebook_ALinkTakenByAnotherAccountIsHijacked_RelinkedForANewUser_ASecondDeviceJoinsByTagAndGetsItsRequests_OrLinksAFacebookUserNobodyHas()
     {
         var rex = new OtherPlayer("Rex");
+        new OtherPlayer("Zed").AddFriend(rex.Id);
         string facebookId = "fb-" + Guid.NewGuid().ToString("N");
         Stubs.Sdk.FacebookSdk.LogIn(facebookId, "token-" + facebookId);
         rex.LinkFacebook(Stubs.Sdk.FacebookSdk.AccessToken);
@@ -421,11 +422,29 @@ public class FriendSocialTests : FriendTest
         Assert.True(EngineLoop.RunUntil(() => done != null, 300) && done.Value);
         Assert.Equal("fb-new-" + facebookId, GameHost.Nakama.Find(MyId).FacebookId);
 
+        new OtherPlayer("Ann").AddFriend(MyId);
+        Assert.Single(Requests());
         done = null;
         service.SetAsSecondaryDevice(rex.Tag, ok => done = ok);
         Assert.True(EngineLoop.RunUntil(() => done != null, 300) && done.Value);
         Assert.True(EngineLoop.RunUntil(() => Friends.IsAuthenticated() && MyId == rex.Id, 300));
         Assert.Contains(SystemInfo.deviceUniqueIdentifier, GameHost.Nakama.Find(rex.Id).Devices);
+        GGServices.GetTimerService().RemoteLocalTimeDelta += 61;
+        Assert.Single(Requests());
+
+        Stubs.Sdk.FacebookSdk.LogIn("fb-third-" + facebookId, "token-third-" + facebookId);
+        done = null;
+        service.SetAsSecondaryDevice(null, ok => done = ok);
+        Assert.True(EngineLoop.RunUntil(() => done != null, 300) && done.Value);
+        Assert.Equal("fb-third-" + facebookId, GameHost.Nakama.Find(rex.Id).FacebookId);
+    }
+
+    static List<GGBaseRequestModel> Requests()
+    {
+        List<GGBaseRequestModel> requests = null;
+        Friends.GetRequestsList(r => requests = r, () => { });
+        Assert.True(EngineLoop.RunUntil(() => requests != null, 300));
+        return requests;
     }
 
     [Fact]

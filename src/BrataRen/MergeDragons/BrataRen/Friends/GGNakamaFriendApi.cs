@@ -175,12 +175,12 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
         {
             try
             {
-                // The tag is passed as a username, with ids left null, while BlockUser and
-                // RemoveFriend pass user ids.
+                // The caller passes the sender's user id, so it goes in the ids, as in BlockUser
+                // and RemoveFriend.
                 if (block)
-                    await _sessionApi.client.BlockFriendsAsync(_sessionApi.session, null, new[] {tag});
+                    await _sessionApi.client.BlockFriendsAsync(_sessionApi.session, new[] {tag});
                 else
-                    await _sessionApi.client.DeleteFriendsAsync(_sessionApi.session, null, new[] {tag});
+                    await _sessionApi.client.DeleteFriendsAsync(_sessionApi.session, new[] {tag});
                 
                 // The notification is deleted only after the block or delete succeeds.
                 await _sessionApi.client.DeleteNotificationsAsync(_sessionApi.session, new[] {notificationId});

@@ -776,11 +776,9 @@ public class GGNakamaFriendService : ISocialModuleFriendService, global::BrataRe
 
           player.InvitesSent          = meta.invite.invites_sent;
           // The server sends these timestamps in milliseconds and they are stored as Unix seconds.
-          // Dividing as float loses precision: at about 1.7e12 ms, float steps are around 131
-          // seconds apart, so the reset time can be off by about two minutes.
-          player.InviteResetTimestamp = (long)(meta.invite.reset_timestamp / 1000f);
+          player.InviteResetTimestamp = meta.invite.reset_timestamp / 1000;
           player.RewardsClaimed       = meta.invite.rewards_claimed;
-          player.GiftResetTimestamp   = (long)(meta.gifts.reset_timestamp / 1000f);
+          player.GiftResetTimestamp   = meta.gifts.reset_timestamp / 1000;
 
           player.GiftRecipients.Clear();
           if (meta.gifts.recipients != null && meta.gifts.recipients.Length > 0)
@@ -890,10 +888,11 @@ public class GGNakamaFriendService : ISocialModuleFriendService, global::BrataRe
         var response = Newtonsoft.Json.JsonConvert.DeserializeObject<GGNakamaFriendApi.Response>(result.Payload);
         var status   = response.status_code;
 
-        // Status -4 triggers a Facebook link, but the callback is not called on this path.
+        // Status -4 asks for a Facebook link; once linked, the callback reports true.
         if (status == -4)
         {
           await _LinkFacebook();
+          callback?.Invoke(true);
         }
         else if (status == NAKAMA_SUCCESS)
         {
@@ -959,6 +958,7 @@ public class GGNakamaFriendService : ISocialModuleFriendService, global::BrataRe
       _sessionApi.Invalidate();
       _friendsBook.Clear();
       _notifications.Clear();
+      _notificationCursor = null;
       ClearSuggestionCache();
 
       _myUser = null;
