@@ -30,11 +30,14 @@ public class BinarySaveTests : GameTest
         string first = GGSaveDirectory.current;
         GGSaveDirectory.Change(Path.Combine(GGSaveDirectory.root, "save_2") + Path.DirectorySeparatorChar);
         Assert.Equal("save_2", GGSaveDirectory.current);
-        Assert.Equal(Path.Combine(GGSaveDirectory.root, first), GGSaveDirectory.previous);
+        Assert.Equal(first, GGSaveDirectory.previous);
         GGSaveDirectory.DeletePrevious();
         Assert.Null(GGSaveDirectory.previous);
         GGSaveDirectory.Clear();
         Assert.Equal(string.Empty, GGSaveDirectory.current);
+        GGSaveDirectory.Change("save_3");
+        GGSaveDirectory.FixPersistedSaveDirectoryFullPaths();
+        Assert.Equal(GGSaveDirectory.root, Path.Combine(GGSaveDirectory.root, GGSaveDirectory.previous));
     }
 
     [Fact]

@@ -49,8 +49,9 @@ namespace BrataRen.MergeDragons
                 newFolderFullPath = ExtractSaveDirectoryNameFromFullPath(newFolderFullPath);
             }
             
-            // Current must be read before it is overwritten on the next line.
-            GGServices.GetDB().SetString(SAVE_PREVIOUS_FOLDER_KEY, GetFullPath(current), false);
+            // Current must be read before it is overwritten on the next line. It is kept as the
+            // name it is, empty when unset, so the previous folder stays a name under root.
+            GGServices.GetDB().SetString(SAVE_PREVIOUS_FOLDER_KEY, current, false);
             GGServices.GetDB().SetString(SAVE_CURRENT_FOLDER_KEY, newFolderFullPath, false);
             GGServices.GetDB().PersistData();
         }
