@@ -11,6 +11,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 	public class GGNakamaCloudSave
 	{
 		private static bool _isUploading;
+		private static bool _savedWhileUploading;
     
 		public static bool IsDirty()
 		{
@@ -24,7 +25,13 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
         
 			try
 			{
-				if (_isUploading) return;
+				// A save while an upload is on its way is remembered, so that upload's success
+				// leaves the flag set for the newer changes.
+				if (_isUploading)
+				{
+					_savedWhileUploading = true;
+					return;
+				}
             
 				// Set dirty before anything else, so an early return or a crash leaves the upload
 				// pending for a later retry.
@@ -54,9 +61,11 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 				// Guards against overlapping uploads. The flag is raised only just before the
 				// await, so the earlier checks don't block each other.
 				_isUploading = true;
+				_savedWhileUploading = false;
 				var result = await GGServices.GetCloudService().Upload(campData);
-				// A successful upload clears the dirty flag. A failed one keeps it for a retry.
-				SetDirty(!result);
+				// A successful upload clears the dirty flag, unless a save came while it was on its
+				// way. A failed one keeps it for a retry.
+				SetDirty(!result || _savedWhileUploading);
 				_isUploading = false;
 			}
 			catch (System.Exception e)
