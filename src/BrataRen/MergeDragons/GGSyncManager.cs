@@ -529,7 +529,7 @@ namespace BrataRen.MergeDragons
                 // code other than Success, stops the update task.
                 if (syncType == SyncType.Synchronous)
                 {
-                    // For synchronous saves, there is no timeout option
+                    // For synchronous saves, there is no timeout and reconnect option
                     // since this is the fall-back method for most calls.
                     while (returnCode == ReturnCode.WaitingForResponse && Time.time <= pushTime + CONNECTION_TIMEOUT_ERROR)
                     {
