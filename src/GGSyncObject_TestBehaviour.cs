@@ -164,7 +164,7 @@ public class GGSyncObject_TestBehaviour : MonoBehaviour
 			Debug.Log(jsonString2);
 			// This string is compared character by character with the serializer output. Key
 			// order, spacing, escaping and number formatting must all match for the check to pass.
-			string jsonString3 = "{\"array\":[1.44,2,3,\"hello\",15],\"obj\":{\"key1\":\"value1\",\"key2\":256},\"str\":\"The quick brown fox \\\"jumps\\\" over the lazy dog.\",\"unicode\":\"\\ぁ Men\\ú sesi\\ón\",\"int\":65536,\"float\":3.1415926,\"b\":true,\"null\":null}";
+			string jsonString3 = "{\"array\":[1.44,2,3,\"hello\",15],\"obj\":{\"key1\":\"value1\",\"key2\":256},\"str\":\"The quick brown fox \\\"jumps\\\" over the lazy dog.\",\"unicode\":\"\\u3041 Men\\u00fa sesi\\u00f3n\",\"int\":65536,\"float\":3.1415925,\"b\":true,\"null\":null}";
 			Debug.Log(jsonString3);
 
 			if (jsonString2 == jsonString3)

@@ -80,7 +80,7 @@ public class BinarySaveTests : GameTest
         }
         finally { Debug.Logged -= lines.Add; }
         Assert.Equal(new[] { "MiniJson Encoding", "SHA256 Hash", "GGSyncData" }, lines.Where(l => l.StartsWith(" ===== END TEST: ")).Select(l => l.Substring(17).TrimEnd(' ', '=')));
-        Assert.Subset(new HashSet<string>(lines), new HashSet<string> { "decode int: PASSED!", "decode float: PASSED!", "decode unicode: PASSED!", "decode nested int: PASSED!", "multi-hash: PASSED!", "single-hash: PASSED!", "nested float: PASSED!", "missing value: PASSED!", "json encoding: PASSED!", "decoded float: PASSED!" });
+        Assert.Subset(new HashSet<string>(lines), new HashSet<string> { "decode int: PASSED!", "decode float: PASSED!", "decode unicode: PASSED!", "decode nested int: PASSED!", "multi-hash: PASSED!", "single-hash: PASSED!", "nested float: PASSED!", "missing value: PASSED!", "json encoding: PASSED!", "decoded float: PASSED!", "re-encode json: PASSED!" });
         Assert.Contains(lines, l => l.StartsWith("invalid value: PASSED!"));
     }
 }

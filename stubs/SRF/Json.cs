@@ -1,6 +1,6 @@
 // Stand-in for the SRF plugin's MiniJSON helper, handed on to Newtonsoft.Json: objects decode to
 // Dictionary<string, object>, arrays to List<object>, whole numbers to int (long when too large),
-// other numbers to float. Text that is not JSON decodes to null.
+// other numbers to float. Text that is not JSON decodes to null; text outside ASCII encodes as \u escapes.
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -16,7 +16,7 @@ namespace SRF
             catch (JsonException) { return null; }
         }
 
-        public static string Serialize(object obj) { return JsonConvert.SerializeObject(obj); }
+        public static string Serialize(object obj) { return JsonConvert.SerializeObject(obj, new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii }); }
 
         static object Decode(JToken token)
         {
