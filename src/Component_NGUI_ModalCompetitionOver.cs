@@ -18,8 +18,8 @@ public class Component_NGUI_ModalCompetitionOver : MonoBehaviour
     private bool _isLocked;
 
     /// <summary>
-    /// Repeated calls are ignored while locked; only the close or OK button clears the lock, so one
-    /// lookup and one grant per showing.
+    /// Repeated calls are ignored while locked; the close or OK button clears the lock (or the
+    /// lookup, when it shows no dialog), so one lookup and one grant per showing.
     /// </summary>
     public void Init(string leaderboardId, string eventJson, Action onSuccess)
     {
@@ -53,20 +53,29 @@ public class Component_NGUI_ModalCompetitionOver : MonoBehaviour
         }
 
         // A player absent from the rankings gets no reward and no dialog, but the success callback
-        // still runs.
+        // still runs; with no dialog to close, the lock is cleared here.
         if (myPosition < 0)
         {
+            _isLocked = false;
             _onSuccess();
             return;
         }
-
-        gameObject.SetActive(true);
 
         GGEventCustomData2 eventDefinition = JsonUtility.FromJson<GGEventCustomData2>(_eventJson);
         LeaderboardReward reward = GGCompetitionDefinitionUtils.GetRewardFromRank(
             eventDefinition.leaderboard_rewards,
             myPosition
         );
+
+        // A rank past the last reward tier wins nothing either.
+        if (reward == null)
+        {
+            _isLocked = false;
+            _onSuccess();
+            return;
+        }
+
+        gameObject.SetActive(true);
 
         // Each unit is queued separately, so a quantity of 3 adds the same id three times; zero or
         // negative adds nothing.

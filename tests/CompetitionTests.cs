@@ -88,6 +88,31 @@ public class CompetitionTests : GameTest
     }
 
     [Fact]
+    public void CompetitionOver_APlayerAbsentFromTheRanksOrRankedPastTheLastTier_WinsNothing_AndALaterLookupStillRuns()
+    {
+        PutCompetition();
+        GameHost.Boot();
+        Assert.True(EngineLoop.RunUntil(() => GGEventManager.IsEventLoaded() && GGServices.GetGameBackendService().IsAuthenticated, 300));
+        for (int i = 0; i < 5; i++)
+            GameBackendModuleTests.OtherClient("setScoreFromClient", ("servogramUserID", Guid.NewGuid().ToString("N")), ("score", 10), ("statusID", 0), ("displayName", "Rival"), ("data", "{}"));
+        GGServices.GetTimerService().RemoteLocalTimeDelta = 2 * 86400;
+        int waiting = SaveLoad.Load_GetBringHomeItems()?.m_drawnObjectsData.Count ?? 0;
+        Press(EventButton.parent, "CompetitionEventButton");
+        var over = Window.Find("CompetitionOver");
+        Assert.True(EngineLoop.RunUntil(() => GGEventManager.GetEventSaveDataForCurrentEvent().m_hasCompetitionRewardBeenGiven, 300));
+        Assert.False(over.gameObject.activeSelf);
+
+        // Now ranked below the five rivals, past the last tier (the first five places).
+        GGLeaderboardController.SetPlayerScore("winter_cup", 1);
+        Assert.True(EngineLoop.RunUntil(() => MyScore() == 1, 100));
+        bool looked = false;
+        over.GetComponent<Component_NGUI_ModalCompetitionOver>().Init("winter_cup", Newtonsoft.Json.JsonConvert.SerializeObject(GGEventManager.GetCompetitionDefinition().GetEventData()), () => looked = true);
+        Assert.True(EngineLoop.RunUntil(() => looked, 300));
+        Assert.False(over.gameObject.activeSelf);
+        Assert.Equal(waiting, SaveLoad.Load_GetBringHomeItems()?.m_drawnObjectsData.Count ?? 0);
+    }
+
+    [Fact]
     public void RankToReward_TheFirstTierWhoseBoundIsAboveThePosition_NoneBeyondTheLast()
     {
         var rewards = new[] { new LeaderboardReward { object_id = "Egg_Gold", ranking_required = 1 }, new LeaderboardReward { object_id = "Egg_Fire", ranking_required = 5 } };
