@@ -291,7 +291,7 @@ public class Component_NGUI_LevelRewards : Singleton<Component_NGUI_LevelRewards
 
     private void ChooseFreeOrRareEgg()
     {    
-        if (Globals.Chance(Globals.k_rareEggChance))
+        if (m_levelData.RareRewardEgg != null && Globals.Chance(Globals.k_rareEggChance))
         {
             RewardEggType = RewardEggTypeID.Rare;
             NormalLoot_Free.Add(m_levelData.RareRewardEgg);

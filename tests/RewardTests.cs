@@ -126,6 +126,19 @@ public class RewardTests : GameTest
     }
 
     [Fact]
+    public void ALevelWithNoRareEgg_OffersItsFreeEgg_EvenWhenTheRareChanceComesUp()
+    {
+        GameHost.Boot();
+        EnterLevel("Level_1");
+        Game.Instance.CurrentLevel.Data.RareRewardEgg = null;
+        Random.InitState(4); // the rare egg's one-in-ten chance comes up at this win
+        GameHost.Execute("Win");
+        var rewards = Singleton<Component_NGUI_LevelRewards>.Instance;
+        Assert.StartsWith("✔ Wonder Egg", rewards.RewardFree.m_label_itemList.text);
+        Assert.StartsWith("✔ Rare Egg Nest\n✔ Wonder Egg", rewards.RewardElite.m_label_itemList.text);
+    }
+
+    [Fact]
     public void WinningAChallenge_ShowsItsReward_OkKeepsOne_AndGemsDoubleIt()
     {
         GameHost.Boot();
