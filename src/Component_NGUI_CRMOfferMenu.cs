@@ -120,6 +120,11 @@ public class Component_NGUI_CRMOfferMenu : MonoBehaviour
         // Rebuilding clears leftovers from the last time the menu was shown.
         DestroyAllMenuItems();
         AddAllMenuItems();
+        // With no offers AddAllMenuItems has closed the menu already, so it stays closed.
+        if (NGUI_MenuItems.Count == 0)
+        {
+            return;
+        }
         s_menuTransitionScript.Show();
 
         // NOW PLAY A SOUND
@@ -160,7 +165,7 @@ public class Component_NGUI_CRMOfferMenu : MonoBehaviour
             comp.SetInfo(o);
             NGUI_MenuItems.Add(comp);
         }
-        // With no offers the menu closes immediately after being shown.
+        // With no offers the menu closes (and TriggerMenu does not show it).
         if (offers.Count == 0)
         {
             HideMenu();

@@ -142,6 +142,11 @@ public class CRMOfferTests : GameTest
         Assert.False(Shown(popup));
         EngineLoop.Tick(1);
         Assert.Empty(hud.CRMOffer_Menu.GetComponentsInChildren<Component_NGUI_CRMShopMenuScrollItem>());
+        Assert.False(hud.CRMOffer_Menu.activeSelf);
+
+        // Opened with no offers left, the menu stays closed.
+        Component_NGUI_CRMOfferMenu.TriggerMenu();
+        Assert.False(hud.CRMOffer_Menu.activeSelf);
     }
 
     [Fact]
