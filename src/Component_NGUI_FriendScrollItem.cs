@@ -54,9 +54,11 @@ public class Component_NGUI_FriendScrollItem : MonoBehaviour
     public GameObject TextEffectContainer;
 
     private bool _isFriendHidden;
+    private bool _isGiftVisitEnabled;
 
     private void EnableGiftVisitContainer(bool enable)
     {
+        _isGiftVisitEnabled = enable;
         if (enable)
         {
             // Activation is deferred by one frame through a coroutine that is not owned by this
@@ -81,8 +83,9 @@ public class Component_NGUI_FriendScrollItem : MonoBehaviour
         yield return null;
 
         // The object may be destroyed during the one-frame wait, so the reactivation checks it
-        // again; Unity's overloaded == reports a destroyed object as null.
-        if (GiftVisitFriendContainer != null)
+        // again; Unity's overloaded == reports a destroyed object as null. A disable asked for
+        // during the wait (editing mode) keeps the container off.
+        if (GiftVisitFriendContainer != null && _isGiftVisitEnabled)
         {
             GiftVisitFriendContainer.SetActive(true);
         }
@@ -289,9 +292,6 @@ public class Component_NGUI_FriendScrollItem : MonoBehaviour
     /// <param name="isBlocked">is the friend blocked</param>
     public void SetShowHideUIActive(bool isActive, bool isHidden = false, bool isBlocked = false)
     {
-        // Default to non-hidden
-        isHidden = false;
-
         // The player's own row never enters show/hide editing, so it keeps its profile layout.
         if (IsOwnProfile)
         {

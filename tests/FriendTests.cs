@@ -267,6 +267,11 @@ public class FriendBlockTests : FriendTest
         Frames(2);
         var row = Row(hub.FriendList, rex.Name);
         Assert.True(EngineLoop.RunUntil(() => row.BlockLabel.text == "Unblock", 300));
+        // The row rebuilt in editing mode keeps its gift and visit buttons off; a hidden friend's row offers Show.
+        Frames(2);
+        Assert.False(row.GiftVisitFriendContainer.activeSelf);
+        row.SetShowHideUIActive(true, true);
+        Assert.Equal("Show", row.ShowHideLabel.text);
         Press(row, "ShowHideFriendContainer/BlockButtonSprite");
         dialog = GameObject.Find("Modal_BlockUnBlock").GetComponent<Component_NGUI_ModalBlockUnBlock>();
         Assert.Equal("Unblock this player?", dialog.question.text);
