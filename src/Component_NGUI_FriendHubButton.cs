@@ -64,7 +64,7 @@ public class Component_NGUI_FriendHubButton : MonoBehaviour
             buttonCollider.enabled = isOnline;
 
             // Show the cooldown pip when no gifts are left to send
-            FriendNoGiftCooldownPipContainer.SetActive(GGServices.GetFriendService().GetNumberOfGiftsLeftToSend() <= 0);
+            FriendNoGiftCooldownPipContainer.SetActive(GGServices.GetFriendService() != null && GGServices.GetFriendService().GetNumberOfGiftsLeftToSend() <= 0);
 
             bool isFriendsAuthFailed = GGServices.GetFriendService() != null && !GGServices.GetFriendService().IsAuthenticated();
             // The ban icon shows only for a ban that has not expired.
