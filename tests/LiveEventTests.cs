@@ -152,6 +152,7 @@ public class LiveEventTests : GameTest
         Frames(1);
 
         var upsell = Screen<Component_NGUI_ModalLiveEvent_Upsell>("ModalDialog_LiveEvent_Upsell");
+        Assert.Equal("winter_festival is over!", upsell.titleLabel.text);
         Assert.Equal("Get the Fire Whelp now!", upsell.EventOverItemDescription.text);
         Assert.Equal("2", upsell.ButtonDescription.text);
         Assert.Equal("5/15", upsell.progressLabel.text);
