@@ -17,7 +17,7 @@ public class Component_NGUI_ModalLiveEvent_EventOver : Component_NGUI_ModalLiveE
 	bool hasItemBeenAwarded;
 	private int pointsToNextItem;
 	private SaveData_Event eventSaveData;
-	private int fractionalProgressInTier;
+	private float fractionalProgressInTier;
 	private string eventName;
 
 	/// <summary>
@@ -60,8 +60,8 @@ public class Component_NGUI_ModalLiveEvent_EventOver : Component_NGUI_ModalLiveE
 		SetProgress(rewardIndex, progressWithinRewardTier, fullRewardTierProgressThreshold);
 		// With the example numbers this is 70 points still needed.
 		pointsToNextItem = fullRewardTierProgressThreshold - progressWithinRewardTier;
-		// Integer division: 80 / 150 gives 0, so this is 0 for any tier not yet complete.
-		fractionalProgressInTier = progressWithinRewardTier / fullRewardTierProgressThreshold;
+		// The share of the tier reached: 80 / 150 gives 0.53.
+		fractionalProgressInTier = (float)progressWithinRewardTier / fullRewardTierProgressThreshold;
 
 		// Figure out preview progress value
 		// Preview progress value is 1 dvider further than current
@@ -134,7 +134,7 @@ public class Component_NGUI_ModalLiveEvent_EventOver : Component_NGUI_ModalLiveE
 		transitioner.Hide();
 
 		// If a reward was granted, save the player data or load a level to show the spawned reward
-		if (hasItemBeenAwarded && !Game.InAHomeArea)
+		if (hasItemBeenAwarded)
 		{
 			if (Game.InAHomeArea)
 			{

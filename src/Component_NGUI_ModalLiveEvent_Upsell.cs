@@ -17,7 +17,7 @@ public class Component_NGUI_ModalLiveEvent_Upsell : Component_NGUI_ModalLiveEven
     private bool hasItemBeenAwarded;
     private int pointsToNextItem;
     private SaveData_Event eventSaveData;
-    private int fractionalProgressInTier;
+    private float fractionalProgressInTier;
     private string eventName;
 
     public override void InitFromDefinition(ModalDialogDefinition definition)
@@ -56,13 +56,12 @@ public class Component_NGUI_ModalLiveEvent_Upsell : Component_NGUI_ModalLiveEven
         }
 
         // If progress already meets every threshold, the tier stays -1 and the needed amount stays
-        // 0, so the division and the reward id lookup below cannot succeed; the popup expects at
-        // least one unreached tier.
+        // 0, so the reward id lookup below cannot succeed; the popup expects at least one
+        // unreached tier.
         SetProgress(rewardTierForProgressBar, progress, progressNeededForProgressBar);
         pointsToNextItem = progressNeededForProgressBar - progress;
-        // Integer division, so this is 0 for any tier not yet complete and the analytics value
-        // sent on close is usually "0".
-        fractionalProgressInTier = progress / progressNeededForProgressBar;
+        // The share of the tier reached, e.g. 60 of 150 gives 0.4; the analytics value sent on close.
+        fractionalProgressInTier = (float)progress / progressNeededForProgressBar;
 
         //this is the preview image of the fill level after the milestone is reached when purchased
         ProgressFillPreviewImage.width = Mathf.FloorToInt(dividerDistance * (rewardTierForProgressBar + 1));
