@@ -6,6 +6,7 @@ using BrataRen.Framework.Services.GameBackend.PlayerProfile;
 using BrataRen.Framework.Services.GameBackend.Social;
 using BrataRen.MergeDragons;
 using GameSparks.Api.Requests;
+using Newtonsoft.Json.Linq;
 using Stubs.Sdk;
 using UnityEngine;
 using Xunit;
@@ -91,6 +92,25 @@ public class GameBackendModuleTests : GameTest
 
         var friends = Call<ILeaderboardRemoteAdapter>((ok, fail) => leaderboard.GetLeaderboard("global_overall_resetWeekly", ok, fail, 0, false, true)).Rankings;
         Assert.Equal(new[] { ("Bryn", "fb-bryn"), ("Aria", null) }, friends.ConvertAll(r => (r.PlayerName, r.SocialUser?.SocialNetworkUserId)));
+    }
+
+    [Fact]
+    public void PlayerProfile_OfAPlayerWhoseProfileHasNoSegments_IsReadWithNoSegments()
+    {
+        Boot();
+        var getData = GameHost.Backend.Events["getData"];
+        GameHost.Backend.Events["getData"] = (player, request) =>
+        {
+            var answer = (JObject)getData(player, request).DeepClone();
+            ((JObject)answer["data"]["playerData"]).Remove("segments");
+            return answer;
+        };
+        try
+        {
+            var data = Call<PlayerProfileData>((ok, fail) => Module<PlayerProfileGBSModule>().GetPlayerProfileData(ok, fail));
+            Assert.Equal((GGServices.GetUserService().GetUserID(), 0), (data.IDMappings["servogramUserID"], data.Segments.Count));
+        }
+        finally { GameHost.Backend.Events["getData"] = getData; }
     }
 
     [Fact]

@@ -79,8 +79,10 @@ namespace BrataRen.Framework.Services.GameBackend.PlayerProfile
                         // case neither onSuccess nor onError is called.
                         GSData playerDataBlock = response.ScriptData.GetGSData("result").GetGSData("data").GetGSData("playerData");
 
+                        // A player without an idMappings or segments block, such as a new player
+                        // with no segments, gets an empty map for it.
                         var idMappings = new Dictionary<string, string>();
-                        foreach(var item in playerDataBlock.GetGSData("idMappings").BaseData)
+                        foreach(var item in playerDataBlock.GetGSData("idMappings")?.BaseData ?? new Dictionary<string, object>())
                         {
                             // Dictionary.Add throws on a duplicate key. Every value is converted
                             // to a string.
@@ -88,7 +90,7 @@ namespace BrataRen.Framework.Services.GameBackend.PlayerProfile
                         }
 
                         var segments = new Dictionary<string, string>();
-                        foreach(var item in playerDataBlock.GetGSData("segments").BaseData)
+                        foreach(var item in playerDataBlock.GetGSData("segments")?.BaseData ?? new Dictionary<string, object>())
                         {
                             segments.Add(item.Key, item.Value.ToString());
                         }
