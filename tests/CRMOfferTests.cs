@@ -175,7 +175,19 @@ public class CRMOfferTests : GameTest
         BrataRen.Framework.Context.ContextBuilder.Create().BeginContext("ctx/eos").PutData("url", stopped.Url + "/", true);
         ask();
         Assert.True(EngineLoop.RunUntil(() => errors.Count == 2, 150));
-        Assert.Equal(new[] { "req 404 NOT_FOUND", "req 10000 UNKNOWN" }, errors);
+        // A server that answers success with a body that is not JSON.
+        using var notJson = new System.Net.HttpListener();
+        notJson.Prefixes.Add(stopped.Url + "/");
+        notJson.Start();
+        System.Threading.Tasks.Task.Run(() =>
+        {
+            var context = notJson.GetContext();
+            context.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes("<html>ok</html>"));
+            context.Response.Close();
+        });
+        ask();
+        Assert.True(EngineLoop.RunUntil(() => errors.Count == 3, 150));
+        Assert.Equal(new[] { "req 404 NOT_FOUND", "req 10000 UNKNOWN", "req 10000 INVALID_JSON" }, errors);
     }
 
     // Boots as a new start of the program on this save.

@@ -118,7 +118,15 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
                 }
                 else 
                 {
-                    successRespose = JsonConvert.DeserializeObject<TResponse>(i_responseText);
+                    try
+                    {
+                        successRespose = JsonConvert.DeserializeObject<TResponse>(i_responseText);
+                    }
+                    catch (Exception)
+                    {
+                        // A body that is not valid JSON is an invalid answer, as an empty one is.
+                        successRespose = null;
+                    }
                     if (successRespose == null)
                     {
                         errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = "INVALID_JSON" };
