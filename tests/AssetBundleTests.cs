@@ -81,6 +81,23 @@ public class AssetBundleTests : GameTest
         Assert.Equal(1, AssetMap.GetVersion());
     }
 
+    [Fact]
+    public void ABundleAskedForAgain_WhileTheBatchThatLoadedItWaitsOnAnother_IsHandedToTheSecondRequestToo()
+    {
+        var bundles = Boot();
+        AssetBundle shared = null;
+        bool asked = false;
+        // When the first batch starts on level_event, its dependency event_shared is loaded and the batch still waits.
+        bundles.LoadAssetBundlesAsync(new List<string> { "level_event" }, (progress, bytes, name) =>
+        {
+            if (name != "level_event" || asked) return;
+            asked = true;
+            bundles.LoadAssetBundleAsync("event_shared", null, (bundle, loaded) => shared = loaded);
+        }, null);
+        Assert.True(EngineLoop.RunUntil(() => bundles.IsAssetBundleLoaded("level_event"), 100));
+        Assert.Equal("event_shared", shared?.name);
+    }
+
     public override void Dispose()
     {
         Debug.Logged -= log.Add;

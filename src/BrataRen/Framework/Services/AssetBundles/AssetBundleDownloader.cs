@@ -14,6 +14,7 @@ namespace BrataRen.Framework.Services.AssetBundles
     {
         AssetMapBundle _bundleInfo;
         int _activeRequests;
+        AssetBundle _assetBundle;
 
         public AssetBundleDownloader(AssetMapBundle bundleDef)
         {
@@ -32,7 +33,8 @@ namespace BrataRen.Framework.Services.AssetBundles
         AssetBundleLoadedEvent _downloadListeners;
         /// <summary>
         /// Listeners accumulate on multicast delegates, so several callers sharing one downloader
-        /// each receive every event; null callbacks are skipped.
+        /// each receive every event; null callbacks are skipped. A response listener added after
+        /// the downloader is done gets its bundle (or null) at once.
         /// </summary>
         public void AddListeners(AssetBundleProgressEvent progressCallback,
                                  AssetBundleLoadedEvent responseCallback)
@@ -45,6 +47,10 @@ namespace BrataRen.Framework.Services.AssetBundles
             if (responseCallback != null)
             {
                 _downloadListeners += responseCallback;
+                if (isDone)
+                {
+                    responseCallback(_bundleInfo.name, _assetBundle);
+                }
             }
         }
 
@@ -140,6 +146,7 @@ namespace BrataRen.Framework.Services.AssetBundles
 
             // Fires on success and failure alike; a null bundle is how listeners learn the request
             // failed.
+            _assetBundle = assetBundle;
             _downloadListeners?.Invoke(_bundleInfo.name, assetBundle);
         }
 
