@@ -95,6 +95,24 @@ public class GameBackendModuleTests : GameTest
     }
 
     [Fact]
+    public void Leaderboards_AskedForAtOnce_KeepTheirOwnNameAndRankings_AndAnUpdateRepeatsTheLastQuery()
+    {
+        Boot();
+        OtherClient("setScoreFromClient", ("servogramUserID", Guid.NewGuid().ToString("N")), ("score", 300), ("statusID", 1), ("displayName", "Dara"), ("data", "{}"));
+        var leaderboard = Module<LeaderboardGBSModule>();
+        ILeaderboardRemoteAdapter all = null, friends = null;
+        leaderboard.GetLeaderboard("all", board => all = board, e => throw e);
+        leaderboard.GetLeaderboard("friends", board => friends = board, e => throw e, 0, false, true);
+        Assert.True(EngineLoop.RunUntil(() => all != null && friends != null, 300));
+        Assert.Equal(("all", "friends"), (all.Name, friends.Name));
+        Assert.Contains(all.Rankings, r => r.PlayerName == "Dara");
+        Assert.DoesNotContain(friends.Rankings, r => r.PlayerName == "Dara");
+
+        Call((ok, fail) => friends.Update(ok, fail));
+        Assert.DoesNotContain(friends.Rankings, r => r.PlayerName == "Dara");
+    }
+
+    [Fact]
     public void PlayerProfile_OfAPlayerWhoseProfileHasNoSegments_IsReadWithNoSegments()
     {
         Boot();

@@ -48,9 +48,7 @@ namespace BrataRen.Framework.Services.GameBackend.Leaderboard
         /// <param name="i_onError">Callback that should be called when the update fails. Takes an exception that describes the error.</param>
         public void Update(Action i_onSuccess, Action<GameBackendServiceException> i_onError)
         {
-            // The social flag is not carried over. The four-argument overload always passes false
-            // for it.
-            Update(i_onSuccess, i_onError, _index, _isAroundMeLeaderboard);
+            Update(i_onSuccess, i_onError, _index, _isAroundMeLeaderboard, _isSocial);
         }
 
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.Leaderboard;
@@ -10,11 +11,14 @@ using GameSparks.Api.Responses;
 namespace BrataRen.Framework.Services.GameBackend.Leaderboard
 {
 	/// <summary>
-	/// Game backend module that exposes leaderboards through one shared remote adapter.
+	/// Game backend module that exposes leaderboards through remote adapters, one for each board.
 	/// </summary>
 	public class LeaderboardGBSModule : AbstractGameBackendServiceModule
 	{
 		ILeaderboardRemoteAdapter adapter;
+		String gameBackendAdapter;
+		// Each board's adapter, made at its first request.
+		Dictionary<String, ILeaderboardRemoteAdapter> boardAdapters;
 		
 		public LeaderboardGBSModule ()
 		{}
@@ -23,8 +27,9 @@ namespace BrataRen.Framework.Services.GameBackend.Leaderboard
 		{
 			// The adapter type comes from context data. A missing or non-string value gives null,
 			// and the factory then falls back to the mock adapter.
-			String gameBackendAdapter = Context.Context.GetInstance().GetData ("ctx/gamebackend", "gameBackendAdapter") as String;
+			gameBackendAdapter = Context.Context.GetInstance().GetData ("ctx/gamebackend", "gameBackendAdapter") as String;
 			adapter = LeaderboardRemoteAdapterFactory.GetLeaderboardAdapter (gameBackendAdapter);
+			boardAdapters = new Dictionary<String, ILeaderboardRemoteAdapter> ();
 			
 			status = EnumModuleStatus.AWAKE;
 			if (logger != null) {
@@ -75,13 +80,16 @@ namespace BrataRen.Framework.Services.GameBackend.Leaderboard
 				return;
 			}
 
-			// Only one adapter instance exists, so setting Name changes it for every caller. Two
-			// overlapping requests for different boards can receive each other's name and
-			// rankings.
-			adapter.Name = leaderboardName;
-			// onSuccess receives the shared adapter itself, so its Rankings reflect whichever
-			// Update finished last.
-			adapter.Update(() => onSuccess(adapter), onError, leaderboardIndex, isAroundMeLeaderboard, isSocial);
+			// Each board has its own adapter, so overlapping requests for different boards keep their
+			// own name and rankings.
+			ILeaderboardRemoteAdapter boardAdapter;
+			if (!boardAdapters.TryGetValue (leaderboardName ?? String.Empty, out boardAdapter)) {
+				boardAdapter = boardAdapters [leaderboardName ?? String.Empty] = LeaderboardRemoteAdapterFactory.GetLeaderboardAdapter (gameBackendAdapter);
+				boardAdapter.Name = leaderboardName;
+			}
+			// onSuccess receives the board's adapter itself, so its Rankings reflect whichever
+			// Update of that board finished last.
+			boardAdapter.Update(() => onSuccess(boardAdapter), onError, leaderboardIndex, isAroundMeLeaderboard, isSocial);
 		}
 	}
 }
