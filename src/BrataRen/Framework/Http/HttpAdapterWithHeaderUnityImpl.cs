@@ -96,7 +96,8 @@ namespace BrataRen.Framework.Http
                     // no bytes and no headers.
                     i_callback(HttpError.Timeout.ToString(), HttpError.Timeout, null, HttpError.Timeout.ToString(), null);
                 }
-                www = null;
+                // Disposing also stops a request that timed out.
+                www.Dispose();
                 yield break;
             }
 
@@ -108,7 +109,7 @@ namespace BrataRen.Framework.Http
                 www.bytes,
                 null,
                 i_includeHTTPHeader ? new Dictionary<string, string>(www.responseHeaders) : null);
-            www = null;
+            www.Dispose();
         }
     }
 }
