@@ -302,8 +302,12 @@ namespace BrataRen.Framework.Services.Velvinex
 
                 // isInformed is set to true here, so a second SetUserInformed returns early
                 // instead of posting again. The reason id is carried over because the response
-                // does not provide one.
-                this.userStateData = new UserStateData(response.IncidentTag, response.ExpireTimeStamp, response.NewState, this.userStateData.reasonId, true);
+                // does not provide one. The reply for an older pending tag leaves the current
+                // state as it is.
+                if (this.userStateData.incidentTag == i_incidentTag)
+                {
+                    this.userStateData = new UserStateData(response.IncidentTag, response.ExpireTimeStamp, response.NewState, this.userStateData.reasonId, true);
+                }
             }
             catch (Exception e)
             {
