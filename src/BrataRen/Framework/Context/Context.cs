@@ -110,7 +110,7 @@ namespace BrataRen.Framework.Context
 		}
 
 		/// <summary>
-		/// The result stays false even when the put happens, so it cannot signal success.
+		/// True when the context exists and the keys are valid, so the put happened.
 		/// </summary>
 		public bool PutData(string i_contextKey,string i_dataKey,object i_dataValue, bool i_updateIfExists = false){
 			bool success=false;
@@ -121,6 +121,7 @@ namespace BrataRen.Framework.Context
 				contextMap.ContainsKey(i_contextKey))
 				{
 						contextMap[i_contextKey].Put(i_dataKey,i_dataValue, i_updateIfExists);
+						success=true;
 				}
 				else{
 					success=false;
