@@ -194,7 +194,7 @@ namespace BrataRen.Framework.Services.AssetBundles
 
         public static void LogException(System.Exception error, string message)
         {
-            Debug.LogError($"({Time.time}) [AssetBundleService] {message}");
+            Debug.LogError($"({Time.time}) [AssetBundleService] {message}\n{error}");
         }
 
         public static void LogError(string message)
