@@ -258,6 +258,13 @@ public class Component_NGUI_LevelRewards : Singleton<Component_NGUI_LevelRewards
     {
         m_levelData = Game.Instance.CurrentLevel.Data;
 
+        // A later Show starts from empty pools and lists, with no reward chosen.
+        RewardPicked = false;
+        SelectedButton = null;
+        foreach (var list in new[] { CreationLoot_Pool_Tier1, CreationLoot_Pool_Tier2, CreationLoot_Pool_Tier3, CreationLoot_Free, CreationLoot_Elite, CreationLoot_Exalted })
+            list.Clear();
+        NormalLoot_Free.Clear();
+
         ChooseRewards();
         LockInPrices();
         LockInRarities();
@@ -342,8 +349,7 @@ public class Component_NGUI_LevelRewards : Singleton<Component_NGUI_LevelRewards
     }
 
     /// <summary>
-    /// Pools are never cleared here, so a second Show adds the same objects again on top of any
-    /// left over.
+    /// The pools are emptied by InitializeRewards before each fill.
     /// </summary>
     private void FillCreationLootPools()
     {
