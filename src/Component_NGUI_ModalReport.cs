@@ -1,5 +1,6 @@
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Friends;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 using System;
@@ -93,7 +94,7 @@ public class Component_NGUI_ModalReport : MonoBehaviour, IModalDialog
         if (sent)
             PopupManager.Show("Modal_ReportOkay", PopupAdditionMode.STACK);
         else
-            GuiManager.ShowModal_1Button(string.Empty, I2.Loc.ScriptLocalization.Script.Friend_Generic_Error, I2.Loc.ScriptLocalization.Script.Button_Okay, true);
+            GGFriendUtils.ShowGenericError();
     }
 
     public void OnExitClicked()

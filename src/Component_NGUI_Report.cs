@@ -1,5 +1,6 @@
 using BrataRen.Framework.Services.Velvinex;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Friends;
 using System;
 using UnityEngine;
 
@@ -71,7 +72,7 @@ public class Component_NGUI_Report : MonoBehaviour
         if (sent)
             Singleton<InLevel_UIEventHandler>.Instance.ShowReportUserOkay();
         else
-            GuiManager.ShowModal_1Button(string.Empty, I2.Loc.ScriptLocalization.Script.Friend_Generic_Error, I2.Loc.ScriptLocalization.Script.Button_Okay, true);
+            GGFriendUtils.ShowGenericError();
     }
 
     public void OnExitClicked()
