@@ -315,7 +315,7 @@ public class ConsoleCommands : Singleton<ConsoleCommands>
 			{				
 				continue;			
 			}
-			dObj.TrySetToSetToDying(DeathReasonID.CheatUsed);		
+			dObj.TrySetToDying(DeathReasonID.CheatUsed);		
 		}	
 	}
 
@@ -482,7 +482,7 @@ public class ConsoleCommands : Singleton<ConsoleCommands>
         Globals.LogUnityMessage("Enemies are OFF.");
         foreach (Enemy enemy in Enemy.Enemies)
         {
-            enemy.TrySetToSetToDying(DeathReasonID.CheatUsed);
+            enemy.TrySetToDying(DeathReasonID.CheatUsed);
         }
     }
 

@@ -629,7 +629,7 @@ public class DrawnObject : MonoBehaviour
 	/// <summary>
 	/// Kills the object for that reason; false when it is not alive in the camp.
 	/// </summary>
-	public bool TrySetToSetToDying(DeathReasonID reason)
+	public bool TrySetToDying(DeathReasonID reason)
 	{
 		if (!Verify())
 		{

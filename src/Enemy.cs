@@ -24,7 +24,7 @@ public class Enemy : MonoBehaviour
 	/// <summary>
 	/// Starts the enemy's death unless it is dying already.
 	/// </summary>
-	public bool TrySetToSetToDying(DeathReasonID i_reason)
+	public bool TrySetToDying(DeathReasonID i_reason)
 	{
 		if (m_deathReason != null)
 		{
