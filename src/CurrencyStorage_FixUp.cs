@@ -53,22 +53,22 @@ public class CurrencyStorage_FixUp : MonoBehaviour
 	{
 		if (!DrawnObject.CategoryObjects.ContainsKey(storageBuildingCategory)) return;	// dont process anything if we don't have one
 
-		int valixHaveShouldHave = Globals.CurrencyBaseStorageAmounts[currencyID];
+		int capShouldHave = Globals.CurrencyBaseStorageAmounts[currencyID];
 		List<DrawnObject> coinStorages = DrawnObject.CategoryObjects[storageBuildingCategory];
 
 		foreach (DrawnObject coinStorage in coinStorages)
 		{
 			if (!coinStorage.Verify()) continue; // don't process any removed or empty items
 			// Strength is truncated, so 150.7 adds 150.
-			valixHaveShouldHave += (int)coinStorage.Definition.GetStrength();
+			capShouldHave += (int)coinStorage.Definition.GetStrength();
 		}
 
-		if (Currencies.CurrencyCaps[currencyID] != valixHaveShouldHave)
+		if (Currencies.CurrencyCaps[currencyID] != capShouldHave)
 		{
-			Globals.LogUnityMessage(currencyID.ToString() + " storage check. Have: " + Currencies.CurrencyCaps[currencyID] + " [should have: " + valixHaveShouldHave + "]");
+			Globals.LogUnityMessage(currencyID.ToString() + " storage check. Have: " + Currencies.CurrencyCaps[currencyID] + " [should have: " + capShouldHave + "]");
 		}
 
 		// make sure we have the amount
-		Currencies.MakeSureCapIsAtLeast(currencyID, valixHaveShouldHave);
+		Currencies.MakeSureCapIsAtLeast(currencyID, capShouldHave);
 	}
 }
