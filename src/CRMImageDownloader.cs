@@ -140,9 +140,7 @@ public class CRMImageDownloader
     {
         var loadedDict = persistencyService.GetString(PERSISTENCY_KEY__LAST_USAGE, string.Empty);
         // An empty stored value gives an empty dictionary, as on first launch.
-        var deserializedDic = string.IsNullOrEmpty(loadedDict) ? new Dictionary<string, DateTime>() : JsonConvert.DeserializeObject<Dictionary<string,DateTime>>(loadedDict);
-
-        return deserializedDic;
+        return string.IsNullOrEmpty(loadedDict) ? new Dictionary<string, DateTime>() : JsonConvert.DeserializeObject<Dictionary<string,DateTime>>(loadedDict);
     }
 
     private void PersistLastUsageDictionary()
