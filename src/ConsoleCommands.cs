@@ -706,7 +706,7 @@ public class ConsoleCommands : Singleton<ConsoleCommands>
 
         foreach (Goal goal in GoalManager.AllGoals) {
             // Only incomplete, non-fog goals of "Level_Home" count.
-            if (goal.Complete || goal.LevelID != "Level_Home" || goal.IsFogGoal) {
+            if (goal.Complete || goal.LevelID != Level.HOME_LEVEL_ID || goal.IsFogGoal) {
                 continue;
             }
             goal.ForceComplete();
@@ -739,7 +739,7 @@ public class ConsoleCommands : Singleton<ConsoleCommands>
         }
 
         foreach (Goal goal in GoalManager.AllGoals) {
-            if (goal.Complete || goal.LevelID != "Level_Home" || goal.IsFogGoal) {
+            if (goal.Complete || goal.LevelID != Level.HOME_LEVEL_ID || goal.IsFogGoal) {
                 continue;
             }
             if (goal.ChainID != chain) {
