@@ -426,8 +426,7 @@ public class GuiManager : Singleton<GuiManager>
     /// </summary>
     public static Vector3 GetWorldPositionOfGUI( GameObject GuiObject )
     {
-        Vector3 v = CameraManager.Camera.ScreenToWorldPoint ( UICamera.WorldToScreenPoint( GuiObject.transform.position ));
-        return v;
+        return CameraManager.Camera.ScreenToWorldPoint ( UICamera.WorldToScreenPoint( GuiObject.transform.position ));
     }
 
     public static float GuiPixelsToScreenPixels( int guiPixels )
@@ -442,7 +441,6 @@ public class GuiManager : Singleton<GuiManager>
 
     public static Vector3 GetUIParticleWorldSpacePositionOfGUI(GameObject GuiObject)
     {
-        Vector3 v = CameraManager.UIVFX_Camera.ScreenToWorldPoint(UICamera.WorldToScreenPoint(GuiObject.transform.position));
-        return v;
+        return CameraManager.UIVFX_Camera.ScreenToWorldPoint(UICamera.WorldToScreenPoint(GuiObject.transform.position));
     }
 }
