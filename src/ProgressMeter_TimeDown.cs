@@ -49,7 +49,7 @@ public class ProgressMeter_TimeDown : MonoBehaviour
 		}
 		else
 		{
-			m_label_timer.text = ((!(m_secondsLeft <= 0f)) ? Timer.GetDisplayString(m_secondsLeft, false) : string.Empty);
+			m_label_timer.text = m_secondsLeft <= 0f ? string.Empty : Timer.GetDisplayString(m_secondsLeft, false);
 			m_meter.value = ProgressValue(m_secondsLeft, m_duration);
 		}
 	}
@@ -57,7 +57,7 @@ public class ProgressMeter_TimeDown : MonoBehaviour
 	private static float ProgressValue(float secondsLeft, float duration)
 	{
 		// A zero duration shows a full meter instead of dividing by zero.
-		return (!(duration == 0f)) ? (secondsLeft / duration) : 1f;
+		return duration != 0f ? secondsLeft / duration : 1f;
 	}
 
 	private void SetExpiredState()
