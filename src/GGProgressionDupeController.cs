@@ -155,8 +155,8 @@ public class GGProgressionDupeController : Singleton<GGProgressionDupeController
 
         // Lifts the icon by 75% of the gap between its bottom and the case bottom, so it sits low
         // inside the glass.
-        var iconMinusMax = (iconBounds.min.y) - (jarBounds.min.y);
-        var newY = dupeObject.Y - (iconMinusMax * 0.75f);
+        var gapBelowIcon = (iconBounds.min.y) - (jarBounds.min.y);
+        var newY = dupeObject.Y - (gapBelowIcon * 0.75f);
         dupeObject.SetRootPosition(dupeObject.X, newY, dupeObject.Z);
 
         // Colliders are disabled so taps reach the case rather than the icon.
