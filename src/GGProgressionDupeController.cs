@@ -202,7 +202,7 @@ public class GGProgressionDupeController : Singleton<GGProgressionDupeController
         // No case is made when the board has no room, and no chance is rolled again.
         if (Singleton<Board>.Instance.BoardTooFullFor(mainNewObject.Definition.PrefabName) == false)
         {
-            DrawnObject jar = DrawnObject.CreateAndSwoopAndSetCustomLootBundle(GetPrefabForWidthAndHeight(mainNewObject.Definition), mainNewObject.DrawnCenter, mainNewObject.Definition.PrefabName, null, false, -0.5f);
+            DrawnObject.CreateAndSwoopAndSetCustomLootBundle(GetPrefabForWidthAndHeight(mainNewObject.Definition), mainNewObject.DrawnCenter, mainNewObject.Definition.PrefabName, null, false, -0.5f);
         }
     }
 
