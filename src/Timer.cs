@@ -32,9 +32,6 @@ public class Timer
 	}
 
 	/// <summary>
-	/// The seconds as "1h 2m 3s", "2m 3s" or "3s"; whole hours include the days, and a negative time shows "0s".
-	/// </summary>
-	/// <summary>
 	/// With i_short, only the largest unit: "2 h" for 2 h 5 min 9 s.
 	/// </summary>
 	public static string GetDisplayString(float i_seconds, bool i_short)
@@ -57,6 +54,9 @@ public class Timer
 		return string.Join(" ", GetDisplayString(i_seconds, i_short).Split(' ').Take(i_units));
 	}
 
+	/// <summary>
+	/// The seconds as "1h 2m 3s", "2m 3s" or "3s"; whole hours include the days, and a negative time shows "0s".
+	/// </summary>
 	public static string GetDisplayString(float i_seconds)
 	{
 		TimeSpan time = TimeSpan.FromSeconds(Math.Max(0f, Math.Floor(i_seconds)));
