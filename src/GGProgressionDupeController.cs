@@ -155,8 +155,8 @@ public class GGProgressionDupeController : Singleton<GGProgressionDupeController
 
         // Lifts the icon by 75% of the gap between its bottom and the case bottom, so it sits low
         // inside the glass.
-        var iconMinusMax = (iconBounds.min.y) - (jarBounds.min.y);
-        var newY = dupeObject.Y - (iconMinusMax * 0.75f);
+        var gapBelowIcon = (iconBounds.min.y) - (jarBounds.min.y);
+        var newY = dupeObject.Y - (gapBelowIcon * 0.75f);
         dupeObject.SetRootPosition(dupeObject.X, newY, dupeObject.Z);
 
         // Colliders are disabled so taps reach the case rather than the icon.
@@ -202,7 +202,7 @@ public class GGProgressionDupeController : Singleton<GGProgressionDupeController
         // No case is made when the board has no room, and no chance is rolled again.
         if (Singleton<Board>.Instance.BoardTooFullFor(mainNewObject.Definition.PrefabName) == false)
         {
-            DrawnObject jar = DrawnObject.CreateAndSwoopAndSetCustomLootBundle(GetPrefabForWidthAndHeight(mainNewObject.Definition), mainNewObject.DrawnCenter, mainNewObject.Definition.PrefabName, null, false, -0.5f);
+            DrawnObject.CreateAndSwoopAndSetCustomLootBundle(GetPrefabForWidthAndHeight(mainNewObject.Definition), mainNewObject.DrawnCenter, mainNewObject.Definition.PrefabName, null, false, -0.5f);
         }
     }
 
