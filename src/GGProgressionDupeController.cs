@@ -153,7 +153,7 @@ public class GGProgressionDupeController : Singleton<GGProgressionDupeController
         var iconBounds = iconRenderer.bounds;
         var jarBounds = jarRenderer.bounds;
 
-        // Lifts the icon by 75% of the gap between its bottom and the case bottom, so it sits low
+        // Moves the icon down by 75% of the gap between its bottom and the case bottom, so it sits low
         // inside the glass.
         var gapBelowIcon = (iconBounds.min.y) - (jarBounds.min.y);
         var newY = dupeObject.Y - (gapBelowIcon * 0.75f);
