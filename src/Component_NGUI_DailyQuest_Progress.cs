@@ -53,7 +53,7 @@ public class Component_NGUI_DailyQuest_Progress : MonoBehaviour
         
         // The fill width is proportional to progress, for example 3 of 4 with a width of 200 gives
         // 150. A requested value of 0 divides by zero.
-        progressSprite.width = Mathf.FloorToInt((float)(current / (float)(requested)) * initialProgressFillWidth);
+        progressSprite.width = Mathf.FloorToInt((current / (float)requested) * initialProgressFillWidth);
     }
 
     public void ToggleGiveButton(bool isShown)

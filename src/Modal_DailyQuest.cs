@@ -60,7 +60,7 @@ public class Modal_DailyQuest : MonoBehaviour {
 		SetProgressLabel();
 		// Bar width scales with progress. For example, size 200 with 3 of 5 collected gives 120. A
 		// request count of zero gives a float infinity or NaN before the floor.
-		requestedItemProgressBarImage.width = Mathf.FloorToInt ((float)initialProgressBarSize * (float)questManager.GetCollectedItemCount () / (float)questManager.GetRequestItemCount ());
+		requestedItemProgressBarImage.width = Mathf.FloorToInt ((float)initialProgressBarSize * questManager.GetCollectedItemCount () / questManager.GetRequestItemCount ());
 		// Give Now appears only when the camp holds at least one requested item.
 		giveNowButton.gameObject.SetActive (questManager.GetCountOfRequestedItemAvailableInCamp() > 0);
 
