@@ -78,7 +78,7 @@ public class Component_NGUI_ModalLiveEvent_Upsell : Component_NGUI_ModalLiveEven
 		ButtonDescription.text = purchaseCost.ToString();
         hasItemBeenAwarded = false;
 
-        ((SaveData_Event)eventSaveData).m_hasUserSeenEventUpSellPopup = true;
+        eventSaveData.m_hasUserSeenEventUpSellPopup = true;
 	}
 
     public void OnPurchaseClicked()

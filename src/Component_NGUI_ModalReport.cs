@@ -32,7 +32,7 @@ public class Component_NGUI_ModalReport : MonoBehaviour, IModalDialog
         for (int i = 0; i < GGServices.GetVelvinexService().GetReportReasons().Length; i++)
         {
             var reportReason = GGServices.GetVelvinexService().GetReportReasons()[i];
-            GameObject reportListItem = (GameObject)GameObject.Instantiate(reportListItemPrefab, reportListParent, false);
+            GameObject reportListItem = GameObject.Instantiate(reportListItemPrefab, reportListParent, false);
             Component_NGUI_FriendReportReason friendReportReasonComponent = reportListItem.GetComponent<Component_NGUI_FriendReportReason>();
             friendReportReasonComponent.Init(i == 0, reportReason.id, FriendReportManager.Instance.GetReasonLocalizationKey(reportReason), OnReportReasonClicked);
 

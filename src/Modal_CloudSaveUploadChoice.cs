@@ -24,7 +24,7 @@ public class Modal_CloudSaveUploadChoice : MonoBehaviour, BrataRen.MergeDragons.
         _transitioner.Show();
 
         // Init mismatch data.
-        _mismatchData = (definition as CloudSaveMismatchPopupDefinition) == null ? null : ((CloudSaveMismatchPopupDefinition)definition).Mismatch;
+        _mismatchData = (definition as CloudSaveMismatchPopupDefinition)?.Mismatch;
     }
 
     #region public interface calls
