@@ -61,22 +61,22 @@ public class Component_NGUI_BanReceived : MonoBehaviour
             return;
         }
 
-        string val1 = string.Empty;
+        string countDownText = string.Empty;
 		if (remaining.Days > 0)
 		{
 			// Formats show the two largest units: 2d 3h 15m, 4h 5m, or 9m 30s.
-			val1 = string.Format("{0}d {1}h {2}m", remaining.Days, remaining.Hours, remaining.Minutes);
+			countDownText = string.Format("{0}d {1}h {2}m", remaining.Days, remaining.Hours, remaining.Minutes);
         }
 		else if (remaining.Hours > 0)
 		{
-			val1 = string.Format("{0}h {1}m", remaining.Hours, remaining.Minutes);
+			countDownText = string.Format("{0}h {1}m", remaining.Hours, remaining.Minutes);
         }
 		else
 		{
-			val1 = string.Format("{0}m {1}s", remaining.Minutes, remaining.Seconds);
+			countDownText = string.Format("{0}m {1}s", remaining.Minutes, remaining.Seconds);
         }
 
-        countDownLabel.text = val1;
+        countDownLabel.text = countDownText;
 
         Invoke("UpdateCountdownLabel", 1f);
 	}
