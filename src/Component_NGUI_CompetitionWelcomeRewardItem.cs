@@ -26,30 +26,30 @@ public class Component_NGUI_CompetitionWelcomeRewardItem : UnityEngine.MonoBehav
         HeaderSprite.spriteName = "LeaderboardTierLabel" + headerSpriteIds[level];
         HeaderArrow.spriteName = "LeaderboardTierLabel" + headerSpriteIds[level] + "Point";
 
-        string headerTextKey = string.Empty;
+        string headerText = string.Empty;
         switch (level) {
             case 4:
-                headerTextKey = ScriptLocalization.Script.Competition_Dec_2017_Tier_Bronze;
+                headerText = ScriptLocalization.Script.Competition_Dec_2017_Tier_Bronze;
                 break;
             case 3:
-                headerTextKey = ScriptLocalization.Script.Competition_Dec_2017_Tier_Silver;
+                headerText = ScriptLocalization.Script.Competition_Dec_2017_Tier_Silver;
                 break;
             case 2:
-                headerTextKey = ScriptLocalization.Script.Competition_Dec_2017_Tier_Gold;
+                headerText = ScriptLocalization.Script.Competition_Dec_2017_Tier_Gold;
                 break;
             case 1:
-                headerTextKey = ScriptLocalization.Script.Competition_Dec_2017_Tier_Platinum;
+                headerText = ScriptLocalization.Script.Competition_Dec_2017_Tier_Platinum;
                 break;
             case 0:
-                headerTextKey = ScriptLocalization.Script.Competition_Dec_2017_Tier_Diamond;
+                headerText = ScriptLocalization.Script.Competition_Dec_2017_Tier_Diamond;
                 break;
             // Unreachable after the clamp, kept to match the lowest tier.
             default:
-                headerTextKey = ScriptLocalization.Script.Competition_Dec_2017_Tier_Bronze;
+                headerText = ScriptLocalization.Script.Competition_Dec_2017_Tier_Bronze;
                 break;
         }
 
-        HeaderLabel.text = headerTextKey;
+        HeaderLabel.text = headerText;
 
         DrawnObject.CreateIcon_ForNGUI(rewardId, this.rewardIcon);
         this.rewardIcon.enabled = true;
