@@ -29,12 +29,12 @@ public class Component_NGUI_FriendNode : MonoBehaviour
 			profilePics[i].transform.localScale = Vector3.one;
 			profilePics[i].Init(urls[i], null);
 				
-			UISprite label = profilePics[i].GetComponent<UISprite>();
-			if (label != null) 
+			UISprite frameSprite = profilePics[i].GetComponent<UISprite>();
+			if (frameSprite != null) 
 			{
 				// Each later frame sits two depth steps lower, with its picture one step below its
 				// frame, so the first friend is drawn on top.
-				label.depth = - i * 2;
+				frameSprite.depth = - i * 2;
 				profilePics[i].ProfilePicture.depth = - i * 2 - 1;
 			} 
 			else {
