@@ -44,9 +44,9 @@ public class Component_NGUI_Report : MonoBehaviour
         this.friend = friend;
 
         // Coloring $NAME
-        string tempName = string.Format("[c][851205]{0}[-][/c]", friend.Name);
+        string coloredName = string.Format("[c][851205]{0}[-][/c]", friend.Name);
 
-        reportLabel.text = string.Format(I2.Loc.ScriptLocalization.Script.Report_Desc, tempName);
+        reportLabel.text = string.Format(I2.Loc.ScriptLocalization.Script.Report_Desc, coloredName);
         detailPlaceholderLabel.text = I2.Loc.ScriptLocalization.Dialogs.Report_Empty_Field;
         detailInput.value = string.Empty;
         detailInput.UpdateLabel();
