@@ -125,7 +125,7 @@ public class Component_NGUI_FriendScrollItem : MonoBehaviour
         var friend = user as GGUserModel.Friend;
         // A Friend with ProfileType 1 never shows the gift button; the same test hides the frame
         // in SetUserInfo and blocks reporting in OnReportClicked.
-        if (user is GGUserModel.Friend && friend !=null && (int?)friend.ProfileType == 1)
+        if (user is GGUserModel.Friend && friend !=null && friend.ProfileType == 1)
         {
             GiftButtonContainer.SetActive(false);
         }
@@ -242,7 +242,7 @@ public class Component_NGUI_FriendScrollItem : MonoBehaviour
         ProfilePic.Init(user.ProfilePicUrl, null);
 
         var friend = user as GGUserModel.Friend;
-        if (user is GGUserModel.Friend && friend !=null && (int?)friend.ProfileType == 1)
+        if (user is GGUserModel.Friend && friend !=null && friend.ProfileType == 1)
         {
             ProfilePic.FbFrame.SetActive(false);
         }
@@ -499,7 +499,7 @@ public class Component_NGUI_FriendScrollItem : MonoBehaviour
         var user = _user as GGUserModel.Friend;
         // ProfileType 1 marks the same friend kind that has its gift button and frame hidden, and
         // such friends cannot be reported.
-        var isFBFriend = user != null && (int?)user.ProfileType == 1;
+        var isFBFriend = user != null && user.ProfileType == 1;
         bool canReport =
             MergeDragonsAppConfig.FRIEND_REPORTING_ENABLED &&
             !isFBFriend &&
