@@ -499,10 +499,10 @@ public class Component_NGUI_FriendScrollItem : MonoBehaviour
         var user = _user as GGUserModel.Friend;
         // ProfileType 1 marks the same friend kind that has its gift button and frame hidden, and
         // such friends cannot be reported.
-        var isFBFriend = user != null && user.ProfileType == 1;
+        var isFirstFriend = user != null && user.ProfileType == 1;
         bool canReport =
             MergeDragonsAppConfig.FRIEND_REPORTING_ENABLED &&
-            !isFBFriend &&
+            !isFirstFriend &&
             !IsOwnProfile;
 
         if (!canReport)
