@@ -143,7 +143,7 @@ public class Modal_CRMOffer : MonoBehaviour
         EventDispatcher.RemoveEventListener("crm_offer_event_update", OnCRMOfferUpdated);
         EventDispatcher.RemoveEventListener("crm_offer_event_expire", OnCRMOfferEnded);
         // Hiding asks the service to show the next offer. That call may open this popup again.
-        bool result = BrataRen.MergeDragons.GGServices.GetCRMOfferService().ShowOffer();
+        BrataRen.MergeDragons.GGServices.GetCRMOfferService().ShowOffer();
     }
 
     public bool IsShowingOffer()
