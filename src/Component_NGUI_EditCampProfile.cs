@@ -170,12 +170,12 @@ public class Component_NGUI_EditCampProfile : MonoBehaviour, IModalDialog
         else
         {
             // Missing home level data is reported and scores zero rather than throwing.
-            if (!LevelDataManager.LevelData.ContainsKey("Level_Home"))
+            if (!LevelDataManager.LevelData.ContainsKey(Level.HOME_LEVEL_ID))
             {
                 GuiManager.ErrorMessage("Could not find level with ID: Level_Home");
                 return 0;
             }
-            LevelData levelDataHome = LevelDataManager.LevelData["Level_Home"];
+            LevelData levelDataHome = LevelDataManager.LevelData[Level.HOME_LEVEL_ID];
 			return levelDataHome.HomeStats?.m_runningScore ?? 0;
         }
     }
