@@ -36,8 +36,7 @@ public class Component_NGUI_BlockOrReportAction : MonoBehaviour
                 GGServices.GetFriendService().BlockPlayer(_friend,
                 () =>
                 {
-                    string blockFriendEvent = "block_friend";
-                    GGAnalyticsHelper.SendFriendsEvent(blockFriendEvent, _friend.ServogramId, _friend.Tag);
+                    GGAnalyticsHelper.SendFriendsEvent("block_friend", _friend.ServogramId, _friend.Tag);
                 },
                 () => { _friend.IsBlocked = false; ShowGenericError(); });
             }
