@@ -2,10 +2,7 @@ using System;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using BrataRen.Framework.Services.GameBackend.Social;
-using GSGameSparks = GameSparks.Core.GS;
-using GSGSDatObj = GameSparks.Core.GSData;
-using GSGSJson = GameSparks.Core.GSJson;
-using GSGSTypedReq = GameSparks.Core.GSTypedRequest<GameSparks.Api.Requests.LogEventRequest, GameSparks.Api.Responses.LogEventResponse>;
+using GameSparks.Core;
 
 namespace BrataRen.Framework.Services.GameBackend.Leaderboard
 {
@@ -100,7 +97,7 @@ namespace BrataRen.Framework.Services.GameBackend.Leaderboard
                 return;
             }
 
-            if (!GSGameSparks.Authenticated)
+            if (!GS.Authenticated)
             {
                 i_onError.Invoke(new GameBackendServiceException("You are not authenticated to the GameSparks service. You must complete the authentication to continue."));
                 return;
@@ -256,7 +253,7 @@ namespace BrataRen.Framework.Services.GameBackend.Leaderboard
                 CurrentPlayersRanking.PlayerName = i_displayName;
             }
 
-            if (!GSGameSparks.Authenticated)
+            if (!GS.Authenticated)
             {
                 i_onError.Invoke(new GameBackendServiceException("You are not authenticated to the GameSparks service. You must complete the authentication to continue."));
                 return;
@@ -278,7 +275,7 @@ namespace BrataRen.Framework.Services.GameBackend.Leaderboard
                 {
                     // A serialization failure is reported through the error callback and no
                     // request is sent.
-                    _customDataJson = GSGSJson.To(i_customData);
+                    _customDataJson = GSJson.To(i_customData);
                 }
             }
             catch(Exception ex)

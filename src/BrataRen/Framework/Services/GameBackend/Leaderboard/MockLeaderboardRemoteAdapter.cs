@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BrataRen.Framework.Services.GameBackend.Social;
-using GSGSJson = GameSparks.Core.GSJson;
+using GameSparks.Core;
 
 namespace BrataRen.Framework.Services.GameBackend.Leaderboard
 {
@@ -127,7 +127,7 @@ namespace BrataRen.Framework.Services.GameBackend.Leaderboard
 
 			try
 			{
-				GSGSJson.To(customData);
+				GSJson.To(customData);
 			}
 			catch (Exception ex)
 			{
