@@ -85,10 +85,10 @@ namespace BrataRen.Framework.Services.AssetBundles
 
             foreach(AssetBundleDownloader downloader in downloaders)
             {
-                AssetBundleDownloader downloader2;
+                AssetBundleDownloader activeDownloader;
                 // Removes only finished entries, so a downloader still in use by another batch
                 // stays shared.
-                if (_activeDownloads.TryGetValue(downloader.BundleInfo.name, out downloader2) && downloader2.isDone)
+                if (_activeDownloads.TryGetValue(downloader.BundleInfo.name, out activeDownloader) && activeDownloader.isDone)
                 {
                     _activeDownloads.Remove(downloader.BundleInfo.name);
                 }
