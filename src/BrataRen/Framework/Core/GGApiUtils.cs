@@ -58,7 +58,7 @@ namespace BrataRen.Framework.Core
             {
                 Header = null,
                 Status = "error",
-                ErrorCode = 10000,
+                ErrorCode = GGCoreErrors.GENERIC_EXCEPTION,
                 ErrorMessage = !string.IsNullOrEmpty(i_responseText) ? i_responseText : "Cannot parse error response"
             };
         }

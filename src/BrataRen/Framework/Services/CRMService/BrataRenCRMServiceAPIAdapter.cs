@@ -73,7 +73,7 @@ namespace BrataRen.Framework.Services.CRMService
                     return;
                 }
                 GGRESTErrorResponse errorResponse = parse<GGRESTErrorResponse>(i_errorPayload);
-                i_onError(errorResponse ?? new GGRESTErrorResponse { Status = "error", ErrorCode = 10000, ErrorMessage = i_error == HttpError.None ? "INVALID_JSON" : i_text }, i_errorPayload ?? i_text);
+                i_onError(errorResponse ?? new GGRESTErrorResponse { Status = "error", ErrorCode = GGCoreErrors.GENERIC_EXCEPTION, ErrorMessage = i_error == HttpError.None ? "INVALID_JSON" : i_text }, i_errorPayload ?? i_text);
             }, false, headers);
         }
 

@@ -86,7 +86,7 @@ namespace BrataRen.Framework.Services.CRMService.UserSegmentation
             }
             else
             {
-                throw GGExceptionHelper.CreateException(10000, "CRMService.FetchUserSegments method cannot be executed! errorCallback cannot be found! [source:"+GetType().Name+"]");
+                throw GGExceptionHelper.CreateException(GGCoreErrors.GENERIC_EXCEPTION, "CRMService.FetchUserSegments method cannot be executed! errorCallback cannot be found! [source:"+GetType().Name+"]");
             }
         }
 
