@@ -16,7 +16,7 @@ namespace BrataRen.Framework.Services.CRMService
 		/// </summary>
 		public void Init()
 		{
-			ContextBuilder.Create().BeginContext(CRMServiceConsts.CTX_CRM_SERVICE).PutData(CRMServiceConsts.CTX_CRM_SVC_KEY_SDK_VERSION, "0.6.4", false).EndContext();
+			ContextBuilder.Create().BeginContext(CRMServiceConsts.CTX_CRM_SERVICE).PutData(CRMServiceConsts.CTX_CRM_SVC_KEY_SDK_VERSION, CRMServiceConsts.SDK_VERSION, false).EndContext();
 		}
 
 		/// <summary>

@@ -52,7 +52,7 @@ namespace BrataRen.Framework.Services.CRMService.UserSegmentation
                 request.AppVersion                   = GGApp.AppVersion;
                 request.Header                       = null;
                 request.Platform                     = GGApp.PlatformStr;
-                request.SDKVersion                   = "0.6.4";
+                request.SDKVersion                   = CRMServiceConsts.SDK_VERSION;
                 // userService is injected through ServiceDependency, so this needs injection to
                 // have happened before the call.
                 request.UserID                       = userService.GetUserID();
