@@ -303,8 +303,7 @@ namespace BrataRen.Framework.Services.AssetBundles {
         /// </summary>
         private static AssetMapObject DeserializeAssetMapFromJson(string json) {
             try {
-                var assetMap = JsonConvert.DeserializeObject<AssetMapObject>(json);
-                return assetMap;
+                return JsonConvert.DeserializeObject<AssetMapObject>(json);
             } catch (Exception e) {
                 string msg = string.Format("Failed to deserialize asset map from json, error={0}, json={1}", e, json);
                 AssetBundleUtility.LogError(msg);

@@ -44,9 +44,7 @@ namespace BrataRen.Framework.Services.Velvinex
 
             // The canned JSON ends with a trailing comma, which Json.NET accepts by default; the
             // request argument is never read, so every call gets the same reply.
-            var responseObj = JsonConvert.DeserializeObject<ReportUserResponse>(responseContentText);
-
-            return responseObj;
+            return JsonConvert.DeserializeObject<ReportUserResponse>(responseContentText);
         }
 
         #endregion
@@ -69,9 +67,7 @@ namespace BrataRen.Framework.Services.Velvinex
 
             var responseContentText = await response.Content.ReadAsStringAsync();
 
-            var responseObj = JsonConvert.DeserializeObject<UserStateResponse>(responseContentText);
-
-            return responseObj;
+            return JsonConvert.DeserializeObject<UserStateResponse>(responseContentText);
         }
 
         /// <summary>
@@ -91,9 +87,7 @@ namespace BrataRen.Framework.Services.Velvinex
 
             var responseContentText = await response.Content.ReadAsStringAsync();
 
-            var responseObj = JsonConvert.DeserializeObject<UserInformedResponse>(responseContentText);
-
-            return responseObj;
+            return JsonConvert.DeserializeObject<UserInformedResponse>(responseContentText);
         }
 
         #endregion
