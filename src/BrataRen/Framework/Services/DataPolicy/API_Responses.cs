@@ -35,7 +35,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 // The indexer throws KeyNotFoundException if a key is absent, so Validate must
                 // have confirmed all six keys first. A null value appends nothing, which leaves
                 // two adjacent dashes.
-                string finalString = stringBuilder.Append(userdata["appId"]).Append("-")
+                return stringBuilder.Append(userdata["appId"]).Append("-")
                     .Append(userdata["appVersion"]).Append("-")
                     .Append(userdata["language"]).Append("-")
                     .Append(userdata["platform"]).Append("-")
@@ -44,7 +44,6 @@ namespace BrataRen.Framework.Services.DataPolicy
                     .Append(userdata["userId"]).Append("-")
                     .Append(i_sharedS)
                     .ToString();
-                return finalString;
             }
             return null;
         }
@@ -88,7 +87,7 @@ namespace BrataRen.Framework.Services.DataPolicy
             if (userdata != null && userdata.Count > 0)
             {
                 System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-                string finalString = stringBuilder.Append(userdata["appId"]).Append("-")
+                return stringBuilder.Append(userdata["appId"]).Append("-")
                     .Append(userdata["appVersion"]).Append("-")
                     .Append(userdata["language"]).Append("-")
                     .Append(userdata["platform"]).Append("-")
@@ -97,7 +96,6 @@ namespace BrataRen.Framework.Services.DataPolicy
                     .Append(userdata["userId"]).Append("-")
                     .Append(i_sharedS)
                     .ToString();
-                return finalString;
             }
             return null;
         }
@@ -134,7 +132,7 @@ namespace BrataRen.Framework.Services.DataPolicy
             {
                 System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
                 // Every key is read unconditionally. Validate guards all of them.
-                string finalString = stringBuilder.Append(userdata["appId"]).Append("-")
+                return stringBuilder.Append(userdata["appId"]).Append("-")
                     .Append(userdata["appVersion"]).Append("-")
                     .Append(userdata["language"]).Append("-")
                     .Append(userdata["platform"]).Append("-")
@@ -143,7 +141,6 @@ namespace BrataRen.Framework.Services.DataPolicy
                     .Append(userdata["userId"]).Append("-")
                     .Append(i_sharedS)
                     .ToString();
-                return finalString;
             }
             return null;
         }
@@ -179,7 +176,7 @@ namespace BrataRen.Framework.Services.DataPolicy
             if (userdata != null && userdata.Count > 0)
             {
                 System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-                string finalString = stringBuilder.Append(userdata["appId"]).Append("-")
+                return stringBuilder.Append(userdata["appId"]).Append("-")
                     .Append(userdata["appVersion"]).Append("-")
                     .Append(userdata["language"]).Append("-")
                     .Append(userdata["platform"]).Append("-")
@@ -188,7 +185,6 @@ namespace BrataRen.Framework.Services.DataPolicy
                     .Append(userdata["userId"]).Append("-")
                     .Append(i_sharedS)
                     .ToString();
-                return finalString;
             }
             return null;
         }
@@ -267,12 +263,11 @@ namespace BrataRen.Framework.Services.DataPolicy
         public override string CreateValidationString(string i_sharedS)
         {
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-            string finalString = stringBuilder
+            return stringBuilder
                    .Append(LanguageTextStr).Append("-")
                    .Append(ResponseTimestamp).Append("-")
                    .Append(i_sharedS)
                    .ToString();
-            return finalString;
         }
 
         /// <summary>
@@ -309,14 +304,13 @@ namespace BrataRen.Framework.Services.DataPolicy
         public override string CreateValidationString(string i_sharedS)
         {
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-            string finalString = stringBuilder
+            return stringBuilder
                     .Append(Language).Append("-")
                     .Append(TextKey).Append("-")
                     .Append(TextValue).Append("-")
                     .Append(ResponseTimestamp).Append("-")
                    .Append(i_sharedS)
                    .ToString();
-            return finalString;
         }
 
         /// <summary>
@@ -347,7 +341,7 @@ namespace BrataRen.Framework.Services.DataPolicy
             if (userdata != null && userdata.Count > 0)
             {
                 System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-                string finalString = stringBuilder.Append(userdata["appId"]).Append("-")
+                return stringBuilder.Append(userdata["appId"]).Append("-")
                     .Append(userdata["appVersion"]).Append("-")
                     .Append(userdata["language"]).Append("-")
                     .Append(userdata["platform"]).Append("-")
@@ -356,7 +350,6 @@ namespace BrataRen.Framework.Services.DataPolicy
                     .Append(userdata["userId"]).Append("-")
                     .Append(i_sharedS)
                     .ToString();
-                return finalString;
             }
             return null;
         }
@@ -392,7 +385,7 @@ namespace BrataRen.Framework.Services.DataPolicy
             if (userdata != null && userdata.Count > 0)
             {
                 System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-                string finalString = stringBuilder.Append(userdata["appId"]).Append("-")
+                return stringBuilder.Append(userdata["appId"]).Append("-")
                     .Append(userdata["appVersion"]).Append("-")
                     .Append(userdata["language"]).Append("-")
                     .Append(userdata["platform"]).Append("-")
@@ -401,7 +394,6 @@ namespace BrataRen.Framework.Services.DataPolicy
                     .Append(userdata["userId"]).Append("-")
                     .Append(i_sharedS)
                     .ToString();
-                return finalString;
             }
             return null;
         }
@@ -437,7 +429,7 @@ namespace BrataRen.Framework.Services.DataPolicy
             if (userdata != null && userdata.Count > 0)
             {
                 System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-                string finalString = stringBuilder.Append(userdata["appId"]).Append("-")
+                return stringBuilder.Append(userdata["appId"]).Append("-")
                     .Append(userdata["appVersion"]).Append("-")
                     .Append(userdata["language"]).Append("-")
                     .Append(userdata["platform"]).Append("-")
@@ -446,7 +438,6 @@ namespace BrataRen.Framework.Services.DataPolicy
                     .Append(userdata["userId"]).Append("-")
                     .Append(i_sharedS)
                     .ToString();
-                return finalString;
             }
             return null;
         }
