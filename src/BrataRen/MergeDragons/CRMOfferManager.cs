@@ -352,16 +352,16 @@ namespace BrataRen.MergeDragons
         /// </summary>
         private DateTime GetLastLoginDate(DateTime currentTime)
         {
-            long lastLoginDateMilliSecondsAsDouble = GGServices.GetDB().GetLong(PERSISTENCY__LAST_LOGIN_DATE_KEY, -1);
+            long lastLoginFileTime = GGServices.GetDB().GetLong(PERSISTENCY__LAST_LOGIN_DATE_KEY, -1);
             //Assuming first time logging in
-            if (lastLoginDateMilliSecondsAsDouble == -1)
+            if (lastLoginFileTime == -1)
             {
                 long lastDatetime = currentTime.ToFileTimeUtc();
                 GGServices.GetDB().SetLong(PERSISTENCY__LAST_LOGIN_DATE_KEY, lastDatetime, true);
-                lastLoginDateMilliSecondsAsDouble = lastDatetime;
+                lastLoginFileTime = lastDatetime;
             }
 
-            return DateTime.FromFileTimeUtc(lastLoginDateMilliSecondsAsDouble);
+            return DateTime.FromFileTimeUtc(lastLoginFileTime);
         }
 
         /// <summary>
