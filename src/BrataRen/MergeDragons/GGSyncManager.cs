@@ -772,12 +772,10 @@ namespace BrataRen.MergeDragons
                 sequenceDictionary[index.ToString()] = listServerActions[index];
             }
 
-            SequenceServerAction sequenceServerAction = new SequenceServerAction
+            return new SequenceServerAction
             {
                 Items = sequenceDictionary
             };
-
-            return sequenceServerAction;
         }
 
         /// <summary>
@@ -790,35 +788,31 @@ namespace BrataRen.MergeDragons
             {
                 case SyncCommandType.save:
                 {
-                    var serverAction = new SaveServerAction
+                    return new SaveServerAction
                     {
                         Data = SerializePatchToKeyValuePairs(patch)
                     };
-                    return serverAction;
                 }
                 case SyncCommandType.patch:
                 {
-                    var serverAction = new PatchServerAction
+                    return new PatchServerAction
                     {
                         Data = SerializePatchToKeyValuePairs(patch)
                     };
-                    return serverAction;
                 }
                 case SyncCommandType.unsafe_patch:
                 {
-                    var serverAction = new UnsafePatchServerAction
+                    return new UnsafePatchServerAction
                     {
                         Data = SerializePatchToKeyValuePairs(patch)
                     };
-                    return serverAction;
                 }
                 case SyncCommandType.clear_file:
                 {
-                    var serverAction = new ClearFileServerAction
+                    return new ClearFileServerAction
                     {
                         Data = SerializePatchToKeyValuePairs(patch)
                     };
-                    return serverAction;
                 }
                 default:
                     Debug.LogError(string.Format("[GGSyncManager] Unhandled server action type: {0}", serverActionType));
