@@ -391,8 +391,7 @@ namespace BrataRen.MergeDragons
         private static GGSyncObject TryConvertFromJson(string jsonStr) {
             try
             {
-                var syncObj = new GGSyncObject(jsonStr);
-                return syncObj;
+                return new GGSyncObject(jsonStr);
             }
             catch (Exception)
             {

@@ -100,8 +100,7 @@ namespace BrataRen.MergeDragons
             // The trailing separator is trimmed because GetFileName returns an empty string for a
             // path ending in one.
             string fullWithoutEndSeparator = Path.GetFullPath(fullPath).TrimEnd(Path.DirectorySeparatorChar);
-            string folder = Path.GetFileName(fullWithoutEndSeparator);
-            return folder;
+            return Path.GetFileName(fullWithoutEndSeparator);
         }
 
         private static bool IsFullPath(string path)
