@@ -384,8 +384,8 @@ namespace BrataRen.MergeDragons
                 // A null or empty response is reported as an error, and the status becomes Error.
                 if (!string.IsNullOrEmpty(response))
                 {
-                    var json = JsonConvert.DeserializeObject<LiveEventRO>(response);
-                    OnEventSuccess(json);
+                    var liveEvent = JsonConvert.DeserializeObject<LiveEventRO>(response);
+                    OnEventSuccess(liveEvent);
                 }
                 else
                 {
