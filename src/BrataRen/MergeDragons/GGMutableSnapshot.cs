@@ -53,12 +53,12 @@ namespace BrataRen.MergeDragons
 		/// </summary>
 		public void Print()
 		{
-			GGSyncObject test = new GGSyncObject();
+			GGSyncObject allFiles = new GGSyncObject();
 			foreach (var file in _fileData)
 			{
-				test.SetValue(file.Key, file.Value);
+				allFiles.SetValue(file.Key, file.Value);
 			}
-			Debug.Log(test.WriteToJson());
+			Debug.Log(allFiles.WriteToJson());
 		}
 		
 		public void Clear()
