@@ -171,16 +171,16 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
             }
         }
         
-        public async Task<bool> DeclineInvitation(string tag, string notificationId, bool block)
+        public async Task<bool> DeclineInvitation(string userId, string notificationId, bool block)
         {
             try
             {
                 // The caller passes the sender's user id, so it goes in the ids, as in BlockUser
                 // and RemoveFriend.
                 if (block)
-                    await _sessionApi.client.BlockFriendsAsync(_sessionApi.session, new[] {tag});
+                    await _sessionApi.client.BlockFriendsAsync(_sessionApi.session, new[] {userId});
                 else
-                    await _sessionApi.client.DeleteFriendsAsync(_sessionApi.session, new[] {tag});
+                    await _sessionApi.client.DeleteFriendsAsync(_sessionApi.session, new[] {userId});
                 
                 // The notification is deleted only after the block or delete succeeds.
                 await _sessionApi.client.DeleteNotificationsAsync(_sessionApi.session, new[] {notificationId});
