@@ -837,10 +837,10 @@ public class GGNakamaFriendService : ISocialModuleFriendService, global::BrataRe
     /// </summary>
     private async Task _LinkFacebook()
     {
-      string currentToken = _sessionApi.account.User.FacebookId;
+      string linkedFacebookId = _sessionApi.account.User.FacebookId;
 
-      if (!string.IsNullOrEmpty(currentToken) &&
-          GGServices.GetFacebookAdapter().GetMe().Id != currentToken)
+      if (!string.IsNullOrEmpty(linkedFacebookId) &&
+          GGServices.GetFacebookAdapter().GetMe().Id != linkedFacebookId)
       {
         bool unlinked = await UnlinkFacebook();
         if (!unlinked)
