@@ -646,7 +646,7 @@ public class GGNakamaFriendService : ISocialModuleFriendService, global::BrataRe
 
       // When the reset has passed, the time span is negative and is passed to the formatter as it
       // is.
-      var expiry = GGDate.FromUnixTime((long)_myUser.InviteResetTimestamp);
+      var expiry = GGDate.FromUnixTime(_myUser.InviteResetTimestamp);
 
       return string.Format(I2.Loc.ScriptLocalization.Script.Friend_Social_Dragon_Come_Back,
         GGEventDefinition.FormatTimeSpan(expiry - DateTime.UtcNow));
