@@ -86,10 +86,10 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
             string authToken = UnityEngine.PlayerPrefs.GetString(KEY_SESSION_AUTH_TOKEN);
             if (!string.IsNullOrEmpty(authToken))
             {
-                ISession session2 = Nakama.Session.Restore(authToken);
-                if (!session2.IsExpired)
+                ISession restoredSession = Nakama.Session.Restore(authToken);
+                if (!restoredSession.IsExpired)
                 {
-                    session = session2;
+                    session = restoredSession;
                 }
             }
 
