@@ -210,23 +210,23 @@ namespace BrataRen.MergeDragons.DragonBook
 
             // SwitchTab returns the tab now focused; any other value means the switch was refused
             // and nothing is redrawn.
-            var fromTab = view.SwitchTab(tab);
+            var focusedTab = view.SwitchTab(tab);
 
-            if (fromTab == tab)
+            if (focusedTab == tab)
             {
                 //Set the value of each item view with the item data
                 var items = book.GetItems(tab.id);
                 var itemViews = view.RefreshItems(items.Count);
 
                 //Update full texture area for the tab
-                var breed = book.GetBreed(fromTab.id);
+                var breed = book.GetBreed(focusedTab.id);
                 view.SetStrip(GetStripSpriteName(breed.rarity));
 
                 // The new badge is cleared and saved once, the first time the tab opens.
                 if (!breed.isSeen)
                 {
                     book.SetSeen(breed.breedId);
-                    fromTab.SetNewBadge(false);
+                    focusedTab.SetNewBadge(false);
                     PersistDragonBook();
                 }
 
