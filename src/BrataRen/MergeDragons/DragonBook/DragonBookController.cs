@@ -338,9 +338,9 @@ namespace BrataRen.MergeDragons.DragonBook
 
         void OnInfo(DragonBookItemView obj)
         {
-            var obj2 = DrawnObject.GuidMap[obj.id];
-            var def = obj2.Definition;
-            if (!obj2.Verify())
+            var drawnObject = DrawnObject.GuidMap[obj.id];
+            var def = drawnObject.Definition;
+            if (!drawnObject.Verify())
                 return;
 
             var bodyText = string.Empty;
@@ -349,7 +349,7 @@ namespace BrataRen.MergeDragons.DragonBook
                 // The level label holds a "{0}" placeholder filled with the visible level below;
                 // the [rrggbb]...[-] tags are NGUI colour markup.
                 bodyText += "[5959b5]" + ScriptLocalization.Script.ObjectLevelLabel_WithNumber + "[-] (" + def.ChainName + ")\n";
-                bodyText = bodyText.Replace("{0}", obj2.Definition.VisibleLevel.ToString());
+                bodyText = bodyText.Replace("{0}", drawnObject.Definition.VisibleLevel.ToString());
                 bodyText += ScriptLocalization.Script.DragonPower + ": [008040]" + def.AsMonsterDef.DragonPower + "[-]\n";
                 bodyText += ScriptLocalization.Script.CampActionsLabel + ": [b02e36]" + def.AsMonsterDef.WorkCapacity + "[-]";
 
@@ -357,8 +357,8 @@ namespace BrataRen.MergeDragons.DragonBook
                 bodyText = def.DescriptionShort_Base;
             }
 
-            PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(obj2.IsAMonster ? 
-                obj2.AsMonster.FirstName : obj2.Definition.Name, bodyText, ScriptLocalization.Script.Button_Okay, 
+            PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(drawnObject.IsAMonster ? 
+                drawnObject.AsMonster.FirstName : drawnObject.Definition.Name, bodyText, ScriptLocalization.Script.Button_Okay, 
                 true, def ));
         }
 
