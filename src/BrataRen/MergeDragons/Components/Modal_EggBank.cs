@@ -73,7 +73,7 @@ namespace BrataRen.MergeDragons.Components
         private void OnEggBankUpdated()
         {
             // create the labels here
-            var uncollectedEggs = GGEggBankManager.GetCollectedEggsCount();
+            var collectedEggs = GGEggBankManager.GetCollectedEggsCount();
 
             List<object> ListLootNames = new List<object>();
             List<object> ListLootFilled = new List<object>();
@@ -82,7 +82,7 @@ namespace BrataRen.MergeDragons.Components
             for (var i = 0; i < 6; i++)
             {
                 ListLootNames.Add(GGEggBankManager.GetEggAt(i));
-                ListLootFilled.Add(uncollectedEggs > i);
+                ListLootFilled.Add(collectedEggs > i);
             }
 
             EggList.SetData(ListLootNames);
