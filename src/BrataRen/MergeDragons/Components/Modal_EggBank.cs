@@ -79,7 +79,7 @@ namespace BrataRen.MergeDragons.Components
             List<object> ListLootFilled = new List<object>();
             // The bank always shows six slots; slot i counts as filled when the collected count is
             // above i, so with 4 collected slots 0 to 3 are filled.
-            for (var i = 0; i < 6; i++)
+            for (var i = 0; i < GGEggBankManager.MaxEggs; i++)
             {
                 ListLootNames.Add(GGEggBankManager.GetEggAt(i));
                 ListLootFilled.Add(collectedEggs > i);
