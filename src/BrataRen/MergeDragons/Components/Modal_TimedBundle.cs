@@ -106,8 +106,7 @@ namespace BrataRen.MergeDragons.Components
 				names[itemCount].text = MatchObjectDefinition.Definitions[key].Name;
 				if (itemsAndQuantity[key] > 1)
 				{
-					UILabel uILabel = names[itemCount];
-					uILabel.text = uILabel.text + " x" + itemsAndQuantity[key];
+					names[itemCount].text += " x" + itemsAndQuantity[key];
 				}
 				// Index-matched with names, so drawnObjectIcons must hold at least as many entries
 				// as names.
