@@ -327,13 +327,11 @@ namespace BrataRen.MergeDragons.Components
 				// Days are folded into hours, e.g. 1 day 3 hours shows as 27 hours.
 				int numHours = timeSpan.Hours + (timeSpan.Days * 24);
 				string text = string.Format(ScriptLocalization.Script.Time_Hour_Unit, numHours);
-				text = string.Format("{0} {1} {2}", text, string.Format(ScriptLocalization.Script.Time_Minute_Unit, timeSpan.Minutes), string.Format(ScriptLocalization.Script.Time_Second_Unit, timeSpan.Seconds));
-				return text;
+				return string.Format("{0} {1} {2}", text, string.Format(ScriptLocalization.Script.Time_Minute_Unit, timeSpan.Minutes), string.Format(ScriptLocalization.Script.Time_Second_Unit, timeSpan.Seconds));
 			}
 			if (timeSpan.TotalMinutes > 0.0)
 			{
-				string text2 = string.Format("{0} {1}", string.Format(ScriptLocalization.Script.Time_Minute_Unit, timeSpan.Minutes), string.Format(ScriptLocalization.Script.Time_Second_Unit, timeSpan.Seconds));
-				return text2;
+				return string.Format("{0} {1}", string.Format(ScriptLocalization.Script.Time_Minute_Unit, timeSpan.Minutes), string.Format(ScriptLocalization.Script.Time_Second_Unit, timeSpan.Seconds));
 			}
 			return string.Format(ScriptLocalization.Script.Time_Second_Unit, timeSpan.Seconds);
 		}
