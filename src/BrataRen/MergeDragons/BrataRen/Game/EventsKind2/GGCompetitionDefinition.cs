@@ -67,9 +67,7 @@ namespace BrataRen.MergeDragons.BrataRen.Game.EventsKind2 {
 
         public GGCompetitionProgress GetCompetitionProgress(int eventCurrency) {
         
-            GGCompetitionProgress competitionProgress = null;
-
-            return competitionProgress;
+            return null;
         }
 
         /// <summary>
