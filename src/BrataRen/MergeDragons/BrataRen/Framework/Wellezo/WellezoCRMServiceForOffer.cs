@@ -86,17 +86,17 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo
         {
             switch (i_eventName)
             {
-                case "DragonPowerChanged":
+                case WellezoCRMConstants.DragonPowerChangedEvent:
                     // i_eventValue must hold an integer here, because Int32.Parse throws on other
                     // text, on null and on overflow.
                     getOffersForDragonPowerChange(Int32.Parse(i_eventValue));
                     break;
-                case "LevelCompletedEvent":
+                case WellezoCRMConstants.LevelCompletedEvent:
                     // Level and day count are sent as strings, while dragon power is sent as a
                     // number.
                     getOffersForLevelCompleted(i_eventValue);
                     break;
-                case "LoyaltyEvent":
+                case WellezoCRMConstants.LoyaltyEvent:
                     getOffersForDayChanged(i_eventValue);
                     break;
                 default:
