@@ -94,7 +94,7 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
             {
                 if (string.IsNullOrEmpty(i_errorPayload))
                 {
-                    errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = "UNKNOWN" };
+                    errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = RequestRejectReason.UNKNOWN };
                 }
                 else
                 {
@@ -114,7 +114,7 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
             {
                 if (string.IsNullOrEmpty(i_responseText))
                 {
-                    errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = "INVALID_JSON" };
+                    errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = RequestRejectReason.INVALID_JSON };
                 }
                 else 
                 {
@@ -129,7 +129,7 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
                     }
                     if (successRespose == null)
                     {
-                        errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = "INVALID_JSON" };
+                        errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = RequestRejectReason.INVALID_JSON };
                     }
                     else 
                     {
