@@ -38,7 +38,7 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
         //  Methods
         //========================================
 
-        public WellezoEosService(string appId, string clientId, float i_timeoutValue = 15.0f)
+        public WellezoEosService(string appId, string clientId, float i_timeoutValue = API.HTTP_TIMEOUT)
         {
             AppId = appId; 
             ClientId = clientId;
