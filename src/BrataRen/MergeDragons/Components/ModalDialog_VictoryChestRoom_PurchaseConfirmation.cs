@@ -242,7 +242,7 @@ namespace BrataRen.MergeDragons.Components
                     labelProgress.text = chest.GetFormattedTimeRemaining();
 
                     // The 0.01 offset keeps the slider from showing empty at zero.
-                    slider.value = slider.value = 0.01f + (float)chest.GetRemainingTimePercentage(); 
+                    slider.value = 0.01f + (float)chest.GetRemainingTimePercentage(); 
                 }
                 else
                 {
