@@ -73,16 +73,16 @@ namespace BrataRen.MergeDragons.Components
         private void OnEggBankUpdated()
         {
             // create the labels here
-            var uncollectedEggs = GGEggBankManager.GetCollectedEggsCount();
+            var collectedEggs = GGEggBankManager.GetCollectedEggsCount();
 
             List<object> ListLootNames = new List<object>();
             List<object> ListLootFilled = new List<object>();
             // The bank always shows six slots; slot i counts as filled when the collected count is
             // above i, so with 4 collected slots 0 to 3 are filled.
-            for (var i = 0; i < 6; i++)
+            for (var i = 0; i < GGEggBankManager.MaxEggs; i++)
             {
                 ListLootNames.Add(GGEggBankManager.GetEggAt(i));
-                ListLootFilled.Add(uncollectedEggs > i);
+                ListLootFilled.Add(collectedEggs > i);
             }
 
             EggList.SetData(ListLootNames);

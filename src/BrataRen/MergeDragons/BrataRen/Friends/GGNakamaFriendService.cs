@@ -646,7 +646,7 @@ public class GGNakamaFriendService : ISocialModuleFriendService, global::BrataRe
 
       // When the reset has passed, the time span is negative and is passed to the formatter as it
       // is.
-      var expiry = GGDate.FromUnixTime((long)_myUser.InviteResetTimestamp);
+      var expiry = GGDate.FromUnixTime(_myUser.InviteResetTimestamp);
 
       return string.Format(I2.Loc.ScriptLocalization.Script.Friend_Social_Dragon_Come_Back,
         GGEventDefinition.FormatTimeSpan(expiry - DateTime.UtcNow));
@@ -837,10 +837,10 @@ public class GGNakamaFriendService : ISocialModuleFriendService, global::BrataRe
     /// </summary>
     private async Task _LinkFacebook()
     {
-      string currentToken = _sessionApi.account.User.FacebookId;
+      string linkedFacebookId = _sessionApi.account.User.FacebookId;
 
-      if (!string.IsNullOrEmpty(currentToken) &&
-          GGServices.GetFacebookAdapter().GetMe().Id != currentToken)
+      if (!string.IsNullOrEmpty(linkedFacebookId) &&
+          GGServices.GetFacebookAdapter().GetMe().Id != linkedFacebookId)
       {
         bool unlinked = await UnlinkFacebook();
         if (!unlinked)
