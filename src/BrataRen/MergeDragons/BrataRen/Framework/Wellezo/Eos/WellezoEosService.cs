@@ -94,7 +94,7 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
             {
                 if (string.IsNullOrEmpty(i_errorPayload))
                 {
-                    errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = RequestRejectReason.UNKNOWN };
+                    errorResponse = new EosErrorResponse() { ErrorCode = GGCoreErrors.GENERIC_EXCEPTION, ErrorMessage = RequestRejectReason.UNKNOWN };
                 }
                 else
                 {
@@ -106,7 +106,7 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
                     {
                         // When the payload is not valid JSON, the response text becomes the
                         // message.
-                        errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = i_responseText };
+                        errorResponse = new EosErrorResponse() { ErrorCode = GGCoreErrors.GENERIC_EXCEPTION, ErrorMessage = i_responseText };
                     }
                 }
             }
@@ -114,7 +114,7 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
             {
                 if (string.IsNullOrEmpty(i_responseText))
                 {
-                    errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = RequestRejectReason.INVALID_JSON };
+                    errorResponse = new EosErrorResponse() { ErrorCode = GGCoreErrors.GENERIC_EXCEPTION, ErrorMessage = RequestRejectReason.INVALID_JSON };
                 }
                 else 
                 {
@@ -129,7 +129,7 @@ namespace BrataRen.MergeDragons.BrataRen.Framework.Wellezo.Eos
                     }
                     if (successRespose == null)
                     {
-                        errorResponse = new EosErrorResponse() { ErrorCode = 10000, ErrorMessage = RequestRejectReason.INVALID_JSON };
+                        errorResponse = new EosErrorResponse() { ErrorCode = GGCoreErrors.GENERIC_EXCEPTION, ErrorMessage = RequestRejectReason.INVALID_JSON };
                     }
                     else 
                     {
