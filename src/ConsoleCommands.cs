@@ -280,8 +280,8 @@ public class ConsoleCommands : Singleton<ConsoleCommands>
         }
         for (var i = 0; i < ids.Length; i++) {
             var id = ids[i];
-            var num = counts[i];
-            for (var j = 0; j < num; j++) {
+            var count = counts[i];
+            for (var j = 0; j < count; j++) {
                 // These spawn from the origin, not from the board centre used by the other spawn
                 // commands.
                 DrawnObject.CreateAtPointAndSwoopToFreeCell(id, Vector2.zero);

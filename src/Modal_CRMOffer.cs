@@ -89,8 +89,7 @@ public class Modal_CRMOffer : MonoBehaviour
         UnpopulateOfferMenu();
         activeCRMOffer = crmOffer;
         packNameLabel.text = crmOffer.GetLocalizedName();
-        // The cast to object routes LocalizedPrice through its own ToString.
-        buyLabel.text = crmOffer.IsGemPurchase ? crmOffer.Price.ToString() : ((object)crmOffer.LocalizedPrice).ToString();
+        buyLabel.text = crmOffer.IsGemPurchase ? crmOffer.Price.ToString() : crmOffer.LocalizedPrice.ToString();
         // Savings is a fraction. For example, 0.357 gives -35%, because the value is floored
         // rather than rounded.
         savingsLabel.text = "-" + Mathf.FloorToInt(crmOffer.Savings * 100).ToString() + "%";

@@ -21,7 +21,7 @@ namespace BrataRen.Framework.Factory
         /// <summary>
         /// Calling Init again discards all stored entries.
         /// </summary>
-        public virtual bool Init(bool i_storeAsSingleton = default(bool))
+        public virtual bool Init(bool i_storeAsSingleton = false)
         {
             factoryDataMap = new KeyValueContainer<K, V>();
             initialized = true;

@@ -17,7 +17,7 @@ namespace BrataRen.Framework.Factory
         /// This hides the base Init rather than overriding it, so calls made through an
         /// AbstractFactory reference skip the initializer load.
         /// </summary>
-        public new bool Init(bool i_storeAsSingleton = default(bool))
+        public new bool Init(bool i_storeAsSingleton = false)
         {
             bool success = base.Init(i_storeAsSingleton);
             if (success)

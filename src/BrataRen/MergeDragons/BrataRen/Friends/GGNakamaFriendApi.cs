@@ -45,13 +45,13 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
                 else
                 {
                     GuiManager.ErrorMessage("[Friends] Failed to update_account: missing tag");
-                    callback?.Invoke(false, default(string));
+                    callback?.Invoke(false, null);
                 }
             }
             catch (Exception e)
             {
                 Debug.LogError("[Nakama] create profile failed: " + e);
-                callback?.Invoke(false, default(string));
+                callback?.Invoke(false, null);
             }
         }
 

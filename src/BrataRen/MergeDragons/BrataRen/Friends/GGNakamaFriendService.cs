@@ -1278,12 +1278,12 @@ public class GGNakamaFriendService : ISocialModuleFriendService, global::BrataRe
 
     private NotificationCategory CategorizeNotifications(Nakama.IApiNotification[] notifications)
     {
-      var num = notifications.Length;
+      var count = notifications.Length;
       var category = new NotificationCategory()
       {
-        gifts           = new List<GGGiftRequestModel>(num),
-        pendingInvites  = new List<GGFriendRequestModel>(num),
-        acceptedInvites = new List<AcceptedInvite>(num),
+        gifts           = new List<GGGiftRequestModel>(count),
+        pendingInvites  = new List<GGFriendRequestModel>(count),
+        acceptedInvites = new List<AcceptedInvite>(count),
       };
       
       foreach (Nakama.IApiNotification notification in notifications)

@@ -133,7 +133,7 @@ namespace BrataRen.Framework.Services.GameBackend.Leaderboard
                             foreach (var data in response.ScriptData.GetGSData("result").GetGSDataList("data"))
                             {
                                 // A missing or null flag counts as not the current user.
-                                bool isCurrentUser = default(bool);
+                                bool isCurrentUser = false;
 
                                 if (data.ContainsKey("isCurrentUser"))
                                     if (data.GetBoolean("isCurrentUser").HasValue)
